@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class MultipleInstrumentRobot : Robot {
+    public GameObject instrumentLOD0;
+    public GameObject instrumentLOD1;
+
+    public virtual void LoadInstrument (RobotData data)
+    {
+        
+    }
+    
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class MultipleInstrumentRobotManager : MonoBehaviorSingleton<MultipleInstrumentRobotManager> {
+    public string[] instrumentNames;
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Carries no data of its own; it only tags a serialized field.
+/// </summary>
+public class ReadOnlyAttribute : PropertyAttribute{};

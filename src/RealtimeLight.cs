@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class RealtimeLight : MonoBehaviour {
+    public Light light;
+    public float noLightprobesMultiplier = 2f;
+}

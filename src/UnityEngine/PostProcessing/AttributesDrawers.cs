@@ -1,0 +1,45 @@
+namespace UnityEngine.PostProcessing
+{
+    /// <summary>
+    /// These attributes only store their arguments for property drawers. dirty is the only writable
+    /// field.
+    /// </summary>
+    public sealed class GetSetAttribute : PropertyAttribute
+    {
+        public readonly string name;
+        public bool dirty;
+
+        public GetSetAttribute(string name)
+        {
+            this.name = name;
+        }
+    }
+
+    public sealed class MinAttribute : PropertyAttribute
+    {
+        public readonly float min;
+
+        public MinAttribute(float min)
+        {
+            this.min = min;
+        }
+    }
+
+    public sealed class TrackballAttribute : PropertyAttribute
+    {
+        public readonly string method;
+
+        public TrackballAttribute(string method)
+        {
+            this.method = method;
+        }
+    }
+
+    /// <summary>
+    /// This attribute carries no data. Its presence is the whole marker.
+    /// </summary>
+    public sealed class TrackballGroupAttribute : PropertyAttribute
+    {
+        public TrackballGroupAttribute() { }
+    }
+}
