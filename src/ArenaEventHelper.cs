@@ -105,7 +105,7 @@ public class ArenaEventHelper : MonoBehaviorSingleton<ArenaEventHelper>
         if (isPlaying)
         {
             // Only restarts if the song was not stopped during the wait.
-            MonoBehaviorSingleton<UnitySynthTest>.singleton.StopAudio(); //reset then do actual start. oh prevent glitch
+            MonoBehaviorSingleton<UnitySynthTest>.singleton.StopAudio(false); //reset then do actual start. oh prevent glitch
         }
     }
 

@@ -201,7 +201,7 @@ public class BrainLoop : ObjectInputManager
 
 
 		// if not in create mode, show score 
-		if (GameManager.singleton.currentGameMode == GameModes.normal && !GameManager.singleton.tutorialMode && data.complete && data.name != GameManager.empty)
+		if (GameManager.singleton.currentGameMode == GameModes.campaign && !GameManager.singleton.tutorialMode && data.complete && data.name != GameManager.empty)
 		{
 			scoreLabel.gameObject.SetActive(true);
 			scoreLabel.text = data.score.ToString();

@@ -119,7 +119,7 @@ public class BrainManager : MonoBehaviorSingleton <BrainManager>
 		yield return waitAndShow;
 		// Only loads the hand scene if the player is still on the puzzle scene and not loading
 		// after the 3 second wait.
-		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene ().buildIndex == (int)Scenes.puzzle && !GameManager.singleton.loadingScreen.activeInHierarchy) {
+		if (UnityEngine.SceneManagement.SceneManager.GetActiveScene ().buildIndex == (int)Scenes.Puzzle && !GameManager.singleton.loadingScreen.activeInHierarchy) {
 			UnityEngine.SceneManagement.SceneManager.LoadSceneAsync ((int)Scenes.hand, UnityEngine.SceneManagement.LoadSceneMode.Additive);
 		}
 	}
@@ -149,7 +149,7 @@ public class BrainManager : MonoBehaviorSingleton <BrainManager>
 		}
 	}
 
-	public void LoadBrain (GameBrainData gbd, bool rePackTextureAtlas = false, Scenes levelCameFrom = Scenes.puzzle) {
+	public void LoadBrain (GameBrainData gbd, bool rePackTextureAtlas = false, Scenes levelCameFrom = Scenes.Puzzle) {
 		brainIndex = GameManager.singleton.currentBrainIndex;
 		data = gbd;
 
@@ -209,7 +209,7 @@ public class BrainManager : MonoBehaviorSingleton <BrainManager>
 			BrainSeq.singleton.brainSeqItems [0].brainLoop.Clicked (null);
 		}
 
-		if (GameManager.singleton.currentGameMode == GameModes.create && levelCameFrom == Scenes.studio && data.levelSequence.Count <= 1 && !BrainSeq.singleton.brainSeqItems [0].brainLoop.data.data.isPuzzle) {
+		if (GameManager.singleton.currentGameMode == GameModes.create && levelCameFrom == Scenes.Studio && data.levelSequence.Count <= 1 && !BrainSeq.singleton.brainSeqItems [0].brainLoop.data.data.isPuzzle) {
 			BrainSeq.singleton.brainSeqItems [0].brainLoop.Clicked (null);
 		}
 	}

@@ -1091,7 +1091,7 @@ public class Chip : ObjectInputManager {
 	}
 
 	/// <summary>
-	/// Lengths that are not a power of two up to 16 give an empty string or ChipTypes.NONE.
+	/// Lengths that are not a power of two up to 16 give an empty string or ChipTypes.None.
 	/// </summary>
 	public static string ChipLengthToString(int length) {
 		switch (length) {
@@ -1134,7 +1134,7 @@ public class Chip : ObjectInputManager {
 			
 		}
 
-		return ChipTypes.NONE;
+		return ChipTypes.None;
 	}
 
 	public override TouchableObject touchBegin(Vector2 inputPos) {

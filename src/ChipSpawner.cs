@@ -166,7 +166,7 @@ public class ChipSpawner : MonoBehaviorSingleton<ChipSpawner>
                 return false;
             }
             // Hidden for the first two levels of this song
-            else if (MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameManager.GameMode.Song && 
+            else if (MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.campaign && 
                 MonoBehaviorSingleton<GameManager>.singleton.currentSongName == "002 Secret Tunnels" &&
                 (MonoBehaviorSingleton<GameManager>.singleton.puzzleBD.levelIndex == 0 || MonoBehaviorSingleton<GameManager>.singleton.puzzleBD.levelIndex == 1))
             {
@@ -825,7 +825,7 @@ public class ChipSpawner : MonoBehaviorSingleton<ChipSpawner>
 
 					// Stimulus chips stay out of the tray for the first two song tutorial levels
 					// and while loop editing.
-					if( GameManager.singleton.currentGameMode == GameManager.GameMode.Song && GameManager.singleton.tutorialMode && PuzzleManager.singleton.tutorialWindow.CalculateLevelIndex() < 2 ) 
+					if( GameManager.singleton.currentGameMode == GameModes.campaign && GameManager.singleton.tutorialMode && PuzzleManager.singleton.tutorialWindow.CalculateLevelIndex() < 2 ) 
 						continue;
 					
 					if (PuzzleManager.singleton.loopEditMode) continue;

@@ -20,7 +20,8 @@ public class Connection : MonoBehaviour
         Inhibitory = 2,
         GhostNormal = 3,
         GhostExcitatory = 4,
-        GhostInhibitory = 5
+        GhostInhibitory = 5,
+        Pullout = 6
     }
     public ConnectionType connectionType = ConnectionType.Normal;
     Vector3 startPos;

@@ -44,7 +44,7 @@ public class GameSongData {
 		SongData sd;
 		// Where the level list comes from depends on the game mode; any mode other than normal or
 		// command-line test starts from a fresh SongData.
-		if (MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.normal) {
+		if (MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.campaign) {
 			sd = GlobalUtils.DeserializeTextAssetFromResources<SongData>(GameManager.songDataPath + songName);
 		} else if (MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.songCommandLineTest) {
 			sd = GlobalUtils.DeserializeTextAssetFromPath<SongData>(MonoBehaviorSingleton<GameManager>.singleton.commandLineSongPath);

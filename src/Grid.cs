@@ -150,7 +150,7 @@ public class Grid : MonoBehaviorSingleton<Grid> {
 					goalData[i][j] = levelData.GetGoalData(i,j);
 					AddGoalNoteToSlot( ChipSpawner.singleton.GetGoalNote( levelData.GetGoalData( i, j ), levelData.HasOctaveModifiers ? levelData.GetOctaveModifier( i, j ) : 0, levelData.HasStepModifiers ? levelData.GetStepModifier( i, j ) : 0), i, j);
 				}
-				if( levelData.GetPrePlacedChip( i, j ) != ChipTypes.EMPTY ){
+				if( levelData.GetPrePlacedChip( i, j ) != ChipTypes.None ){
 					AddPreplacedChip(i,j,levelData);
 				}
 			}

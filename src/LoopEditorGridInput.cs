@@ -182,7 +182,7 @@ public class LoopEditorGridInput : ObjectInputManager
   /// Clears only the chip's origin cell in the grid array. It is used here for one-cell edge chips.
   /// </summary>
   void RemoveSingelWidePPChip(Chip c) {
-    LoopEditorManager.singleton.loadedLevel.data.SetPrePlacedChip(c.X, c.Y, ChipTypes.NONE);
+    LoopEditorManager.singleton.loadedLevel.data.SetPrePlacedChip(c.X, c.Y, ChipTypes.None);
     c.RemoveFromGrid();
     ChipSpawner.singleton.ReturnChipToItsPool(c);
   }
@@ -221,7 +221,7 @@ public class LoopEditorGridInput : ObjectInputManager
       Grid.singleton.chips[i, chip.Y] = null;
     }
 
-    LoopEditorManager.singleton.loadedLevel.data.SetPrePlacedChip(chip.X, chip.Y, ChipTypes.NONE);
+    LoopEditorManager.singleton.loadedLevel.data.SetPrePlacedChip(chip.X, chip.Y, ChipTypes.None);
     LevelChanged();
 
     chip.RemoveFromGrid();
@@ -276,7 +276,7 @@ public class LoopEditorGridInput : ObjectInputManager
           int x = chip.X;
           int y = chip.Y;
 
-          SignalShapes current = chip.GetSignalTypeSentTo();
+          SignalShapes current = chip.GetSignalTypeSentTo(null);
           SignalShapes next = SignalShapes.Circle;
           // Cycles Circle → Diamond → Square → Sqiamond → Circle. Any other value falls back to
           // Circle.
@@ -299,7 +299,7 @@ public class LoopEditorGridInput : ObjectInputManager
           chip.signalTypeSent = next;
           // Both shapes are written together because the level data stores the required/sent pair
           // per cell.
-          LoopEditorManager.singleton.loadedLevel.data.SetSignalType(x, y, chip.GetSignalTypeRequiredBy(), chip.GetSignalTypeSentTo());
+          LoopEditorManager.singleton.loadedLevel.data.SetSignalType(x, y, chip.GetSignalTypeRequiredBy(null), chip.GetSignalTypeSentTo(null));
         }
 
         if (LoopEditorManager.singleton.currentEditMode == LoopEditorManager.EditMode.inputSignalType && chip != null)
@@ -307,7 +307,7 @@ public class LoopEditorGridInput : ObjectInputManager
           int x = chip.X;
           int y = chip.Y;
 
-          SignalShapes current = chip.GetSignalTypeRequiredBy();
+          SignalShapes current = chip.GetSignalTypeRequiredBy(null);
           SignalShapes next = SignalShapes.Circle;
           switch (current)
           {
@@ -326,7 +326,7 @@ public class LoopEditorGridInput : ObjectInputManager
           }
 
           chip.signalTypeRequired = next;
-          LoopEditorManager.singleton.loadedLevel.data.SetSignalType(x, y, chip.GetSignalTypeRequiredBy(), chip.GetSignalTypeSentTo());
+          LoopEditorManager.singleton.loadedLevel.data.SetSignalType(x, y, chip.GetSignalTypeRequiredBy(null), chip.GetSignalTypeSentTo(null));
         }
 
         if (LoopEditorManager.singleton.loadedLevel.data.HasGoalData()) {

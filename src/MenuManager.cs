@@ -259,7 +259,7 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 			// Only channel 0 starts audible; the others are silent until ShowMenu fades them in.
 			MonoBehaviorSingleton<GameManager>.singleton.songData.channels[j].volume = 0f;
 		}
-		MonoBehaviorSingleton<UnitySynthTest>.singleton.StopAudio();
+		MonoBehaviorSingleton<UnitySynthTest>.singleton.StopAudio(false);
 	}
 
 	private void LoadNext()

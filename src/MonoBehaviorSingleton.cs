@@ -45,7 +45,7 @@ public class MonoBehaviorSingleton<T> : MonoBehaviour where T : MonoBehaviour
         }
     }
 
-    protected void OnEnable()
+    protected virtual void OnEnable()
     {
         // A second enabled copy only logs a warning. The most recently enabled copy becomes the
         // instance.

@@ -11,7 +11,10 @@ public enum RobotType
 {
     //The order in this list is the order they show up in the toggles!
     Toon,
-    Bot
+    Bot,
+    ModularRobot,
+    SingleInstrumentRobot,
+    MultipleInstrumentRobot
 }
 
 /// <summary>

@@ -46,7 +46,7 @@ public class RobotSlot : ObjectInputManager {
 	/// </summary>
 	public bool unlocked {
 		get {
-			if (MonoBehaviorSingleton<GameManager>.singleton.currentGameMode != GameModes.studio)
+			if (MonoBehaviorSingleton<GameManager>.singleton.currentGameMode != GameModes.campaign)
 				return true;
 			
 			if (robotIndex == 0)
@@ -351,7 +351,7 @@ public class RobotSlot : ObjectInputManager {
 			if (!unlocked) {
 				robotAnimator.PowerOffAnimation();
 			}
-			else if ((MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.studio &&
+			else if ((MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.campaign &&
 			          MonoBehaviorSingleton<GameManager>.singleton.currentGameData.brainData[robotIndex]
 				          .GetCompletionPercent() == 0)
 			         || (MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.create &&

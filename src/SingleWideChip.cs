@@ -216,9 +216,9 @@ public class SingleWideChip : Chip {
     /// </summary>
     private void AddDragOverlays(int slotX, int slotY, List<Vector2> connList)
     {
-        if (slotY < verticalSlots && slotX < horizontalSlots && slotY >= 0 && slotX >= 0)
+        if (slotY < Grid.verticalSlots && slotX < Grid.horizontalSlots && slotY >= 0 && slotX >= 0)
         {
-            if (slotX + 1 < horizontalSlots && slotY + 1 < verticalSlots)
+            if (slotX + 1 < Grid.horizontalSlots && slotY + 1 < Grid.verticalSlots)
             {
                 //checking/add right diag up
                 if (!connList.Contains(new Vector2(slotX + 1, slotY + 1)))
@@ -227,7 +227,7 @@ public class SingleWideChip : Chip {
                 }
             }
 
-            if (slotX + 1 < horizontalSlots && slotY - 1 >= 0)
+            if (slotX + 1 < Grid.horizontalSlots && slotY - 1 >= 0)
             {
                 //checking/add right diag down
                 if (!connList.Contains(new Vector2(slotX + 1, slotY - 1)))
@@ -237,11 +237,11 @@ public class SingleWideChip : Chip {
             }
             if (!connList.Contains(new Vector2(slotX + 2, slotY)) && !connList.Contains(new Vector2(slotX + 1, slotY)))
             {
-                if(slotX + 2 < horizontalSlots)
+                if(slotX + 2 < Grid.horizontalSlots)
                 {
                     GetCutoutOverlay(OverlayPositions.right2).transform.position = grid.slots[slotX+2, slotY];
                 }
-                if(slotX + 1 < horizontalSlots)
+                if(slotX + 1 < Grid.horizontalSlots)
                 {
                     GetCutoutOverlay(OverlayPositions.right1).transform.position = grid.slots[slotX+1, slotY];
                 }
@@ -256,11 +256,11 @@ public class SingleWideChip : Chip {
                 if (!connList.Contains(new Vector2(slotX, slotY + 2)) && !connList.Contains(new Vector2(slotX, slotY + 1)))
                 {
 
-                    if(slotY + 2 < verticalSlots)
+                    if(slotY + 2 < Grid.verticalSlots)
                     {
                         GetCutoutOverlay(OverlayPositions.bothUp2).transform.position = grid.slots[slotX, slotY + 2];
                     }
-                    if (slotY + 1 < verticalSlots)
+                    if (slotY + 1 < Grid.verticalSlots)
                     {
                         GetCutoutOverlay(OverlayPositions.bothUp1).transform.position = grid.slots[slotX, slotY + 1];
                     }
@@ -282,7 +282,7 @@ public class SingleWideChip : Chip {
 
                 }
 
-                if (slotX - 1 >= 0 && slotY + 1 < verticalSlots)
+                if (slotX - 1 >= 0 && slotY + 1 < Grid.verticalSlots)
                 {
                     // checking/add left diag up
                     if (!connList.Contains(new Vector2(slotX - 1, slotY + 1)))
@@ -317,11 +317,11 @@ public class SingleWideChip : Chip {
                 if (!connList.Contains(new Vector2(slotX, slotY + 2)) && !connList.Contains(new Vector2(slotX, slotY + 1)))
                 {
 
-                    if (slotY + 2 < verticalSlots)
+                    if (slotY + 2 < Grid.verticalSlots)
                     {
                         GetCutoutOverlay(OverlayPositions.up2).transform.position = grid.slots[slotX, slotY + 2];
                     }
-                    if (slotY + 1 < verticalSlots)
+                    if (slotY + 1 < Grid.verticalSlots)
                     {
                         GetCutoutOverlay(OverlayPositions.up1).transform.position = grid.slots[slotX, slotY + 1];
                     }
@@ -370,11 +370,11 @@ public class SingleWideChip : Chip {
                 if (!chipList.Contains(new Vector2(currentX, currentY + 2)) && !chipList.Contains(new Vector2(currentX, currentY + 1)))
                 {
 
-                    if (currentY + 2 < verticalSlots)
+                    if (currentY + 2 < Grid.verticalSlots)
                     {
                         GetArrowOverlay(OverlayPositions.upLeft2).transform.position = grid.slots[currentX, currentY + 2];
                     }
-                    if (currentY + 1 < verticalSlots)
+                    if (currentY + 1 < Grid.verticalSlots)
                     {
                         GetArrowOverlay(OverlayPositions.upLeft1).transform.position = grid.slots[currentX, currentY + 1];
                     }
@@ -396,7 +396,7 @@ public class SingleWideChip : Chip {
 
                 }
 
-                if (currentX - 1 >= 0 && currentY + 1 < verticalSlots)
+                if (currentX - 1 >= 0 && currentY + 1 < Grid.verticalSlots)
                 {
                     // checking/add left diag up
                     if (!chipList.Contains(new Vector2(currentX - 1, currentY + 1)))

@@ -536,7 +536,7 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 	/// The argument means "stop". The call does nothing if the state already matches. Starting
 	/// always begins on set A, renders the first loop and fires TimerLooped once before playing.
 	/// </summary>
-	public void StopAudio(bool stop)
+	public void StopAudio(bool stop = true)
 	{
 		if (playAudio == stop)
 		{
@@ -648,7 +648,7 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 					}
 					//pre-placed chips play
 
-					if (playPPNotes && levelData.data.GetPrePlacedChip(y, x) != Chip.ChipType.None)
+					if (playPPNotes && levelData.data.GetPrePlacedChip(y, x) != ChipTypes.None)
 					{
 						sequencedMidiFile.setSequenceData(channel, y, x, Chip.ChipTypeToSeqDataLength(
 							levelData.data.GetPrePlacedChip(y, x)),

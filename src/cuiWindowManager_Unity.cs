@@ -117,7 +117,7 @@ public class cuiWindowManager_Unity : MonoBehaviour, cuiWindowManager
 			// Any exception from the camera lookup is swallowed and null is returned.
 			try
 			{
-				return this.gameObject.camera;
+				return this.GetComponent<Camera>();
 			}
 			catch (Exception)
 			{
@@ -451,6 +451,7 @@ public class cuiWindowManager_Unity : MonoBehaviour, cuiWindowManager
 		// Viewport must already exist, as _Start creates it; an Update reaching this line with no
 		// viewport throws.
 		Viewport.update();
+		input();
 		
 		// Copies the public field into the property so an edit to the field raises
 		// OnFontSizeScaleFactorChange on the next frame; the property only fires when the value

@@ -157,7 +157,7 @@ namespace Castle {
 					this.findSourceWindow_ByPath(attr.Value);
 					break;
 				case "Source":
-					this.findSourceWindow_ByName(attr.value);
+					this.findSourceWindow_ByName(attr.Value);
 					break;
 				case "SearchSourcePath_UntilFound":
 					this.SearchSourcePath_UntilFound = bool.Parse(attr.Value);

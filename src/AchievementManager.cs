@@ -1,0 +1,34 @@
+using Steamworks;
+
+/// <summary>
+/// The platform's achievements and user name, through Steam when it is running.
+/// </summary>
+public static class AchievementManager
+{
+	public static void CompleteAchievement(string id)
+	{
+		if (!SteamManager.Initialized)
+		{
+			return;
+		}
+		GlobalUtils.DebugLog("Achievement completed: " + id);
+		SteamUserStats.SetAchievement(id);
+		SteamUserStats.StoreStats();
+	}
+
+	public static void OpenAchievements()
+	{
+		if (SteamManager.Initialized)
+		{
+			SteamFriends.ActivateGameOverlay("Achievements");
+		}
+	}
+
+	/// <summary>
+	/// The player's Steam name, or an empty string without Steam.
+	/// </summary>
+	public static string GetUserName()
+	{
+		return SteamManager.Initialized ? SteamFriends.GetPersonaName() : string.Empty;
+	}
+}

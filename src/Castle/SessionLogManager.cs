@@ -1,0 +1,38 @@
+using System;
+using UnityEngine;
+
+namespace Castle {
+	/// <summary>
+	/// The session's event log: the first get() that finds the CastleSetup starts its local writers once,
+	/// with the prefix "session_&lt;start time&gt;".
+	/// </summary>
+	public class SessionLogManager {
+		private static SessionLogManager inst = null;
+
+		private bool writerStarted = false;
+		private readonly string sessionPrefix;
+
+		protected SessionLogManager() {
+			sessionPrefix = "session_" + DateTime.Now.ToString("yyyyMMdd_HHmmss");
+		}
+
+		public static SessionLogManager get() {
+			if (inst == null) inst = new SessionLogManager();
+			inst.startWriter();
+			return inst;
+		}
+
+		public string SessionPrefix {
+			get { return sessionPrefix; }
+		}
+
+		private void startWriter() {
+			if (writerStarted) return;
+			CastleSetup setup = CastleSetup.get();
+			if (setup == null) setup = UnityEngine.Object.FindObjectOfType<CastleSetup>();
+			if (setup == null) return;
+			writerStarted = true;
+			setup.startLocalWriter(sessionPrefix);
+		}
+	}
+}

@@ -1,0 +1,6 @@
+namespace Castle {
+	/// <summary>
+	/// Raised by a viewport when its zoom or centre changes.
+	/// </summary>
+	public delegate void ViewportEvent(cuiViewport sender);
+}

@@ -1,0 +1,9 @@
+namespace Castle {
+	/// <summary>
+	/// An object identified by a generated GUID.
+	/// </summary>
+	public interface iGloballyUniqueID {
+		string UID { get; set; }
+		void generateGUID();
+	}
+}

@@ -1,0 +1,5 @@
+public enum DataToClear {
+	Campaign,
+	Creative,
+	Song
+}

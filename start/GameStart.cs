@@ -1,0 +1,46 @@
+// The start's scene table: what each build index holds, as Unity's scenes would. Only the managers the code
+// reaches, with the inspector references their code dereferences, as blank placeholders.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static partial class GameStart {
+	// Scene builders by build index; the partial files under Scenes/ add theirs.
+	static readonly Dictionary<int, Action<Scene>> builders = new Dictionary<int, Action<Scene>>();
+
+	// Resets the engine, registers every scene and queues the persistent scene (index 0), which loads on the
+	// first frame, as the player does at launch.
+	public static void Setup() {
+		Player.Reset();
+		builders.Clear();
+		RegisterScenes();
+		SceneManager.Register(0, "Loading", BuildPersistentScene);
+		foreach (Scenes s in Enum.GetValues(typeof(Scenes))) {
+			Action<Scene> build;
+			builders.TryGetValue((int)s, out build);
+			SceneManager.Register((int)s, s.ToString(), build);
+		}
+		SceneManager.LoadSceneAsync(0);
+	}
+
+	static partial void RegisterScenes();
+
+	// A new object with one component, in the scene being built.
+	public static T Add<T>(string name, Transform parent = null) where T : Component {
+		var go = new GameObject(name);
+		if (parent != null) {
+			go.transform.SetParent(parent, false);
+		}
+		return go.AddComponent<T>();
+	}
+
+	// A blank placeholder object.
+	public static GameObject Blank(string name, Transform parent = null) {
+		var go = new GameObject(name);
+		if (parent != null) {
+			go.transform.SetParent(parent, false);
+		}
+		return go;
+	}
+}

@@ -1,0 +1,53 @@
+// The persistent scene (build index 0): the managers reached through `singleton`, and the loading screen.
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public static partial class GameStart {
+	static void BuildPersistentScene(Scene scene) {
+		Add<Utils.GlobalUtils>("GlobalUtils");
+
+		var castle = Add<CastleSetup>("CastleSetup");
+		castle.gameObject.AddComponent<cuiWindowManager_Unity>();
+		castle.gameObject.AddComponent<Camera>();
+		Add<SableHelper>("SableHelper");
+
+		// Each channel plays through a player object carrying its A and B audio sources; effect filters go on them.
+		var synth = Add<UnitySynthTest>("UnitySynthTest");
+		var effects = synth.gameObject.AddComponent<EffectsManager>();
+		synth.audioSources = new AudioSource[UnitySynthTest.INSTRUMENTS];
+		synth.audioSourcesA = new AudioSource[UnitySynthTest.INSTRUMENTS];
+		synth.audioSourcesB = new AudioSource[UnitySynthTest.INSTRUMENTS];
+		effects.midiChannelPlayers = new GameObject[UnitySynthTest.INSTRUMENTS];
+		effects.midiChannelPlayersA = new GameObject[UnitySynthTest.INSTRUMENTS];
+		effects.midiChannelPlayersB = new GameObject[UnitySynthTest.INSTRUMENTS];
+		for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
+			synth.audioSourcesA[i] = Add<AudioSource>("ChannelA " + i, synth.transform);
+			synth.audioSourcesB[i] = Add<AudioSource>("ChannelB " + i, synth.transform);
+			synth.audioSources[i] = synth.audioSourcesA[i];
+			effects.midiChannelPlayersA[i] = synth.audioSourcesA[i].gameObject;
+			effects.midiChannelPlayersB[i] = synth.audioSourcesB[i].gameObject;
+		}
+		synth.timerAudioSourceA = Add<AudioSource>("TimerA", synth.transform);
+		synth.timerAudioSourceB = Add<AudioSource>("TimerB", synth.transform);
+		synth.timerAudioSource = synth.timerAudioSourceA;
+
+		var sfx = Add<SFXManager>("SFXManager");
+		sfx.soundEffectPrefab = Blank("SoundEffect", sfx.transform);
+		sfx.soundEffectPrefab.AddComponent<AudioSource>();
+		sfx.soundEffectPrefab.AddComponent<SfxrAudioPlayer>();
+		sfx.soundEffectPrefab.SetActive(false);
+
+		var text = Add<GameTextManager>("GameTextManager");
+		text.gameTextCollection = ScriptableObject.CreateInstance<GameTextCollection>();
+
+		var quality = Add<ScionQuality>("ScionQuality");
+		quality.cam = quality.gameObject.AddComponent<Camera>();
+		quality.antialiasing = quality.gameObject.AddComponent<MSAARenderTexture>();
+		quality.antialiasing.cam = quality.cam;
+
+		Add<InputScript>("InputScript");
+
+		var game = Add<GameManager>("GameManager");
+		game.loadingScreen = Blank("LoadingScreen", game.transform);
+	}
+}

@@ -1,0 +1,31 @@
+// Starts the game as the start does, in a fresh data folder, and runs its frames.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class TestGame {
+	// A fresh persistent data folder, then the start's setup; frames run until the menu has loaded and shows.
+	public static void Boot(bool toMenu = true) {
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+		Environment.SetEnvironmentVariable("FIREBASE_DIR", Path.Combine(dir, "firebase"));
+		GameStart.Setup();
+		if (toMenu) {
+			RunUntil(() => IsLoaded(Scenes.Menu) && IsLoaded(Scenes.VUNav) && !GameManager.singleton.loadingScreen.activeSelf, "menu did not load");
+		}
+	}
+
+	public static bool IsLoaded(Scenes scene) {
+		return SceneManager.GetSceneByBuildIndex((int)scene).isLoaded;
+	}
+
+	// Runs frames until the condition holds, failing after maxFrames.
+	public static void RunUntil(Func<bool> cond, string what, int maxFrames = 1200) {
+		Assert.True(Player.RunUntil(cond, maxFrames), what);
+	}
+}
