@@ -24,7 +24,9 @@ public static partial class GameStart {
 		SceneManager.LoadSceneAsync(0);
 	}
 
-	static partial void RegisterScenes();
+	// Each scene file under Scenes/ adds its builder here.
+	static void RegisterScenes() {
+	}
 
 	// A new object with one component, in the scene being built.
 	public static T Add<T>(string name, Transform parent = null) where T : Component {

@@ -14,6 +14,7 @@ public static class TestGame {
 		Directory.CreateDirectory(dir);
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
 		Environment.SetEnvironmentVariable("FIREBASE_DIR", Path.Combine(dir, "firebase"));
+		DG.Tweening.DOTween.KillAll();
 		GameStart.Setup();
 		if (toMenu) {
 			RunUntil(() => IsLoaded(Scenes.Menu) && IsLoaded(Scenes.VUNav) && !GameManager.singleton.loadingScreen.activeSelf, "menu did not load");
