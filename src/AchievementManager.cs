@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Steamworks;
 
 /// <summary>
@@ -5,15 +6,21 @@ using Steamworks;
 /// </summary>
 public static class AchievementManager
 {
+	// Ids completed this session, in order.
+	public static readonly List<string> completed = new List<string>();
+
 	public static void CompleteAchievement(string id)
 	{
-		if (!SteamManager.Initialized)
+		if (!completed.Contains(id))
 		{
-			return;
+			completed.Add(id);
+			GlobalUtils.DebugLog("Achievement completed: " + id);
 		}
-		GlobalUtils.DebugLog("Achievement completed: " + id);
-		SteamUserStats.SetAchievement(id);
-		SteamUserStats.StoreStats();
+		if (SteamManager.Initialized)
+		{
+			SteamUserStats.SetAchievement(id);
+			SteamUserStats.StoreStats();
+		}
 	}
 
 	public static void OpenAchievements()

@@ -283,8 +283,7 @@ public class BrainConnectionManager : MonoBehaviorSingleton<BrainConnectionManag
 				} else if (effectType == EffectsManager.EffectType.LowPass) {
 					AudioLowPassFilter lowPass = brainConnections[j].GetComponent<AudioLowPassFilter>();
 					
-					// The low-pass cutoff is taken from highPassCutoffFrequency.
-					lowPass.cutoffFrequency = loop.highPassCutoffFrequency;
+					lowPass.cutoffFrequency = loop.lowPassCutoffFrequency;
 					lowPass.lowpassResonanceQ = loop.lowPassResonanceQ;
 
 				} else if (effectType == EffectsManager.EffectType.Reverb) {

@@ -154,7 +154,7 @@ public class BrainEffectsParamWindow : MonoBehaviour
                         min = 20;
                         max = 20000;
                     }
-                    else if (prop.Name == "lFReference")
+                    else if (prop.Name == "lfReference")
                     {
                         min = 20;
                         max = 1000;

@@ -401,9 +401,9 @@ public class Chip : ObjectInputManager {
 			// that sender. Its own downstream loop reaches this chip again once its state is
 			// final, so every chip is summed only from settled inputs.
 			if(fc.wasChecked) {				
-				// Signal counts only when the sender is powered and its shape matches what this
-				// chip requires from it; a mismatched shape adds nothing.
-				if(fc._atThreshold && fc.GetSignalTypeSentTo(this) == GetSignalTypeRequiredBy(fc)) {
+				// Signal counts only when the sender is powered and its shape is one the grid links
+				// to what this chip requires (Sqiamond takes Square and Diamond); others add nothing.
+				if(fc._atThreshold && grid.CheckValidConnectionTypes(fc, this)) {
 					_currentThresholdValue += fc.thresholdToSend;
 				}
 

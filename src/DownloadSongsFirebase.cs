@@ -123,6 +123,10 @@ public class DownloadSongsFirebase : MonoBehaviorSingleton<DownloadSongsFirebase
 		if (!last) {
 			FirebaseHelper.singleton.lastKey = keys[0];
 		}
+		// The newest key shown is the cursor of the page before.
+		if (keys.Count > 0) {
+			FirebaseHelper.singleton.firstKey = keys[keys.Count - 1];
+		}
 	}
 
 	public void ShuffleToNextPoster() {

@@ -192,7 +192,7 @@ public class EffectsManager : MonoBehaviorSingleton<EffectsManager> {
 				highPass.highpassResonanceQ = loop.highPassResonanceQ;
 			} else if (effect == EffectType.LowPass) {
 				AudioLowPassFilter lowPass = midiChannelPlayerEffects[channel][effect] as AudioLowPassFilter;
-				lowPass.cutoffFrequency = loop.highPassCutoffFrequency;
+				lowPass.cutoffFrequency = loop.lowPassCutoffFrequency;
 				lowPass.lowpassResonanceQ = loop.lowPassResonanceQ;
 			} else if (effect == EffectType.Reverb) {
 				AudioReverbFilter reverb = midiChannelPlayerEffects[channel][effect] as AudioReverbFilter;

@@ -19,6 +19,7 @@ public class FirebaseHelper : MonoBehaviorSingleton<FirebaseHelper>
     private SimpleFirebaseUnity.Firebase songsFirebase;
     private SimpleFirebaseUnity.Firebase songDataFirebase;
     public string lastKey;
+    public string firstKey;
     public int pageNumber = 0;
     private bool showingFeatured = false;
     /// <summary>
@@ -93,6 +94,9 @@ public class FirebaseHelper : MonoBehaviorSingleton<FirebaseHelper>
         {
             songMetaData.Add("userName", userName);
         }
+        MonoBehaviorSingleton<GameManager>.singleton.LoadSongFullPath(
+            GlobalUtils.GetXMLSavePath(GameManager.songDataPath + GlobalUtils.SanitizeFileName(uploadingSongName)), uploadingSongName);
+
         // A song already in publishedSongKeys is overwritten under its old key. A new song is
         // pushed so the server assigns a key, and its data is uploaded in OnPushSuccess.
         string key = GetSongKey(uploadingSongName);
@@ -106,9 +110,6 @@ public class FirebaseHelper : MonoBehaviorSingleton<FirebaseHelper>
             songsFirebase.Child(key, true).SetValue(songMetaData, string.Empty);
             UploadSongData(key);
         }
-
-        MonoBehaviorSingleton<GameManager>.singleton.LoadSongFullPath(
-            GlobalUtils.GetXMLSavePath(GameManager.songDataPath + GlobalUtils.SanitizeFileName(uploadingSongName)), uploadingSongName);
     }
 
     /// <summary>
@@ -207,7 +208,8 @@ public class FirebaseHelper : MonoBehaviorSingleton<FirebaseHelper>
     public void GetLatestSongsPrevious()
     {
         pageNumber--;
-        songsFirebase.GetValue(FirebaseParam.Empty.OrderByKey().LimitToLast(numPosters+1).StartAt(lastKey));
+        // The page before starts at its cursor, the newest key shown now.
+        songsFirebase.GetValue(FirebaseParam.Empty.OrderByKey().LimitToFirst(numPosters+1).StartAt(firstKey));
     }
 
     public void GetFeaturedSongs(bool val)
@@ -390,7 +392,7 @@ public class SongDataWithRobots
         {
 			if (songData.channels[i].robotData.robotType == RobotType.ModularRobot)
             {
-	            string robotPath = GameManager.robotDataPath + songData.channels[i].robotData.robotName;
+	            string robotPath = GameManager.robotDataPath + GlobalUtils.SanitizeFileName(songData.channels[i].robotData.robotName);
 				if (File.Exists(GlobalUtils.GetXMLSavePath(robotPath)))
                 {
 					customRobots.Add(GlobalUtils.LoadProtoBuf<CustomModRobData>(robotPath, false));

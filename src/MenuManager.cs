@@ -59,6 +59,7 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 	private void Awake()
 	{
 		songButtonPool = new PoolManager(songButtonPrefab);
+		LoadMenu();
 	}
 
 	public void LoadMenu()

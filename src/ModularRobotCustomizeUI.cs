@@ -439,16 +439,16 @@ public class ModularRobotCustomizeUI : MonoBehaviorSingleton<ModularRobotCustomi
 
 	public void SaveRobot()
 	{
-		if (GameManager.SingletonExists())
-		{
-			GameManager.singleton.SaveGame();
-		}
-
 		// An empty name field keeps the existing robotName and the lab slot entry as they are.
 		if (!string.IsNullOrEmpty(nameInputField.text))
 		{
 			customRobotData.robotName = nameInputField.text;
-			((CreativeGameData)GameManager.singleton.creativeGameData).labRobots[customRobotIndex] = nameInputField.text;
+			((CreativeGameData)GameManager.singleton.creativeGameData).labRobots[customRobotIndex] = Utils.GlobalUtils.SanitizeFileName(nameInputField.text);
+		}
+
+		if (GameManager.SingletonExists())
+		{
+			GameManager.singleton.SaveGame();
 		}
 
 		ModularRobotsManager.singleton.SaveRobot(customRobotData);

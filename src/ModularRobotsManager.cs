@@ -66,7 +66,7 @@ public class ModularRobotsManager : MonoBehaviorSingleton<ModularRobotsManager> 
 		if (!string.IsNullOrEmpty (customData.robotName)) {
 			// A non-empty robotName means the saved file replaces everything passed in; the load
 			// can yield null, which the next check catches.
-			customData = GlobalUtils.LoadProtoBuf<CustomModRobData> (GameManager.robotDataPath + customData.robotName, fileExtension: false);
+			customData = GlobalUtils.LoadProtoBuf<CustomModRobData> (GameManager.robotDataPath + GlobalUtils.SanitizeFileName (customData.robotName), fileExtension: false);
 		}
 
 		// Falls back to the first registered body type when data is missing or names an unknown
@@ -97,7 +97,7 @@ public class ModularRobotsManager : MonoBehaviorSingleton<ModularRobotsManager> 
     /// </summary>
     public ModularRobot LoadRobot (ModularRobot modRob, ref CustomModRobData customData) {
         if (!string.IsNullOrEmpty (customData.robotName)) {
-            customData = GlobalUtils.LoadProtoBuf<CustomModRobData> (GameManager.robotDataPath + customData.robotName, fileExtension: false);
+            customData = GlobalUtils.LoadProtoBuf<CustomModRobData> (GameManager.robotDataPath + GlobalUtils.SanitizeFileName (customData.robotName), fileExtension: false);
         }
 
         if (customData == null || string.IsNullOrEmpty (customData.bodyType) || !bodyPools.ContainsKey (customData.bodyType)) {
@@ -137,8 +137,7 @@ public class ModularRobotsManager : MonoBehaviorSingleton<ModularRobotsManager> 
 			System.IO.Directory.CreateDirectory (robotSaveFullPath);
 		}
 
-		// The file name is sanitized here, so the path can differ from the one the load methods
-		// build from the raw name.
+		// The file name is sanitized here, as the load methods do.
 		GlobalUtils.SaveProtoBuf (customData, GameManager.robotDataPath + GlobalUtils.SanitizeFileName (customData.robotName), fileExtension: false);
 	}
 

@@ -44,6 +44,7 @@ public class NewStoryMenu : MonoBehaviorSingleton<NewStoryMenu>
 				{
 					MonoBehaviorSingleton<GameManager>.singleton.LoadSongDataOnlyFromResources(songName);
 					GameSongData data = MonoBehaviorSingleton<GameManager>.singleton.campaignGameData.songData[songName];
+					posters[i].SetLocked(false);
 					posters[i].SetSongData(data);
 					if(data.GetCompletionPercent() != 100)
 					{

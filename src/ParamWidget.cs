@@ -48,7 +48,7 @@ public class ParamWidget : MonoBehaviour
 
 	/// <summary>
 	/// For the volume filter the slider holds the raw volume; for other effects the slider is the
-	/// property value divided by (rightValue - leftValue).
+	/// property value's place in the range, (value - leftValue) / (rightValue - leftValue).
 	/// </summary>
 	public void SetValues(float leftValue, float rightValue, PropertyInfo pi, LevelData data, System.Type effectType, Component effectComponent)
 	{
@@ -83,11 +83,11 @@ public class ParamWidget : MonoBehaviour
 				// Snaps the current delay down to a whole multiple of beatTime; a result of 0
 				// falls back to leftValue so the slider never reads empty.
 				float setValue = ((int)(((float)pi.GetValue (effectComponent, null)) / beatTime)) * beatTime;
-				slider.value = (setValue == 0 ? leftValue : setValue) / (rightValue - leftValue);
+				slider.value = ((setValue == 0 ? leftValue : setValue) - leftValue) / (rightValue - leftValue);
 			}
 			else
 			{
-				slider.value = (float)pi.GetValue(effectComponent, null) / (rightValue - leftValue);
+				slider.value = ((float)pi.GetValue(effectComponent, null) - leftValue) / (rightValue - leftValue);
 			}
 		}
 	}
@@ -96,8 +96,8 @@ public class ParamWidget : MonoBehaviour
 	{
 		MonoBehaviorSingleton<SFXManager>.singleton.PlaySFXWithTimeout(SFXManager.SFX.Slider, 0.2f, false);
 
-		// The inverse of the scaling in SetValues: slider 0.5 with range 0 to 1000 gives 500.
-		value = (rightValue - leftValue) * slider.value;
+		// The inverse of the scaling in SetValues: slider 0.5 with range 10 to 1010 gives 510.
+		value = leftValue + (rightValue - leftValue) * slider.value;
 
 		if (effectComponent == null)
 		{

@@ -206,7 +206,7 @@ public class SableHelper : MonoBehaviorSingleton<SableHelper> {
 
         } else {
             // With no packages there is nothing to load, so the menu is told loading has finished.
-            MonoBehaviorSingleton<NewSableUIMenu>.singleton.DataStoreLoaded(true);
+            cuiWindowManager_Unity.get().OnUpdateOnce += () => MonoBehaviorSingleton<NewSableUIMenu>.singleton.DataStoreLoaded(true);
         }
     }
 

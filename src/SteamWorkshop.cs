@@ -38,6 +38,7 @@ public class SteamWorkshop : MonoBehaviour
     {
         if ( !SteamManager.Initialized )
         {
+            Debug.LogWarning( "Steam is not initialized, no workshop item created" );
             return;
         }
 
@@ -90,6 +91,7 @@ public class SteamWorkshop : MonoBehaviour
     {
         if( !SteamManager.Initialized )
         {
+            Debug.LogWarning( "Steam is not initialized, nothing uploaded" );
             return;
         }
 

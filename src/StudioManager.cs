@@ -277,7 +277,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 				modRobRef = MonoBehaviorSingleton<ModularRobotsManager>.singleton.LoadRobot(robot);
 			}
 			else{
-				if(MonoBehaviorSingleton<GameManager>.SingletonExists() && MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.campaign){
+				if(MonoBehaviorSingleton<GameManager>.SingletonExists() && MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.campaign && !GameManager.playingCreativeSong){
 					robot = GlobalUtils.ProtoBufFromByteArray<CustomModRobData>(Resources.Load<TextAsset>("Robots/"+robotData.robotName).bytes);
 					robotName = robotData.robotName;
 					modRobRef = MonoBehaviorSingleton<ModularRobotsManager>.singleton.LoadRobot(robot);

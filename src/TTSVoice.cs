@@ -58,6 +58,8 @@ public class TTSVoice : ScriptableObject, ISerializationCallbackReceiver {
 			phonemeClips[i].phoneme = PhonemeStringToEnum(names[i]);
 
 		}
+		// Maps the new clips: a voice made in code is never deserialized.
+		OnAfterDeserialize();
 
 	}
 		

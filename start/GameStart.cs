@@ -26,6 +26,14 @@ public static partial class GameStart {
 
 	// Each scene file under Scenes/ adds its builder here.
 	static void RegisterScenes() {
+		RegisterPuzzle();
+		RegisterStudio();
+		RegisterBrain();
+		RegisterBands();
+		RegisterCreativeUI();
+		RegisterMenu();
+		RegisterCutscene();
+		RegisterRobotEditor(); // keep last: adds the robot editor to the menu scene's builder
 	}
 
 	// A new object with one component, in the scene being built.

@@ -337,6 +337,7 @@ namespace Castle {
 			{
 				working = false;
 			}
+			if ( !working ) remainder = input;
 			return working;
 		} // isReference
 

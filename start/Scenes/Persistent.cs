@@ -30,6 +30,13 @@ public static partial class GameStart {
 		synth.timerAudioSourceA = Add<AudioSource>("TimerA", synth.transform);
 		synth.timerAudioSourceB = Add<AudioSource>("TimerB", synth.transform);
 		synth.timerAudioSource = synth.timerAudioSourceA;
+		// The timers' silent clip from the inspector: one loop (16 beats) at the inspector's tempo; ChangeBPM
+		// replaces it when a song's tempo differs.
+		synth.timerAudioSourceA.clip = synth.timerAudioSourceB.clip = AudioClip.Create(GameManager.empty, 16 * 60 * 44100 / synth.midiBPM, 1, 44100, false);
+		// The music snapshots of the one audio mixer.
+		var mixer = new UnityEngine.Audio.AudioMixer();
+		synth.musicOnSnapshot = new UnityEngine.Audio.AudioMixerSnapshot(mixer, "MusicOn");
+		synth.musicOffSnapshot = new UnityEngine.Audio.AudioMixerSnapshot(mixer, "MusicOff");
 
 		var sfx = Add<SFXManager>("SFXManager");
 		sfx.soundEffectPrefab = Blank("SoundEffect", sfx.transform);
@@ -39,6 +46,7 @@ public static partial class GameStart {
 
 		var text = Add<GameTextManager>("GameTextManager");
 		text.gameTextCollection = ScriptableObject.CreateInstance<GameTextCollection>();
+		text.gameTextCollection.gameTexts = LoadGameTexts();
 
 		var quality = Add<ScionQuality>("ScionQuality");
 		quality.cam = quality.gameObject.AddComponent<Camera>();
@@ -46,6 +54,16 @@ public static partial class GameStart {
 		quality.antialiasing.cam = quality.cam;
 
 		Add<InputScript>("InputScript");
+
+		// The background cubes of the puzzle, brain and loop-editor scenes, with their own camera; hidden until shown.
+		var cubes = Add<WelrorioCubes>("WelrorioCubes");
+		cubes.parentGO = Blank("Cubes", cubes.transform);
+		cubes.cam = cubes.parentGO.AddComponent<Camera>();
+		cubes.cubes = new Renderer[] { Add<MeshRenderer>("Cube", cubes.parentGO.transform) };
+		cubes.cubes[0].sharedMaterial = new Material((Shader)null);
+		cubes.parentGO.SetActive(false);
+
+		AddModularRobotsManager();
 
 		var game = Add<GameManager>("GameManager");
 		game.loadingScreen = Blank("LoadingScreen", game.transform);

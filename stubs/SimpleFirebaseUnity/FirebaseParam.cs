@@ -24,6 +24,7 @@ namespace SimpleFirebaseUnity
 
 		public FirebaseParam OrderByKey() { return Add("orderBy", "$key"); }
 		public FirebaseParam OrderByChild(string child) { return Add("orderBy", child); }
+		public FirebaseParam LimitToFirst(int limit) { return Add("limitToFirst", limit); }
 		public FirebaseParam LimitToLast(int limit) { return Add("limitToLast", limit); }
 		public FirebaseParam StartAt(string start) { return Add("startAt", start); }
 		public FirebaseParam EndAt(string end) { return Add("endAt", end); }

@@ -1,6 +1,8 @@
 // Starts the game as the start does, in a fresh data folder, and runs its frames.
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -15,9 +17,21 @@ public static class TestGame {
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
 		Environment.SetEnvironmentVariable("FIREBASE_DIR", Path.Combine(dir, "firebase"));
 		DG.Tweening.DOTween.KillAll();
+		ClearStaticEvents();
 		GameStart.Setup();
 		if (toMenu) {
 			RunUntil(() => IsLoaded(Scenes.Menu) && IsLoaded(Scenes.VUNav) && !GameManager.singleton.loadingScreen.activeSelf, "menu did not load");
+		}
+	}
+
+	// A new game process starts with no handlers on the game's (and the synth's) static events; the last test's
+	// torn-down objects may not have unsubscribed theirs.
+	static void ClearStaticEvents() {
+		var types = typeof(GameManager).Assembly.GetTypes().Append(typeof(CSharpSynth.Sequencer.MidiSequencer));
+		foreach (Type t in types) {
+			foreach (var e in t.GetEvents(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)) {
+				t.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, null);
+			}
 		}
 	}
 

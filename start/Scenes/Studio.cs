@@ -1,0 +1,141 @@
+// The Studio scene (build index 4): StudioManager with its five robot slots, studio camera, UI (play button,
+// completion labels, timeline) and the robot managers; and the robot and instrument prefabs that Resources loads.
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+
+public static partial class GameStart {
+	static partial void RegisterStudio();
+	static partial void RegisterStudio() {
+		builders[(int)Scenes.Studio] = BuildStudioScene;
+		Player.Build(StudioParts.RegisterRobotPrefabs);
+	}
+
+	static void BuildStudioScene(Scene scene) {
+		var cam = Add<Camera>("Studio Camera");
+		cam.gameObject.tag = "MainCamera";
+		cam.transform.position = new Vector3(0.5f, 2f, -2f);
+
+		var singles = Add<SingleInstrumentRobotsManager>("SingleInstrumentRobotsManager");
+		singles.robotNames = StudioParts.singleRobotNames;
+		var multiples = singles.gameObject.AddComponent<MultipleInstrumentRobotManager>();
+		multiples.instrumentNames = StudioParts.instrumentNames;
+
+		var studio = Add<StudioManager>("StudioManager");
+		studio.robots = new RobotSlot[5];
+		for (int i = 0; i < 5; i++) {
+			var slot = Add<RobotSlot>("RobotSlot " + i);
+			slot.gameObject.AddComponent<BoxCollider>();
+			slot.gameObject.AddComponent<SimpleProceduralCube>();
+			slot.robotIndex = i;
+			slot.detailMaskColorTexture = new Texture2D(1, 1);
+			studio.robots[i] = slot;
+		}
+
+		var canvas = StudioParts.Rect("Canvas", null, new Vector2(1920, 1080));
+		studio.UIParent = Blank("UIParent", canvas);
+		studio.canvasGroup = studio.UIParent.AddComponent<CanvasGroup>();
+		var play = Add<StudioPlaySongButton>("PlaySongButton", studio.UIParent.transform);
+		play.label = Add<Text>("Label", play.transform);
+		play.gameObject.AddComponent<Button>().onClick.AddListener(play.OnClick);
+
+		studio.songNotPlayingUI = Blank("SongNotPlayingUI", canvas);
+		studio.songCompletionLabel = Add<SongCompletionLabel>("SongCompletionLabel", studio.songNotPlayingUI.transform);
+		studio.songCompletionLabel.label = studio.songCompletionLabel.gameObject.AddComponent<Text>();
+		studio.channelCompletionlabels = new ChannelCompletionLabel[5];
+		for (int i = 0; i < 5; i++) {
+			var label = Add<ChannelCompletionLabel>("ChannelCompletionLabel " + i, studio.songNotPlayingUI.transform);
+			label.channel = i;
+			label.label = label.gameObject.AddComponent<Text>();
+			label.labelRectTranform = (RectTransform)label.transform;
+			label.canvasRectTransform = canvas;
+			studio.channelCompletionlabels[i] = label;
+		}
+
+		var timeLine = StudioParts.Rect("TimeLine", studio.UIParent.transform, new Vector2(1200, 40)).gameObject.AddComponent<StudioTimeLine>();
+		studio.timeLine = timeLine;
+		timeLine.thisGameObject = timeLine.gameObject;
+		timeLine.slider = Add<Slider>("Playhead", timeLine.transform);
+		timeLine.completionSlider = Add<Slider>("Completion", timeLine.transform);
+		timeLine.dividerParent = StudioParts.Rect("Dividers", timeLine.transform, Vector2.zero);
+		timeLine.divider = StudioParts.Rect("Divider", timeLine.transform, Vector2.zero).gameObject;
+		timeLine.divider.SetActive(false);
+	}
+}
+
+// Blank placeholders for the studio and its robots.
+static class StudioParts {
+	// SingleInstrumentRobotsManager.robotNames and MultipleInstrumentRobotManager.instrumentNames, by the bank's
+	// `band` and `modular` indices (0 lead, 1 drums, 2 guitar, 3 keys, 4 bass).
+	public static readonly string[] singleRobotNames = { "leadBot", "drumBot", "guitarBot", "keysBot", "bassBot" };
+	public static readonly string[] instrumentNames = { "keytar", "eDrum", "guitar", "piano", "bass" };
+
+	public static RectTransform Rect(string name, Transform parent, Vector2 size) {
+		var rt = GameStart.Add<RectTransform>(name, parent);
+		rt.sizeDelta = size;
+		return rt;
+	}
+
+	// Sets a [SerializeField] field as the inspector would.
+	public static void SetSerialized(object target, string field, object value) {
+		for (var t = target.GetType(); t != null; t = t.BaseType) {
+			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+			if (f != null) {
+				f.SetValue(target, value);
+				return;
+			}
+		}
+	}
+
+	// A box mesh standing on the origin, as a robot's model.
+	public static GameObject Model(string name, Transform parent, Vector3 size) {
+		var go = GameStart.Blank(name, parent);
+		var mesh = new Mesh();
+		var v = new Vector3[8];
+		for (int c = 0; c < 8; c++) {
+			v[c] = new Vector3((c & 1) == 0 ? -size.x / 2 : size.x / 2, (c & 2) == 0 ? 0 : size.y, (c & 4) == 0 ? -size.z / 2 : size.z / 2);
+		}
+		mesh.vertices = v;
+		mesh.triangles = new[] { 0, 2, 3, 0, 3, 1, 4, 5, 7, 4, 7, 6, 0, 4, 6, 0, 6, 2, 1, 3, 7, 1, 7, 5, 2, 6, 7, 2, 7, 3, 0, 1, 5, 0, 5, 4 };
+		go.AddComponent<MeshFilter>().sharedMesh = mesh;
+		go.AddComponent<MeshRenderer>();
+		return go;
+	}
+
+	static T Animator<T>(string name, Transform parent) where T : RobotAnimator {
+		var anim = GameStart.Add<Animator>(name, parent).gameObject.AddComponent<T>();
+		anim.danceAnimationTriggers = new[] { "dance" };
+		return anim;
+	}
+
+	// Instruments/Single/<robot name>: a robot with an animator per LOD and a zoom point; and
+	// Instruments/Multiple/<instrument>: child 0 and 1 are the LOD0/LOD1 instrument models with their body animators.
+	public static void RegisterRobotPrefabs() {
+		for (int i = 0; i < singleRobotNames.Length; i++) {
+			var robot = GameStart.Add<SingleInstrumentRobot>(singleRobotNames[i]);
+			Model("Model", robot.transform, new Vector3(0.8f, 1.6f, 0.8f));
+			if (i == 1) {
+				robot.robotAnimatorLOD0 = Animator<DrummerAnimator>("LOD0", robot.transform);
+				robot.robotAnimatorLOD1 = Animator<DrummerAnimator>("LOD1", robot.transform);
+			} else {
+				robot.robotAnimatorLOD0 = Animator<RobotAnimator>("LOD0", robot.transform);
+				robot.robotAnimatorLOD1 = Animator<RobotAnimator>("LOD1", robot.transform);
+			}
+			var zoom = GameStart.Blank("Zoom", robot.transform);
+			zoom.transform.localPosition = new Vector3(0, 1.3f, 0);
+			SetSerialized(robot, "zoomTransform", zoom.transform);
+			Resources.Register("Instruments/Single/" + singleRobotNames[i], robot.gameObject);
+		}
+		for (int i = 0; i < instrumentNames.Length; i++) {
+			var instrument = GameStart.Blank(instrumentNames[i]);
+			for (int lod = 0; lod < 2; lod++) {
+				var body = GameStart.Add<ModularRobotBody>("LOD" + lod, instrument.transform);
+				body.danceAnimationTriggers = new[] { "dance" };
+				body.gameObject.AddComponent<Animator>();
+				Model("Model", body.transform, new Vector3(0.8f, 1.6f, 0.8f));
+			}
+			Resources.Register("Instruments/Multiple/" + instrumentNames[i], instrument);
+		}
+	}
+}

@@ -1,0 +1,308 @@
+// Issue 6: the boot, menus, story, data, options, expo mode and the older menu.
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Utils;
+using Xunit;
+using Menu = NewMenuManager.Menu;
+
+public class MenuTests {
+	static NewMenuManager Menus => NewMenuManager.singleton;
+	static GameManager Game => GameManager.singleton;
+	static CampaignPoster[] Posters => NewStoryMenu.singleton.posters;
+
+	static void BootToMainMenu() {
+		TestGame.Boot();
+		TestGame.RunUntil(() => Menus.currentMenu == Menus.mainMenu, "main menu not shown");
+	}
+
+	static void Click(MenuCanvas canvas, string path) {
+		EventSystem.Click(canvas.transform.Find(path).gameObject);
+	}
+
+	static void PressKey(KeyCode key) {
+		Input.SetKey(key, true);
+		Player.Frame();
+		Input.SetKey(key, false);
+		Player.Frame();
+	}
+
+	static void CompleteSong(string song) {
+		foreach (var brain in Game.campaignGameData.songData[song].brainData) {
+			foreach (var level in brain.levels.Values) {
+				level.complete = true;
+			}
+		}
+	}
+
+	[Fact]
+	public void StartLoadsMenuSceneAndItsEnvironment() {
+		TestGame.Boot();
+		Assert.Equal(GameModes.campaign, Game.currentGameMode);
+		Assert.False(Game.loadingScreen.activeSelf);
+		TestGame.RunUntil(() => Menus.currentMenu == Menus.mainMenu, "main menu not shown");
+		Assert.Equal("version 1.0.0", Menus.mainMenu.transform.Find("Version").GetComponent<Text>().text);
+		// The shipped game text holds every chip description the puzzle asks for.
+		Assert.All(new[] { "Stimulus", "16th", "8th", "Quarter", "Half", "Whole", "Relay", "Excitatory", "Inhibitory", "Broken", "Receptor" },
+			chip => Assert.NotEmpty(GameTextManager.singleton.GetGameText("chipClick" + chip)));
+	}
+
+	[Fact]
+	public void NavigationButtonShowsMenuAndEscapeGoesBackThenQuits() {
+		BootToMainMenu();
+		Click(Menus.mainMenu, "Options");
+		Assert.Equal(Menu.OptionsMenu, Menus.currentMenuType);
+		Assert.True(Menus.optionsMenu.gameObject.activeSelf && Menus.optionsMenu.activeMenu);
+		Assert.False(Menus.mainMenu.activeMenu);
+		var camera = MenuCameraController.singleton.transform;
+		TestGame.RunUntil(() => Mathf.Abs(camera.position.x - Menus.optionsMenu.transform.position.x) < 0.1f, "camera did not move to the options");
+
+		PressKey(KeyCode.Escape);
+		Assert.Equal(Menu.MainMenu, Menus.currentMenuType);
+		Assert.False(Menus.optionsMenu.gameObject.activeSelf);
+		PressKey(KeyCode.Escape);
+		Assert.True(Player.Quitting);
+	}
+
+	[Fact]
+	public void PauseFocusLossAndQuitSaveAndEscapeLeavesTheStudio() {
+		BootToMainMenu();
+		((CampaignGameData)Game.campaignGameData).firstTimePlaying = false;
+		string file = GlobalUtils.GetXMLSavePath(GameManager.campaignSaveFileName);
+		Player.Pause(true);
+		Assert.True(File.Exists(file));
+		File.Delete(file);
+		Player.Focus(false);
+		Assert.True(File.Exists(file));
+
+		Game.LoadGameMode(GameModes.campaign, GameManager.campaignSong1Name);
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio), "studio did not load");
+		PressKey(KeyCode.Escape);
+		TestGame.RunUntil(() => NewMenuManager.SingletonExists() && Menus.currentMenu == Menus.mainMenu, "menu did not come back");
+		File.Delete(file);
+		PressKey(KeyCode.Escape);
+		Assert.True(Player.Quitting);
+		Assert.True(File.Exists(file));
+	}
+
+	[Fact]
+	public void CreativeSongListWithoutSongsGoesToSongSettingsThenBack() {
+		BootToMainMenu();
+		Menus.ShowMenu(Menu.CreativeSongSelectionMenu);
+		Assert.Equal(Menu.SongSettings, Menus.currentMenuType);
+		Assert.Equal("Create Song", NewSongSettings.singleton.saveButtonLabel.text);
+		Assert.False(Menus.creativeSongSelectionMenu.gameObject.activeSelf);
+		Menus.ShowMenu(Menu.CreativeSongSelectionMenu);
+		Assert.Equal(Menu.CreativeMenu, Menus.currentMenuType);
+		Assert.False(Menus.songSettingsMenu.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void FreshCampaignOpensFirstPosterAndCompletingSongOneOpensTheSecond() {
+		BootToMainMenu();
+		Assert.False(Posters[0].locked);
+		Assert.All(Posters.Skip(1), p => Assert.True(p.locked));
+		Assert.Equal("locked", Posters[1].completionPercentLabel.text);
+
+		CompleteSong(GameManager.campaignSong1Name);
+		NewStoryMenu.singleton.UnlockPosters();
+		Assert.False(Posters[1].locked);
+		Assert.True(Posters[2].locked);
+		Assert.Equal("100% complete", Posters[0].completionPercentLabel.text);
+
+		// The story menu selects the last open poster; a locked one is only looked at, an open one plays.
+		Menus.ShowMenu(Menu.StorySongSeclectionMenu);
+		EventSystem.Click(Posters[2].gameObject);
+		Assert.False(Game.loadingScreen.activeSelf);
+		EventSystem.Click(Posters[1].gameObject);
+		EventSystem.Click(Posters[1].gameObject);
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio), "studio did not load");
+		Assert.Equal(GameManager.campaignSong2Name, Game.currentSongName);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void PlayStartsCutsceneZeroUntilTheFirstPuzzleIsSolved(bool firstPuzzleSolved) {
+		BootToMainMenu();
+		if (firstPuzzleSolved) {
+			CompleteSong(GameManager.campaignSong1Name);
+		}
+		EventSystem.Click(Menus.mainMenu.transform.Find("Play").gameObject);
+		Assert.Equal(!firstPuzzleSolved, ((CampaignGameData)Game.campaignGameData).firstTimePlaying);
+		if (firstPuzzleSolved) {
+			Assert.Equal(Menu.StorySongSeclectionMenu, Menus.currentMenuType);
+		} else {
+			TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Cutscene), "cutscene did not load");
+			Assert.False(TestGame.IsLoaded(Scenes.Menu));
+		}
+	}
+
+	[Fact]
+	public void ClearingCampaignDataAfterConfirmationRelocksThePosters() {
+		BootToMainMenu();
+		Menus.ShowMenu(Menu.DataMenu);
+		// Nothing saved yet: the clear button does nothing.
+		Click(Menus.dataMenu, "ClearCampaign");
+		Assert.Equal(Menu.DataMenu, Menus.currentMenuType);
+
+		((CampaignGameData)Game.campaignGameData).firstTimePlaying = false;
+		CompleteSong(GameManager.campaignSong1Name);
+		Game.SaveGame();
+		NewStoryMenu.singleton.UnlockPosters();
+		Assert.False(Posters[1].locked);
+		Menus.ShowMenu(Menu.MainMenu);
+		Menus.ShowMenu(Menu.DataMenu);
+		Click(Menus.dataMenu, "ClearCampaign");
+		Assert.Equal(Menu.ConfirmDataMenu, Menus.currentMenuType);
+		Assert.Contains("campaign", NewDataMenu.singleton.confirmDeleteText.text);
+		Click(Menus.confirmDataMenu, "Confirm");
+		Assert.Equal(Menu.DataMenu, Menus.currentMenuType);
+		Assert.False(GlobalUtils.XMLFileExists(GameManager.campaignSaveFileName));
+		Assert.True(Posters[1].locked);
+		Assert.Equal(0, Game.campaignGameData.songData[GameManager.campaignSong1Name].GetCompletionPercent());
+	}
+
+	[Fact]
+	public void QualityAndResolutionSlidersApplyTheirLevels() {
+		BootToMainMenu();
+		Menus.ShowMenu(Menu.QualityMenu);
+		var quality = Menus.qualityMenu.GetComponentInChildren<QualitySlider>();
+		Assert.StartsWith("Fantastic (current)", quality.qualityText.text);
+		quality.qualitySlider.value = 1;
+		quality.frameRateSlider.value = 0;
+		Assert.Equal("Fast", quality.qualityText.text);
+		quality.ApplyQuality();
+		Assert.Equal(1, QualitySettings.GetQualityLevel());
+		Assert.Equal(30, Application.targetFrameRate);
+		Assert.Equal(2, QualitySettings.vSyncCount);
+		Assert.Equal("Fast (current)", quality.qualityText.text);
+		Assert.Equal(0, ScionQuality.singleton.antialiasing.samples);
+
+		Menus.ShowMenu(Menu.ResolutionSettings);
+		var resolution = Menus.resolutionMenu.GetComponentInChildren<ResolutionSlider>();
+		Assert.Equal("1920 x 1080 (16:9) (native) (current)", resolution.text.text);
+		resolution.slider.value = 0;
+		resolution.toggle.isOn = false;
+		resolution.ApplyResolution();
+		Player.Run(2);
+		Assert.Equal(800, Screen.width);
+		Assert.False(Screen.fullScreen);
+		Assert.Equal("800 x 600 (4:3) (current)", resolution.text.text);
+		// The next menu load sets the largest resolution, full screen, again.
+		Game.LoadMenu();
+		TestGame.RunUntil(() => Screen.width == 1920 && Screen.fullScreen, "AutoSetResolution did not reset the screen");
+	}
+
+	[Fact]
+	public void F12TakesAScreenshotAtEachResolutionWhenActive() {
+		BootToMainMenu();
+		string dir = Path.Combine(Application.persistentDataPath, "Screenshots");
+		PressKey(KeyCode.F12);
+		Assert.False(Directory.Exists(dir));
+		Menus.ShowMenu(Menu.OptionsMenu);
+		var toggles = Menus.optionsMenu.GetComponentInChildren<ScreenshotToggles>();
+		try {
+			toggles.screenshotsActive.isOn = true;
+			Assert.True(toggles.hideUI.interactable);
+			PressKey(KeyCode.F12);
+			Assert.All(Object.FindObjectsOfType<Canvas>(), c => Assert.False(c.enabled));
+			Player.Run(30);
+			Assert.Equal(6, Directory.GetFiles(dir, "*.png", SearchOption.AllDirectories).Length);
+			Assert.All(Object.FindObjectsOfType<Canvas>(), c => Assert.True(c.enabled));
+			Assert.Equal(1920, Screen.width);
+			Assert.Equal(1f, Time.timeScale);
+		} finally {
+			HiResScreenShots.active = false;
+		}
+	}
+
+	[Fact]
+	public void ExpoModeStartsACampaignSongAfterIdleAndAKeyReturnsToTheMenu() {
+		BootToMainMenu();
+		Menus.ShowMenu(Menu.OptionsMenu);
+		Menus.optionsMenu.GetComponentInChildren<Toggle>().isOn = true;
+		Assert.True(Game.GetExpoMode());
+		Assert.False(Menus.quitButton.activeSelf);
+		TestGame.RunUntil(() => Game.currentGameMode == GameModes.expo, "expo did not start", 60 * 185);
+		Assert.True(Time.realtimeSinceStartup > 180f);
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio), "studio did not load");
+		Assert.StartsWith("00", Game.currentSongName);
+
+		Input.SetKey(KeyCode.Space, true);
+		Player.Frame();
+		Input.SetKey(KeyCode.Space, false);
+		Assert.Equal(GameModes.campaign, Game.currentGameMode);
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Menu) && !TestGame.IsLoaded(Scenes.Studio), "menu did not come back");
+		TestGame.RunUntil(() => NewMenuManager.SingletonExists() && Menus.currentMenu == Menus.mainMenu, "main menu not shown");
+		Assert.False(Menus.quitButton.activeSelf);
+	}
+
+	// The older menu has no scene of its own: it is set up here as the start sets up a scene.
+	static MenuManager BuildOlderMenu() {
+		MenuManager menu = null;
+		Player.Build(() => {
+			menu = new GameObject("MenuManager").AddComponent<MenuManager>();
+			menu.mainMenu = new GameObject("Main");
+			menu.songSelectionMenu = new GameObject("Songs");
+			menu.creativeSelectionMenu = new GameObject("Creative");
+			menu.inputMenu = new GameObject("Input");
+			menu.optionsMenu = new GameObject("Options");
+			menu.sableMenu = new GameObject("Sable");
+			menu.playSongScrollPanel = new GameObject("PlayList").transform;
+			menu.createSongScrollPanel = new GameObject("CreateList").transform;
+			menu.songButtonPrefab = new GameObject("SongButton", typeof(RectTransform));
+			menu.songButtonPrefab.SetActive(false);
+			menu.songButtonPrefab.AddComponent<SongMenuButton>();
+			new GameObject("Label", typeof(Text)).transform.SetParent(menu.songButtonPrefab.transform, false);
+			menu.mainMenu.AddComponent<NewGameButton>().gameMode = GameModes.create;
+			var input = menu.inputMenu.AddComponent<MenuInputButton>();
+			input.input = new GameObject("Name", typeof(InputField)).GetComponent<InputField>();
+			input.buttonLabel = new GameObject("Label", typeof(Text)).GetComponent<Text>();
+			input.deleteButton = new GameObject("Delete");
+			var options = menu.optionsMenu.AddComponent<OptionsMenu>();
+			options.options = new GameObject("OptionList");
+			options.confirm = new GameObject("Confirm");
+		});
+		return menu;
+	}
+
+	[Fact]
+	public void OlderMenuSongButtonPlaysACampaignSong() {
+		BootToMainMenu();
+		var menu = BuildOlderMenu();
+		Player.Run(30);
+		Assert.Equal(MenuManager.Menu.MainMenu, menu.currentMenu);
+		Assert.Equal("menu", Game.currentSongName);
+		Assert.Equal(4, menu.playSongScrollPanel.childCount);
+		var button = menu.playSongScrollPanel.Find(GameManager.campaignSong2Name + " Button").GetComponent<SongMenuButton>();
+		Assert.Equal("Secret Tunnels", button.text.text);
+
+		EventSystem.Click(button.gameObject);
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio), "studio did not load");
+		Assert.Equal(GameManager.campaignSong2Name, Game.currentSongName);
+		Assert.Equal(GameModes.campaign, Game.currentGameMode);
+	}
+
+	[Fact]
+	public void OlderMenuNewCreativeSongAsksForANameThenOpensTheStudio() {
+		BootToMainMenu();
+		var menu = BuildOlderMenu();
+		Player.Run(30);
+		menu.ShowMenu(MenuManager.Menu.CreativeSelectionMenu);
+		Assert.Equal(MenuManager.Menu.MainMenu, menu.currentMenu);
+		EventSystem.Click(menu.mainMenu);
+		Assert.Equal(MenuManager.Menu.InputMenu, menu.currentMenu);
+		var input = menu.inputMenu.GetComponent<MenuInputButton>();
+		Assert.Equal("Create", input.buttonLabel.text);
+		input.OnClick();
+		Assert.Equal(MenuManager.Menu.InputMenu, menu.currentMenu);
+		input.input.text = "Night Drive";
+		input.OnClick();
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio), "studio did not load");
+		Assert.Equal(GameModes.create, Game.currentGameMode);
+		Assert.True(Game.creativeGameData.songData.ContainsKey("Night Drive"));
+	}
+}

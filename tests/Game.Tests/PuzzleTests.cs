@@ -1,0 +1,265 @@
+// Puzzle (job 14) and the `loop FILE` mode (job 3): loops load as the brain loads them, through
+// GameManager.LoadPuzzle, and chips go from the tray onto the grid through InputScript.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class PuzzleTests {
+	const string Song = GameManager.campaignSong2Name;
+
+	// A puzzle loop from text: chips "Type x,y" (optionally "#threshold", "<in" and ">out" signal shapes),
+	// goals "length@x,y", membranes "M x,y,x,y".
+	static LevelData Loop(string chips, string goals = "", int budget = 300) {
+		var ld = new LevelData("test") { isPuzzle = true, budget = budget };
+		foreach (string c in chips.Split(' ', StringSplitOptions.RemoveEmptyEntries)) {
+			string[] p = c.Split(new[] { ' ', ',', '#', '<', '>' });
+			if (c.StartsWith("M")) {
+				ld.SetMembrane(new Membrane(new Vector2(int.Parse(p[0].Substring(1)), int.Parse(p[1])), new Vector2(int.Parse(p[2]), int.Parse(p[3]))));
+				continue;
+			}
+			string[] at = p[0].Split('@');
+			int x = int.Parse(at[1]), y = int.Parse(p[1]);
+			ld.SetPrePlacedChip(x, y, (ChipTypes)Enum.Parse(typeof(ChipTypes), at[0]));
+			if (c.Contains('#')) {
+				if (ld.prePlacedChipThresholds == null) ld.prePlacedChipThresholds = new int[128];
+				ld.prePlacedChipThresholds[x + y * 16] = int.Parse(c.Split('#')[1].Substring(0, 1));
+			}
+			var shapes = new[] { '<', '>' }.Select(s => c.Contains(s) ? (SignalShapes)Enum.Parse(typeof(SignalShapes), c.Split(s)[1].Split('<', '>')[0]) : SignalShapes.Circle).ToArray();
+			ld.SetSignalType(x, y, shapes[0], shapes[1]);
+		}
+		foreach (string g in goals.Split(' ', StringSplitOptions.RemoveEmptyEntries)) {
+			string[] p = g.Split('@', ',');
+			ld.SetGoalData(int.Parse(p[1]), int.Parse(p[2]), int.Parse(p[0]));
+		}
+		return ld;
+	}
+
+	// Boots, opens the campaign song and its first channel's brain, and loads loop index of it as the brain's
+	// loop button does; a given loop replaces that loop of the song.
+	static GameLevelData Load(LevelData loop = null, string song = Song, int index = 0) {
+		TestGame.Boot();
+		var gm = GameManager.singleton;
+		gm.LoadCampaignData();
+		gm.LoadGameMode(GameModes.campaign, song, false);
+		gm.currentBrainIndex = 0;
+		gm.brainGD = gm.currentGameData.brainData[0];
+		gm.brainSelectedIndex = index;
+		GameLevelData level = gm.brainGD.GetGameLevelData(index);
+		if (loop != null) {
+			loop.name = level.name;
+			gm.songData.loops[level.name] = loop;
+		}
+		gm.LoadPuzzle(level);
+		// The camera's zoom (0.75 s) ends before the cubes' (1 s), which shows the play UI.
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Puzzle) && PuzzleManager.singleton.loadedLevel == level && !WelrorioCubes.singleton.zoomingIn
+			&& !gm.loadingScreen.activeSelf, "puzzle did not load");
+		return level;
+	}
+
+	static Chip At(int x, int y) {
+		return Grid.singleton.chips[x, y];
+	}
+
+	// Drags the tray's chip of that type onto the slot (its left column) with the mouse.
+	static void Drag(ChipTypes type, int x, int y) {
+		Chip chip = ChipSpawner.singleton.trayChips[type];
+		Camera cam = Camera.main;
+		Input.mousePosition = cam.WorldToScreenPoint(chip.transform.position);
+		Input.SetMouseButton(0, true);
+		Player.Frame();
+		Input.mousePosition = cam.WorldToScreenPoint(Grid.singleton.slots[x, y] + new Vector3((chip.width - 1) / 2f, 0f, 0f));
+		Player.Frame();
+		Input.SetMouseButton(0, false);
+		Player.Run(3);
+	}
+
+	[Fact]
+	public void DraggingChipsFromTheTraySolvesACampaignLoop() {
+		GameLevelData level = Load();
+		var gm = GameManager.singleton;
+		int money = ((CampaignGameData)gm.campaignGameData).money;
+		foreach (var (x, y) in new[] { (1, 1), (5, 3), (9, 5) }) {
+			Drag(ChipTypes.S, x - 1, y);
+			Drag(ChipTypes.E, x, y);
+			Assert.True(At(x, y).atThreshold);
+		}
+		Assert.True(PuzzleManager.singleton.complete);
+		Assert.True(PuzzleManager.singleton.winUI.activeSelf);
+		Assert.Equal(300 - 3 * 50 - 3 * 10, PuzzleManager.singleton.score);
+		Assert.True(level.complete);
+		Assert.Equal(money + 120, ((CampaignGameData)gm.campaignGameData).money);
+	}
+
+	// What reaches the eighth-note chip at 5,4 (a goal far off keeps the puzzle open): each kind's output, the
+	// receptors passing on what they get, thresholds 1-4, overload at 5, link distance and the straight-line rule.
+	[Theory]
+	[InlineData("S@4,4", 1, 1, true)]
+	[InlineData("S@3,4 R@4,4", 1, 1, true)]
+	[InlineData("S@3,4 X@4,4", 2, 2, true)]
+	[InlineData("S@3,4 I@4,4", 1, -1, false)]
+	[InlineData("S@3,4 I@4,4 S@4,3 S@4,5", 2, 1, false)]
+	[InlineData("S@2,4 X@3,4 HR@4,4 M4,3,8,6", 2, 2, true)]
+	[InlineData("S@4,2 X@5,2 VR@5,3 M4,3,8,6", 2, 2, true)]
+	[InlineData("S@4,4 S@4,3 S@4,5", 3, 3, true)]
+	[InlineData("S@4,4 S@4,3 S@4,5", 4, 3, false)]
+	[InlineData("S@4,4 S@4,3 S@4,5 S@5,6", 4, 4, true)]
+	[InlineData("S@4,4 S@4,3 S@4,5 S@5,6 S@5,2", 4, 5, true)]
+	[InlineData("S@3,4", 1, 1, true)]
+	[InlineData("S@5,6", 1, 1, true)]
+	[InlineData("S@2,4", 1, 0, false)]
+	[InlineData("S@3,5", 1, 0, false)]
+	[InlineData("S@3,4 G@4,4", 1, 0, false)]
+	[InlineData("S@5,6 G@5,5", 1, 0, false)]
+	public void ChipsFireByTheRules(string senders, int threshold, int input, bool fires) {
+		Load(Loop(senders + " E@5,4#" + threshold, "1@15,7"));
+		Chip e = At(5, 4);
+		Assert.Equal(input, e.currentThresholdValue);
+		Assert.Equal(fires, e.atThreshold);
+		Assert.Equal(input >= 5, e.overloaded);
+	}
+
+	// A Sqiamond input takes Square and Diamond signals; other shapes must match.
+	[Theory]
+	[InlineData(SignalShapes.Square, SignalShapes.Square, 1)]
+	[InlineData(SignalShapes.Square, SignalShapes.Circle, 0)]
+	[InlineData(SignalShapes.Square, SignalShapes.Sqiamond, 1)]
+	[InlineData(SignalShapes.Diamond, SignalShapes.Sqiamond, 1)]
+	[InlineData(SignalShapes.Circle, SignalShapes.Sqiamond, 0)]
+	[InlineData(SignalShapes.Sqiamond, SignalShapes.Square, 0)]
+	public void SignalShapesMustMatch(SignalShapes sent, SignalShapes required, int input) {
+		Load(Loop("S@4,4>" + sent + " E@5,4<" + required, "1@15,7"));
+		Assert.Equal(input, At(5, 4).currentThresholdValue);
+	}
+
+	// The last chip dragged onto the goal at 5,4 wins only when every goal holds its note's chip, powered and not
+	// overloaded, no other note chip plays, and every placed chip is powered.
+	[Theory]
+	[InlineData("S@4,4", "", false, true)]
+	[InlineData("S@4,4", "1@9,6", false, false)]
+	[InlineData("S@4,4 S@8,1 E@9,1", "", false, false)]
+	[InlineData("S@4,4 S@8,1 E@9,1", "2@9,1", false, false)]
+	[InlineData("S@4,4", "", true, false)]
+	[InlineData("S@4,4 S@4,3 S@4,5 S@5,6 S@5,2", "", false, false)]
+	public void WinConditions(string chips, string goals, bool unpoweredRelay, bool wins) {
+		Load(Loop(chips, "1@5,4 " + goals));
+		if (unpoweredRelay) {
+			Drag(ChipTypes.R, 12, 6);
+			Assert.NotNull(At(12, 6));
+		}
+		Drag(ChipTypes.E, 5, 4);
+		Assert.Equal(wins, PuzzleManager.singleton.complete);
+		Assert.Equal(wins, PuzzleManager.singleton.winUI.activeSelf);
+	}
+
+	// The score is the budget less the chips taken from the tray; a star for each 100 counted up from 0, money
+	// for the first win, and achievements from 200 on.
+	[Theory]
+	[InlineData(250, 3, "threeStars overachiever")]
+	[InlineData(210, 3, "threeStars")]
+	[InlineData(110, 2, "")]
+	[InlineData(60, 1, "")]
+	public void ScoreStarsMoneyAndAchievements(int budget, int stars, string achievements) {
+		SteamManager.SetInitializedForTest(true);
+		try {
+			Load(Loop("S@0,0", "1@1,0", budget));
+			var data = (CampaignGameData)GameManager.singleton.campaignGameData;
+			int money = data.money;
+			Drag(ChipTypes.E, 1, 0);
+			int score = budget - 10;
+			Assert.Equal(score, PuzzleManager.singleton.score);
+			Assert.Equal(money + score, data.money);
+			WinPanelUI win = PuzzleManager.singleton.winUIScript;
+			TestGame.RunUntil(() => win.finalScore.text == (score - score % 2).ToString(), "score was not counted up");
+			Assert.Equal(stars, win.stars.Count(s => s.sprite == win.activeStarSprite));
+			Assert.Equal(achievements, string.Join(" ", Steamworks.SteamUserStats.Achievements));
+		} finally {
+			SteamManager.SetInitializedForTest(false);
+		}
+	}
+
+	// Placing a stimulus that spends the whole budget leaves nothing affordable: the retry panel shows, and its
+	// button reloads the loop with a full tray.
+	[Fact]
+	public void EmptyTrayLosesAndRetryReloads() {
+		Load(Loop("", "1@1,0", 50));
+		Drag(ChipTypes.S, 0, 0);
+		Assert.Equal(0, PuzzleManager.singleton.score);
+		Assert.Empty(ChipSpawner.singleton.trayChips);
+		Assert.True(PuzzleManager.singleton.loseUI.activeSelf);
+		UnityEngine.EventSystems.EventSystem.Click(PuzzleManager.singleton.loseUI.transform.Find("Retry").gameObject);
+		Assert.False(PuzzleManager.singleton.loseUI.activeSelf);
+		Assert.Equal(50, PuzzleManager.singleton.score);
+		Assert.Null(At(0, 0));
+		Assert.True(ChipSpawner.singleton.TrayContainsChipType(ChipTypes.S));
+	}
+
+	// Unpowered placed chips and overloaded chips burst on the second loop; a placed one comes back to the tray.
+	[Fact]
+	public void UnderAndOverStimulatedChipsBurst() {
+		SteamManager.SetInitializedForTest(true);
+		try {
+			Load(Loop("S@4,4 S@4,3 S@4,5 S@5,6 S@5,2 E@5,4", "1@15,7"));
+			Drag(ChipTypes.R, 12, 6);
+			Assert.False(ChipSpawner.singleton.TrayContainsChipType(ChipTypes.R));
+			TestGame.RunUntil(() => At(12, 6) == null && At(5, 4) == null, "chips did not burst", 3000);
+			Assert.True(ChipSpawner.singleton.TrayContainsChipType(ChipTypes.R));
+			Assert.Contains("thatsOneWayToDoIt", Steamworks.SteamUserStats.Achievements);
+		} finally {
+			SteamManager.SetInitializedForTest(false);
+		}
+	}
+
+	// The first song is the tutorial: its window opens on the loop's first page and holds back the grid until
+	// it is closed; the win panel then shows no score.
+	[Fact]
+	public void TutorialWindowHoldsInputUntilClosed() {
+		Load(null, GameManager.campaignSong1Name);
+		TutorialWindow window = PuzzleManager.singleton.tutorialWindow;
+		TestGame.RunUntil(() => window.myGameObject.activeSelf, "tutorial did not open");
+		Assert.True(window.pagesParent.Find(GameManager.campaignSong1Name + " 0").GetChild(0).gameObject.activeSelf);
+		Drag(ChipTypes.E, 1, 0);
+		Assert.Null(At(1, 0));
+		window.NextPage();
+		Assert.False(window.myGameObject.activeSelf);
+		foreach (var (x, y) in new[] { (1, 0), (5, 2), (9, 4) }) {
+			Drag(ChipTypes.E, x, y);
+		}
+		Assert.True(PuzzleManager.singleton.complete);
+		Assert.False(PuzzleManager.singleton.winUIScript.scorePanel.activeSelf);
+	}
+
+	// `loop FILE` starts with the loop as the puzzle and plays it: the overloaded chip bursts on the second loop.
+	[Fact]
+	public void LoopModeLoadsAndPlaysTheFile() {
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+		Utils.GlobalUtils.SaveProtoBuf(Loop("S@4,4 S@4,3 S@4,5 S@5,6 S@5,2 E@5,4", "1@5,4"), "loop");
+		var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
+		foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Start.dll"), "loop", Path.Combine(dir, "loop.xml") }) {
+			start.ArgumentList.Add(a);
+		}
+		start.Environment["GAME_DATA_DIR"] = dir;
+		start.Environment["GAME_FRAMES"] = "1500";
+		using (var game = Process.Start(start)) {
+			string log = game.StandardOutput.ReadToEnd();
+			game.WaitForExit();
+			Assert.Equal(0, game.ExitCode);
+			Assert.Contains("Level Loaded: PUZZLE", log);
+			Assert.Contains("chip overloaded", log);
+		}
+	}
+
+	// In loop mode (what `loop FILE` sets) the win panel's button quits the game.
+	[Fact]
+	public void SolvedLoopInLoopModeQuitsFromTheWinPanel() {
+		Load(Loop("S@0,0", "1@1,0"));
+		GameManager.singleton.currentGameMode = GameModes.loopCommandLineTest;
+		Drag(ChipTypes.E, 1, 0);
+		Assert.True(PuzzleManager.singleton.winUI.activeSelf);
+		UnityEngine.EventSystems.EventSystem.Click(UnityEngine.Object.FindObjectOfType<YouWinButton>().gameObject);
+		Assert.True(Player.Quitting);
+	}
+}

@@ -1,0 +1,215 @@
+// Issue 14: SABLE sign-in, cloud save and metrics (job 28) against the portal stand-in (stubs/SablePortal), which
+// the game finds through server.conf in its data folder. The sign-in menu is driven as its buttons would.
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Castle;
+using SablePortal;
+using UnityEngine;
+using Xunit;
+
+public class SableTests : IDisposable {
+	const string Email = "student@example.org", Password = "band";
+	readonly PortalServer portal;
+
+	public SableTests() {
+		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		string accounts = Path.Combine(dir, "accounts.json");
+		File.WriteAllText(accounts, "{\"accounts\":[{\"email\":\"" + Email + "\",\"password\":\"" + Password + "\",\"course_sections\":[{\"id\":\"7\",\"name\":\"Music\"}]}]}");
+		portal = new PortalServer(accounts);
+		portal.Start();
+	}
+
+	public void Dispose() {
+		portal.Stop();
+	}
+
+	// Boots with a server.conf naming the stand-in, then opens the sign-in menu as the options menu's button does.
+	NewSableUIMenu BootToSignIn() {
+		TestGame.Boot(false);
+		cmConfiguration.Write(cmFactory.getLocalAppDataLocation(), new cmConfiguration {
+			Server = cmConfiguration.ServerType.SABLEv2, AuthenticationURL = portal.AuthenticationURL, AssignmentURL = portal.AssignmentURL,
+			MetricURL = portal.MetricURL, ForgotPasswordURL = portal.ForgotPasswordURL, DataSaveURL = portal.DataSaveURL });
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Menu) && NewMenuManager.singleton.currentMenu != null, "main menu not shown");
+		NewMenuManager.singleton.ShowMenu(NewMenuManager.Menu.SableMenu);
+		Player.Frame();
+		return NewSableUIMenu.singleton;
+	}
+
+	static cmWebConnectionInterface Connection {
+		get { return CastleSetup.get().castleConnection; }
+	}
+
+	// Runs frames until the condition holds; replies come from the network, so this waits in real time.
+	static void Await(Func<bool> cond, string what) {
+		var clock = Stopwatch.StartNew();
+		while (!cond()) {
+			Assert.True(clock.Elapsed < TimeSpan.FromSeconds(20), what);
+			Player.Frame();
+			Thread.Sleep(1);
+		}
+	}
+
+	static void SignIn(NewSableUIMenu menu, string email, string password) {
+		menu.email.text = email;
+		menu.password.text = password;
+		menu.LoginButtonSelected();
+		Assert.Equal(cmWebConnectionState.ATTEMPT_AUTH, Connection.AuthenticationStatus);
+		Await(() => Connection.AuthenticationStatus != cmWebConnectionState.ATTEMPT_AUTH, "no sign-in reply");
+		Player.Frame();
+	}
+
+	[Theory]
+	[InlineData(true, "wrong", cmWebConnectionState.AUTH_FAILED, "login failed")]
+	[InlineData(false, Password, cmWebConnectionState.CANNOT_FIND_SERVER, "Could not connect to server\n Check Internet")]
+	public void FailedSignInIsShown(bool serverUp, string password, cmWebConnectionState state, string shown) {
+		var menu = BootToSignIn();
+		if (!serverUp) portal.Stop();
+		SignIn(menu, Email, password);
+		Assert.Equal(state, Connection.AuthenticationStatus);
+		Assert.Contains(shown, menu.retryStatusText.text);
+		Assert.True(menu.loginControlsParent.activeSelf);
+		Assert.False(SableHelper.singleton.LoggedInToSable());
+	}
+
+	[Fact]
+	public void BlankFieldsAreRejectedWithoutARequest() {
+		var menu = BootToSignIn();
+		SignIn(menu, Email, "wrong");
+		menu.password.text = "  ";
+		menu.LoginButtonSelected();
+		Assert.Equal(cmWebConnectionState.AUTH_FAILED, Connection.AuthenticationStatus);
+		Assert.Contains("login failed", menu.retryStatusText.text);
+	}
+
+	[Fact]
+	public void CampaignIsSavedToThePortalAndComesBackAfterSigningInAgain() {
+		var menu = BootToSignIn();
+		var game = GameManager.singleton;
+		var posters = NewStoryMenu.singleton.posters;
+		Assert.True(posters[1].locked);
+		SignIn(menu, Email, Password);
+		Assert.Equal(cmWebConnectionState.AUTH_SUCCESS, Connection.AuthenticationStatus);
+		Assert.Equal("logged in as\n" + Email, menu.statusText.text);
+		Assert.Equal("7", Connection.CourseSectionID);
+		Await(() => NewMenuManager.singleton.currentMenuType == NewMenuManager.Menu.MainMenu, "data store list not loaded");
+
+		// Starting a campaign song asks the portal for an assignment attempt.
+		game.LoadCampaignData();
+		string song = NewMenuManager.singleton.GetSongNameAtIndex(0, game.campaignGameData);
+		game.LoadGameMode(GameModes.campaign, song, false);
+		Await(() => SableHelper.singleton.HasAssignmentID() && !Connection.AssignmentID.StartsWith("New"), "no assignment attempt");
+		string attempt = Connection.AssignmentID;
+
+		// The first song complete, then saved to the portal instead of the local file.
+		var campaign = (CampaignGameData)game.campaignGameData;
+		campaign.firstTimePlaying = false;
+		campaign.money = 123;
+		foreach (var brain in campaign.songData[song].brainData) {
+			foreach (var level in brain.levels.Values) level.complete = true;
+		}
+		game.SaveGame();
+		Await(() => portal.StoredData(attempt) != null, "campaign not stored");
+		Assert.False(File.Exists(Utils.GlobalUtils.GetXMLSavePath(GameManager.campaignSaveFileName)));
+
+		// The options menu's Sable button tells who is signed in; the sign-in menu offers to log out.
+		NewMenuManager.singleton.ShowMenu(NewMenuManager.Menu.OptionsMenu);
+		Player.Frame();
+		Assert.Equal("logged in as\n" + Email, UnityEngine.Object.FindObjectOfType<SableLoginStateUILabel>().text.text);
+		NewMenuManager.singleton.ShowMenu(NewMenuManager.Menu.SableMenu);
+		Player.Frame();
+		Assert.True(menu.logoutControlsParent.activeSelf);
+		menu.LogoutButtonSelected();
+		Assert.False(SableHelper.singleton.LoggedInToSable());
+		Assert.Null(game.campaignGameData);
+		Assert.True(menu.loginControlsParent.activeSelf);
+
+		SignIn(menu, Email, Password);
+		Await(() => game.campaignGameData != null && ((CampaignGameData)game.campaignGameData).money == 123, "campaign not loaded back");
+		Assert.False(((CampaignGameData)game.campaignGameData).firstTimePlaying);
+		Assert.False(posters[1].locked);
+		Assert.True(posters[2].locked);
+		Await(() => NewMenuManager.singleton.currentMenuType == NewMenuManager.Menu.MainMenu, "menu not back");
+	}
+
+	[Fact]
+	public void PuzzleAnswerReachesThePortalAsAMetric() {
+		var menu = BootToSignIn();
+		SignIn(menu, Email, Password);
+		Await(() => NewMenuManager.singleton.currentMenuType == NewMenuManager.Menu.MainMenu, "data store list not loaded");
+		var game = GameManager.singleton;
+		game.LoadCampaignData();
+		game.LoadGameMode(GameModes.campaign, GameManager.campaignSong2Name, false);
+		Await(() => SableHelper.singleton.HasAssignmentID() && !Connection.AssignmentID.StartsWith("New"), "no assignment attempt");
+		string attempt = Connection.AssignmentID;
+
+		// The brain's first loop as a puzzle, then a retry as the restart button makes it.
+		game.currentBrainIndex = 0;
+		game.brainGD = game.currentGameData.brainData[0];
+		game.brainSelectedIndex = 0;
+		GameLevelData level = game.brainGD.GetGameLevelData(0);
+		game.LoadPuzzle(level);
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Puzzle) && PuzzleManager.singleton.loadedLevel == level, "puzzle did not load");
+		PuzzleManager.singleton.ReloadPuzzle();
+		Await(() => portal.Metrics.Any(m => m.AttemptId == attempt && (string)m.Metric["value"] == "retry"), "no metric");
+		var metric = portal.Metrics.First(m => m.AttemptId == attempt && (string)m.Metric["value"] == "retry").Metric;
+		Assert.StartsWith("CydedorS2P", (string)metric["id"]);
+		Assert.Equal("USER_CHOICE", (string)metric["class"]);
+	}
+
+	// A click on the Castle window at a castle-space point (top-left origin), then the typed text to the focused window.
+	static void ClickAndType(int x, int y, string text = "") {
+		Input.mousePosition = new Vector3(x, Screen.height - y, 0);
+		Input.SetMouseButton(0, true);
+		Player.Frame();
+		Input.SetMouseButton(0, false);
+		Input.SetInputString(text);
+		Player.Run(2);
+	}
+
+	[Fact]
+	public void CastleLoginWindowSignsInAndLoadsTheNextLevel() {
+		BootToSignIn();
+		SableAuthStartup startup = null;
+		Player.Build(() => {
+			startup = new GameObject("SableAuthStartup").AddComponent<SableAuthStartup>();
+			startup.windowMgr = cuiWindowManager_Unity.get();
+			startup.setup = CastleSetup.get();
+		});
+		Player.Frame();
+		var login = startup.windowMgr.getTopWindow().getWindowByName("Login");
+		var status = (cuiTextControl)login.getWindowByName("Status");
+		int x = login.ScreenPos.x, y = login.ScreenPos.y;
+		int level = Application.loadedLevel;
+
+		ClickAndType(x + 110, y + 15, Email);
+		ClickAndType(x + 110, y + 45, "wrong");
+		ClickAndType(x + 220, y + 105);
+		Await(() => status.Value.StartsWith("Sign-in failed"), "no failure shown");
+		Assert.Equal(level, Application.loadedLevel);
+
+		ClickAndType(x + 110, y + 45, "\b\b\b\b\b" + Password);
+		ClickAndType(x + 220, y + 105);
+		Await(() => login.Parent == null, "login window not closed");
+		Assert.Equal(cmWebConnectionState.AUTH_SUCCESS, Connection.AuthenticationStatus);
+		Assert.Same(startup.windowMgr.getTopWindow(), cuiWindowManager_Unity.get().getTopWindow());
+		TestGame.RunUntil(() => Application.loadedLevel == level + 1, "next level not loaded");
+	}
+
+	[Fact]
+	public void ForgotPasswordOpensThePortalPage() {
+		var menu = BootToSignIn();
+		var log = new StringWriter();
+		var console = Console.Out;
+		Console.SetOut(log);
+		try {
+			menu.ForgotPasswordSelected();
+		} finally {
+			Console.SetOut(console);
+		}
+		Assert.Contains("OpenURL: " + portal.ForgotPasswordURL, log.ToString());
+	}
+}

@@ -1,0 +1,181 @@
+// Speech (job 25), the voice recorder (job 26) and the flite voice generator (job 27).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+public class SpeechTests {
+	// The speech test screen: the start's reader with the kal voice and the dictionary, and the screen's fields.
+	static TTSTestUI TestScreen() {
+		Player.Reset();
+		TTSTestUI ui = null;
+		Player.Build(() => {
+			GameStart.AddReader();
+			ui = GameStart.Add<TTSTestUI>("TTSTestUI");
+			ui.inputField = GameStart.Add<InputField>("Input", ui.transform);
+			ui.currentWordsText = GameStart.Add<Text>("Words", ui.transform);
+			ui.currentPhonemesText = GameStart.Add<Text>("Phonemes", ui.transform);
+		});
+		Player.Frame();
+		return ui;
+	}
+
+	[Fact]
+	public void ReaderSpeaksEachWordsPhonemeClipsInOrderAndRevealsTheWords() {
+		var ui = TestScreen();
+		var reader = TTSReader.singleton;
+		int done = 0;
+		reader.OnDoneReading += () => done++;
+		// "zap" is not in the dictionary: it is sounded out letter by letter.
+		const string text = "Hello robots, <b>zap</b> the band!";
+		ui.inputField.text = text;
+		ui.OnSpeakButtonClick();
+		var clips = new List<string>();
+		var shown = new List<string>();
+		Assert.True(Player.RunUntil(() => {
+			if (reader.audioSource.isPlaying && (clips.Count == 0 || clips[clips.Count - 1] != reader.audioSource.clip.name)) {
+				clips.Add(reader.audioSource.clip.name);
+			}
+			shown.Add(ui.currentWordsText.text);
+			return done > 0;
+		}, 1200));
+		Assert.Equal("HH AH L OW R OW B AA T S Z AA P DH AH B AE N D", string.Join(" ", clips));
+		Assert.Equal(string.Join(" ", clips) + " ", ui.currentPhonemesText.text);
+		// Words appear in order, a word partly shown keeps its bold tag closed, and the whole text ends shown.
+		int hello = shown.IndexOf("He"), robots = shown.IndexOf("Hello rob"), zap = shown.IndexOf("Hello robots, <b>za</b>");
+		Assert.True(hello >= 0 && hello < robots && robots < zap, string.Join("|", shown.Distinct()));
+		Assert.Equal(text, shown.Last());
+	}
+
+	[Fact]
+	public void StopSpeakingEndsTheReadingWithoutDone() {
+		var ui = TestScreen();
+		var reader = TTSReader.singleton;
+		int done = 0;
+		reader.OnDoneReading += () => done++;
+		reader.StartSpeaking("Hello robots. Play the band.");
+		Player.Run(30);
+		reader.StopSpeaking();
+		var clip = reader.audioSource.clip;
+		Player.Run(300);
+		Assert.Equal(0, done);
+		Assert.Same(clip, reader.audioSource.clip);
+		Assert.Equal("", reader.currentPhonemes);
+	}
+
+	// A handed-in signal whose 16-bit value is its sample index (mod 20000), so each saved sample tells where it came from.
+	static float Signal(int i) {
+		return (i % 20000 + 0.5f) / 32767f;
+	}
+
+	static string Tag(BinaryReader r) {
+		return new string(r.ReadChars(4));
+	}
+
+	// A 16-bit mono PCM WAV file's samples, its header checked.
+	static short[] ReadWav(string path, int rate) {
+		var r = new BinaryReader(File.OpenRead(path));
+		Assert.Equal("RIFF", Tag(r));
+		int riffSize = r.ReadInt32();
+		Assert.Equal("WAVE", Tag(r));
+		Assert.Equal("fmt ", Tag(r));
+		Assert.Equal(16, r.ReadInt32());
+		Assert.Equal(1, r.ReadInt16());
+		Assert.Equal(1, r.ReadInt16());
+		Assert.Equal(rate, r.ReadInt32());
+		Assert.Equal(rate * 2, r.ReadInt32());
+		Assert.Equal(2, r.ReadInt16());
+		Assert.Equal(16, r.ReadInt16());
+		Assert.Equal("data", Tag(r));
+		var samples = new short[r.ReadInt32() / 2];
+		Assert.Equal(36 + samples.Length * 2, riffSize);
+		for (int i = 0; i < samples.Length; i++) {
+			samples[i] = r.ReadInt16();
+		}
+		Assert.Equal(r.BaseStream.Length, r.BaseStream.Position);
+		return samples;
+	}
+
+	[Fact]
+	public void RecorderRecordsEachPhonemeAndSavesTrimmedWavs() {
+		TestGame.Boot(false);
+		TTSVoiceRecorder recorder = null;
+		Player.Build(() => {
+			var reader = GameStart.AddReader();
+			recorder = reader.recorder = GameStart.Add<TTSVoiceRecorder>("Recorder");
+			recorder.reader = reader;
+			recorder.instructionsParent = GameStart.Blank("Instructions");
+			recorder.readRecordParent = GameStart.Blank("ReadRecord");
+			recorder.adjustParent = GameStart.Blank("Adjust");
+			recorder.reviewSaveParent = GameStart.Blank("ReviewSave");
+			recorder.recordingText = GameStart.Blank("Recording");
+			recorder.readSlider = GameStart.Add<Slider>("Read");
+			recorder.startSlider = GameStart.Add<Slider>("Start");
+			recorder.endSlider = GameStart.Add<Slider>("End");
+			recorder.startSlider.onValueChanged.AddListener(v => recorder.OnSliderChange());
+			recorder.endSlider.onValueChanged.AddListener(v => recorder.OnSliderChange());
+			recorder.adjustPhonemeName = GameStart.Add<Text>("Phoneme");
+			recorder.number = GameStart.Add<Text>("Number");
+			recorder.voiceName = GameStart.Add<InputField>("VoiceName");
+			recorder.voiceName.text = "Mine";
+		});
+		Microphone.SetInput(Enumerable.Range(0, 12 * 44100).Select(Signal).ToArray());
+		Player.Frame();
+		recorder.OnStartButtonClick();
+		TestGame.RunUntil(() => recorder.adjustParent.activeSelf, "the three readings did not end", 3000);
+		// Each phoneme is played back from the recording; AA is trimmed with the sliders first (the end kept past the start).
+		foreach (string phoneme in Enum.GetNames(typeof(Phonemes))) {
+			Assert.Equal(phoneme, recorder.adjustPhonemeName.text);
+			if (phoneme == "AA") {
+				recorder.startSlider.value = 0.5f;
+				recorder.endSlider.value = 0.4f;
+			}
+			recorder.OnAdjustPlayRecordingPhoneme();
+			recorder.OnAdjustNextButton();
+		}
+		Assert.True(recorder.reviewSaveParent.activeSelf);
+		recorder.OnSaveButtonClick();
+
+		string folder = Path.Combine(Application.persistentDataPath, "Voices", "Mine");
+		Assert.Equal(39, Directory.GetFiles(folder, "*.wav").Length);
+		var aa = ReadWav(Path.Combine(folder, "AA.wav"), 44100);
+		Assert.InRange(aa.Length, 5291, 5293);
+		Assert.Equal(264600 % 20000, aa[0]);
+		// An untrimmed phoneme spans the frames its reference clip played, from the recorded signal in order.
+		var zh = ReadWav(Path.Combine(folder, "ZH.wav"), 44100);
+		float played = GameStart.KalVoice().GetPhonemeClipWithEnumVal(Phonemes.ZH).audioClip.length * 44100;
+		Assert.InRange(zh.Length, played - 735, played + 2 * 735);
+		for (int i = 1; i < zh.Length; i++) {
+			Assert.Equal((zh[i - 1] + 1) % 20000, zh[i]);
+		}
+	}
+
+	[Fact]
+	public void FliteVoiceGeneratorWritesOneWavPerPhoneme() {
+		Player.Reset();
+		string folder = Path.Combine(Application.dataPath, "Voices", "kals1.3");
+		if (Directory.Exists(folder)) {
+			Directory.Delete(folder, true);
+		}
+		FliteVoiceGenerator generator = null;
+		Player.Build(() => generator = GameStart.Add<FliteVoiceGenerator>("FliteVoiceGenerator"));
+		generator.fliteFilePath = "flite";
+		generator.useStretch = true;
+		generator.stretch = 1.3f;
+		generator.run = true;
+		Player.Frame();
+		try {
+			foreach (string phoneme in Enum.GetNames(typeof(Phonemes))) {
+				var samples = ReadWav(Path.Combine(folder, phoneme + ".wav"), 8000);
+				// Stretched, each clip is longer than the shipped voice's (made at stretch 1).
+				Assert.True(samples.Length > GameStart.KalVoice().GetPhonemeClipWithStringVal(phoneme).audioClip.samples, phoneme);
+			}
+			Assert.Equal(39, Directory.GetFiles(folder).Length);
+		} finally {
+			Directory.Delete(folder, true);
+		}
+	}
+}
