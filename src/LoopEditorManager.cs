@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// The manager of the LoopEditor scene. The loop is edited in place in the song (LoopEditorGridInput
@@ -16,30 +15,23 @@ public class LoopEditorManager : MonoBehaviorSingleton<LoopEditorManager>
 
 	public GameObject playPuzzleButton;
 	public GameObject emptyLoopHint;
-	public Text modeLabel;
 	public CopyPasteButton copyPasteButton;
 
 	/// <summary>
-	/// A copy of a loop's grid, kept across scene loads so it can be pasted into another loop.
-	/// </summary>
-	static LevelData clipboard;
-
-	/// <summary>
-	/// Called by GameManager once the scene is loaded, and again to return from a play-test.
+	/// Called by GameManager once the scene is loaded.
 	/// </summary>
 	public void LoadLoop(GameLevelData level)
 	{
 		loadedLevel = level;
 		PuzzleManager puzzle = MonoBehaviorSingleton<PuzzleManager>.singleton;
 		puzzle.loopEditMode = true;
-		// Chips left from an earlier showing (a play-test) are taken off the grid first.
-		MonoBehaviorSingleton<ChipSpawner>.singleton.ClearCurrentChips();
 		puzzle.LoadPuzzle(level);
 		UpdateUI();
 	}
 
 	/// <summary>
-	/// Records the edited loop in the song under its name. The shared empty loop is never written:
+	/// Records the edited loop in the song under its name. Edits go straight into the song's
+	/// LevelData, so a named loop only gets its channel; the shared empty loop is never written:
 	/// its first edit makes it a new loop.
 	/// </summary>
 	public void OverwriteLoop()
@@ -49,11 +41,7 @@ public class LoopEditorManager : MonoBehaviorSingleton<LoopEditorManager>
 			StoreAsNewLoop(new LevelData());
 			return;
 		}
-		LevelData data = loadedLevel.data;
-		data.channel = loadedLevel.channel;
-		loadedLevel.data = data;
-		AddToBrainData(loadedLevel);
-		UpdateUI();
+		loadedLevel.data.channel = loadedLevel.channel;
 	}
 
 	/// <summary>
@@ -78,54 +66,25 @@ public class LoopEditorManager : MonoBehaviorSingleton<LoopEditorManager>
 		data.levelDataChanged = true;
 		gm.songData.loops.Add(data.name, data);
 
-		// The new loop takes the slot being edited; a slot past the end is reached with empty ones.
-		int slot = gm.brainSelectedIndex;
-		System.Collections.Generic.List<string> sequence = gm.songData.channels[channel].levels;
-		while (sequence.Count <= slot)
-		{
-			sequence.Add(GameManager.empty);
-		}
-		sequence[slot] = data.name;
-
-		GameLevelData level = new GameLevelData(data.name, channel, slot);
-		AddToBrainData(level);
+		GameLevelData level = new GameLevelData(data.name, channel, gm.brainSelectedIndex);
+		gm.currentGameData.brainData[channel].levels.Add(level.name, level);
+		gm.songData.channels[channel].levels[gm.brainSelectedIndex] = level.name;
 		loadedLevel = level;
 		gm.puzzleBD = level;
 		MonoBehaviorSingleton<PuzzleManager>.singleton.loadedLevel = level;
 		UpdateUI();
 	}
 
-	void AddToBrainData(GameLevelData level)
-	{
-		GameBrainData brain = MonoBehaviorSingleton<GameManager>.singleton.currentGameData.brainData[level.channel];
-		if (!brain.levels.ContainsKey(level.name))
-		{
-			brain.levels.Add(level.name, level);
-		}
-	}
-
 	/// <summary>
-	/// Play-tests the loop as a puzzle; BackToEdit brings it back.
+	/// Play-tests the loop as a puzzle; PuzzleManager.BackToEdit is the way back.
 	/// </summary>
 	public void PlayPuzzle()
 	{
 		OverwriteLoop();
 		PuzzleManager puzzle = MonoBehaviorSingleton<PuzzleManager>.singleton;
 		puzzle.loopEditMode = false;
-		if (puzzle.editPanel != null)
-		{
-			puzzle.editPanel.SetActive(false);
-		}
+		puzzle.editPanel.SetActive(false);
 		puzzle.ReloadPuzzle();
-	}
-
-	/// <summary>
-	/// The play-test's back button: the loop is shown for editing again.
-	/// </summary>
-	public void BackToEdit()
-	{
-		MonoBehaviorSingleton<PuzzleManager>.singleton.BackToEdit();
-		LoadLoop(loadedLevel);
 	}
 
 	/// <summary>
@@ -134,64 +93,22 @@ public class LoopEditorManager : MonoBehaviorSingleton<LoopEditorManager>
 	public void SetEditMode(int mode)
 	{
 		currentEditMode = (EditMode)mode;
-		UpdateUI();
 	}
 
 	/// <summary>
-	/// The copy/paste button: copies the loop's grid, or pastes a copied grid into this loop.
+	/// An edit ends a copy in progress: the copy/paste button offers copying again.
 	/// </summary>
-	public void CopyPasteClicked()
-	{
-		if (clipboard == null)
-		{
-			clipboard = ProtoBuf.Serializer.DeepClone(loadedLevel.data);
-			copyPasteButton.Copied();
-			return;
-		}
-		if (loadedLevel.name == GameManager.empty)
-		{
-			OverwriteLoop();
-		}
-		LevelData data = loadedLevel.data;
-		LevelData copy = ProtoBuf.Serializer.DeepClone(clipboard);
-		data.goalData = copy.goalData;
-		data.prePlacedChips = copy.prePlacedChips;
-		data.prePlacedChipThresholds = copy.prePlacedChipThresholds;
-		data.octaveModifiers = copy.octaveModifiers;
-		data.stepModifiers = copy.stepModifiers;
-		data.inputSignalTypes = copy.inputSignalTypes;
-		data.outputSignalTypes = copy.outputSignalTypes;
-		data.membranes = copy.membranes;
-		data.levelDataChanged = true;
-		data.isPuzzle = false;
-		MonoBehaviorSingleton<UnitySynthTest>.singleton.RemoveCurrentClipFromCache(loadedLevel.channel);
-		ClearClipboard();
-		BackToEdit();
-	}
-
 	public void ClearClipboard()
 	{
-		clipboard = null;
-		if (copyPasteButton != null)
-		{
-			copyPasteButton.CanCopy();
-		}
+		copyPasteButton.CanCopy();
 	}
 
+	/// <summary>
+	/// Only a loop with goal notes can be play-tested.
+	/// </summary>
 	public void UpdateUI()
 	{
-		if (modeLabel != null)
-		{
-			modeLabel.text = currentEditMode.ToString();
-		}
-		if (playPuzzleButton != null)
-		{
-			playPuzzleButton.SetActive(loadedLevel != null && loadedLevel.data.HasGoalData());
-		}
-		if (copyPasteButton != null && clipboard != null)
-		{
-			copyPasteButton.CanPaste();
-		}
+		playPuzzleButton.SetActive(loadedLevel.data.HasGoalData());
 		UICheckIfEmpty();
 	}
 
@@ -204,14 +121,11 @@ public class LoopEditorManager : MonoBehaviorSingleton<LoopEditorManager>
 	}
 
 	/// <summary>
-	/// Shows the hint for a loop with nothing in it yet.
+	/// On the shared empty loop only goal notes can be drawn; a hint says so.
 	/// </summary>
 	public void UICheckIfEmpty()
 	{
-		if (emptyLoopHint != null)
-		{
-			emptyLoopHint.SetActive(loadedLevel == null || !loadedLevel.data.HasGoalData());
-		}
+		emptyLoopHint.SetActive(loadedLevel.name == GameManager.empty);
 	}
 
 	/// <summary>

@@ -778,9 +778,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
             return;
         }
         float sliderVal = bpmSlider.value;
-        // Truncating to int can land one step below the intended BPM when the normalized value has
-        // rounding error.
-        int newBPM = (int)GlobalUtils.Denormalize(sliderVal, bpmMin, bpmMax);
+        int newBPM = Mathf.RoundToInt(GlobalUtils.Denormalize(sliderVal, bpmMin, bpmMax));
         BPMChanged(newBPM);
     }
 

@@ -727,9 +727,8 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		
 		InputScript.StopInput = isLoadingBrain || (MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.create && MonoBehaviorSingleton<SwitchInstrumentPanel>.singleton != null && MonoBehaviorSingleton<SwitchInstrumentPanel>.singleton.isOpen);
 		
-		// && binds tighter than ||. A five-finger touch marks every level complete in any build,
-		// not only debug builds.
-		if(Debug.isDebugBuild && Input.GetKeyDown (KeyCode.Return) || Input.touchCount == 5){
+		// Debug builds only: Return or a five-finger touch marks every level complete.
+		if(Debug.isDebugBuild && (Input.GetKeyDown (KeyCode.Return) || Input.touchCount == 5)){
 			for(int i = 0; i < data.brainData.Length; i++){
 				GameBrainData gbd = data.brainData[i];
 				foreach(GameLevelData gld in gbd.levels.Values){

@@ -27,6 +27,7 @@ public static partial class GameStart {
 	// Each scene file under Scenes/ adds its builder here.
 	static void RegisterScenes() {
 		RegisterPuzzle();
+		RegisterLoopEditor();
 		RegisterStudio();
 		RegisterBrain();
 		RegisterBands();

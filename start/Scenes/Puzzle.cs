@@ -64,13 +64,13 @@ public static partial class GameStart {
 		var replay = Add<RestartPuzzleButton>("Replay", puzzle.winUIButtons.transform);
 		Button(replay.gameObject, replay.OnClick);
 
-		// Tutorial pages: one group per tutorial puzzle (song name and puzzle number), the loop editor's, and the
-		// explanations of a burst chip. Shown one page at a time.
+		// Tutorial pages: a group for each puzzle of the tutorial song (song name and puzzle number), the loop
+		// editor's, and the explanations of a burst chip. Shown one page at a time.
 		puzzle.tutorialCanvasGroup = Add<CanvasGroup>("Tutorial", puzzle.transform);
 		var tutorial = Add<TutorialWindowCampaign>("TutorialWindow", puzzle.tutorialCanvasGroup.transform);
 		tutorial.myGameObject = tutorial.gameObject;
 		tutorial.pagesParent = Blank("Pages", tutorial.transform).transform;
-		var groups = new System.Collections.Generic.List<string> { "004 Drop It 0", "LoopEditor", "OverStimulated", "UnderStimulated" };
+		var groups = new System.Collections.Generic.List<string> { "LoopEditor", "OverStimulated", "UnderStimulated" };
 		for (int i = 0; i < 10; i++) {
 			groups.Add(GameManager.campaignSong1Name + " " + i);
 		}

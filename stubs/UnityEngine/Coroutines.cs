@@ -50,6 +50,8 @@ namespace UnityEngine {
 
 		internal void Stop() { done = true; stack.Clear(); }
 
+		internal bool WaitsOn(AsyncOperation op) => !done && !owner.destroyed && kind == Operation && on == op;
+
 		internal bool Ready() {
 			if (owner.destroyed) { Stop(); return false; }
 			if (Time.frames < readyFrame) return false;

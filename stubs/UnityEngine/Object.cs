@@ -148,8 +148,8 @@ namespace UnityEngine {
 			return !t.IsAbstract && !t.IsInterface && t.IsDefined(typeof(SerializableAttribute), false) && t.Assembly != typeof(object).Assembly;
 		}
 
-		// A new script's serialized fields as Unity's serializer leaves them: null strings, lists, arrays and
-		// serializable classes become empty values (nested classes up to a small depth).
+		// A new script's serialized fields as Unity's serializer leaves them: null strings, lists, arrays,
+		// UnityEvents and serializable classes become empty values (nested classes up to a small depth).
 		internal static void Init(object target, int depth = 0) {
 			if (target.GetType().Assembly == stubs || depth > 6) return;
 			foreach (var f in Fields(target.GetType())) {
@@ -158,7 +158,7 @@ namespace UnityEngine {
 				if (t == typeof(string)) f.SetValue(target, "");
 				else if (t.IsArray) f.SetValue(target, Array.CreateInstance(t.GetElementType(), 0));
 				else if (t.IsGenericType) f.SetValue(target, Activator.CreateInstance(t));
-				else if (!typeof(Object).IsAssignableFrom(t) && t.Assembly != stubs && t.GetConstructor(Type.EmptyTypes) != null) {
+				else if (!typeof(Object).IsAssignableFrom(t) && (t.Assembly != stubs || t.IsDefined(typeof(SerializableAttribute), false)) && t.GetConstructor(Type.EmptyTypes) != null) {
 					var v = Activator.CreateInstance(t);
 					Init(v, depth + 1);
 					f.SetValue(target, v);

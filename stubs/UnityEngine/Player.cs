@@ -287,6 +287,9 @@ namespace UnityEngine {
 				operations.RemoveAt(0);
 				if (op.run != null) Guard(op.run);
 				op.Finish();
+				// As Unity does, the coroutines waiting on the operation resume as it completes, before the Start of
+				// what a scene load made.
+				foreach (var c in coroutines.ToArray()) if (c.WaitsOn(op)) c.Step();
 			}
 		}
 	}

@@ -4,37 +4,43 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
 public class PuzzleTests {
 	const string Song = GameManager.campaignSong2Name;
 
-	// A puzzle loop from text: chips "Type x,y" (optionally "#threshold", "<in" and ">out" signal shapes),
-	// goals "length@x,y", membranes "M x,y,x,y".
+	// A puzzle loop from text: preplaced chips "Type@x,y" with an optional "#threshold", "<input" and ">output"
+	// signal shape, membranes "Mx,y,x,y", goals "length@x,y".
 	static LevelData Loop(string chips, string goals = "", int budget = 300) {
-		var ld = new LevelData("test") { isPuzzle = true, budget = budget };
+		var ld = new LevelData("test") { isPuzzle = true, budget = budget, prePlacedChipThresholds = new int[128] };
 		foreach (string c in chips.Split(' ', StringSplitOptions.RemoveEmptyEntries)) {
-			string[] p = c.Split(new[] { ' ', ',', '#', '<', '>' });
-			if (c.StartsWith("M")) {
-				ld.SetMembrane(new Membrane(new Vector2(int.Parse(p[0].Substring(1)), int.Parse(p[1])), new Vector2(int.Parse(p[2]), int.Parse(p[3]))));
+			int[] n = Numbers(c);
+			if (c[0] == 'M') {
+				ld.SetMembrane(new Membrane(new Vector2(n[0], n[1]), new Vector2(n[2], n[3])));
 				continue;
 			}
-			string[] at = p[0].Split('@');
-			int x = int.Parse(at[1]), y = int.Parse(p[1]);
-			ld.SetPrePlacedChip(x, y, (ChipTypes)Enum.Parse(typeof(ChipTypes), at[0]));
-			if (c.Contains('#')) {
-				if (ld.prePlacedChipThresholds == null) ld.prePlacedChipThresholds = new int[128];
-				ld.prePlacedChipThresholds[x + y * 16] = int.Parse(c.Split('#')[1].Substring(0, 1));
+			ld.SetPrePlacedChip(n[0], n[1], Enum.Parse<ChipTypes>(c.Split('@')[0]));
+			if (n.Length > 2) {
+				ld.prePlacedChipThresholds[n[0] + n[1] * 16] = n[2];
 			}
-			var shapes = new[] { '<', '>' }.Select(s => c.Contains(s) ? (SignalShapes)Enum.Parse(typeof(SignalShapes), c.Split(s)[1].Split('<', '>')[0]) : SignalShapes.Circle).ToArray();
-			ld.SetSignalType(x, y, shapes[0], shapes[1]);
+			ld.SetSignalType(n[0], n[1], Shape(c, '<'), Shape(c, '>'));
 		}
 		foreach (string g in goals.Split(' ', StringSplitOptions.RemoveEmptyEntries)) {
-			string[] p = g.Split('@', ',');
-			ld.SetGoalData(int.Parse(p[1]), int.Parse(p[2]), int.Parse(p[0]));
+			int[] n = Numbers(g);
+			ld.SetGoalData(n[1], n[2], n[0]);
 		}
 		return ld;
+	}
+
+	static int[] Numbers(string text) {
+		return Regex.Matches(text, @"\d+").Select(m => int.Parse(m.Value)).ToArray();
+	}
+
+	static SignalShapes Shape(string chip, char mark) {
+		Match m = Regex.Match(chip, mark + @"(\w+)");
+		return m.Success ? Enum.Parse<SignalShapes>(m.Groups[1].Value) : SignalShapes.Circle;
 	}
 
 	// Boots, opens the campaign song and its first channel's brain, and loads loop index of it as the brain's
@@ -81,6 +87,7 @@ public class PuzzleTests {
 		GameLevelData level = Load();
 		var gm = GameManager.singleton;
 		int money = ((CampaignGameData)gm.campaignGameData).money;
+		Assert.False(Sounds(UnitySynthTest.singleton.GetAudioSource(level.channel).clip));
 		foreach (var (x, y) in new[] { (1, 1), (5, 3), (9, 5) }) {
 			Drag(ChipTypes.S, x - 1, y);
 			Drag(ChipTypes.E, x, y);
@@ -91,6 +98,16 @@ public class PuzzleTests {
 		Assert.Equal(300 - 3 * 50 - 3 * 10, PuzzleManager.singleton.score);
 		Assert.True(level.complete);
 		Assert.Equal(money + 120, ((CampaignGameData)gm.campaignGameData).money);
+		// The powered note chips wrote their notes into the loop, which plays them from the next loop on.
+		TestGame.RunUntil(() => Sounds(UnitySynthTest.singleton.GetAudioSource(level.channel).clip), "the loop plays no notes", 2000);
+		UnityEngine.EventSystems.EventSystem.Click(UnityEngine.Object.FindObjectOfType<YouWinButton>().gameObject);
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Brain) && !TestGame.IsLoaded(Scenes.Puzzle), "the brain did not open");
+	}
+
+	static bool Sounds(AudioClip clip) {
+		var data = new float[clip.samples];
+		clip.GetData(data, 0);
+		return data.Any(v => v != 0f);
 	}
 
 	// What reaches the eighth-note chip at 5,4 (a goal far off keeps the puzzle open): each kind's output, the

@@ -79,7 +79,6 @@ public class RobotEditorTests {
 		Assert.Equal(2, ModularRobotLoader.singleton.modRobs[0].customData.partParentStyleDictionary.Count(p => p.Key.Contains("Arm")));
 
 		ui.NextStep();
-		Player.Frame();
 		PickSaved(ui, "Red_Bot");
 		ui.DeleteButton();
 		Assert.Contains("Red_Bot", ui.confirmText.text);

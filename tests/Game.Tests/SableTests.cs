@@ -78,10 +78,10 @@ public class SableTests : IDisposable {
 	[Fact]
 	public void BlankFieldsAreRejectedWithoutARequest() {
 		var menu = BootToSignIn();
-		SignIn(menu, Email, "wrong");
+		menu.email.text = Email;
 		menu.password.text = "  ";
 		menu.LoginButtonSelected();
-		Assert.Equal(cmWebConnectionState.AUTH_FAILED, Connection.AuthenticationStatus);
+		Assert.Equal(cmWebConnectionState.NOT_AUTHENTICATED, Connection.AuthenticationStatus);
 		Assert.Contains("login failed", menu.retryStatusText.text);
 	}
 
@@ -140,11 +140,15 @@ public class SableTests : IDisposable {
 		var menu = BootToSignIn();
 		SignIn(menu, Email, Password);
 		Await(() => NewMenuManager.singleton.currentMenuType == NewMenuManager.Menu.MainMenu, "data store list not loaded");
+		// An event before there is an assignment attempt waits for one.
+		string early = "early" + Guid.NewGuid().ToString("N");
+		cmManager.AddEvent(early, cmEvent.EventClass.USER_ACTION, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.INSTANCE, string.Empty, "x");
 		var game = GameManager.singleton;
 		game.LoadCampaignData();
 		game.LoadGameMode(GameModes.campaign, GameManager.campaignSong2Name, false);
 		Await(() => SableHelper.singleton.HasAssignmentID() && !Connection.AssignmentID.StartsWith("New"), "no assignment attempt");
 		string attempt = Connection.AssignmentID;
+		Await(() => portal.Metrics.Any(m => m.AttemptId == attempt && (string)m.Metric["id"] == early), "waiting metric not sent");
 
 		// The brain's first loop as a puzzle, then a retry as the restart button makes it.
 		game.currentBrainIndex = 0;

@@ -1,6 +1,7 @@
 // Issue 7: the studio, the rack, the instrument switcher, band rearranging and the `song FILE` mode.
 using System;
-using System.Diagnostics;
+using Process = System.Diagnostics.Process;
+using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -37,11 +38,12 @@ public class StudioTests {
 	}
 
 	// Boots to the menu and edits a saved creative song (a copy of campaign song 1) in the studio.
-	static StudioManager OpenCreativeSong() {
+	static StudioManager OpenCreativeSong(int bpm = 110) {
 		TestGame.Boot();
 		var gm = GameManager.singleton;
 		gm.LoadCreativeData();
 		var sd = CreativeCopy(Song);
+		sd.bpm = bpm;
 		GlobalUtils.SaveProtoBuf(sd, GameManager.songDataPath + "Remix");
 		gm.creativeGameData.songData.Add("Remix", new GameSongData(sd, "Remix"));
 		gm.LoadGameMode(GameModes.create, "Remix");
@@ -122,6 +124,8 @@ public class StudioTests {
 			Assert.True(studio.robots[i].robotAnimator.anim.GetBool("dance"));
 		}
 		Assert.True(studio.timeLine.thisGameObject.activeSelf);
+		Assert.Equal("100% complete", studio.songCompletionLabel.label.text);
+		Assert.Equal("100% complete", studio.channelCompletionlabels[3].label.text);
 
 		EventSystem.Click(play.gameObject);
 		Assert.False(studio.isPlaying);
@@ -138,6 +142,7 @@ public class StudioTests {
 		Vector2 locked = OnScreen(studio.robots[1].boxCollider.bounds.center);
 		Mouse(locked, locked);
 		Assert.False(studio.isLoadingBrain);
+		Assert.Equal("0% complete", studio.channelCompletionlabels[1].label.text);
 
 		Vector2 first = OnScreen(studio.robots[0].boxCollider.bounds.center);
 		Mouse(first, first);
@@ -150,11 +155,12 @@ public class StudioTests {
 
 	[Fact]
 	public void RackChangesBpmKeyAndScale() {
-		var studio = OpenCreativeSong();
+		// The BPM slider's value, set from the song on load, gives back the song's tempo.
+		var studio = OpenCreativeSong(205);
 		var rack = Rack.singleton;
 		var synth = UnitySynthTest.singleton;
 		var song = GameManager.singleton.songData;
-		Assert.Equal(110, song.bpm);
+		Assert.Equal(205, song.bpm);
 		studio.PlaySong(true);
 		TestGame.RunUntil(() => synth.audioSources[0].clip.name == "001-0A" && HasSound(synth.audioSources[0].clip), "loop not rendered", 3000);
 		int oldLength = synth.audioSources[0].clip.samples;
@@ -168,7 +174,7 @@ public class StudioTests {
 		Assert.True(studio.isPlaying);
 		TestGame.RunUntil(() => synth.audioSources[0].clip.name == "001-0A" && synth.audioSources[0].clip.samples != oldLength && HasSound(synth.audioSources[0].clip), "loop not rendered again", 3000);
 		Assert.Equal(synth.midiSequencer.EndSampleTime, synth.audioSources[0].clip.samples);
-		Assert.True(synth.audioSources[0].clip.samples < oldLength);
+		Assert.True(synth.audioSources[0].clip.samples > oldLength);
 
 		rack.ShowKeyRack();
 		EventSystem.Click(rack.keySpriteGO.transform.Find("E_4_").gameObject);
@@ -247,6 +253,15 @@ public class StudioTests {
 		Assert.Equal("nursynth", song.channels[0].instrumentName);
 		Assert.False(song.channels[0].isDrums);
 		Assert.Equal("keytar", studio.robots[0].robotAnimator.name);
+
+		// The robot switcher steps from the modular robot to the single-instrument robot of the channel's instrument.
+		panel.NextRobot();
+		Assert.Equal("leadBot", panel.robotName.text);
+		Assert.Equal(RobotType.SingleInstrumentRobot, song.channels[0].robotData.robotType);
+		Assert.IsType<SingleInstrumentRobot>(studio.robots[0].robot);
+		panel.PreviousRobot();
+		Assert.Equal(RobotType.ModularRobot, song.channels[0].robotData.robotType);
+		Assert.IsType<ModularRobot>(studio.robots[0].robot);
 		panel.CloseWindow();
 		Assert.False(panel.isOpen);
 		Assert.True(Rack.singleton.gameObject.activeSelf);
@@ -285,5 +300,24 @@ public class StudioTests {
 		var saved = GlobalUtils.LoadProtoBuf<SongData>(GameManager.songDataPath + "Remix");
 		Assert.Equal("nursynth", saved.channels[4].instrumentName);
 		Assert.Equal(8.5f, saved.robotPositions[4].y, 1);
+	}
+
+	[Fact]
+	public void OnlyDebugBuildsCompleteTheSongByShortcut() {
+		var studio = OpenCampaignSong(false);
+		Input.SetTouches(Enumerable.Range(0, 5).Select(i => new Touch { fingerId = i, phase = TouchPhase.Stationary }).ToArray());
+		Player.Frame();
+		Input.SetTouches();
+		Assert.Equal(0, studio.data.GetCompletionPercent());
+		try {
+			Debug.isDebugBuild = true;
+			Input.SetKey(KeyCode.Return, true);
+			Player.Frame();
+			Input.SetKey(KeyCode.Return, false);
+			Assert.Equal(100, studio.data.GetCompletionPercent());
+			Assert.Equal("100% complete", studio.songCompletionLabel.label.text);
+		} finally {
+			Debug.isDebugBuild = false;
+		}
 	}
 }
