@@ -63,7 +63,6 @@ public class LoopEditorManager : MonoBehaviorSingleton<LoopEditorManager>
 		}
 		data.name = "Loop " + n;
 		data.channel = channel;
-		data.levelDataChanged = true;
 		gm.songData.loops.Add(data.name, data);
 
 		GameLevelData level = new GameLevelData(data.name, channel, gm.brainSelectedIndex);

@@ -33,7 +33,8 @@ public class WelrorioCubes : MonoBehaviorSingleton<WelrorioCubes>
 	}
 
 	/// <summary>
-	/// Stops the animation and hides the cubes until a scene shows them again.
+	/// Stops the animation and hides the cubes until a scene shows them again; a zoom stopped this way never
+	/// finishes.
 	/// </summary>
 	public void StopCubes()
 	{
@@ -42,6 +43,7 @@ public class WelrorioCubes : MonoBehaviorSingleton<WelrorioCubes>
 			StopCoroutine(animating);
 			animating = null;
 		}
+		zoomingIn = false;
 		parentGO.SetActive(false);
 	}
 

@@ -28,7 +28,9 @@ public static partial class GameStart {
 
 		// The brain line runs from the sequence node on the left to its end on the right.
 		var nav = Add<BrainNav>("BrainNav");
-		nav.seqNode = Blank("SeqNode", nav.transform).transform;
+		var seqNode = Add<BrainNavNode>("SeqNode", nav.transform);
+		seqNode.node = BrainNav.Nodes.Seq;
+		nav.seqNode = seqNode.transform;
 		nav.seqNode.position = new Vector3(-6f, 0f, 0f);
 		nav.brainLineStart = nav.seqNode;
 		nav.brainLineEnd = Blank("LineEnd", nav.transform).transform;
@@ -64,7 +66,6 @@ public static partial class GameStart {
 		item.scaleParent = Blank("Scale", item.transform).transform;
 		seq.brainSeqItem = item.gameObject;
 		seq.AddLoopBrainSeqItem = Add<AddLoopBrainSeqItem>("AddLoop", seq.transform);
-		seq.AddLoopBrainSeqItem.myTransform = seq.AddLoopBrainSeqItem.transform;
 
 		// The 2D UI: BrainManager finds it by name and hides it while zooming into a loop.
 		var canvas = Blank("Canvas 2D").transform;

@@ -15,6 +15,7 @@ public static partial class GameStart {
 	static void BuildPuzzleScene(Scene scene) {
 		var cam = Add<Camera>("Main Camera");
 		cam.tag = "MainCamera";
+		// The pools keep their objects under this one, found by name, so they go when the scene unloads.
 		Blank("Pool Parent");
 		Add<LightLookAt>("LightLookAt");
 		Add<TimerBar>("TimerBar");

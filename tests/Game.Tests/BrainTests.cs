@@ -1,31 +1,258 @@
-// Issue 8: the brain screen (jobs 13 and 18).
-using System;
+// Issue 8: the brain screen (job 13) and the brain in create mode (job 18). Each brain opens as the studio's robots
+// open it, through GameManager.LoadBrain, which loads the Brain scene and hands the channel to BrainManager.LoadBrain.
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using Utils;
 using Xunit;
-using Xunit.Abstractions;
 
 public class BrainTests {
-	readonly ITestOutputHelper output;
-	public BrainTests(ITestOutputHelper output) { this.output = output; }
+	const string Song = GameManager.campaignSong2Name;
 
-	[Fact]
-	public void Explore() {
+	// Boots and opens channel 0's brain of the campaign song, its two loops solved as given.
+	static BrainManager OpenCampaignBrain(bool firstSolved, bool secondSolved) {
 		TestGame.Boot();
 		var gm = GameManager.singleton;
 		gm.LoadCampaignData();
 		((CampaignGameData)gm.campaignGameData).firstTimePlaying = false;
-		foreach (string song in new[] { GameManager.campaignSong1Name, GameManager.campaignSong2Name, GameManager.campaignSong3Name, GameManager.campaignSong4Name }) {
-		gm.LoadGameMode(GameModes.campaign, song, false);
-		output.WriteLine(song);
-		for (int c = 0; c < 5; c++) {
-			var b = gm.currentGameData.brainData[c];
-			output.WriteLine(c + ": " + string.Join(",", b.levelSequence.Select(k => k + (b.levels[k].data.isPuzzle ? "*" : ""))) + " start " + gm.songData.channels[c].startPuzzleIndex + " end " + gm.songData.channels[c].endPuzzleIndex);
-		}}
+		gm.LoadGameMode(GameModes.campaign, Song, false);
+		gm.currentGameData.brainData[0].GetGameLevelData(0).complete = firstSolved;
+		gm.currentGameData.brainData[0].GetGameLevelData(1).complete = secondSolved;
+		return OpenBrain();
+	}
+
+	// Boots and opens channel 0's brain of a creative copy of the campaign song (loops 002-0A and 002-0B).
+	static BrainManager OpenCreativeBrain() {
+		TestGame.Boot();
+		var gm = GameManager.singleton;
+		gm.LoadCreativeData();
+		var sd = GlobalUtils.DeserializeTextAssetFromResources<SongData>(GameManager.songDataPath + Song);
+		GlobalUtils.SaveProtoBuf(sd, GameManager.songDataPath + "Remix");
+		gm.creativeGameData.songData.Add("Remix", new GameSongData(sd, "Remix"));
+		gm.LoadGameMode(GameModes.create, "Remix", false);
+		return OpenBrain();
+	}
+
+	// A new game starts with the win flags clear; a win in an earlier test may have left them set.
+	static BrainManager OpenBrain() {
+		BrainManager.unlockCurrentLoop = BrainManager.playOnLoad = false;
+		var gm = GameManager.singleton;
 		gm.LoadBrain(0);
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Brain) && !gm.loadingScreen.activeSelf, "brain did not load");
-		Player.Run(10);
-		output.WriteLine("sel " + BrainSeq.singleton.selectedIndex + " items " + BrainSeq.singleton.brainSeqItems.Count + " nodes " + BrainNav.singleton.effectNodes.Count);
+		return BrainManager.singleton;
+	}
+
+	static AudioClip Clip() {
+		return UnitySynthTest.singleton.audioSources[0].clip;
+	}
+
+	static bool HasSound(AudioClip clip) {
+		var data = new float[clip.samples];
+		clip.GetData(data, 0);
+		return data.Any(s => s != 0);
+	}
+
+	// Clicks a node of the brain line, as its collider's click does.
+	static void ClickNode(Transform node) {
+		node.GetComponent<BrainNavNode>().Clicked(null);
+	}
+
+	// Opens the effect node's sphere and clicks the effect's tag in it.
+	static BrainEffect PickEffect(int node, string type) {
+		BrainEffectSphere sphere = BrainNav.singleton.effectNodes[node].sphere;
+		ClickNode(sphere.node.myTransform);
+		TestGame.RunUntil(() => sphere.isOpen, "effect sphere did not open");
+		BrainEffect tag = sphere.GetComponentsInChildren<BrainEffect>().First(e => e.type == type);
+		tag.Clicked(null);
+		return tag;
+	}
+
+	static ParamWidget Widget(string param) {
+		return BrainManager.singleton.brainEffectsParamWindow.scrollParent.GetComponentsInChildren<ParamWidget>().Single(w => w.label.text == param);
+	}
+
+	[Fact]
+	public void ChannelPlaysItsLoopsOneAfterAnotherAndStops() {
+		var brain = OpenCampaignBrain(true, true);
+		var synth = UnitySynthTest.singleton;
+		var play = BrainPlaySong.singleton;
+		// Every loop solved: the brain opens on the last one and plays from there.
+		Assert.Equal(1, BrainSeq.singleton.selectedIndex);
+		EventSystem.Click(play.gameObject);
+		Assert.False(brain.stopped);
+		Assert.True(synth.playAudio);
+		Assert.Equal("stop song", play.label.text);
+		AudioClip second = Clip();
+		Assert.Equal("002-0B", second.name);
+
+		TestGame.RunUntil(() => Clip().name == "002-0A", "first loop did not follow", 2000);
+		Assert.Equal(0, BrainSeq.singleton.selectedIndex);
+		Assert.True(HasSound(second));
+		TestGame.RunUntil(() => Clip().name == "002-0B", "second loop did not follow", 2000);
+		Assert.Equal(1, BrainSeq.singleton.selectedIndex);
+
+		EventSystem.Click(play.gameObject);
+		Assert.True(brain.stopped);
+		Assert.False(synth.playAudio);
+		Assert.Equal("play song", play.label.text);
+	}
+
+	[Fact]
+	public void CampaignPlaysUnsolvedLoopAsSilenceAndGoesBackToTheStartBeforeIt() {
+		OpenCampaignBrain(true, false);
+		var synth = UnitySynthTest.singleton;
+		Assert.Equal(1, BrainSeq.singleton.selectedIndex);
+		BrainPlaySong.singleton.Clicked();
+		Assert.Equal(GameManager.empty, Clip().name);
+		TestGame.RunUntil(() => Clip().name == "002-0A", "first loop did not follow", 2000);
+		// The unsolved loop is not played again: the first loop repeats on the other set of sources.
+		AudioSource source = synth.audioSources[0];
+		TestGame.RunUntil(() => synth.audioSources[0] != source, "next loop not loaded", 2000);
+		Assert.Equal("002-0A", Clip().name);
+		Assert.Equal(0, BrainSeq.singleton.selectedIndex);
+	}
+
+	[Fact]
+	public void LockedLoopStaysShutUnlockedOneOpensItsPuzzleAndAWinUnlocksTheNext() {
+		var brain = OpenCampaignBrain(false, false);
+		var gm = GameManager.singleton;
+		BrainLoop first = BrainSeq.singleton.brainSeqItems[0].brainLoop;
+		BrainLoop second = BrainSeq.singleton.brainSeqItems[1].brainLoop;
+		Assert.Equal(0, BrainSeq.singleton.selectedIndex);
+		Assert.Same(first.unlockedSprite, first.statusQuadSprite.sprite);
+		Assert.Same(second.lockedSprite, second.statusQuadSprite.sprite);
+		Player.Run(2);
+		Assert.False(BrainSeq.singleton.AddLoopBrainSeqItem.gameObject.activeSelf);
+
+		second.Clicked(null);
+		BrainSeq.singleton.AddLoopBrainSeqItem.Clicked(null);
+		Player.Run(150);
+		Assert.True(brain.uiRoot.activeSelf);
+		Assert.False(TestGame.IsLoaded(Scenes.Puzzle));
+		Assert.Equal(2, gm.brainGD.levelSequence.Count);
+
+		GameLevelData level = first.data;
+		first.Clicked(null);
+		Assert.False(brain.uiRoot.activeSelf);
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Puzzle) && PuzzleManager.singleton.loadedLevel == level && !gm.loadingScreen.activeSelf, "puzzle did not load");
+		Assert.Same(level, gm.puzzleBD);
+
+		// A first win, then the win panel's continue button goes back to the brain, which unlocks the next loop.
+		PuzzleManager.singleton.OnPuzzleComplete();
+		Assert.True(BrainManager.unlockCurrentLoop);
+		Object.FindObjectsOfType<YouWinButton>().Single(b => b.winUI).OnClickLoadBrain();
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Brain) && !gm.loadingScreen.activeSelf, "brain did not load again");
+		// The unlock is shown: the won loop is checked off, then the list moves on to the next one, which opens.
+		first = BrainSeq.singleton.brainSeqItems[0].brainLoop;
+		second = BrainSeq.singleton.brainSeqItems[1].brainLoop;
+		Assert.True(second.data.unlocked);
+		Assert.Same(second.lockedSprite, second.statusQuadSprite.sprite);
+		TestGame.RunUntil(() => second.statusQuadSprite.sprite == second.unlockedSprite, "next loop not shown unlocked");
+		Assert.Same(first.checkmarkSprite, first.statusQuadSprite.sprite);
+		Assert.Equal(1, BrainSeq.singleton.selectedIndex);
+	}
+
+	[Fact]
+	public void CreateModeAddsASlotGivesItALoopAndMarksTheStart() {
+		OpenCreativeBrain();
+		var gm = GameManager.singleton;
+		var seq = BrainSeq.singleton;
+		var nav = BrainNav.singleton;
+		Assert.Equal(new[] { "002-0A", "002-0B" }, gm.brainGD.levelSequence);
+		Assert.Equal(1, seq.selectedIndex);
+
+		// While the channel plays no slot is added.
+		BrainPlaySong.singleton.Clicked();
+		seq.AddLoopBrainSeqItem.Clicked(null);
+		Assert.Equal(2, gm.brainGD.levelSequence.Count);
+		BrainPlaySong.singleton.Clicked();
+
+		seq.AddLoopBrainSeqItem.Clicked(null);
+		Assert.Equal(new[] { "002-0A", "002-0B", GameManager.empty }, gm.brainGD.levelSequence);
+		Assert.Equal(3, seq.length);
+		Assert.Equal(2, seq.selectedIndex);
+		Assert.True(seq.AddLoopBrainSeqItem.gameObject.activeSelf);
+		Assert.All(gm.songData.channels, c => Assert.Equal(3, c.levels.Count));
+
+		// Key 1 held: the loop node marks the selected slot as the channel's start puzzle.
+		Input.SetKey(KeyCode.Alpha1, true);
+		ClickNode(nav.loopNode);
+		Input.SetKey(KeyCode.Alpha1, false);
+		Assert.Equal(2, gm.songData.channels[0].startPuzzleIndex);
+		Assert.True(seq.brainSeqItems[2].brainLoop.startArrow.activeSelf);
+		Assert.False(nav.loopSphere.isOpen);
+
+		// The loop sphere offers the channel's other loops; picking one puts it in the slot.
+		ClickNode(nav.loopNode);
+		TestGame.RunUntil(() => nav.loopSphere.isOpen, "loop sphere did not open");
+		// The slot's own tile sits in the middle as the selected tag.
+		var tags = nav.loopSphere.GetComponentsInChildren<BrainLoop>().Where(t => t.gameObject != nav.loopSphere.selectedTag).ToList();
+		Assert.Equal(new[] { "002-0A", "002-0B" }, tags.Select(t => t.data.name).OrderBy(n => n));
+		tags.Single(t => t.data.name == "002-0B").Clicked(null);
+		Assert.Equal(new[] { "002-0A", "002-0B", "002-0B" }, gm.brainGD.levelSequence);
+	}
+
+	[Fact]
+	public void EffectParameterSetsTheChannelFilterAndEffectsCopyToAnotherLoop() {
+		var brain = OpenCreativeBrain();
+		var seq = BrainSeq.singleton;
+		var effects = EffectsManager.singleton;
+		LevelData first = brain.data.levels["002-0A"].data, second = brain.data.levels["002-0B"].data;
+		seq.ScrollTo(0);
+		Assert.Single(BrainNav.singleton.effectNodes);
+
+		BrainEffect lowPass = PickEffect(0, "LowPass");
+		Assert.Equal(new[] { EffectsManager.EffectType.LowPass }, first.effects);
+		Assert.Equal(2, BrainNav.singleton.effectNodes.Count);
+		GameObject player = effects.midiChannelPlayers[0];
+		Assert.Equal(5000f, player.GetComponent<AudioLowPassFilter>().cutoffFrequency);
+
+		// The picked effect clicked again opens its parameters and plays the loop through them.
+		lowPass.Clicked(null);
+		Assert.True(brain.effectParamWindowGO.activeSelf);
+		Assert.True(UnitySynthTest.singleton.playAudio);
+		ParamWidget cutoff = Widget("cutoffFrequency");
+		Assert.Equal(5000f, cutoff.leftValue + (cutoff.rightValue - cutoff.leftValue) * cutoff.slider.value, 1);
+		cutoff.slider.value = 0.5f;
+		cutoff.OnValueChange();
+		Assert.Equal(11005f, player.GetComponent<AudioLowPassFilter>().cutoffFrequency, 1);
+		Assert.Equal(11005f, first.lowPassCutoffFrequency, 1);
+
+		// The next loop's sources get the filter with the saved cutoff, and so do the brain's connection lines.
+		TestGame.RunUntil(() => effects.midiChannelPlayers[0] != player, "next loop not loaded", 2000);
+		Assert.Equal(11005f, effects.midiChannelPlayers[0].GetComponent<AudioLowPassFilter>().cutoffFrequency, 1);
+		var lines = BrainConnectionManager.singleton.brainConnections.Select(l => l.GetComponent<AudioLowPassFilter>()).Where(f => f != null).ToList();
+		Assert.NotEmpty(lines);
+		Assert.All(lines, f => Assert.Equal(11005f, f.cutoffFrequency, 1));
+		brain.HideEffectsParamWindow();
+
+		// Copy from this loop, paste onto the other one, which has no effects.
+		var button = BrainCopyEffects.singleton.copyPasteButton;
+		Assert.Equal(button.copyText, button.label.text);
+		EventSystem.Click(button.gameObject);
+		Assert.Equal(button.copiedText, button.label.text);
+		ClickNode(BrainNav.singleton.seqNode);
+		TestGame.RunUntil(() => seq.isOpen, "sequence did not open");
+		seq.ScrollTo(1);
+		Assert.Equal(button.pasteText, button.label.text);
+		EventSystem.Click(button.gameObject);
+		Assert.Equal(new[] { EffectsManager.EffectType.LowPass }, second.effects);
+		Assert.Equal(11005f, second.lowPassCutoffFrequency, 1);
+		Assert.Equal(button.copyText, button.label.text);
+	}
+
+	[Fact]
+	public void ReverbLfReferenceSliderSpansItsRange() {
+		var brain = OpenCreativeBrain();
+		LevelData loop = brain.data.levels["002-0B"].data;
+		PickEffect(0, "Reverb").Clicked(null);
+		ParamWidget lf = Widget("lfReference");
+		Assert.Equal(20f, lf.leftValue);
+		Assert.Equal(1000f, lf.rightValue);
+		Assert.Equal((250f - 20f) / 980f, lf.slider.value, 3);
+		lf.slider.value = 0f;
+		lf.OnValueChange();
+		Assert.Equal(20f, EffectsManager.singleton.midiChannelPlayers[0].GetComponent<AudioReverbFilter>().lfReference);
+		Assert.Equal(20f, loop.reverblFReference);
 	}
 }

@@ -230,7 +230,7 @@ public class PuzzleTests {
 	}
 
 	// The first song is the tutorial: its window opens on the loop's first page and holds back the grid until
-	// it is closed; the win panel then shows no score.
+	// it is closed, explains the first chip that bursts unpowered, and the win panel shows no score.
 	[Fact]
 	public void TutorialWindowHoldsInputUntilClosed() {
 		Load(null, GameManager.campaignSong1Name);
@@ -241,6 +241,11 @@ public class PuzzleTests {
 		Assert.Null(At(1, 0));
 		window.NextPage();
 		Assert.False(window.myGameObject.activeSelf);
+		Drag(ChipTypes.E, 12, 6);
+		TestGame.RunUntil(() => window.myGameObject.activeSelf, "the burst was not explained", 1500);
+		Assert.True(window.pagesParent.Find("UnderStimulated").GetChild(0).gameObject.activeSelf);
+		Assert.True(((CampaignGameData)GameManager.singleton.campaignGameData).seenTutorialChipUnderStimulated);
+		window.Close();
 		foreach (var (x, y) in new[] { (1, 0), (5, 2), (9, 4) }) {
 			Drag(ChipTypes.E, x, y);
 		}
