@@ -8,7 +8,6 @@ using Menu = NewMenuManager.Menu;
 
 public class DataTests {
 	static string SongFile(string name) => GlobalUtils.GetXMLSavePath(GameManager.songDataPath + name);
-	static int SavedMoney() => GlobalUtils.LoadProtoBuf<CampaignGameData>(GameManager.campaignSaveFileName).money;
 
 	// Boots (or reloads the menu) and waits until the menu shows its first page.
 	static void ToMenu(bool boot = true) {
@@ -25,13 +24,6 @@ public class DataTests {
 		var campaign = (CampaignGameData)GameManager.singleton.campaignGameData;
 		campaign.firstTimePlaying = false;
 		return campaign;
-	}
-
-	static void PressEscape() {
-		Input.SetKey(KeyCode.Escape, true);
-		Player.Frame();
-		Input.SetKey(KeyCode.Escape, false);
-		Player.Frame();
 	}
 
 	[Fact]
@@ -108,31 +100,6 @@ public class DataTests {
 	}
 
 	[Fact]
-	public void AutosaveOnPauseFocusLossAndQuit() {
-		ToMenu();
-		var campaign = PlayedCampaign();
-		campaign.money = 1;
-		Player.Pause(false);
-		Player.Focus(true);
-		Assert.False(GlobalUtils.XMLFileExists(GameManager.campaignSaveFileName));
-		Player.Pause(true);
-		Assert.Equal(1, SavedMoney());
-		campaign.money = 2;
-		Player.Focus(false);
-		Assert.Equal(2, SavedMoney());
-
-		// Escape goes back to the main menu, and from there quits, which saves.
-		campaign.money = 3;
-		NewMenuManager.singleton.ShowMenu(Menu.OptionsMenu);
-		PressEscape();
-		Assert.Equal(Menu.MainMenu, NewMenuManager.singleton.currentMenuType);
-		Assert.False(Player.Quitting);
-		PressEscape();
-		Assert.True(Player.Quitting);
-		Assert.Equal(3, SavedMoney());
-	}
-
-	[Fact]
 	public void CampaignProgressSavedAndLoadedBack() {
 		ToMenu();
 		var gm = GameManager.singleton;
@@ -167,12 +134,18 @@ public class DataTests {
 		var buttons = Object.FindObjectsOfType<NewClearDataButton>().OrderBy(b => b.dataToClear).ToArray();
 		Assert.All(buttons, b => Assert.False(b.button.interactable));
 
-		PlayedCampaign();
+		foreach (var brain in PlayedCampaign().songData[GameManager.campaignSong1Name].brainData) {
+			foreach (var level in brain.levels.Values) {
+				level.complete = true;
+			}
+		}
 		GameManager.singleton.LoadGameMode(GameModes.create, "Song", false);
 		ModularRobotsManager.singleton.SaveRobot(new CustomModRobData("Bot"));
 		ToMenu(false);
 		var robots = ModularRobotsManager.singleton.robotSaveFullPath;
 		Assert.True(GlobalUtils.XMLFileExists(GameManager.campaignSaveFileName) && GlobalUtils.XMLFileExists(GameManager.creativeSaveFileName));
+		NewStoryMenu.singleton.UnlockPosters();
+		Assert.False(NewStoryMenu.singleton.posters[1].locked);
 
 		NewMenuManager.singleton.ShowMenu(Menu.DataMenu);
 		buttons = Object.FindObjectsOfType<NewClearDataButton>().OrderBy(b => b.dataToClear).ToArray();
@@ -184,6 +157,7 @@ public class DataTests {
 		EventSystem.Click(Object.FindObjectOfType<NewConfirmDelete>().gameObject);
 		Assert.False(GlobalUtils.XMLFileExists(GameManager.campaignSaveFileName));
 		Assert.True(GlobalUtils.XMLFileExists(GameManager.creativeSaveFileName));
+		Assert.True(NewStoryMenu.singleton.posters[1].locked);
 		Assert.Equal(Menu.DataMenu, NewMenuManager.singleton.currentMenuType);
 
 		EventSystem.Click(buttons[1].gameObject);

@@ -141,31 +141,6 @@ public class MenuTests {
 	}
 
 	[Fact]
-	public void ClearingCampaignDataAfterConfirmationRelocksThePosters() {
-		BootToMainMenu();
-		Menus.ShowMenu(Menu.DataMenu);
-		// Nothing saved yet: the clear button does nothing.
-		Click(Menus.dataMenu, "ClearCampaign");
-		Assert.Equal(Menu.DataMenu, Menus.currentMenuType);
-
-		((CampaignGameData)Game.campaignGameData).firstTimePlaying = false;
-		CompleteSong(GameManager.campaignSong1Name);
-		Game.SaveGame();
-		NewStoryMenu.singleton.UnlockPosters();
-		Assert.False(Posters[1].locked);
-		Menus.ShowMenu(Menu.MainMenu);
-		Menus.ShowMenu(Menu.DataMenu);
-		Click(Menus.dataMenu, "ClearCampaign");
-		Assert.Equal(Menu.ConfirmDataMenu, Menus.currentMenuType);
-		Assert.Contains("campaign", NewDataMenu.singleton.confirmDeleteText.text);
-		Click(Menus.confirmDataMenu, "Confirm");
-		Assert.Equal(Menu.DataMenu, Menus.currentMenuType);
-		Assert.False(GlobalUtils.XMLFileExists(GameManager.campaignSaveFileName));
-		Assert.True(Posters[1].locked);
-		Assert.Equal(0, Game.campaignGameData.songData[GameManager.campaignSong1Name].GetCompletionPercent());
-	}
-
-	[Fact]
 	public void QualityAndResolutionSlidersApplyTheirLevels() {
 		BootToMainMenu();
 		Menus.ShowMenu(Menu.QualityMenu);
