@@ -42,7 +42,7 @@ public class GameSongData {
 		songName = name;
 
 		SongData sd;
-		// Where the level list comes from depends on the game mode; any mode other than normal or
+		// Where the level list comes from depends on the game mode; any mode other than campaign or
 		// command-line test starts from a fresh SongData.
 		if (MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.campaign) {
 			sd = GlobalUtils.DeserializeTextAssetFromResources<SongData>(GameManager.songDataPath + songName);

@@ -128,16 +128,11 @@ public class LoopEditorManager : MonoBehaviorSingleton<LoopEditorManager>
 	}
 
 	/// <summary>
-	/// Records a preplaced chip's threshold goal in the loop (cells are x + y * 16).
+	/// Records a preplaced chip's threshold goal in the loop.
 	/// </summary>
 	public void ModifyChipThreshold(int goal, Chip chip)
 	{
-		LevelData data = loadedLevel.data;
-		if (data.prePlacedChipThresholds == null)
-		{
-			data.prePlacedChipThresholds = new int[GameManager.GRID_WIDTH * GameManager.GRID_HEIGHT];
-		}
-		data.prePlacedChipThresholds[chip.X + chip.Y * GameManager.GRID_WIDTH] = goal;
+		loadedLevel.data.SetPrePlacedChipThreshold(chip.X, chip.Y, goal);
 		OverwriteLoop();
 	}
 

@@ -141,6 +141,7 @@ public class LevelData {
 		int threshold = Get(prePlacedChipThresholds, x, y);
 		return threshold == 0 ? 1 : threshold;
 	}
+	public void SetPrePlacedChipThreshold(int x, int y, int value) { Set(ref prePlacedChipThresholds, x, y, value); }
 
 	public SignalShapes GetInputSignalType(int x, int y) { return (SignalShapes)Get(inputSignalTypes, x, y); }
 	public SignalShapes GetOutputSignalType(int x, int y) { return (SignalShapes)Get(outputSignalTypes, x, y); }

@@ -40,7 +40,7 @@ public class RobotSlot : ObjectInputManager {
 	private Color green = new Color(0f, 1f, 0f, 0.25f);
 
 	/// <summary>
-	/// Outside studio mode every slot counts as unlocked, and slot 0 always does. Any other slot
+	/// Outside the campaign every slot counts as unlocked, and slot 0 always does. Any other slot
 	/// unlocks once the previous slot's brain is complete or the previous slot's robot is inactive
 	/// in the hierarchy. So robotIndex-1 must be a valid index into both brainData and robots.
 	/// </summary>
@@ -342,7 +342,7 @@ public class RobotSlot : ObjectInputManager {
 	}
 
 	/// <summary>
-	/// Locked slots power off. A studio robot at 0% complete powers up, and so does a create-mode
+	/// Locked slots power off. A campaign robot at 0% complete powers up, and so does a create-mode
 	/// robot with no unique loops while the instrument panel is closed or absent. Every other case
 	/// stops animating.
 	/// </summary>

@@ -9,7 +9,6 @@ public class SingleAnimationPlayable : MonoBehaviour
 	public event ClipFinishedEventHandler OnClipFinished;
 
 	public AnimationClip clip;
-	public float speed = 1f;
 
 	bool playing;
 	float time;
@@ -32,7 +31,7 @@ public class SingleAnimationPlayable : MonoBehaviour
 		{
 			return;
 		}
-		time += Time.deltaTime * speed;
+		time += Time.deltaTime;
 		// A missing clip counts as zero length, so it finishes on the first frame.
 		if (clip == null || time >= clip.length)
 		{

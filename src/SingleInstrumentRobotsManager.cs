@@ -19,7 +19,6 @@ public class SingleInstrumentRobotsManager : MonoBehaviorSingleton<SingleInstrum
         var instrument = MonoBehaviorSingleton<UnitySynthTest>.singleton.midiStreamSynthesizer.SoundBank.getInstrument(customData.instrumentName);
         var bandMemberVal = instrument.BandMember;
         string robotName = robotNames[bandMemberVal];
-        GlobalUtils.DebugLog(robotName);
         GameObject prefab;
         // The prefab is loaded from Resources once per robot name and reused through its pool
         // afterwards.

@@ -13,14 +13,6 @@ public class TutorialWindow : MonoBehaviour
 	protected Transform currentPages;
 	protected int currentPage;
 
-	void Awake()
-	{
-		if (myGameObject == null)
-		{
-			myGameObject = gameObject;
-		}
-	}
-
 	/// <summary>
 	/// The loaded puzzle's number within its song: the puzzle loops of the channels before it,
 	/// then its place among its own channel's puzzle loops. 0 is the first puzzle.

@@ -2,6 +2,7 @@
 // reaches, with the inspector references their code dereferences, as blank placeholders.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -39,11 +40,7 @@ public static partial class GameStart {
 
 	// A new object with one component, in the scene being built.
 	public static T Add<T>(string name, Transform parent = null) where T : Component {
-		var go = new GameObject(name);
-		if (parent != null) {
-			go.transform.SetParent(parent, false);
-		}
-		return go.AddComponent<T>();
+		return Blank(name, parent).AddComponent<T>();
 	}
 
 	// A blank placeholder object.
@@ -53,5 +50,16 @@ public static partial class GameStart {
 			go.transform.SetParent(parent, false);
 		}
 		return go;
+	}
+
+	// Sets a private [SerializeField] (declared on the type or a base type), as Unity's serializer does.
+	public static void SetSerialized(object target, string field, object value) {
+		for (var t = target.GetType(); t != null; t = t.BaseType) {
+			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+			if (f != null) {
+				f.SetValue(target, value);
+				return;
+			}
+		}
 	}
 }

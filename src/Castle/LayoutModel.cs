@@ -1,12 +1,8 @@
 namespace Castle {
 	/// <summary>
-	/// A layout: the layout file and the text files its windows use, loaded and destroyed together.
+	/// A layout: the layout file and the text files its windows use, loaded and destroyed together
+	/// (LayoutModelBase).
 	/// </summary>
 	public interface LayoutModel {
-		string LayoutPath { get; set; }
-		string MainTextPath { get; set; }
-		string EtcTextPath { get; set; }
-		void loadTopWindow();
-		void destroy();
 	}
 }

@@ -1,10 +1,7 @@
 namespace Castle {
 	/// <summary>
-	/// What a layout shows: its window tree, loaded on first use.
+	/// What a layout shows: its window tree, loaded on first use (LayoutModelBase).
 	/// </summary>
 	public interface LayoutModelReadonly {
-		bool IsLoaded { get; }
-		cuiWindow TopWindow { get; }
-		string LayoutPath { get; }
 	}
 }

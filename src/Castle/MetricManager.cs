@@ -57,7 +57,7 @@ namespace Castle {
 		private void send() {
 			cmWebConnection_SableAPI_v2 conn = Connection;
 			string attempt = conn.AssignmentID;
-			if (conn.AuthenticationStatus != cmWebConnectionState.AUTH_SUCCESS || string.IsNullOrEmpty(attempt) || attempt.StartsWith("New") || attempt == "None") return;
+			if (conn.AuthenticationStatus != cmWebConnectionState.AUTH_SUCCESS || string.IsNullOrEmpty(attempt) || attempt.StartsWith("New")) return;
 			List<cmEvent> events;
 			lock (sendLock) {
 				if (sending) return;

@@ -1,10 +1,9 @@
 using System;
-using UnityEngine;
 
 namespace Castle {
 	/// <summary>
-	/// The session's event log: the first get() that finds the CastleSetup starts its local writers once,
-	/// with the prefix "session_&lt;start time&gt;".
+	/// The session's event log: the first get() once CastleSetup has started (its Start calls get())
+	/// starts its local writers, once, with the prefix "session_&lt;start time&gt;".
 	/// </summary>
 	public class SessionLogManager {
 		private static SessionLogManager inst = null;
@@ -29,7 +28,6 @@ namespace Castle {
 		private void startWriter() {
 			if (writerStarted) return;
 			CastleSetup setup = CastleSetup.get();
-			if (setup == null) setup = UnityEngine.Object.FindObjectOfType<CastleSetup>();
 			if (setup == null) return;
 			writerStarted = true;
 			setup.startLocalWriter(sessionPrefix);

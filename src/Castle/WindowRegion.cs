@@ -56,7 +56,7 @@ namespace Castle {
 			window.setWindowRegion(this);
 		}
 
-		public static bool referenceSize(cuiWindow window, out Vector2i reference) {
+		private static bool referenceSize(cuiWindow window, out Vector2i reference) {
 			reference = new Vector2i(0, 0);
 			if (window.Parent != null) {
 				reference = window.Parent.Size;
@@ -76,10 +76,6 @@ namespace Castle {
 		private static Vector2f fraction(Vector2i v, Vector2i reference, Vector2f keep) {
 			return new Vector2f(reference.x != 0 ? (float)v.x / reference.x : keep.x,
 			                    reference.y != 0 ? (float)v.y / reference.y : keep.y);
-		}
-
-		public override string ToString() {
-			return "pos " + Pos + " (" + RelativePos + ", " + PosCoordinates + ") size " + Size + " (" + RelativeSize + ", " + SizeCoordinates + ")";
 		}
 	}
 }

@@ -9,7 +9,6 @@ namespace Castle {
 			if (defaultFontInstance == null) {
 				dtFontData data = new dtFontData();
 				data._uid = "default";
-				data._size = 14;
 				data._color = "#FFFFFF";
 				defaultFontInstance = new dtFont(dtManager.getDTManager(), data);
 			}

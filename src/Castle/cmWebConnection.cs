@@ -37,10 +37,10 @@ namespace Castle {
 			this.appVersion = appVersion ?? string.Empty;
 		}
 
-		public string AuthURL { get; protected set; }
-		public string AssignmentURL { get; protected set; }
-		public string MetricURL { get; protected set; }
-		public string ForgotPasswordURL { get; protected set; }
+		public string AuthURL { get; }
+		public string AssignmentURL { get; }
+		public string MetricURL { get; }
+		public string ForgotPasswordURL { get; }
 
 		public cmWebConnectionState AuthenticationStatus {
 			get { return status; }

@@ -10,16 +10,11 @@ namespace Castle {
 	/// </summary>
 	public class cmWriter_Local : cmWriter {
 		private readonly string path;
-		private readonly object fileLock = new object();
 
 		public cmWriter_Local(string filePrefix) : this(Application.dataPath, filePrefix) { }
 
 		public cmWriter_Local(string directory, string filePrefix) {
 			path = Path.Combine(directory, filePrefix + ".log");
-		}
-
-		public string FilePath {
-			get { return path; }
 		}
 
 		public void onNewEvent(cmEvent eventItem) {
@@ -29,10 +24,8 @@ namespace Castle {
 			}).Replace("\r", "").Replace("\n", "%newline%");
 			// A log that cannot be written is reported and the event is dropped; the game goes on.
 			try {
-				lock (fileLock) {
-					Directory.CreateDirectory(Path.GetDirectoryName(path));
-					File.AppendAllText(path, line + Environment.NewLine);
-				}
+				Directory.CreateDirectory(Path.GetDirectoryName(path));
+				File.AppendAllText(path, line + Environment.NewLine);
 			} catch (Exception e) {
 				Debug.LogWarning("cmWriter_Local - cannot write " + path + ": " + e.Message);
 			}

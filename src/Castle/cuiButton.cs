@@ -1,14 +1,12 @@
 using System.Collections.Generic;
-using Castle.Units;
-using UnityEngine;
 
 namespace Castle {
 	/// <summary>
 	/// A text control that is pressed with the left mouse button: a press inside raises OnClickDelegate and
 	/// holds the Depressed state until the button is let go, which raises OnReleaseDelegate.
-	/// Each state may have a graphic (a hidden child) drawn behind the text.
+	/// Each state may have a graphic (a hidden child) drawn behind the text; cuiButton_Unity draws them.
 	/// </summary>
-	public class cuiButton : cuiTextControl {
+	public abstract class cuiButton : cuiTextControl {
 		public enum ButtonState { Normal, Depressed, Disabled, DetectionMask }
 
 		public delegate void ButtonDelegate(cuiButton sender);
@@ -40,7 +38,6 @@ namespace Castle {
 
 		public ButtonState State {
 			get { return state; }
-			set { state = value; }
 		}
 
 		public cuiGraphicControl getGraphic(ButtonState buttonState) {
@@ -64,14 +61,8 @@ namespace Castle {
 			base.drawThis();
 		}
 
-		protected virtual void drawTexture() {
-			if (currentBackground != null) currentBackground.draw();
-		}
-
-		protected virtual void drawValue() {
-			Vector2i s = getScreenPos();
-			GUI.Box(new Rect(s.x, s.y, Size.x, Size.y), Value);
-		}
+		protected abstract void drawTexture();
+		protected abstract void drawValue();
 
 		protected override void receiveMouseInput(cuiMouseEvent mouseEvent) {
 			if (state != ButtonState.Disabled) {

@@ -13,12 +13,10 @@ namespace Castle {
 		}
 
 		public void AddCameraWindow(cuiCameraWindow_Unity window) {
-			Start();
 			if (!cameraWindows.Contains(window)) cameraWindows.Add(window);
 		}
 
 		public void RemoveCameraWindow(cuiCameraWindow_Unity window) {
-			Start();
 			cameraWindows.Remove(window);
 		}
 	}

@@ -34,8 +34,6 @@ namespace Castle {
 		/// The font of that uid in the global text manager, or null.
 		/// </summary>
 		public static dtFontInterface parseFont(string uid) {
-			if (string.IsNullOrEmpty(uid)) return null;
-			if (uid == caMaterialPool.defaultFont().getUID()) return caMaterialPool.defaultFont();
 			return dtManager.getDTManager().getFont(uid);
 		}
 

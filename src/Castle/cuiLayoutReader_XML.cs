@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Xml;
 using Castle.Utilities;
 using UnityEngine;
@@ -25,20 +24,12 @@ namespace Castle {
 		}
 
 		/// <summary>
-		/// Reads a file path, a file under the Resources folder, or a Resources text asset, in that order.
+		/// Reads the text UnityPaths.readText finds.
 		/// </summary>
 		public bool loadFromResource(string path) {
 			topWindow = null;
-			string xml = null;
 			if (string.IsNullOrEmpty(path)) return false;
-			if (File.Exists(path)) {
-				xml = File.ReadAllText(path);
-			} else if (UnityPaths.isResourcePath(path) && File.Exists(UnityPaths.makeFullPathFromResource(path))) {
-				xml = File.ReadAllText(UnityPaths.makeFullPathFromResource(path));
-			} else {
-				TextAsset asset = Resources.Load<TextAsset>(Path.HasExtension(path) ? Path.ChangeExtension(path, null) : path);
-				if (asset != null) xml = asset.text;
-			}
+			string xml = UnityPaths.readText(path);
 			if (xml == null) {
 				Debug.LogWarning("cuiLayoutReader_XML - cannot find " + path);
 				return false;
@@ -91,11 +82,9 @@ namespace Castle {
 			switch (data.type) {
 			case "cuiWindow": window = cuiWindow.makeWindow(parent); break;
 			case "cuiLabel": window = cuiLabel.makeLabel(parent, string.Empty, data.name); break;
-			case "cuiButton":
-			case "cuiButton_Unity": window = cuiButton_Unity.makeButton_Unity(parent, data.name); break;
+			case "cuiButton": window = cuiButton_Unity.makeButton_Unity(parent, data.name); break;
 			case "cuiTextArea": window = cuiTextArea.makeTextArea(parent); break;
-			case "cuiCameraWindow":
-			case "cuiCameraWindow_Unity": window = cuiCameraWindow_Unity.makeCameraWindow_Unity(parent, data.name); break;
+			case "cuiCameraWindow": window = cuiCameraWindow_Unity.makeCameraWindow_Unity(parent, data.name); break;
 			default:
 				Debug.LogWarning("cuiLayoutReader_XML - unknown window type " + data.type + ", made a cuiWindow");
 				window = cuiWindow.makeWindow(parent);

@@ -16,7 +16,7 @@ namespace Castle {
 		internal bool focusTaken = false;
 
 		public cuiMouseEvent(MouseState[] buttons, Vector2i pos) {
-			this.buttons = buttons ?? new MouseState[0];
+			this.buttons = buttons;
 			this.pos = pos;
 		}
 
@@ -25,7 +25,6 @@ namespace Castle {
 		}
 
 		public MouseState button(int index) {
-			if (index < 0 || index >= buttons.Length) return MouseState.NONE;
 			return buttons[index];
 		}
 	}

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 namespace Castle {
@@ -7,9 +6,6 @@ namespace Castle {
 	/// </summary>
 	public interface cuiStylerSerializable {
 		cuiStylerDataType getSerialData();
-		void mergeSerialData(cuiStylerDataType wdt);
-		List<cuiAttributePair> getSerialAttributes();
 		void setSerialAttributes(List<cuiAttributePair> attrList, cuiWindow relativeTo);
-		Type getUnityType();
 	}
 }

@@ -6,16 +6,8 @@ namespace Castle {
 	public class cuiTextControlDynamic : cuiTextControl {
 		protected cuiTextControlDynamic(cuiWindow parent, string name) : base(parent, name) { }
 
-		public override int CursorPosition {
-			get { return Text != null ? Text.RawValue.Length : 0; }
-		}
-
-		public override bool ShowCursor {
-			get { return Focused; }
-		}
-
 		protected override void receiveKeyInput(cuiKeyEvent keyEvent) {
-			if (!keyEvent.Used && keyEvent.RawKeyStroke.Length > 0 && Text != null) {
+			if (!keyEvent.Used && keyEvent.RawKeyStroke.Length > 0) {
 				string value = Text.RawValue;
 				foreach (char c in keyEvent.RawKeyStroke) {
 					if (c == '\b') {

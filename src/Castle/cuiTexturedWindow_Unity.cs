@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Castle {
 	/// <summary>
-	/// A textured window drawing an engine texture with GUI.DrawTexture.
+	/// A textured window holding an engine texture.
 	/// </summary>
 	public class cuiTexturedWindow_Unity : cuiTexturedWindow {
 		protected Texture texture;
@@ -12,25 +12,15 @@ namespace Castle {
 			this.texture = texture;
 		}
 
-		public static cuiTexturedWindow_Unity makeTexturedWindow_Unity(cuiWindow parent, Texture texture, string name = "") {
-			return new cuiTexturedWindow_Unity(parent, texture, name);
-		}
-
 		public Texture getTexture() {
 			return texture;
 		}
 
-		public override Vector2i getNativeSize() {
-			if (texture == null) return new Vector2i(0, 0);
+		/// <summary>
+		/// The texture's own size in pixels.
+		/// </summary>
+		public Vector2i getNativeSize() {
 			return new Vector2i(texture.width, texture.height);
-		}
-
-		protected override void drawThis() {
-			if (texture != null) {
-				Vector2i s = getScreenPos();
-				GUI.DrawTexture(new Rect(s.x, s.y, Size.x, Size.y), texture);
-			}
-			base.drawThis();
 		}
 	}
 }

@@ -17,7 +17,6 @@ namespace Castle {
 		protected List<cuiStyler> stylers = new List<cuiStyler>();
 		protected string name = string.Empty;
 		protected WindowRegion region = new WindowRegion();
-		protected int windowDepth = 0;
 
 		private Vector2i lastSize = new Vector2i(0, 0);
 		private Vector2i lastPos = new Vector2i(0, 0);
@@ -39,10 +38,6 @@ namespace Castle {
 
 		public static cuiWindow makeWindow(cuiWindow parent) {
 			return new cuiWindow(parent, string.Empty);
-		}
-
-		public override string ToString() {
-			return GetType().Name + "(" + getPathToParent() + ")";
 		}
 
 		#region lifetime
@@ -405,10 +400,10 @@ namespace Castle {
 		}
 
 		/// <summary>
-		/// Lists this window and its descendants in drawing order (parents before children) with their depth.
+		/// Lists this window and its descendants in drawing order (parents before children); totalDepth is
+		/// depth plus the number of windows listed.
 		/// </summary>
 		public void calculateWindowOrder(int depth, out int totalDepth, LinkedList<cuiWindow> orderList) {
-			windowDepth = depth;
 			orderList.AddLast(this);
 			int d = depth + 1;
 			foreach (cuiWindow c in children) c.calculateWindowOrder(d, out d, orderList);

@@ -9,7 +9,7 @@ namespace Castle {
 		void setWindowFocus(cuiWindow window);
 		event Defines.MouseEventDelegate OnMouseEvent;
 		event Defines.OnWindowUpdate OnNextFrameUpdate;
-		float CastleCameraDepth { get; set; }
+		float CastleCameraDepth { get; }
 		void notifyWindowOrderChange();
 	}
 }

@@ -1,8 +1,7 @@
 namespace Castle {
 	/// <summary>
-	/// A styler that computes a window's whole region; true when it changed it.
+	/// A styler that computes a window's whole region (cuiStylerTextWidthSize.calculateRegion).
 	/// </summary>
 	public interface cuiWindowRegionStyler {
-		bool calculateRegion(cuiWindow window, WindowRegion region, out WindowRegion newRegion);
 	}
 }

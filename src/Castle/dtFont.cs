@@ -33,7 +33,7 @@ namespace Castle {
 		/// <summary>
 		/// "#RRGGBB" or "#RRGGBBAA"; anything else gives black.
 		/// </summary>
-		public static Color parseColor(string hex) {
+		private static Color parseColor(string hex) {
 			uint v;
 			if (hex == null || !hex.StartsWith("#") || !uint.TryParse(hex.Substring(1), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out v)) {
 				return new Color(0f, 0f, 0f, 1f);

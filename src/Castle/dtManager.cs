@@ -7,7 +7,6 @@ namespace Castle {
 	/// </summary>
 	public class dtManager {
 		private static dtManager global = null;
-		private static readonly object globalLock = new object();
 
 		protected Dictionary<string, dtTextInterface> texts = new Dictionary<string, dtTextInterface>();
 		protected Dictionary<string, dtFontInterface> fonts = new Dictionary<string, dtFontInterface>();
@@ -15,10 +14,8 @@ namespace Castle {
 		public dtManager() { }
 
 		public static dtManager getDTManager() {
-			lock (globalLock) {
-				if (global == null) global = new dtManager();
-				return global;
-			}
+			if (global == null) global = new dtManager();
+			return global;
 		}
 
 		/// <summary>
@@ -27,21 +24,17 @@ namespace Castle {
 		public void addText(dtTextInterface text) {
 			string id = text.getUID();
 			if (string.IsNullOrEmpty(id)) return;
-			lock (texts) texts[id] = text;
+			texts[id] = text;
 		}
 
 		public void removeText(dtTextInterface text) {
 			string id = text.getUID();
-			if (id == null) return;
-			lock (texts) {
-				dtTextInterface known;
-				if (texts.TryGetValue(id, out known) && known == text) texts.Remove(id);
-			}
+			dtTextInterface known;
+			if (id != null && texts.TryGetValue(id, out known) && known == text) texts.Remove(id);
 		}
 
 		public bool hasText(string uid) {
-			if (uid == null) return false;
-			lock (texts) return texts.ContainsKey(uid);
+			return uid != null && texts.ContainsKey(uid);
 		}
 
 		public bool existsText(string uid) {
@@ -54,31 +47,24 @@ namespace Castle {
 		/// </summary>
 		public dtTextInterface getText(string uid, bool createIfMissing) {
 			dtTextInterface text = null;
-			if (uid != null) {
-				lock (texts) texts.TryGetValue(uid, out text);
-			}
+			if (uid != null) texts.TryGetValue(uid, out text);
 			if (text == null && this != getDTManager()) text = getDTManager().getText(uid, false);
 			if (text == null && createIfMissing) text = dtText.makeText(this, uid, string.Empty);
 			return text;
 		}
 
 		public void addFont(dtFontInterface font) {
-			if (string.IsNullOrEmpty(font.getUID())) return;
-			lock (fonts) fonts[font.getUID()] = font;
+			if (!string.IsNullOrEmpty(font.getUID())) fonts[font.getUID()] = font;
 		}
 
 		public void removeFont(dtFontInterface font) {
-			lock (fonts) {
-				dtFontInterface known;
-				if (fonts.TryGetValue(font.getUID(), out known) && known == font) fonts.Remove(font.getUID());
-			}
+			dtFontInterface known;
+			if (fonts.TryGetValue(font.getUID(), out known) && known == font) fonts.Remove(font.getUID());
 		}
 
 		public dtFontInterface getFont(string uid) {
 			dtFontInterface font = null;
-			if (uid != null) {
-				lock (fonts) fonts.TryGetValue(uid, out font);
-			}
+			if (uid != null) fonts.TryGetValue(uid, out font);
 			if (font == null && this != getDTManager()) font = getDTManager().getFont(uid);
 			return font;
 		}

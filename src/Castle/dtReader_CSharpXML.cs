@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Xml;
 using UnityEngine;
 using Castle.Utilities;
@@ -21,8 +20,8 @@ namespace Castle {
 		public List<dtFontAliasData> FontAliases { get { return fontAlia; } }
 
 		/// <summary>
-		/// Reads a file path, a file under the Resources folder, or a Resources text asset, in that order.
-		/// An empty path reads nothing; a missing source is logged and returns false.
+		/// Reads the text UnityPaths.readText finds. An empty path reads nothing; a missing source is
+		/// logged and returns false.
 		/// </summary>
 		public bool loadFromResource(string path) {
 			texts.Clear();
@@ -30,16 +29,7 @@ namespace Castle {
 			fontAlia.Clear();
 			if (string.IsNullOrEmpty(path)) return false;
 
-			string xml = null;
-			if (File.Exists(path)) {
-				xml = File.ReadAllText(path);
-			} else if (UnityPaths.isResourcePath(path) && File.Exists(UnityPaths.makeFullPathFromResource(path))) {
-				xml = File.ReadAllText(UnityPaths.makeFullPathFromResource(path));
-			} else {
-				string name = Path.HasExtension(path) ? Path.ChangeExtension(path, null) : path;
-				TextAsset asset = Resources.Load<TextAsset>(name.Replace("\\", "/"));
-				if (asset != null) xml = asset.text;
-			}
+			string xml = UnityPaths.readText(path);
 			if (xml == null) {
 				Debug.LogWarning("dtReader_CSharpXML - cannot find " + path);
 				return false;

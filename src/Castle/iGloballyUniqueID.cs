@@ -3,7 +3,5 @@ namespace Castle {
 	/// An object identified by a generated GUID.
 	/// </summary>
 	public interface iGloballyUniqueID {
-		string UID { get; set; }
-		void generateGUID();
 	}
 }

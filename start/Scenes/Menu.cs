@@ -55,17 +55,7 @@ public static partial class GameStart {
 		Nav(menu.creativeMenu, "NewSong", Menu.SongSettings);
 		var songs = menu.creativeSongSelectionMenu = MenuCanvas(menu, "CreativeSongSelectionMenu", true);
 		var create = songs.gameObject.AddComponent<NewCreateSongMenu>();
-		var prefabs = Blank("PosterPrefabs", songs.transform);
-		prefabs.SetActive(false);
-		create.posterPrefabs = new GameObject[4];
-		for (int i = 0; i < create.posterPrefabs.Length; i++) {
-			var poster = Add<CreatePoster>("CreatePoster " + (11 + i), prefabs.transform);
-			poster.songNameLabel = Add<Text>("SongName", poster.transform);
-			poster.LoopsNum = Add<Text>("Loops", poster.transform);
-			poster.PuzzlesNum = Add<Text>("Puzzles", poster.transform);
-			poster.artistNameText = Add<Text>("Artist", poster.transform);
-			create.posterPrefabs[i] = poster.gameObject;
-		}
+		create.posterPrefabs = PosterPrefabs(songs.transform);
 		create.posterParent = Blank("Posters", songs.transform).transform;
 		create.songOptionsParent = Blank("SongOptions", songs.transform);
 		create.publishButton = Add<Button>("Publish", create.songOptionsParent.transform);
@@ -167,6 +157,23 @@ public static partial class GameStart {
 		c.toggled = toggled;
 		c.transform.localPosition = new Vector3(10f * menu.transform.childCount, 0f, 0f);
 		return c;
+	}
+
+	// The song posters' prefabs, one a band scene (11-14), under an inactive holder; a click shows the next poster.
+	static GameObject[] PosterPrefabs(Transform parent) {
+		var prefabs = Blank("PosterPrefabs", parent);
+		prefabs.SetActive(false);
+		var posters = new GameObject[4];
+		for (int i = 0; i < posters.Length; i++) {
+			var poster = Add<CreatePoster>("Poster " + (11 + i), prefabs.transform);
+			poster.songNameLabel = Add<Text>("SongName", poster.transform);
+			poster.LoopsNum = Add<Text>("Loops", poster.transform);
+			poster.PuzzlesNum = Add<Text>("Puzzles", poster.transform);
+			poster.artistNameText = Add<Text>("Artist", poster.transform);
+			poster.gameObject.AddComponent<Button>().onClick.AddListener(poster.OnClick);
+			posters[i] = poster.gameObject;
+		}
+		return posters;
 	}
 
 	static MenuNavigationButton Nav(MenuCanvas parent, string name, Menu to) {

@@ -138,9 +138,8 @@ public static partial class GameStart {
 		// A connection draws a wire, a lightning bolt and a travelling particle.
 		var connection = Add<Connection>("Connection", holder);
 		connection.wire = Add<WireConnection>("Wire", connection.transform);
-		connection.wire.thisRenderer = connection.wire.gameObject.AddComponent<MeshRenderer>();
-		connection.wire.thisRenderer.sharedMaterial = new Material((Shader)null);
-		connection.wire.meshFilter = connection.wire.gameObject.AddComponent<MeshFilter>();
+		connection.wire.quad = connection.wire.gameObject.AddComponent<Quad>();
+		connection.wire.thisRenderer = connection.wire.GetComponent<Renderer>();
 		connection.lightning = Add<LightningConnectionSprite>("Lightning", connection.transform);
 		connection.particle = Add<ParticleConnectionSprite>("Particle", connection.transform);
 		foreach (ConnectionSprite sprite in new ConnectionSprite[] { connection.lightning, connection.particle }) {

@@ -3,7 +3,6 @@
 // robots (ModularRobotLoader) and the RobotEditor canvas objects ModularRobotCustomizeUI references.
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -30,11 +29,6 @@ public static partial class GameStart {
 			}
 			BuildRobotEditor(scene);
 		};
-	}
-
-	// Sets a private [SerializeField], as Unity's serializer does.
-	static void SetSerialized(object target, string field, object value) {
-		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
 	// Persistent scene: the manager and the robot assets.
@@ -126,8 +120,7 @@ public static partial class GameStart {
 		ui.clickableUIParents = new[] { partParent };
 
 		ui.nameInputField = Add<InputField>("NameInput", step2);
-		var toggle = new GameObject("SavedRobotToggle", typeof(RectTransform));
-		toggle.transform.SetParent(ui.transform, false);
+		var toggle = Add<RectTransform>("SavedRobotToggle", ui.transform).gameObject;
 		toggle.SetActive(false);
 		var savedToggle = toggle.AddComponent<SavedRobotToggle>();
 		savedToggle.toggle = toggle.AddComponent<Toggle>();

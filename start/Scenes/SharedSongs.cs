@@ -6,18 +6,7 @@ using UnityEngine.UI;
 public static partial class GameStart {
 	static partial void BuildDownloadSongsMenu(MenuCanvas canvas) {
 		var download = canvas.gameObject.AddComponent<DownloadSongsFirebase>();
-		var prefabs = Blank("PosterPrefabs", canvas.transform);
-		prefabs.SetActive(false);
-		download.posterPrefabs = new GameObject[4];
-		for (int i = 0; i < download.posterPrefabs.Length; i++) {
-			var poster = Add<CreatePoster>("SharedPoster " + (11 + i), prefabs.transform);
-			poster.songNameLabel = Add<Text>("SongName", poster.transform);
-			poster.LoopsNum = Add<Text>("Loops", poster.transform);
-			poster.PuzzlesNum = Add<Text>("Puzzles", poster.transform);
-			poster.artistNameText = Add<Text>("Artist", poster.transform);
-			poster.gameObject.AddComponent<Button>().onClick.AddListener(poster.OnClick);
-			download.posterPrefabs[i] = poster.gameObject;
-		}
+		download.posterPrefabs = PosterPrefabs(canvas.transform);
 		download.posterParent = Blank("Posters", canvas.transform).transform;
 		download.songOptionsParent = Blank("SongOptions", canvas.transform);
 		Add<Button>("Download", download.songOptionsParent.transform).onClick.AddListener(download.Download);

@@ -1,6 +1,5 @@
 // The Studio scene (build index 4): StudioManager with its five robot slots, studio camera, UI (play button,
 // completion labels, timeline) and the robot managers; and the robot and instrument prefabs that Resources loads.
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -77,30 +76,12 @@ static class StudioParts {
 		return rt;
 	}
 
-	// Sets a [SerializeField] field as the inspector would.
-	public static void SetSerialized(object target, string field, object value) {
-		for (var t = target.GetType(); t != null; t = t.BaseType) {
-			var f = t.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
-			if (f != null) {
-				f.SetValue(target, value);
-				return;
-			}
-		}
-	}
-
-	// A box mesh standing on the origin, as a robot's model.
-	public static GameObject Model(string name, Transform parent, Vector3 size) {
-		var go = GameStart.Blank(name, parent);
-		var mesh = new Mesh();
-		var v = new Vector3[8];
-		for (int c = 0; c < 8; c++) {
-			v[c] = new Vector3((c & 1) == 0 ? -size.x / 2 : size.x / 2, (c & 2) == 0 ? 0 : size.y, (c & 4) == 0 ? -size.z / 2 : size.z / 2);
-		}
-		mesh.vertices = v;
-		mesh.triangles = new[] { 0, 2, 3, 0, 3, 1, 4, 5, 7, 4, 7, 6, 0, 4, 6, 0, 6, 2, 1, 3, 7, 1, 7, 5, 2, 6, 7, 2, 7, 3, 0, 1, 5, 0, 5, 4 };
-		go.AddComponent<MeshFilter>().sharedMesh = mesh;
-		go.AddComponent<MeshRenderer>();
-		return go;
+	// A box standing on the origin, as a robot's model.
+	static void Model(Transform parent, Vector3 size) {
+		var cube = GameStart.Add<SimpleProceduralCube>("Model", parent);
+		cube.transform.localPosition = new Vector3(0f, size.y / 2, 0f);
+		cube.gameObject.AddComponent<MeshRenderer>();
+		cube.Rebuild(size.y, size.x, size.z);
 	}
 
 	static T Animator<T>(string name, Transform parent) where T : RobotAnimator {
@@ -114,7 +95,7 @@ static class StudioParts {
 	public static void RegisterRobotPrefabs() {
 		for (int i = 0; i < singleRobotNames.Length; i++) {
 			var robot = GameStart.Add<SingleInstrumentRobot>(singleRobotNames[i]);
-			Model("Model", robot.transform, new Vector3(0.8f, 1.6f, 0.8f));
+			Model(robot.transform, new Vector3(0.8f, 1.6f, 0.8f));
 			if (i == 1) {
 				robot.robotAnimatorLOD0 = Animator<DrummerAnimator>("LOD0", robot.transform);
 				robot.robotAnimatorLOD1 = Animator<DrummerAnimator>("LOD1", robot.transform);
@@ -124,7 +105,7 @@ static class StudioParts {
 			}
 			var zoom = GameStart.Blank("Zoom", robot.transform);
 			zoom.transform.localPosition = new Vector3(0, 1.3f, 0);
-			SetSerialized(robot, "zoomTransform", zoom.transform);
+			GameStart.SetSerialized(robot, "zoomTransform", zoom.transform);
 			Resources.Register("Instruments/Single/" + singleRobotNames[i], robot.gameObject);
 		}
 		for (int i = 0; i < instrumentNames.Length; i++) {
@@ -133,7 +114,7 @@ static class StudioParts {
 				var body = GameStart.Add<ModularRobotBody>("LOD" + lod, instrument.transform);
 				body.danceAnimationTriggers = new[] { "dance" };
 				body.gameObject.AddComponent<Animator>();
-				Model("Model", body.transform, new Vector3(0.8f, 1.6f, 0.8f));
+				Model(body.transform, new Vector3(0.8f, 1.6f, 0.8f));
 			}
 			Resources.Register("Instruments/Multiple/" + instrumentNames[i], instrument);
 		}

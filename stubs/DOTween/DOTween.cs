@@ -8,19 +8,13 @@ using UnityEngine;
 
 namespace DG.Tweening {
 	public delegate void TweenCallback();
-	public enum LoopType { Restart, Yoyo, Incremental }
-	public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
-	public enum LogBehaviour { Default, Verbose, ErrorsOnly }
-	public enum Ease {
-		Unset, Linear, InSine, OutSine, InOutSine, InQuad, OutQuad, InOutQuad, InCubic, OutCubic, InOutCubic,
-		InQuart, OutQuart, InOutQuart, InQuint, OutQuint, InOutQuint, InExpo, OutExpo, InOutExpo,
-		InCirc, OutCirc, InOutCirc, InElastic, OutElastic, InOutElastic, InBack, OutBack, InOutBack,
-		InBounce, OutBounce, InOutBounce
-	}
+	public enum LoopType { Restart, Yoyo }
+	public enum RotateMode { Fast, WorldAxisAdd }
+	public enum LogBehaviour { ErrorsOnly }
+	public enum Ease { Linear, OutQuad, InOutQuad, InOutSine, InQuint, OutQuint, OutCirc, OutBack }
 
 	public static class DOTween {
 		public static bool useSafeMode = true;
-		public static Ease defaultEaseType = Ease.OutQuad;
 
 		// Recycling only pools tween objects in DOTween, here every tween is new; errors kept by safe mode are always logged.
 		public static void Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null) {
@@ -102,54 +96,16 @@ namespace DG.Tweening {
 	internal static class EaseCurve {
 		const float Back = 1.70158f;
 		static float Pow(float t, int n) => (float)Math.Pow(t, n);
-		static float InOutPow(float t, int n) => t < 0.5f ? Pow(2, n - 1) * Pow(t, n) : 1 - Pow(-2 * t + 2, n) / 2;
-		static float OutBounce(float t) {
-			if (t < 1 / 2.75f) return 7.5625f * t * t;
-			if (t < 2 / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + 0.75f; }
-			if (t < 2.5f / 2.75f) { t -= 2.25f / 2.75f; return 7.5625f * t * t + 0.9375f; }
-			t -= 2.625f / 2.75f; return 7.5625f * t * t + 0.984375f;
-		}
-		static float Elastic(float t, float p) => -(float)(Math.Pow(2, 10 * (t - 1)) * Math.Sin((t - 1 - p / 4) * 2 * Math.PI / p));
 
 		internal static float Evaluate(Ease e, float t) {
-			if (e == Ease.Unset) e = DOTween.defaultEaseType;
 			switch (e) {
-				case Ease.Linear: return t;
-				case Ease.InSine: return 1 - (float)Math.Cos(t * Math.PI / 2);
-				case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
-				case Ease.InOutSine: return -0.5f * ((float)Math.Cos(Math.PI * t) - 1);
-				case Ease.InQuad: return Pow(t, 2);
 				case Ease.OutQuad: return 1 - Pow(1 - t, 2);
-				case Ease.InOutQuad: return InOutPow(t, 2);
-				case Ease.InCubic: return Pow(t, 3);
-				case Ease.OutCubic: return 1 - Pow(1 - t, 3);
-				case Ease.InOutCubic: return InOutPow(t, 3);
-				case Ease.InQuart: return Pow(t, 4);
-				case Ease.OutQuart: return 1 - Pow(1 - t, 4);
-				case Ease.InOutQuart: return InOutPow(t, 4);
+				case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - Pow(-2 * t + 2, 2) / 2;
+				case Ease.InOutSine: return -0.5f * ((float)Math.Cos(Math.PI * t) - 1);
 				case Ease.InQuint: return Pow(t, 5);
 				case Ease.OutQuint: return 1 - Pow(1 - t, 5);
-				case Ease.InOutQuint: return InOutPow(t, 5);
-				case Ease.InExpo: return t <= 0 ? 0 : (float)Math.Pow(2, 10 * (t - 1));
-				case Ease.OutExpo: return t >= 1 ? 1 : 1 - (float)Math.Pow(2, -10 * t);
-				case Ease.InOutExpo: return t <= 0 ? 0 : t >= 1 ? 1 : t < 0.5f ? 0.5f * (float)Math.Pow(2, 20 * t - 10) : 1 - 0.5f * (float)Math.Pow(2, -20 * t + 10);
-				case Ease.InCirc: return 1 - (float)Math.Sqrt(1 - t * t);
 				case Ease.OutCirc: return (float)Math.Sqrt(1 - (t - 1) * (t - 1));
-				case Ease.InOutCirc: return t < 0.5f ? 0.5f * (1 - (float)Math.Sqrt(1 - 4 * t * t)) : 0.5f * ((float)Math.Sqrt(1 - (2 * t - 2) * (2 * t - 2)) + 1);
-				case Ease.InElastic: return t <= 0 || t >= 1 ? t : Elastic(t, 0.3f);
-				case Ease.OutElastic: return t <= 0 || t >= 1 ? t : 1 - Elastic(1 - t, 0.3f);
-				case Ease.InOutElastic: return t <= 0 || t >= 1 ? t : t < 0.5f ? 0.5f * Elastic(2 * t, 0.45f) : 1 - 0.5f * Elastic(2 - 2 * t, 0.45f);
-				case Ease.InBack: return t * t * ((Back + 1) * t - Back);
 				case Ease.OutBack: { float u = t - 1; return u * u * ((Back + 1) * u + Back) + 1; }
-				case Ease.InOutBack: {
-					const float s = Back * 1.525f;
-					float u = 2 * t;
-					if (u < 1) return 0.5f * u * u * ((s + 1) * u - s);
-					u -= 2; return 0.5f * (u * u * ((s + 1) * u + s) + 2);
-				}
-				case Ease.InBounce: return 1 - OutBounce(1 - t);
-				case Ease.OutBounce: return OutBounce(t);
-				case Ease.InOutBounce: return t < 0.5f ? 0.5f * (1 - OutBounce(1 - 2 * t)) : 0.5f * OutBounce(2 * t - 1) + 0.5f;
 				default: return t;
 			}
 		}

@@ -66,20 +66,20 @@ namespace DG.Tweening {
 			if (Valid(t) && !t.isComplete) t.isPlaying = true;
 			return t;
 		}
-		public static void Restart(this Tween t, bool includeDelay = true) {
+		public static void Restart(this Tween t) {
 			if (!Valid(t)) return;
-			Rewind(t, includeDelay);
+			Rewind(t);
 			if (t.active) t.isPlaying = true;
 		}
-		public static void Rewind(this Tween t, bool includeDelay = true) {
+		public static void Rewind(this Tween t) {
 			if (!Valid(t)) return;
-			if (includeDelay) { t.elapsedDelay = 0; t.delayComplete = t.delay <= 0; }
+			t.elapsedDelay = 0; t.delayComplete = t.delay <= 0;
 			t.isPlaying = false;
 			if (t.startupDone && t.Goto(0, false, true)) t.DoKill(false);
 		}
-		public static float Duration(this Tween t, bool includeLoops = true) {
-			if (t == null || !t.active) return 0;
-			return includeLoops ? t.FullDuration : t.duration;
+		// The full duration, loops included.
+		public static float Duration(this Tween t) {
+			return t == null || !t.active ? 0 : t.FullDuration;
 		}
 	}
 
@@ -108,10 +108,11 @@ namespace DG.Tweening {
 		public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) {
 			var t = Rotation(target, endValue, duration);
 			if (mode == RotateMode.Fast) t.onStartup = () => t.endValue = Shortest(t.startValue, t.endValue);
-			else if (mode != RotateMode.FastBeyond360) {
+			else {
+				// WorldAxisAdd: turns by endValue about the world axes from where the rotation started.
 				Quaternion q0 = Quaternion.identity;
 				t.read = q => { q0 = q; return Vector3.zero; };
-				t.write = v => mode == RotateMode.WorldAxisAdd ? Quaternion.Euler(v) * q0 : q0 * Quaternion.Euler(v);
+				t.write = v => Quaternion.Euler(v) * q0;
 			}
 			return t;
 		}

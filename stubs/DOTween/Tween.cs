@@ -77,7 +77,8 @@ namespace DG.Tweening {
 	}
 
 	public abstract class Tweener : Tween {
-		internal Tweener() { easeType = DOTween.defaultEaseType; }
+		// OutQuad is DOTween's default ease.
+		internal Tweener() { easeType = Ease.OutQuad; }
 	}
 
 	public sealed class Sequence : Tween {
@@ -189,10 +190,7 @@ namespace DG.Tweening.Core {
 			float f = Eased(cycle, pos);
 			T2 v;
 			if (ops.lerp != null) v = ops.lerp(startValue, changeValue, f);
-			else {
-				T2 s = loopType == LoopType.Incremental && cycle > 0 ? ops.plus(startValue, ops.mul(changeValue, cycle)) : startValue;
-				v = ops.plus(s, ops.mul(changeValue, f));
-			}
+			else v = ops.plus(startValue, ops.mul(changeValue, f));
 			try {
 				setter(write(v));
 			} catch (Exception e) when (DOTween.useSafeMode) {

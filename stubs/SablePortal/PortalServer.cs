@@ -25,8 +25,8 @@ namespace SablePortal {
 		public class Section { public string id, name; }
 		public class Account { public string email, password; public Section[] course_sections = new Section[0]; }
 		class Settings { public Account[] accounts = new Account[0]; }
-		class Attempt { public string id, email, courseSection, rubric, data, updated; }
-		public class MetricRecord { public string Email, AttemptId; public JObject Metric; }
+		class Attempt { public string id, email, courseSection, data, updated; }
+		public class MetricRecord { public string AttemptId; public JObject Metric; }
 
 		readonly Account[] accounts;
 		readonly object gate = new object();
@@ -34,7 +34,6 @@ namespace SablePortal {
 		readonly Dictionary<string, Attempt> attempts = new Dictionary<string, Attempt>();
 		readonly List<MetricRecord> metrics = new List<MetricRecord>();
 		HttpListener listener;
-		Thread thread;
 		int nextAttempt = 1;
 
 		public PortalServer(string settingsPath) {
@@ -61,8 +60,7 @@ namespace SablePortal {
 			listener = new HttpListener();
 			listener.Prefixes.Add(BaseURL);
 			listener.Start();
-			thread = new Thread(serve) { IsBackground = true, Name = "SablePortal" };
-			thread.Start();
+			new Thread(serve) { IsBackground = true, Name = "SablePortal" }.Start();
 		}
 
 		public void Stop() {
@@ -161,7 +159,7 @@ namespace SablePortal {
 		}
 
 		JObject newAttempt(string email, JObject body) {
-			Attempt a = new Attempt { id = (nextAttempt++).ToString(), email = email, courseSection = (string)body["course_section_id"], rubric = (string)body["rubric_version_id"] };
+			Attempt a = new Attempt { id = (nextAttempt++).ToString(), email = email, courseSection = (string)body["course_section_id"] };
 			attempts[a.id] = a;
 			JObject reply = ok();
 			reply["assignment_attempt_id"] = a.id;
@@ -172,7 +170,7 @@ namespace SablePortal {
 			Attempt a = attemptOf(email, body);
 			if (a == null) return null;
 			foreach (JObject m in (body["metrics"] as JArray ?? new JArray()).OfType<JObject>()) {
-				metrics.Add(new MetricRecord { Email = email, AttemptId = a.id, Metric = m });
+				metrics.Add(new MetricRecord { AttemptId = a.id, Metric = m });
 			}
 			return ok();
 		}

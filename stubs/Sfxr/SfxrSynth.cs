@@ -8,9 +8,9 @@ internal static class SfxrSynth
 {
 	public const int SampleRate = 44100;
 
-	public static float[] Generate(USfxrParams p, int seed = 0)
+	public static float[] Generate(USfxrParams p)
 	{
-		var g = new Gen(p, seed);
+		var g = new Gen(p);
 		var output = new List<float>();
 		while (!g.finished && output.Count < SampleRate * 10) output.Add(g.Next());
 		return output.ToArray();
@@ -33,10 +33,10 @@ internal static class SfxrSynth
 		readonly double[] phaserBuffer = new double[1024];
 		readonly double[] noise = new double[32];
 
-		public Gen(USfxrParams p, int seed)
+		public Gen(USfxrParams p)
 		{
 			this.p = p;
-			rnd = new Random(seed);
+			rnd = new Random(0);
 			Reset(false);
 		}
 

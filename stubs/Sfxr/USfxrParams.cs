@@ -28,9 +28,10 @@ public class USfxrParams
 		hpFilterCutoff = f(21); hpFilterCutoffSweep = f(22); masterVolume = f(23);
 	}
 
-	// A copy with about half of the settings nudged by up to +-amount, kept in their ranges.
-	public USfxrParams Mutated(float amount = 0.05f)
+	// A copy with about half of the settings nudged by up to +-0.05, kept in their ranges.
+	internal USfxrParams Mutated()
 	{
+		const float amount = 0.05f;
 		var m = (USfxrParams)MemberwiseClone();
 		Func<float, float, float> n = (x, min) => {
 			lock (random) {

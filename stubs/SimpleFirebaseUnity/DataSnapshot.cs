@@ -9,7 +9,7 @@ namespace SimpleFirebaseUnity
 	{
 		readonly object value;
 
-		public DataSnapshot(string json = "")
+		public DataSnapshot(string json)
 		{
 			value = string.IsNullOrEmpty(json) ? null : Plain(JToken.Parse(json));
 		}

@@ -1,6 +1,7 @@
 // Stands in for the Firebase Realtime Database server behind SimpleFirebaseUnity: the database of a host is a
 // JSON tree kept in <FIREBASE_DIR or persistentDataPath/firebase>/<host>.json; reads answer the REST query
-// parameters (orderBy $key/$value/child, limitToFirst/Last, startAt, endAt, equalTo) as Firebase defines them.
+// parameters FirebaseParam makes (orderBy $key or a child, limitToFirst/Last, startAt, endAt, equalTo) as Firebase
+// defines them.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -48,9 +49,9 @@ namespace SimpleFirebaseUnity
 			return path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
 		}
 
-		static JToken Node(JObject root, string path)
+		// The node at the path under node, or null.
+		static JToken Node(JToken node, string path)
 		{
-			JToken node = root;
 			foreach (string s in Segments(path)) {
 				node = node is JObject ? ((JObject)node)[s] : null;
 				if (node == null) return null;
@@ -60,9 +61,7 @@ namespace SimpleFirebaseUnity
 
 		public static JToken Get(string host, string path, string query)
 		{
-			JToken node = Node(Load(host), path);
-			if (node != null && node.Type == JTokenType.Null) node = null;
-			return Query(node, ParseQuery(query));
+			return Query(Node(Load(host), path), ParseQuery(query));
 		}
 
 		public static void Set(string host, string path, JToken value)
@@ -130,36 +129,24 @@ namespace SimpleFirebaseUnity
 		static Dictionary<string, JToken> ParseQuery(string query)
 		{
 			var result = new Dictionary<string, JToken>();
-			foreach (string part in (query ?? string.Empty).Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries)) {
+			foreach (string part in query.Split(new[] { '&' }, StringSplitOptions.RemoveEmptyEntries)) {
 				int eq = part.IndexOf('=');
-				if (eq < 0) continue;
 				string name = part.Substring(0, eq), raw = Uri.UnescapeDataString(part.Substring(eq + 1));
-				JToken value;
-				try { value = JToken.Parse(raw); } catch (Exception) { value = new JValue(raw); }
-				result[name] = value;
+				result[name] = JToken.Parse(raw);
 			}
 			return result;
 		}
 
 		static JToken Query(JToken node, Dictionary<string, JToken> q)
 		{
-			string[] filters = { "limitToFirst", "limitToLast", "startAt", "endAt", "equalTo" };
-			if (!q.ContainsKey("orderBy")) {
-				if (filters.Any(q.ContainsKey)) throw new FirebaseError(HttpStatusCode.BadRequest, "orderBy must be defined when other query parameters are defined");
-				return node;
-			}
+			if (!q.ContainsKey("orderBy")) return node;
 			if (q.ContainsKey("equalTo") && (q.ContainsKey("startAt") || q.ContainsKey("endAt")))
 				throw new FirebaseError(HttpStatusCode.BadRequest, "equalTo cannot be combined with startAt or endAt");
-			if (q.ContainsKey("limitToFirst") && q.ContainsKey("limitToLast"))
-				throw new FirebaseError(HttpStatusCode.BadRequest, "limitToFirst and limitToLast cannot both be set");
 			var obj = node as JObject;
 			if (obj == null) return node;
 			string orderBy = q["orderBy"].ToString();
-			Func<JProperty, JToken> orderValue;
-			if (orderBy == "$key" || orderBy == "$priority") orderValue = p => new JValue(p.Name);
-			else if (orderBy == "$value") orderValue = p => p.Value;
-			else orderValue = p => Child(p.Value, orderBy);
-			bool byKey = orderBy == "$key" || orderBy == "$priority";
+			bool byKey = orderBy == "$key";
+			Func<JProperty, JToken> orderValue = p => byKey ? new JValue(p.Name) : Node(p.Value, orderBy);
 			Comparison<JToken> cmp = (a, b) => byKey ? CompareKeys(a.ToString(), b.ToString()) : CompareValues(a, b);
 			var children = obj.Properties().ToList();
 			children.Sort((a, b) => {
@@ -175,15 +162,6 @@ namespace SimpleFirebaseUnity
 			var result = new JObject();
 			foreach (var p in children) result[p.Name] = p.Value.DeepClone();
 			return result;
-		}
-
-		static JToken Child(JToken node, string path)
-		{
-			foreach (string s in Segments(path)) {
-				node = node is JObject ? ((JObject)node)[s] : null;
-				if (node == null) return JValue.CreateNull();
-			}
-			return node;
 		}
 
 		// Keys that are 32-bit integers come first in numeric order, then the rest in string order.

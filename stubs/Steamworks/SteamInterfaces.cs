@@ -8,7 +8,6 @@ namespace Steamworks
 	public static class SteamFriends
 	{
 		internal static string personaName = "";
-		public static readonly List<string> OverlayPages = new List<string>();
 
 		public static string GetPersonaName()
 		{
@@ -19,13 +18,11 @@ namespace Steamworks
 		public static void ActivateGameOverlay(string dialog)
 		{
 			SteamAPI.TestIfAvailable();
-			OverlayPages.Add(dialog);
 		}
 
 		public static void ActivateGameOverlayToWebPage(string url)
 		{
 			SteamAPI.TestIfAvailable();
-			OverlayPages.Add(url);
 		}
 	}
 
@@ -52,9 +49,7 @@ namespace Steamworks
 	{
 		public class WorkshopItem
 		{
-			public AppId_t App;
-			public string Title, Description, ContentFolder, PreviewFile, ChangeNote;
-			public ERemoteStoragePublishedFileVisibility Visibility;
+			public string Title, ChangeNote;
 			public EItemUpdateStatus Status;
 			public int Submissions;
 		}
@@ -66,7 +61,7 @@ namespace Steamworks
 		{
 			SteamAPI.TestIfAvailable();
 			ulong id = nextId++;
-			Items[id] = new WorkshopItem { App = app };
+			Items[id] = new WorkshopItem();
 			SteamAPI.Post(new CreateItemResult_t { m_eResult = EResult.k_EResultOK, m_nPublishedFileId = new PublishedFileId_t(id) });
 			return new SteamAPICall_t(id);
 		}
@@ -89,15 +84,16 @@ namespace Steamworks
 		}
 
 		public static bool SetItemTitle(UGCUpdateHandle_t h, string title) { var i = Item(h); if (i != null) i.Title = title; return i != null; }
-		public static bool SetItemDescription(UGCUpdateHandle_t h, string text) { var i = Item(h); if (i != null) i.Description = text; return i != null; }
-		public static bool SetItemVisibility(UGCUpdateHandle_t h, ERemoteStoragePublishedFileVisibility v) { var i = Item(h); if (i != null) i.Visibility = v; return i != null; }
-		public static bool SetItemContent(UGCUpdateHandle_t h, string folder) { var i = Item(h); if (i != null) i.ContentFolder = folder; return i != null; }
-		public static bool SetItemPreview(UGCUpdateHandle_t h, string file) { var i = Item(h); if (i != null) i.PreviewFile = file; return i != null; }
+		// Description, visibility, content and preview are only uploaded by Steam; here they just need a valid handle.
+		public static bool SetItemDescription(UGCUpdateHandle_t h, string text) { return Item(h) != null; }
+		public static bool SetItemVisibility(UGCUpdateHandle_t h, ERemoteStoragePublishedFileVisibility v) { return Item(h) != null; }
+		public static bool SetItemContent(UGCUpdateHandle_t h, string folder) { return Item(h) != null; }
+		public static bool SetItemPreview(UGCUpdateHandle_t h, string file) { return Item(h) != null; }
 
 		public static SteamAPICall_t SubmitItemUpdate(UGCUpdateHandle_t h, string changeNote)
 		{
 			var item = Item(h);
-			var result = new SubmitItemUpdateResult_t { m_eResult = EResult.k_EResultFail, m_nPublishedFileId = new PublishedFileId_t(h.m_UGCUpdateHandle) };
+			var result = new SubmitItemUpdateResult_t { m_eResult = EResult.k_EResultFail };
 			if (item != null) {
 				item.ChangeNote = changeNote;
 				item.Submissions++;

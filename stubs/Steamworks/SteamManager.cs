@@ -12,7 +12,6 @@ public class SteamManager : MonoBehaviour
 		Initialized = initialized;
 		SteamFriends.personaName = personaName;
 		SteamUserStats.Achievements.Clear();
-		SteamFriends.OverlayPages.Clear();
 		SteamUGC.Items.Clear();
 		SteamAPI.ClearPending();
 	}

@@ -13,7 +13,6 @@ namespace Steamworks
 	{
 		public uint m_AppId;
 		public AppId_t(uint value) { m_AppId = value; }
-		public override string ToString() { return m_AppId.ToString(); }
 	}
 
 	public struct PublishedFileId_t
@@ -30,8 +29,6 @@ namespace Steamworks
 		public UGCUpdateHandle_t(ulong value) { m_UGCUpdateHandle = value; }
 		public static bool operator ==(UGCUpdateHandle_t a, UGCUpdateHandle_t b) { return a.m_UGCUpdateHandle == b.m_UGCUpdateHandle; }
 		public static bool operator !=(UGCUpdateHandle_t a, UGCUpdateHandle_t b) { return !(a == b); }
-		public override bool Equals(object o) { return o is UGCUpdateHandle_t && this == (UGCUpdateHandle_t)o; }
-		public override int GetHashCode() { return m_UGCUpdateHandle.GetHashCode(); }
 	}
 
 	public struct SteamAPICall_t
@@ -51,6 +48,5 @@ namespace Steamworks
 	{
 		public EResult m_eResult;
 		public bool m_bUserNeedsToAcceptWorkshopLegalAgreement;
-		public PublishedFileId_t m_nPublishedFileId;
 	}
 }

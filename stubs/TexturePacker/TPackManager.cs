@@ -2,7 +2,6 @@
 using System.Collections.Generic;
 
 public class TPAtlas {
-	public string name;
 	public bool loaded = true;
 
 	public void unload() {
@@ -17,7 +16,7 @@ public static class TPackManager {
 	public static TPAtlas getAtlas(string name) {
 		TPAtlas atlas;
 		if (!atlases.TryGetValue(name, out atlas)) {
-			atlas = new TPAtlas { name = name };
+			atlas = new TPAtlas();
 			atlases[name] = atlas;
 		}
 		return atlas;

@@ -4,8 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
+	public enum AvatarIKGoal { LeftHand = 2, RightHand = 3 }
 
 	public class RuntimeAnimatorController : Object {
 		public AnimationClip[] animationClips = new AnimationClip[0];
@@ -20,22 +19,19 @@ namespace UnityEngine {
 	}
 
 	public struct AnimatorStateInfo {
-		internal int nameHash, pathHash, tag;
-		internal float len, time;
+		internal int nameHash;
+		internal float len;
 		public int shortNameHash => nameHash;
-		public int fullPathHash => pathHash;
-		public int tagHash => tag;
 		public float length => len;
-		public float normalizedTime => time;
-		public bool IsName(string name) { int h = Animator.StringToHash(name); return h == nameHash || h == pathHash; }
-		public bool IsTag(string tag) => Animator.StringToHash(tag) == this.tag;
+		public bool IsName(string name) => Animator.StringToHash(name) == nameHash;
+		// No controller here gives its states tags.
+		public bool IsTag(string tag) => false;
 	}
 
 	// Holds parameters, IK goals and the state last played per layer. States are known once played.
 	public class Animator : Behaviour {
 		readonly Dictionary<int, object> parameters = new Dictionary<int, object>();
-		readonly Dictionary<int, string> layerStates = new Dictionary<int, string>();
-		readonly Dictionary<int, float> layerTimes = new Dictionary<int, float>();
+		readonly Dictionary<int, int> layerStates = new Dictionary<int, int>();
 		readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
 		readonly Vector3[] ikPos = new Vector3[4];
 		readonly Quaternion[] ikRot = { Quaternion.identity, Quaternion.identity, Quaternion.identity, Quaternion.identity };
@@ -56,29 +52,16 @@ namespace UnityEngine {
 		public void SetTrigger(int id) { parameters[id] = true; }
 		public void ResetTrigger(string name) => ResetTrigger(StringToHash(name));
 		public void ResetTrigger(int id) { parameters[id] = false; }
-		public void SetBool(string name, bool v) => SetBool(StringToHash(name), v);
-		public void SetBool(int id, bool v) { parameters[id] = v; }
 		public bool GetBool(string name) => GetBool(StringToHash(name));
 		public bool GetBool(int id) => parameters.TryGetValue(id, out var v) && v is bool b && b;
-		public void SetFloat(string name, float v) => SetFloat(StringToHash(name), v);
 		public void SetFloat(int id, float v) { parameters[id] = v; }
 		public float GetFloat(string name) => GetFloat(StringToHash(name));
 		public float GetFloat(int id) => parameters.TryGetValue(id, out var v) && v is float f ? f : 0f;
 		public void SetInteger(string name, int v) => SetInteger(StringToHash(name), v);
 		public void SetInteger(int id, int v) { parameters[id] = v; }
-		public int GetInteger(string name) => GetInteger(StringToHash(name));
-		public int GetInteger(int id) => parameters.TryGetValue(id, out var v) && v is int i ? i : 0;
 
-		public void Play(string stateName) => Play(stateName, -1, float.NegativeInfinity);
-		public void Play(string stateName, int layer) => Play(stateName, layer, float.NegativeInfinity);
-		public void Play(string stateName, int layer, float normalizedTime) => Play(StringToHash(stateName), layer, normalizedTime, stateName);
-		public void Play(int hash) => Play(hash, -1, float.NegativeInfinity);
-		public void Play(int hash, int layer) => Play(hash, layer, float.NegativeInfinity);
-		public void Play(int hash, int layer, float normalizedTime) => Play(hash, layer, normalizedTime, null);
-		void Play(int hash, int layer, float normalizedTime, string name) {
-			int l = layer < 0 ? 0 : layer;
-			layerStates[l] = name ?? ("#" + hash);
-			layerTimes[l] = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+		public void Play(int hash, int layer, float normalizedTime) {
+			layerStates[layer < 0 ? 0 : layer] = hash;
 			knownStates.Add(hash);
 		}
 		readonly HashSet<int> knownStates = new HashSet<int>();
@@ -89,13 +72,11 @@ namespace UnityEngine {
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer) {
 			var info = new AnimatorStateInfo { len = 1f };
-			if (layerStates.TryGetValue(layer, out var s)) {
-				if (s.StartsWith("#")) info.nameHash = info.pathHash = int.Parse(s.Substring(1));
-				else { info.nameHash = StringToHash(s); info.pathHash = StringToHash("Base Layer." + s); }
-				info.time = layerTimes[layer];
+			if (layerStates.TryGetValue(layer, out int hash)) {
+				info.nameHash = hash;
 				if (runtimeAnimatorController != null)
 					foreach (var c in runtimeAnimatorController.animationClips)
-						if (c != null && (c.name == s || StringToHash(c.name) == info.nameHash)) info.len = c.length;
+						if (c != null && StringToHash(c.name) == hash) info.len = c.length;
 			}
 			return info;
 		}
@@ -111,9 +92,8 @@ namespace UnityEngine {
 	public class AnimationState {
 		public AnimationClip clip;
 		public string name;
-		public float time, speed = 1f, weight;
+		public float time;
 		public bool enabled;
-		public WrapMode wrapMode;
 		public float length => clip != null ? clip.length : 0f;
 		public float normalizedTime { get => length > 0f ? time / length : 0f; set => time = value * length; }
 	}
@@ -123,8 +103,6 @@ namespace UnityEngine {
 		List<AnimationState> states = new List<AnimationState>();
 		public AnimationClip clip;
 		public bool playAutomatically = true;
-		public WrapMode wrapMode;
-		public bool isPlaying { get { foreach (var s in states) if (s.enabled) return true; return false; } }
 		public AnimationState this[string name] { get { foreach (var s in states) if (s.name == name) return s; return null; } }
 		public AnimationClip GetClip(string name) => this[name]?.clip;
 		public void AddClip(AnimationClip c, string newName) {
@@ -141,28 +119,21 @@ namespace UnityEngine {
 			var st = this[name];
 			if (st == null) return false;
 			foreach (var s in states) if (s != st) s.enabled = false;
-			st.enabled = true; st.weight = 1f;
+			st.enabled = true;
 			return true;
 		}
-		public bool IsPlaying(string name) => this[name] != null && this[name].enabled;
 		public void Stop() { foreach (var s in states) { s.enabled = false; s.time = 0f; } }
-		public void Stop(string name) { var s = this[name]; if (s != null) { s.enabled = false; s.time = 0f; } }
 		public IEnumerator GetEnumerator() => states.GetEnumerator();
 	}
 
 	public struct Keyframe {
 		public float time, value, inTangent, outTangent;
-		public Keyframe(float time, float value) { this.time = time; this.value = value; inTangent = outTangent = 0f; }
-		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
 	}
 
 	public class AnimationCurve {
-		Keyframe[] k;
-		public AnimationCurve(params Keyframe[] keys) { k = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone(); Array.Sort(k, (a, b) => a.time.CompareTo(b.time)); }
-		public AnimationCurve() : this(new Keyframe[0]) { }
-		public Keyframe[] keys { get => (Keyframe[])k.Clone(); set { k = (Keyframe[])value.Clone(); Array.Sort(k, (a, b) => a.time.CompareTo(b.time)); } }
+		Keyframe[] k = new Keyframe[0];
+		public Keyframe[] keys => (Keyframe[])k.Clone();
 		public int length => k.Length;
-		public Keyframe this[int i] => k[i];
 		// Cubic Hermite between keys with their tangents; clamped outside the key range.
 		public float Evaluate(float t) {
 			if (k.Length == 0) return 0f;
@@ -176,5 +147,4 @@ namespace UnityEngine {
 			return (2f * s3 - 3f * s2 + 1f) * a.value + (s3 - 2f * s2 + s) * dt * a.outTangent + (-2f * s3 + 3f * s2) * b.value + (s3 - s2) * dt * b.inTangent;
 		}
 	}
-
 }

@@ -1,16 +1,13 @@
 // Stand-in for UnityEngine.Application, Screen, QualitySettings, SystemInfo and Cursor (engine absent), with the
-// enums they use. Owned by the core engine stand-in.
+// enums they use.
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine {
-	public enum RuntimePlatform {
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-		LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17, tvOS = 31
-	}
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, tvOS = 31 }
+	public enum ThreadPriority { BelowNormal = 1, Normal = 2 }
 
 	public static class Application {
 		// The folder in GAME_DATA_DIR, else ~/.config/unity3d/DefaultCompany/Game; created if missing.
@@ -47,7 +44,7 @@ namespace UnityEngine {
 		public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
 	}
 
-	// A 1920 x 1080 desktop; SetResolution and fullScreen take effect at the next frame, as in Unity.
+	// A 1920 x 1080 desktop; SetResolution takes effect at the next frame, as in Unity.
 	public static class Screen {
 		static int w, h, nw, nh;
 		static bool full, nfull;
@@ -58,7 +55,7 @@ namespace UnityEngine {
 		public static int width => w;
 		public static int height => h;
 		public static float dpi => 96f;
-		public static bool fullScreen { get => full; set => nfull = value; }
+		public static bool fullScreen => full;
 		public static Resolution currentResolution => new Resolution { width = 1920, height = 1080, refreshRate = 60 };
 		public static Resolution[] resolutions => new[] {
 			new Resolution { width = 800, height = 600, refreshRate = 60 }, new Resolution { width = 1024, height = 768, refreshRate = 60 },
@@ -81,7 +78,6 @@ namespace UnityEngine {
 		static int level = levels.Length - 1;
 		public static string[] names => (string[])levels.Clone();
 		public static int GetQualityLevel() => level;
-		public static void SetQualityLevel(int index) => SetQualityLevel(index, true);
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = Mathf.Clamp(index, 0, levels.Length - 1); }
 		public static int vSyncCount { get; set; } = 1;
 		public static int maximumLODLevel { get; set; }

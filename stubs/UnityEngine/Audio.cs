@@ -2,11 +2,9 @@
 // audio clock (Player.AudioTime), game filters (OnAudioFilterRead) run on what a source outputs, the built-in
 // filters' parameters, a microphone fed by tests, and the mixer types. Nothing is played aloud.
 using System;
-using System.Collections.Generic;
-using UnityEngine.Audio;
 
 namespace UnityEngine {
-	public enum FFTWindow { Rectangular, Triangle, Hamming, Hanning, Blackman, BlackmanHarris }
+	public enum FFTWindow { Triangle = 1, Hamming, Hanning, Blackman, BlackmanHarris }
 
 	public struct AudioConfiguration {
 		public int sampleRate;
@@ -16,7 +14,6 @@ namespace UnityEngine {
 	public static class AudioSettings {
 		static AudioConfiguration config = new AudioConfiguration { sampleRate = 44100, dspBufferSize = 1024 };
 		public static double dspTime => Player.AudioTime;
-		public static int outputSampleRate => config.sampleRate;
 		public static AudioConfiguration GetConfiguration() => config;
 		public static bool Reset(AudioConfiguration config) { AudioSettings.config = config; return true; }
 		public static void GetDSPBufferSize(out int bufferLength, out int numBuffers) { bufferLength = config.dspBufferSize; numBuffers = 4; }
@@ -56,32 +53,27 @@ namespace UnityEngine {
 
 	public sealed class AudioSource : Behaviour {
 		AudioClip m_Clip;
-		bool playing, paused, m_Loop, m_IgnorePause;
-		// Play position in frames at the clock time anchor; the scheduled start and end on the clock.
-		double pos, anchor, start, end = double.PositiveInfinity;
+		bool playing, m_Loop, m_IgnorePause;
+		// Play position in frames at the clock time anchor; the scheduled start on the clock.
+		double pos, anchor, start;
 		float m_Volume = 1f, m_Pitch = 1f;
 
-		public float spatialBlend { get; set; }
 		public bool mute { get; set; }
-		public AudioMixerGroup outputAudioMixerGroup { get; set; }
-		// Stand-in's own record of the last clip given to PlayOneShot.
-		public AudioClip lastOneShot { get; private set; }
 
 		static AudioSource() { Player.OnFrame += RunFilters; }
 
 		// Advances the position to the clock; a non-looping source stops at the end of its clip.
 		internal void Sync() {
 			double now = AudioSettings.dspTime;
-			if (playing && !paused && m_Clip != null && (m_IgnorePause || !AudioListener.pause)) {
-				double from = Math.Max(anchor, start), to = Math.Min(now, end);
-				if (to > from) pos += (to - from) * m_Clip.frequency * m_Pitch;
+			if (playing && m_Clip != null && (m_IgnorePause || !AudioListener.pause)) {
+				double from = Math.Max(anchor, start);
+				if (now > from) pos += (now - from) * m_Clip.frequency * m_Pitch;
 				int n = m_Clip.samples;
 				if (pos < 0 || pos >= n) { if (m_Loop) pos = (pos % n + n) % n; else Halt(); }
-				if (now >= end) Halt();
 			}
 			anchor = now;
 		}
-		void Halt() { playing = paused = false; pos = 0; end = double.PositiveInfinity; }
+		void Halt() { playing = false; pos = 0; }
 
 		public AudioClip clip {
 			get => m_Clip;
@@ -96,46 +88,30 @@ namespace UnityEngine {
 		public float pitch { get => m_Pitch; set { Sync(); m_Pitch = Mathf.Clamp(value, -3f, 3f); } }
 		public bool loop { get => m_Loop; set { Sync(); m_Loop = value; } }
 		public bool ignoreListenerPause { get => m_IgnorePause; set { Sync(); m_IgnorePause = value; } }
-		// True from Play (or PlayScheduled) until Stop, Pause or the end of a non-looping clip.
-		public bool isPlaying { get { Sync(); return playing && !paused; } }
-		public float time {
-			get { Sync(); return m_Clip == null ? 0f : (float)(pos / m_Clip.frequency); }
-			set { Seek(value * (double)(m_Clip?.frequency ?? 0)); }
-		}
-		public int timeSamples { get { Sync(); return (int)pos; } set => Seek(value); }
-		void Seek(double frames) {
-			Sync();
-			if (m_Clip != null) pos = Math.Max(0, Math.Min(frames, m_Clip.samples - 1));
+		// True from Play (or PlayScheduled) until Stop or the end of a non-looping clip.
+		public bool isPlaying { get { Sync(); return playing; } }
+		public int timeSamples {
+			get { Sync(); return (int)pos; }
+			set { Sync(); if (m_Clip != null) pos = Math.Max(0, Math.Min(value, m_Clip.samples - 1)); }
 		}
 
-		// Starting a playing source restarts its clip; a stopped one starts where time/timeSamples was set.
+		// Starting a playing source restarts its clip; a stopped one starts where timeSamples was set.
 		public void PlayScheduled(double time) {
 			Sync();
 			if (m_Clip == null) return;
-			if (playing && !paused) pos = 0;
-			playing = true; paused = false;
-			start = time; end = double.PositiveInfinity;
+			if (playing) pos = 0;
+			playing = true;
+			start = time;
 		}
 		public void Play() => PlayScheduled(AudioSettings.dspTime);
-		public void Play(ulong delay) => PlayScheduled(AudioSettings.dspTime + delay / 44100.0);
-		public void PlayDelayed(float delay) => PlayScheduled(AudioSettings.dspTime + delay);
-		public void SetScheduledStartTime(double time) { Sync(); start = time; }
-		public void SetScheduledEndTime(double time) { Sync(); end = time; }
 		public void Stop() { Sync(); Halt(); }
-		public void Pause() { Sync(); if (playing) paused = true; }
-		public void UnPause() { Sync(); paused = false; }
-		public void PlayOneShot(AudioClip clip) => PlayOneShot(clip, 1f);
-		public void PlayOneShot(AudioClip clip, float volumeScale) {
-			if (clip == null) { Debug.LogWarning("PlayOneShot was called with a null AudioClip."); return; }
-			lastOneShot = clip;
-		}
 
 		// The last frames up to the play position, interleaved, through the game's filters, then volume.
 		float[] Output(int frames, out int ch) {
 			Sync();
 			ch = m_Clip != null ? m_Clip.channels : 1;
 			var buf = new float[frames * ch];
-			if (playing && !paused && m_Clip != null && AudioSettings.dspTime >= start) {
+			if (playing && m_Clip != null && AudioSettings.dspTime >= start) {
 				long last = (long)pos;
 				for (int f = 0; f < frames; f++) {
 					long fr = last - frames + 1 + f;
@@ -318,28 +294,16 @@ namespace UnityEngine {
 }
 
 namespace UnityEngine.Audio {
-	public class AudioMixer : Object {
-		readonly Dictionary<string, float> values = new Dictionary<string, float>();
-		internal readonly List<AudioMixerSnapshot> snapshots = new List<AudioMixerSnapshot>();
-		// Stand-in's own: the snapshot last transitioned to.
-		public AudioMixerSnapshot currentSnapshot { get; internal set; }
-		public bool SetFloat(string name, float value) { values[name] = value; return true; }
-		public bool GetFloat(string name, out float value) => values.TryGetValue(name, out value);
-		public AudioMixerSnapshot FindSnapshot(string name) => snapshots.Find(s => s.name == name);
-	}
+	public class AudioMixer : Object { }
 
 	public class AudioMixerSnapshot : Object {
 		public AudioMixer audioMixer { get; }
-		// Stand-in's own: a snapshot of mixer (a new mixer when none is given).
-		public AudioMixerSnapshot(AudioMixer mixer = null, string name = "Snapshot") {
+		// Stand-in's own: a snapshot of mixer.
+		public AudioMixerSnapshot(AudioMixer mixer, string name) {
 			this.name = name;
-			audioMixer = mixer ?? new AudioMixer();
-			audioMixer.snapshots.Add(this);
+			audioMixer = mixer;
 		}
-		public void TransitionTo(float timeToReach) { audioMixer.currentSnapshot = this; }
-	}
-
-	public class AudioMixerGroup : Object {
-		public AudioMixer audioMixer { get; set; }
+		// Nothing is mixed, so no level moves.
+		public void TransitionTo(float timeToReach) { }
 	}
 }

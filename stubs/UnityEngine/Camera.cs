@@ -1,26 +1,17 @@
 // Stand-in for UnityEngine (engine absent): Camera with its projection math; it renders nothing.
-using System.Collections.Generic;
-
 namespace UnityEngine {
 	public class Camera : Behaviour {
 		public float fieldOfView = 60f;
-		public float nearClipPlane = 0.3f, farClipPlane = 1000f;
+		public float nearClipPlane = 0.3f;
 		public bool orthographic;
 		public float orthographicSize = 5f;
 		public float depth;
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public RenderTexture targetTexture;
 		public Rect rect = new Rect(0f, 0f, 1f, 1f);
-		float? aspectSet;
 
-		// Cameras in the order they were first seen; main is the first enabled one tagged MainCamera.
-		static readonly List<Camera> seen = new List<Camera>();
-		static IEnumerable<Camera> Live() {
-			foreach (var c in Object.FindObjectsOfType<Camera>()) if (!seen.Contains(c)) seen.Add(c);
-			seen.RemoveAll(c => c == null);
-			foreach (var c in seen) if (c.isActiveAndEnabled) yield return c;
-		}
-		public static Camera main { get { foreach (var c in Live()) if (c.CompareTag("MainCamera")) return c; return null; } }
+		// The first enabled camera tagged MainCamera, in the order the cameras were made.
+		public static Camera main { get { foreach (var c in Object.FindObjectsOfType<Camera>()) if (c.enabled && c.CompareTag("MainCamera")) return c; return null; } }
 
 		float TargetW => targetTexture != null ? targetTexture.width : Screen.width;
 		float TargetH => targetTexture != null ? targetTexture.height : Screen.height;
@@ -30,7 +21,7 @@ namespace UnityEngine {
 		}
 		public int pixelWidth => (int)pixelRect.width;
 		public int pixelHeight => (int)pixelRect.height;
-		public float aspect { get => aspectSet ?? (pixelRect.height > 0f ? pixelRect.width / pixelRect.height : 1f); set => aspectSet = value; }
+		public float aspect => pixelRect.height > 0f ? pixelRect.width / pixelRect.height : 1f;
 
 		// Camera space here: x right, y up, z forward along the transform (scale ignored).
 		Vector3 ToCam(Vector3 w) => Quaternion.Inverse(transform.rotation) * (w - transform.position);

@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine's UI layout types (engine absent): Canvas, CanvasGroup, RectTransform with Unity's anchor
-// math, RectTransformUtility and ICanvasRaycastFilter. Nothing is drawn.
+// Stand-in for UnityEngine's UI layout types (engine absent): Canvas, CanvasGroup, RectTransform (size and centred
+// anchors), RectTransformUtility and ICanvasRaycastFilter. Nothing is drawn.
 namespace UnityEngine {
 	public interface ICanvasRaycastFilter {
 		bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
@@ -28,50 +28,22 @@ namespace UnityEngine {
 		}
 	}
 
-	// Holds anchors, pivot and size; the position is the Transform's localPosition, read relative to the anchors.
+	// Holds its size. Anchors and pivot stay at the centre, Unity's defaults (nothing here moves them), so the rect is
+	// centred on the position and anchoredPosition is the Transform's localPosition.
 	public sealed class RectTransform : Transform {
 		public enum Axis { Horizontal, Vertical }
-		Vector2 aMin = new Vector2(0.5f, 0.5f), aMax = new Vector2(0.5f, 0.5f), piv = new Vector2(0.5f, 0.5f), size = new Vector2(100f, 100f);
+		Vector2 size = new Vector2(100f, 100f);
 
-		Rect ParentRect => parent is RectTransform p ? p.rect : default(Rect);
-		Vector2 AnchorRef { get { Rect r = ParentRect; return r.position + Vector2.Scale(r.size, (aMin + Vector2.Scale(aMax - aMin, piv))); } }
-
-		public Rect rect {
-			get {
-				Vector2 s = Vector2.Scale(ParentRect.size, aMax - aMin) + size;
-				return new Rect(-Vector2.Scale(piv, s), s);
-			}
-		}
+		public Rect rect => new Rect(size * -0.5f, size);
 		public Vector2 anchoredPosition {
-			get => (Vector2)localPosition - AnchorRef;
-			set { Vector2 p = AnchorRef + value; localPosition = new Vector3(p.x, p.y, localPosition.z); }
+			get => localPosition;
+			set => localPosition = new Vector3(value.x, value.y, localPosition.z);
 		}
 		public Vector2 sizeDelta { get => size; set => size = value; }
-		// Changing anchors or pivot keeps anchoredPosition and sizeDelta, as in Unity.
-		public Vector2 anchorMin { get => aMin; set { Vector2 a = anchoredPosition; aMin = value; anchoredPosition = a; } }
-		public Vector2 anchorMax { get => aMax; set { Vector2 a = anchoredPosition; aMax = value; anchoredPosition = a; } }
-		public Vector2 pivot { get => piv; set { Vector2 a = anchoredPosition; piv = value; anchoredPosition = a; } }
-		public Vector2 offsetMin {
-			get => anchoredPosition - Vector2.Scale(size, piv);
-			set {
-				Vector2 d = value - offsetMin;
-				size -= d;
-				anchoredPosition += Vector2.Scale(d, Vector2.one - piv);
-			}
-		}
-		public Vector2 offsetMax {
-			get => anchoredPosition + Vector2.Scale(size, Vector2.one - piv);
-			set {
-				Vector2 d = value - offsetMax;
-				size += d;
-				anchoredPosition += Vector2.Scale(d, piv);
-			}
-		}
 
 		public void SetSizeWithCurrentAnchors(Axis axis, float size) {
-			int i = (int)axis;
 			Vector2 s = this.size;
-			s[i] = size - ParentRect.size[i] * (aMax[i] - aMin[i]);
+			s[(int)axis] = size;
 			this.size = s;
 		}
 

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine's coroutine types (engine absent): Coroutine, YieldInstruction, WaitForSeconds,
-// WaitForEndOfFrame, WaitForFixedUpdate, CustomYieldInstruction, AsyncOperation. Owned by the core engine stand-in.
+// WaitForEndOfFrame, WaitForFixedUpdate, AsyncOperation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -14,20 +14,11 @@ namespace UnityEngine {
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 
-	public abstract class CustomYieldInstruction : IEnumerator {
-		public abstract bool keepWaiting { get; }
-		public object Current => null;
-		public bool MoveNext() => keepWaiting;
-		public virtual void Reset() { }
-	}
-
 	public class AsyncOperation : YieldInstruction {
 		internal int readyFrame = Time.frames + 1;
 		internal Action run;
-		public bool isDone { get; private set; }
-		public float progress { get; internal set; }
+		public bool isDone { get; internal set; }
 		public bool allowSceneActivation { get; set; } = true;
-		internal void Finish() { isDone = true; progress = 1f; }
 	}
 
 	// A running coroutine: a stack of nested IEnumerators and what it waits for.
@@ -35,7 +26,6 @@ namespace UnityEngine {
 		internal const int NextFrame = 0, Seconds = 1, Fixed = 2, EndOfFrame = 3, OtherCoroutine = 4, Operation = 5;
 		internal readonly MonoBehaviour owner;
 		internal readonly IEnumerator root;
-		internal readonly string method;
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		List<Coroutine> waiters;
 		internal bool done;
@@ -43,8 +33,8 @@ namespace UnityEngine {
 		double until;
 		object on;
 
-		internal Coroutine(MonoBehaviour owner, IEnumerator root, string method) {
-			this.owner = owner; this.root = root; this.method = method;
+		internal Coroutine(MonoBehaviour owner, IEnumerator root) {
+			this.owner = owner; this.root = root;
 			stack.Push(root);
 		}
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Debug (engine absent): the log goes to the console. Owned by the core engine stand-in.
+// Stand-in for UnityEngine.Debug (engine absent): the log goes to the console.
 using System;
 
 namespace UnityEngine {

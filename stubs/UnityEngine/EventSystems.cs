@@ -20,20 +20,9 @@ namespace UnityEngine.EventSystems {
 		public BaseEventData(EventSystem eventSystem) { }
 	}
 
+	// No pointer device exists: every click is a left click.
 	public class PointerEventData : BaseEventData {
-		public enum InputButton { Left, Right, Middle }
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-		public int pointerId { get; set; } = -1;
-		public Vector2 position { get; set; }
-		public Vector2 delta { get; set; }
-		public Vector2 pressPosition { get; set; }
-		public InputButton button { get; set; }
-		public int clickCount { get; set; }
-		public float clickTime { get; set; }
-		public bool eligibleForClick { get; set; }
-		public GameObject pointerEnter { get; set; }
-		public GameObject pointerPress { get; set; }
-		public GameObject rawPointerPress { get; set; }
 	}
 
 	public class EventSystem : UIBehaviour {
@@ -59,18 +48,11 @@ namespace UnityEngine.EventSystems {
 			} finally { alreadySelecting = false; }
 		}
 
-		// No pointer exists, so it is over no UI.
-		public bool IsPointerOverGameObject() => false;
-		public bool IsPointerOverGameObject(int pointerId) => false;
-
 		// Test helper of the stand-in: a left click on go as the input module sends it (down, up, click), each to the
 		// first object from go upwards that handles it.
 		public static void Click(GameObject go) {
-			var data = new PointerEventData(current) { button = PointerEventData.InputButton.Left, eligibleForClick = true, clickCount = 1, clickTime = Time.unscaledTime };
-			GameObject down = Handler<IPointerDownHandler>(go);
-			data.pointerPress = down ?? Handler<IPointerClickHandler>(go);
-			data.rawPointerPress = go;
-			Send<IPointerDownHandler>(down, h => h.OnPointerDown(data));
+			var data = new PointerEventData(current);
+			Send<IPointerDownHandler>(Handler<IPointerDownHandler>(go), h => h.OnPointerDown(data));
 			Send<IPointerUpHandler>(Handler<IPointerUpHandler>(go), h => h.OnPointerUp(data));
 			Send<IPointerClickHandler>(Handler<IPointerClickHandler>(go), h => h.OnPointerClick(data));
 		}

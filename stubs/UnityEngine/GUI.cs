@@ -4,24 +4,18 @@ using System;
 namespace UnityEngine {
 	public class GUIContent {
 		public string text;
-		public GUIContent() { }
 		public GUIContent(string text) { this.text = text; }
 	}
 
 	public class GUIStyleState {
 		public Color textColor = Color.black;
-		public Texture2D background;
 	}
 
 	public class GUIStyle {
-		public string name = "";
 		public GUIStyleState normal = new GUIStyleState();
-		public Font font;
 		public int fontSize;
 		public bool wordWrap;
-		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { name = other.name; normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background }; font = other.font; fontSize = other.fontSize; wordWrap = other.wordWrap; }
-		public static GUIStyle none => new GUIStyle { name = "none" };
+		public static GUIStyle none => new GUIStyle();
 		// Text metrics: each character advances half the font size; a line is 1.2 font sizes high (13 px default font).
 		int Size => fontSize > 0 ? fontSize : 13;
 		float Advance => Size * 0.5f;
@@ -59,7 +53,6 @@ namespace UnityEngine {
 
 	public sealed class GUISkin : ScriptableObject {
 		public GUISettings settings = new GUISettings();
-		public Font font;
 	}
 
 	public static class GUI {
@@ -68,7 +61,6 @@ namespace UnityEngine {
 		public static void Box(Rect r, string text) { }
 		public static void Box(Rect r, string text, GUIStyle style) { }
 		public static void Label(Rect r, string text, GUIStyle style) { }
-		public static void DrawTexture(Rect r, Texture t) { }
 	}
 
 	// No on-screen keyboard exists here.

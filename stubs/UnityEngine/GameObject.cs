@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.GameObject (engine absent): holds components, active state, tag and layer, belongs to a
-// scene (or to no scene when it is a registered asset). Owned by the core engine stand-in.
+// scene (or to no scene when it is a registered asset).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,7 +15,6 @@ namespace UnityEngine {
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, typeof(Transform), SceneManager.TargetScene()) { }
 		public GameObject(string name, params Type[] components) : this(name) {
 			foreach (var t in components) AddComponent(t);
@@ -28,7 +27,6 @@ namespace UnityEngine {
 		}
 
 		public Transform transform => tr;
-		public GameObject gameObject => this;
 		public bool activeSelf => self;
 		// Every ancestor is active (assets included).
 		public bool activeInHierarchy => !destroyed && self && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
@@ -86,7 +84,7 @@ namespace UnityEngine {
 				return tr;
 			}
 			foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+				foreach (var req in new[] { rc.m_Type0, rc.m_Type1 })
 					if (req != null && GetComponent(req) == null) AddComponent(req);
 			var c = (Component)Activator.CreateInstance(type, true);
 			Serial.Init(c);
@@ -97,9 +95,7 @@ namespace UnityEngine {
 
 		public T GetComponent<T>() { foreach (var c in comps) if (c is T t) return t; return default; }
 		public Component GetComponent(Type type) { foreach (var c in comps) if (type.IsInstanceOfType(c)) return c; return null; }
-		public Component GetComponent(string type) { foreach (var c in comps) if (c.GetType().Name == type) return c; return null; }
 		public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
-		public Component[] GetComponents(Type type) => comps.Where(type.IsInstanceOfType).ToArray();
 
 		IEnumerable<GameObject> Tree(bool includeInactive) {
 			if (!includeInactive && !activeInHierarchy) yield break;
@@ -107,17 +103,8 @@ namespace UnityEngine {
 			foreach (var ch in tr.children.ToArray())
 				foreach (var g in ch.gameObject.Tree(includeInactive)) yield return g;
 		}
-		IEnumerable<GameObject> Ancestors(bool includeInactive) {
-			for (var t = tr; t != null; t = t.parent)
-				if (includeInactive || t.gameObject.activeInHierarchy) yield return t.gameObject;
-		}
 		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) => GetComponentsInChildren(type, includeInactive).FirstOrDefault();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.comps.OfType<T>()).ToArray();
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.comps.Where(type.IsInstanceOfType)).ToArray();
-		public T GetComponentInParent<T>() => Ancestors(false).SelectMany(g => g.comps.OfType<T>()).FirstOrDefault();
-		public Component GetComponentInParent(Type type) => Ancestors(false).SelectMany(g => g.comps.Where(type.IsInstanceOfType)).FirstOrDefault();
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => Ancestors(includeInactive).SelectMany(g => g.comps.OfType<T>()).ToArray();
 
 		// An active GameObject by name, or by path "a/b" ("/a/b" from a root).
 		public static GameObject Find(string name) {

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (engine absent): the base class Object (identity, Unity's null semantics, Instantiate,
-// Destroy, FindObjectsOfType) and ScriptableObject. Owned by the core engine stand-in.
+// Destroy, FindObjectsOfType) and ScriptableObject.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +15,6 @@ namespace UnityEngine {
 		string objName = "";
 
 		public virtual string name { get => objName; set => objName = value; }
-		public int GetInstanceID() => id;
 		public override string ToString() => name + " (" + GetType().FullName + ")";
 		public override int GetHashCode() => id;
 		public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
@@ -30,15 +29,9 @@ namespace UnityEngine {
 		public static implicit operator bool(Object o) => !Dead(o);
 
 		public static Object Instantiate(Object original) => Clone(original, null, true, null, null);
-		public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null, null);
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Clone(original, parent, instantiateInWorldSpace, null, null);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, true, position, rotation);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Clone(original, parent, true, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, true, null, null);
-		public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null, null);
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays, null, null);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, true, position, rotation);
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, true, position, rotation);
 
 		static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot) {
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
@@ -74,8 +67,6 @@ namespace UnityEngine {
 			if (obj == null) return;
 			Player.destroyQueue.Add((obj, Time.t + t));
 		}
-		public static void DestroyImmediate(Object obj) => Player.DestroyNow(obj);
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) => Player.DestroyNow(obj);
 
 		public static void DontDestroyOnLoad(Object target) {
 			GameObject go = target as GameObject ?? (target as Component)?.gameObject;

@@ -2,25 +2,22 @@
 // Physics.Raycast tests the ray against the enabled colliders' shapes (box, sphere; others by their bounds).
 namespace UnityEngine {
 	public class Collider : Component {
-		bool on = true;
-		public bool enabled { get => on; set => on = value; }
-		public bool isTrigger;
+		public bool enabled { get; set; } = true;
 		public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
-		// Entry distance along the ray and the surface normal there.
-		internal virtual bool Hit(Ray ray, out float t, out Vector3 normal) => Slab(ray.origin, ray.direction, bounds, out t, out normal);
-		internal static bool Slab(Vector3 o, Vector3 d, Bounds b, out float t, out Vector3 normal) {
-			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity; int axis = 0; float sign = 0f;
-			Vector3 mn = b.min, mx = b.max; t = 0f; normal = Vector3.zero;
+		// Entry distance along the ray.
+		internal virtual bool Hit(Ray ray, out float t) => Slab(ray.origin, ray.direction, bounds, out t);
+		internal static bool Slab(Vector3 o, Vector3 d, Bounds b, out float t) {
+			float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
+			Vector3 mn = b.min, mx = b.max; t = 0f;
 			for (int i = 0; i < 3; i++) {
 				if (Mathf.Abs(d[i]) < 1e-12f) { if (o[i] < mn[i] || o[i] > mx[i]) return false; continue; }
-				float t1 = (mn[i] - o[i]) / d[i], t2 = (mx[i] - o[i]) / d[i], s = -1f;
-				if (t1 > t2) { float x = t1; t1 = t2; t2 = x; s = 1f; }
-				if (t1 > tmin) { tmin = t1; axis = i; sign = s; }
-				tmax = Mathf.Min(tmax, t2);
+				float t1 = (mn[i] - o[i]) / d[i], t2 = (mx[i] - o[i]) / d[i];
+				tmin = Mathf.Max(tmin, Mathf.Min(t1, t2));
+				tmax = Mathf.Min(tmax, Mathf.Max(t1, t2));
 				if (tmin > tmax) return false;
 			}
 			if (tmax < 0f || tmin < 0f) return false;
-			t = tmin; normal[axis] = sign;
+			t = tmin;
 			return true;
 		}
 	}
@@ -34,9 +31,9 @@ namespace UnityEngine {
 			hit = default(RaycastHit); bool any = false; float best = maxDistance;
 			foreach (var c in Object.FindObjectsOfType<Collider>()) {
 				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-				if (c.Hit(ray, out float t, out Vector3 n) && t <= best) {
+				if (c.Hit(ray, out float t) && t <= best) {
 					best = t; any = true;
-					hit = new RaycastHit { collider = c, distance = t, point = ray.GetPoint(t), normal = n };
+					hit = new RaycastHit { collider = c };
 				}
 			}
 			return any;
@@ -48,11 +45,9 @@ namespace UnityEngine {
 		public Vector3 size = Vector3.one;
 		public override Bounds bounds => Renderer.TransformBounds(transform, new Bounds(center, size));
 		// Tested in the box's own space, so rotation and scale count.
-		internal override bool Hit(Ray ray, out float t, out Vector3 normal) {
+		internal override bool Hit(Ray ray, out float t) {
 			Vector3 o = transform.InverseTransformPoint(ray.origin), d = transform.InverseTransformPoint(ray.origin + ray.direction) - o;
-			if (!Slab(o, d, new Bounds(center, size), out t, out normal)) return false;
-			normal = transform.TransformDirection(normal);
-			return true;
+			return Slab(o, d, new Bounds(center, size), out t);
 		}
 	}
 
@@ -66,13 +61,11 @@ namespace UnityEngine {
 				return new Bounds(transform.TransformPoint(center), new Vector3(r, r, r) * 2f);
 			}
 		}
-		internal override bool Hit(Ray ray, out float t, out Vector3 normal) {
+		internal override bool Hit(Ray ray, out float t) {
 			Vector3 c = bounds.center, oc = ray.origin - c; float r = bounds.extents.x;
 			float b = Vector3.Dot(oc, ray.direction), disc = b * b - (oc.sqrMagnitude - r * r);
-			t = -b - Mathf.Sqrt(Mathf.Max(disc, 0f)); normal = Vector3.zero;
-			if (disc < 0f || t < 0f) return false;
-			normal = (ray.GetPoint(t) - c).normalized;
-			return true;
+			t = -b - Mathf.Sqrt(Mathf.Max(disc, 0f));
+			return disc >= 0f && t >= 0f;
 		}
 	}
 
@@ -82,7 +75,6 @@ namespace UnityEngine {
 
 	public class Collider2D : Behaviour {
 		public Vector2 offset;
-		public bool isTrigger;
 		// The collider's own shape in its local space; a plain Collider2D has none.
 		protected virtual bool LocalContains(Vector2 p) => false;
 		public bool OverlapPoint(Vector2 point) {

@@ -1,5 +1,5 @@
-// Stand-in of the stand-in's own (plays the Unity player's part): the frame loop, MonoBehaviour messages by name,
-// coroutines, Invoke, delayed Destroy. Owned by the core engine stand-in.
+// The stand-in's own frame loop (it plays the Unity player's part): MonoBehaviour messages by name,
+// coroutines, Invoke, delayed Destroy.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -53,7 +53,6 @@ namespace UnityEngine {
 			try {
 				Time.frames++;
 				Time.dt = FrameStep * Time.timeScale;
-				Time.udt = FrameStep;
 				Time.t += Time.dt;
 				Time.ut += FrameStep;
 				AudioTime += FrameStep;
@@ -146,7 +145,7 @@ namespace UnityEngine {
 			if (mi == null) return;
 			try {
 				var r = mi.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args != null && args.Length == 0 ? null : args, null);
-				if (r is IEnumerator e && target is MonoBehaviour mb) StartCoroutine(mb, e, null);
+				if (r is IEnumerator e && target is MonoBehaviour mb) StartCoroutine(mb, e);
 			} catch (Exception e) { Debug.LogException(e, target); }
 		}
 
@@ -255,13 +254,13 @@ namespace UnityEngine {
 		}
 
 		// ---- coroutines and invokes ----
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method) {
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine) {
 			if (routine == null) throw new NullReferenceException("routine is null");
 			if (!owner.go.Live) {
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
 				return null;
 			}
-			var c = new Coroutine(owner, routine, method);
+			var c = new Coroutine(owner, routine);
 			coroutines.Add(c);
 			c.Step();
 			return c;
@@ -274,7 +273,7 @@ namespace UnityEngine {
 			foreach (var i in invokes.ToArray()) {
 				if (i.owner.destroyed) { invokes.Remove(i); continue; }
 				if (Time.frames <= i.frame || Time.t + 1e-9 < i.at) continue;
-				if (i.repeat < 0) invokes.Remove(i); else i.at += i.repeat;
+				i.at += i.repeat;
 				Send(i.owner, i.method);
 			}
 		}
@@ -283,10 +282,10 @@ namespace UnityEngine {
 			while (operations.Count > 0) {
 				var op = operations[0];
 				if (op.readyFrame > Time.frames) break;
-				if (!op.allowSceneActivation) { op.progress = 0.9f; break; }
+				if (!op.allowSceneActivation) break;
 				operations.RemoveAt(0);
 				if (op.run != null) Guard(op.run);
-				op.Finish();
+				op.isDone = true;
 				// As Unity does, the coroutines waiting on the operation resume as it completes, before the Start of
 				// what a scene load made.
 				foreach (var c in coroutines.ToArray()) if (c.WaitsOn(op)) c.Step();

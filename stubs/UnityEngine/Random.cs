@@ -1,10 +1,9 @@
-// Stand-in for UnityEngine.Random (engine absent): a seeded generator, so runs repeat. Owned by the core engine stand-in.
+// Stand-in for UnityEngine.Random (engine absent): a seeded generator, so runs repeat.
 namespace UnityEngine {
 	public static class Random {
 		static System.Random rng = new System.Random(0);
 
 		public static void InitState(int seed) { rng = new System.Random(seed); }
-		public static float value => (float)rng.NextDouble();
 		// min inclusive, max exclusive; min when they are equal.
 		public static int Range(int min, int max) => min < max ? rng.Next(min, max) : min > max ? rng.Next(max + 1, min + 1) : min;
 		// Both ends inclusive.

@@ -5,12 +5,12 @@ using System.IO;
 using System.IO.Compression;
 
 namespace UnityEngine {
-	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, BGRA32 = 14 }
-	public enum FilterMode { Point, Bilinear, Trilinear }
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Default = 7, DefaultHDR = 9 }
-	public enum RenderTextureReadWrite { Default, Linear, sRGB }
-	public enum FogMode { Linear = 1, Exponential, ExponentialSquared }
-	public enum LightmapsMode { NonDirectional, CombinedDirectional }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+	public enum FilterMode { Point, Bilinear }
+	public enum RenderTextureFormat { ARGBHalf = 2, Default = 7 }
+	public enum RenderTextureReadWrite { sRGB = 2 }
+	public enum FogMode { Linear = 1, ExponentialSquared = 3 }
+	public enum LightmapsMode { CombinedDirectional = 1 }
 
 	public class Shader : Object {
 		static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
@@ -34,14 +34,9 @@ namespace UnityEngine {
 		public void SetColor(string n, Color c) { Set(n, c); }
 		public void SetColor(int id, Color c) { Set(N(id), c); }
 		public void SetFloat(string n, float f) { Set(n, f); }
-		public void SetFloat(int id, float f) { Set(N(id), f); }
 		public void SetTexture(string n, Texture t) { Set(n, t); }
 		public void SetTexture(int id, Texture t) { Set(N(id), t); }
 		public Color GetColor(string n) => TryGet(n, out var v) && v is Color c ? c : default(Color);
-		public Color GetColor(int id) => GetColor(N(id));
-		public float GetFloat(string n) => TryGet(n, out var v) && v is float f ? f : 0f;
-		public float GetFloat(int id) => GetFloat(N(id));
-		public void Clear() { props.Clear(); }
 	}
 
 	public class Material : Object {
@@ -51,16 +46,9 @@ namespace UnityEngine {
 		public Material(Material source) { name = source.name; shader = source.shader; block.CopyFrom(source.block); }
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public void SetColor(string n, Color c) => block.SetColor(n, c);
-		public void SetColor(int id, Color c) => block.SetColor(id, c);
 		// A colour never set reads white, the shaders' usual default for _Color.
 		public Color GetColor(string n) => block.TryGet(n, out _) ? block.GetColor(n) : Color.white;
-		public Color GetColor(int id) => GetColor(Shader.NameOf(id) ?? ("#" + id));
-		public void SetFloat(string n, float f) => block.SetFloat(n, f);
-		public void SetFloat(int id, float f) => block.SetFloat(id, f);
-		public float GetFloat(string n) => block.GetFloat(n);
-		public float GetFloat(int id) => block.GetFloat(id);
 		public void SetTexture(string n, Texture t) => block.SetTexture(n, t);
-		public void SetTexture(int id, Texture t) => block.SetTexture(id, t);
 	}
 
 	public class Texture : Object {
@@ -163,7 +151,6 @@ namespace UnityEngine {
 	public class Cubemap : Texture { }
 
 	public class Sprite : Object {
-		public Texture2D texture;
 		public Rect rect;
 		public Vector2 pivot;
 		public float pixelsPerUnit = 100f;
@@ -171,14 +158,13 @@ namespace UnityEngine {
 	}
 
 	public class Mesh : Object {
-		Vector3[] verts = new Vector3[0], norms = new Vector3[0];
+		Vector3[] verts = new Vector3[0];
 		Vector2[] uvs = new Vector2[0];
 		Color[] cols = new Color[0];
 		int[] tris = new int[0];
 		public Bounds bounds;
 		static T[] Copy<T>(T[] a) => a == null ? new T[0] : (T[])a.Clone();
 		public Vector3[] vertices { get => Copy(verts); set { verts = Copy(value); RecalculateBounds(); } }
-		public Vector3[] normals { get => Copy(norms); set => norms = Copy(value); }
 		public Vector2[] uv { get => Copy(uvs); set => uvs = Copy(value); }
 		public Color[] colors { get => Copy(cols); set => cols = Copy(value); }
 		public Color32[] colors32 {
@@ -191,22 +177,15 @@ namespace UnityEngine {
 		}
 		public int vertexCount => verts.Length;
 		public void Clear() => Clear(true);
-		public void Clear(bool keepVertexLayout) { verts = new Vector3[0]; norms = new Vector3[0]; uvs = new Vector2[0]; cols = new Color[0]; tris = new int[0]; bounds = default(Bounds); }
+		public void Clear(bool keepVertexLayout) { verts = new Vector3[0]; uvs = new Vector2[0]; cols = new Color[0]; tris = new int[0]; bounds = default(Bounds); }
 		public void RecalculateBounds() {
 			if (verts.Length == 0) { bounds = default(Bounds); return; }
 			Vector3 mn = verts[0], mx = verts[0];
 			foreach (var v in verts) { mn = Vector3.Min(mn, v); mx = Vector3.Max(mx, v); }
 			bounds = new Bounds((mn + mx) * 0.5f, mx - mn);
 		}
-		public void RecalculateNormals() {
-			var n = new Vector3[verts.Length];
-			for (int i = 0; i + 2 < tris.Length; i += 3) {
-				Vector3 f = Vector3.Cross(verts[tris[i + 1]] - verts[tris[i]], verts[tris[i + 2]] - verts[tris[i]]);
-				n[tris[i]] += f; n[tris[i + 1]] += f; n[tris[i + 2]] += f;
-			}
-			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			norms = n;
-		}
+		// Nothing is lit, and no code reads normals.
+		public void RecalculateNormals() { }
 		internal Mesh CloneMesh() { var m = (Mesh)MemberwiseClone(); return m; }
 	}
 
@@ -229,26 +208,22 @@ namespace UnityEngine {
 	}
 
 	public class Renderer : Component {
-		Material[] shared = new Material[0];
+		Material shared;
 		bool owned;
 		MaterialPropertyBlock block;
-		bool on = true;
-		public bool enabled { get => on; set => on = value; }
+		public bool enabled { get; set; } = true;
 		public int sortingOrder;
 		public string sortingLayerName = "Default";
 		public Transform probeAnchor;
 		public Rendering.LightProbeUsage lightProbeUsage = Rendering.LightProbeUsage.BlendProbes;
-		public Material sharedMaterial { get => shared.Length > 0 ? shared[0] : null; set { shared = new[] { value }; owned = false; } }
-		public Material[] sharedMaterials { get => (Material[])shared.Clone(); set { shared = (Material[])value.Clone(); owned = false; } }
-		// Reading material gives this renderer its own copies, as Unity does.
-		public Material material { get { Own(); return sharedMaterial; } set { sharedMaterial = value; owned = true; } }
-		public Material[] materials { get { Own(); return sharedMaterials; } set { sharedMaterials = value; owned = true; } }
-		void Own() {
-			if (owned) return;
-			var own = new Material[shared.Length];
-			for (int i = 0; i < shared.Length; i++) if (shared[i] != null) own[i] = new Material(shared[i]) { name = shared[i].name + " (Instance)" };
-			shared = own;
-			owned = true;
+		public Material sharedMaterial { get => shared; set { shared = value; owned = false; } }
+		// Reading material gives this renderer its own copy, as Unity does.
+		public Material material {
+			get {
+				if (!owned && shared != null) shared = new Material(shared) { name = shared.name + " (Instance)" };
+				owned = true;
+				return shared;
+			}
 		}
 		public void SetPropertyBlock(MaterialPropertyBlock b) {
 			block = b == null ? null : new MaterialPropertyBlock();
@@ -278,7 +253,6 @@ namespace UnityEngine {
 	public class SpriteRenderer : Renderer {
 		public Sprite sprite;
 		public Color color = Color.white;
-		public bool flipX, flipY;
 	}
 	public class LineRenderer : Renderer {
 		Vector3[] points = new Vector3[0];
@@ -288,34 +262,18 @@ namespace UnityEngine {
 		public void SetVertexCount(int count) { positionCount = count; }
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 		public void SetPosition(int index, Vector3 p) { if (index < 0 || index >= points.Length) throw new IndexOutOfRangeException("LineRenderer.SetPosition index out of bounds"); points[index] = p; }
-		public Vector3 GetPosition(int index) => points[index];
 	}
 	public class TextMesh : Component {
 		public string text = "";
-		public Font font;
-		public int fontSize;
-		public Color color = Color.white;
-	}
-
-	public class Font : Object {
-		public Material material;
-		public int fontSize;
-		public Font() { }
-		public Font(string name) { this.name = name; }
 	}
 
 	public class Light : Behaviour { }
 
-	public class LightProbeGroup : Behaviour {
-		public Vector3[] probePositions = new Vector3[0];
-	}
+	public class LightProbeGroup : Behaviour { }
 
-	public class LightProbes : Object {
-	}
+	public class LightProbes : Object { }
 
-	public class LightmapData {
-		public Texture2D lightmapColor, lightmapDir, shadowMask;
-	}
+	public class LightmapData { }
 
 	public static class LightmapSettings {
 		public static LightmapData[] lightmaps = new LightmapData[0];
@@ -351,7 +309,6 @@ namespace UnityEngine {
 
 	public class LODGroup : Component {
 		LOD[] lods = new LOD[0];
-		public bool enabled = true;
 		public LOD[] GetLODs() => (LOD[])lods.Clone();
 		public void SetLODs(LOD[] value) { lods = value == null ? new LOD[0] : (LOD[])value.Clone(); }
 	}
@@ -365,7 +322,6 @@ namespace UnityEngine {
 		public static Color color = Color.white;
 		public static void DrawWireCube(Vector3 center, Vector3 size) { }
 	}
-
 
 	public static class ScreenCapture {
 		public static void CaptureScreenshot(string filename) => CaptureScreenshot(filename, 1);
@@ -382,9 +338,9 @@ namespace UnityEngine {
 }
 
 namespace UnityEngine.Rendering {
-	public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3, Custom = 4 }
+	public enum AmbientMode { Skybox = 0, Trilight = 1, Flat = 3 }
 	public enum DefaultReflectionMode { Skybox, Custom }
-	public enum LightProbeUsage { Off = 0, BlendProbes = 1, UseProxyVolume = 2 }
+	public enum LightProbeUsage { Off = 0, BlendProbes = 1 }
 
 	public struct SphericalHarmonicsL2 { }
 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Resources and TextAsset (engine absent): any file under Resources/ beside the build output
 // loads as a TextAsset; other assets are what the start registers (Resources.Register, the stand-in's own).
-// Paths have no extension and match case-insensitively. Owned by the core engine stand-in.
+// Paths have no extension and match case-insensitively.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,9 +11,7 @@ namespace UnityEngine {
 	public class TextAsset : Object {
 		internal string file;
 		byte[] data;
-		public TextAsset() : this("") { }
-		public TextAsset(string text) { data = Encoding.UTF8.GetBytes(text); }
-		internal TextAsset(string file, bool fromFile) { this.file = file; name = Path.GetFileNameWithoutExtension(file); }
+		internal TextAsset(string file) { this.file = file; name = Path.GetFileNameWithoutExtension(file); }
 		public byte[] bytes => data ??= File.ReadAllBytes(file);
 		public string text { get { using (var r = new StreamReader(new MemoryStream(bytes), Encoding.UTF8, true)) return r.ReadToEnd(); } }
 		public override string ToString() => text;
@@ -37,7 +35,6 @@ namespace UnityEngine {
 			registry.Add((Norm(path), asset));
 		}
 
-		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
 		public static Object Load(string path, Type systemTypeInstance) {
 			path = Norm(path);
@@ -49,7 +46,6 @@ namespace UnityEngine {
 		}
 
 		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-		public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
 		// Everything at the path or in the folder at the path, subfolders included.
 		public static Object[] LoadAll(string path, Type systemTypeInstance) {
 			path = Norm(path);
@@ -81,7 +77,7 @@ namespace UnityEngine {
 		}
 
 		static TextAsset Text(string file) {
-			if (!loaded.TryGetValue(file, out var t)) loaded[file] = t = new TextAsset(file, true);
+			if (!loaded.TryGetValue(file, out var t)) loaded[file] = t = new TextAsset(file);
 			return t;
 		}
 

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.SceneManagement (engine absent): scenes by build index and name. What a scene holds is
 // what the start registers (SceneManager.Register, the stand-in's own); objects made while it loads belong to it and
-// go when it unloads. Loads finish at the start of the next frame. Owned by the core engine stand-in.
+// go when it unloads. Loads finish at the start of the next frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,13 +21,10 @@ namespace UnityEngine.SceneManagement {
 		public string name => d?.name;
 		public int buildIndex => d?.buildIndex ?? -1;
 		public bool isLoaded => d != null && d.loaded;
-		public bool IsValid() => d != null;
 		public GameObject[] GetRootGameObjects() {
 			var sd = d;
 			return Player.gameObjects.Where(g => sd != null && !g.destroyed && g.transform.parent == null && g.scene == sd).ToArray();
 		}
-		public static bool operator ==(Scene a, Scene b) => a.d == b.d;
-		public static bool operator !=(Scene a, Scene b) => a.d != b.d;
 		public override bool Equals(object o) => o is Scene s && s.d == d;
 		public override int GetHashCode() => d?.handle ?? 0;
 	}
@@ -73,10 +70,7 @@ namespace UnityEngine.SceneManagement {
 		}
 
 		public static void LoadScene(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
-		public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => LoadSceneAsync(sceneBuildIndex, mode);
-		public static void LoadScene(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 		public static void LoadScene(string sceneName, LoadSceneMode mode) => LoadSceneAsync(sceneName, mode);
-		public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) {
 			int i = IndexOf(sceneName);
 			if (i < 0) { Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings"); return null; }
@@ -109,7 +103,6 @@ namespace UnityEngine.SceneManagement {
 		}
 
 		public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
-		public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
 		// Null when the scene is not loaded, already unloading, or the last one.
 		public static AsyncOperation UnloadSceneAsync(Scene scene) {
 			var sd = scene.d;
@@ -119,7 +112,6 @@ namespace UnityEngine.SceneManagement {
 			Player.operations.Add(op);
 			return op;
 		}
-		public static bool UnloadScene(int sceneBuildIndex) => UnloadScene(GetSceneByBuildIndex(sceneBuildIndex));
 		public static bool UnloadScene(string sceneName) => UnloadScene(GetSceneByName(sceneName));
 		public static bool UnloadScene(Scene scene) {
 			var sd = scene.d;

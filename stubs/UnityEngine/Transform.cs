@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Transform (engine absent): the hierarchy with local and world position, rotation and
-// scale. Owned by the core engine stand-in.
+// scale.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -26,8 +26,7 @@ namespace UnityEngine {
 		public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
 		public Vector3 lossyScale => parentT == null ? ls : Vector3.Scale(parentT.lossyScale, ls);
 		public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
-		public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
-		public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
+		public Vector3 up => rotation * Vector3.up;
 
 		public Vector3 TransformPoint(Vector3 p) {
 			Vector3 r = lp + lr * Vector3.Scale(ls, p);
@@ -39,12 +38,11 @@ namespace UnityEngine {
 		}
 		static float Div(float a, float b) => b == 0f ? 0f : a / b;
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
 		public Transform parent { get => parentT; set => SetParent(value, true); }
 		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays) {
-			if (p == null) p = null;
+			if (p == null) p = null; // a destroyed parent counts as none
 			if (ReferenceEquals(p, parentT)) return;
 			for (var x = p; x != null; x = x.parentT)
 				if (x == this) { Debug.LogError("Cannot set the parent of " + name + " to one of its children."); return; }
@@ -80,22 +78,17 @@ namespace UnityEngine {
 			return t;
 		}
 		public Transform FindChild(string name) => Find(name);
-		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
-		public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
-		public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
 		public void SetSiblingIndex(int index) {
 			if (parentT == null) return;
 			var l = parentT.children;
 			l.Remove(this);
 			l.Insert(Mathf.Clamp(index, 0, l.Count), this);
 		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 		// Walks by index like Unity's enumerator, so removing the current child while iterating skips one.
 		public IEnumerator GetEnumerator() { for (int i = 0; i < children.Count; i++) yield return children[i]; }
 
 		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-		public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
 		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
 			Vector3 d = worldPosition - position;
@@ -105,11 +98,6 @@ namespace UnityEngine {
 			var q = Quaternion.Euler(eulers);
 			if (relativeTo == Space.Self) lr = lr * q; else rotation = q * rotation;
 		}
-		public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
-		public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self) {
-			var q = Quaternion.AngleAxis(angle, axis);
-			if (relativeTo == Space.Self) lr = lr * q; else rotation = q * rotation;
-		}
 		public void RotateAround(Vector3 point, Vector3 axis, float angle) {
 			var q = Quaternion.AngleAxis(angle, axis);
 			position = point + q * (position - point);
@@ -117,15 +105,10 @@ namespace UnityEngine {
 		}
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self) =>
 			position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
-		public void Translate(float x, float y, float z, Space relativeTo = Space.Self) => Translate(new Vector3(x, y, z), relativeTo);
 	}
 
 	public class UnityException : System.Exception {
-		public UnityException() { }
 		public UnityException(string message) : base(message) { }
 	}
-	public class MissingReferenceException : System.SystemException {
-		public MissingReferenceException() { }
-		public MissingReferenceException(string message) : base(message) { }
-	}
+	public class MissingReferenceException : System.SystemException { }
 }

@@ -9,8 +9,6 @@ namespace UnityEngine.UI {
 	[RequireComponent(typeof(RectTransform))]
 	public abstract class Graphic : UIBehaviour {
 		public virtual Color color { get; set; } = Color.white;
-		public bool raycastTarget { get; set; } = true;
-		public RectTransform rectTransform => transform as RectTransform;
 		// Unity builds the quad of the rect here; the stand-in draws nothing and never calls it.
 		protected virtual void OnPopulateMesh(Mesh m) { }
 	}
@@ -21,16 +19,10 @@ namespace UnityEngine.UI {
 	public class Text : MaskableGraphic {
 		string m_Text = "";
 		public virtual string text { get => m_Text; set => m_Text = value ?? ""; }
-		public Font font { get; set; }
-		public int fontSize { get; set; } = 14;
 	}
 
 	public class Image : MaskableGraphic {
-		public enum Type { Simple, Sliced, Tiled, Filled }
-		float m_FillAmount = 1f;
 		public Sprite sprite { get; set; }
-		public Type type { get; set; }
-		public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
 	}
 
 	[RequireComponent(typeof(Canvas))]
@@ -53,7 +45,7 @@ namespace UnityEngine.UI {
 		public class ButtonClickedEvent : UnityEvent { }
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
 		public virtual void OnPointerClick(PointerEventData eventData) {
-			if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
+			if (!IsActive() || !IsInteractable()) return;
 			onClick.Invoke();
 		}
 	}
@@ -90,7 +82,7 @@ namespace UnityEngine.UI {
 		}
 
 		public virtual void OnPointerClick(PointerEventData eventData) {
-			if (eventData.button != PointerEventData.InputButton.Left || !IsActive() || !IsInteractable()) return;
+			if (!IsActive() || !IsInteractable()) return;
 			isOn = !isOn;
 		}
 	}
@@ -104,12 +96,6 @@ namespace UnityEngine.UI {
 		}
 		public bool AnyTogglesOn() => toggles.Exists(t => t.isOn);
 		public IEnumerable<Toggle> ActiveToggles() => toggles.Where(t => t.isOn);
-		public void SetAllTogglesOff() {
-			bool old = allowSwitchOff;
-			allowSwitchOff = true;
-			foreach (var t in toggles.ToArray()) t.isOn = false;
-			allowSwitchOff = old;
-		}
 	}
 
 	public class Slider : Selectable {
@@ -122,10 +108,6 @@ namespace UnityEngine.UI {
 		public float maxValue { get => m_Max; set { if (m_Max == value) return; m_Max = value; Set(m_Value); } }
 		public bool wholeNumbers { get => m_Whole; set { if (m_Whole == value) return; m_Whole = value; Set(m_Value); } }
 		public virtual float value { get => m_Whole ? Mathf.Round(m_Value) : m_Value; set => Set(value); }
-		public float normalizedValue {
-			get => Mathf.Approximately(m_Min, m_Max) ? 0f : Mathf.InverseLerp(m_Min, m_Max, value);
-			set => this.value = Mathf.Lerp(m_Min, m_Max, value);
-		}
 
 		// Clamped to the range and rounded with wholeNumbers; the event fires when the value changes.
 		void Set(float input) {
@@ -169,17 +151,14 @@ namespace UnityEngine.UI {
 		public virtual void OnSelect(BaseEventData eventData) => ActivateInputField();
 		public virtual void OnDeselect(BaseEventData eventData) => DeactivateInputField();
 		public virtual void OnPointerClick(PointerEventData eventData) {
-			if (eventData.button == PointerEventData.InputButton.Left) ActivateInputField();
+			ActivateInputField();
 		}
 	}
 
 	public class Dropdown : Selectable {
 		public class OptionData {
 			public string text { get; set; }
-			public Sprite image { get; set; }
-			public OptionData() { }
 			public OptionData(string text) { this.text = text; }
-			public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
 		}
 		public class DropdownEvent : UnityEvent<int> { }
 		public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();

@@ -13,8 +13,7 @@ public class BrainTests {
 	static BrainManager OpenCampaignBrain(bool firstSolved, bool secondSolved) {
 		TestGame.Boot();
 		var gm = GameManager.singleton;
-		gm.LoadCampaignData();
-		((CampaignGameData)gm.campaignGameData).firstTimePlaying = false;
+		TestGame.PlayedCampaign();
 		gm.LoadGameMode(GameModes.campaign, Song, false);
 		gm.currentGameData.brainData[0].GetGameLevelData(0).complete = firstSolved;
 		gm.currentGameData.brainData[0].GetGameLevelData(1).complete = secondSolved;
@@ -24,12 +23,8 @@ public class BrainTests {
 	// Boots and opens channel 0's brain of a creative copy of the campaign song (loops 002-0A and 002-0B).
 	static BrainManager OpenCreativeBrain() {
 		TestGame.Boot();
-		var gm = GameManager.singleton;
-		gm.LoadCreativeData();
-		var sd = GlobalUtils.DeserializeTextAssetFromResources<SongData>(GameManager.songDataPath + Song);
-		GlobalUtils.SaveProtoBuf(sd, GameManager.songDataPath + "Remix");
-		gm.creativeGameData.songData.Add("Remix", new GameSongData(sd, "Remix"));
-		gm.LoadGameMode(GameModes.create, "Remix", false);
+		TestGame.AddCreativeSong("Remix", GlobalUtils.DeserializeTextAssetFromResources<SongData>(GameManager.songDataPath + Song));
+		GameManager.singleton.LoadGameMode(GameModes.create, "Remix", false);
 		return OpenBrain();
 	}
 
@@ -44,12 +39,6 @@ public class BrainTests {
 
 	static AudioClip Clip() {
 		return UnitySynthTest.singleton.audioSources[0].clip;
-	}
-
-	static bool HasSound(AudioClip clip) {
-		var data = new float[clip.samples];
-		clip.GetData(data, 0);
-		return data.Any(s => s != 0);
 	}
 
 	// Clicks a node of the brain line, as its collider's click does.
@@ -87,7 +76,7 @@ public class BrainTests {
 
 		TestGame.RunUntil(() => Clip().name == "002-0A", "first loop did not follow", 2000);
 		Assert.Equal(0, BrainSeq.singleton.selectedIndex);
-		Assert.True(HasSound(second));
+		Assert.True(TestGame.HasSound(second));
 		TestGame.RunUntil(() => Clip().name == "002-0B", "second loop did not follow", 2000);
 		Assert.Equal(1, BrainSeq.singleton.selectedIndex);
 

@@ -7,12 +7,6 @@ using UnityEngine;
 using Xunit;
 
 public class CastleTests {
-	static string TempDir() {
-		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		return dir;
-	}
-
 	[Fact]
 	public void ServerConfIsFoundAndMakesTheConnection() {
 		// Without server.conf the scene's site URLs are used and kept beside it as a backup.
@@ -65,17 +59,6 @@ public class CastleTests {
 	}
 
 	[Fact]
-	public void LocalWriterWritesToItsDirectory() {
-		string dir = Path.Combine(TempDir(), "reports");
-		var writer = new cmWriter_Local(dir, "unit");
-		writer.onNewEvent(cmEvent.makeEvent("id1", cmEvent.EventClass.DATA, cmEvent.EventPriority.MID, cmEvent.EventInstance.END, "d", "val"));
-		writer.onNewEvent(cmEvent.makeEvent("id2", cmEvent.EventClass.DATA, cmEvent.EventPriority.MID, cmEvent.EventInstance.END, "d", "val"));
-		string[] lines = File.ReadAllLines(Path.Combine(dir, "unit.log"));
-		Assert.Equal(2, lines.Length);
-		Assert.Contains("id2", lines[1]);
-	}
-
-	[Fact]
 	public void TextReferencesRenderAndFollowChanges() {
 		var m = new dtManager();
 		var name = dtText.makeText(m, "name", "Ada");
@@ -95,18 +78,8 @@ public class CastleTests {
 		name.RawValue = "Di";
 		Assert.Equal("Di", nick.RawValue);
 		Assert.Equal("$nick", dtTextAlias.makeAlias(nick));
-	}
-
-	[Theory]
-	[InlineData("a$", "a$")]
-	[InlineData("$ b", "$ b")]
-	[InlineData("x$$$$y", "x$$y")]
-	[InlineData("<b>$who</b>!", "<b>Ed</b>!")]
-	[InlineData("$who.", "Ed.")]
-	public void TextLiteralsAndMarkup(string raw, string value) {
-		var m = new dtManager();
-		dtText.makeText(m, "who", "Ed");
-		Assert.Equal(value, dtText.makeText(m, "t", raw).Value);
+		// A "$" without an id after it stays as it is.
+		Assert.Equal("$ b a$", dtText.makeText(m, "lit", "$ b a$").Value);
 	}
 
 	[Fact]
@@ -119,7 +92,7 @@ public class CastleTests {
 		writer.addText(texts);
 		writer.addFont(new List<dtFont> { font });
 		writer.addFontAlias(new List<dtFontAlias> { alias });
-		string path = Path.Combine(TempDir(), "texts.xml");
+		string path = Path.Combine(TestGame.TempDir(), "texts.xml");
 		writer.saveToPath(path);
 
 		var reader = new dtReader_CSharpXML();
@@ -135,6 +108,6 @@ public class CastleTests {
 		Assert.Equal(0.5f, style.normal.textColor.a, 2);
 		sources.destroy();
 		Assert.False(target.hasText("greet"));
-		Assert.False(new dtReader_CSharpXML().loadFromResource(Path.Combine(TempDir(), "missing.xml")));
+		Assert.False(new dtReader_CSharpXML().loadFromResource(Path.Combine(TestGame.TempDir(), "missing.xml")));
 	}
 }

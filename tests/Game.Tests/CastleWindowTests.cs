@@ -26,16 +26,9 @@ public class CastleWindowTests {
 		return top;
 	}
 
-	// One frame with the left button held or not, the pointer at a castle-space point (top-left origin).
-	static void Mouse(int x, int y, bool down) {
-		Input.mousePosition = new Vector3(x, Screen.height - y, 0);
-		Input.SetMouseButton(0, down);
-		Player.Frame();
-	}
-
 	static void Click(int x, int y) {
-		Mouse(x, y, true);
-		Mouse(x, y, false);
+		TestGame.CastleMouse(x, y, true);
+		TestGame.CastleMouse(x, y, false);
 	}
 
 	[Fact]
@@ -141,17 +134,17 @@ public class CastleWindowTests {
 		widget.assign(target);
 		Player.Frame();
 
-		Mouse(500, 350, true);
-		Mouse(500, 350, true);
-		Mouse(530, 370, true);
-		Mouse(530, 370, false);
+		TestGame.CastleMouse(500, 350, true);
+		TestGame.CastleMouse(500, 350, true);
+		TestGame.CastleMouse(530, 370, true);
+		TestGame.CastleMouse(530, 370, false);
 		Assert.Equal(V(430, 320), target.Pos);
 		Assert.Equal(V(200, 100), target.Size);
 
 		// The south-east handle sits at the window's lower right corner.
-		Mouse(635, 425, true);
-		Mouse(665, 445, true);
-		Mouse(665, 445, false);
+		TestGame.CastleMouse(635, 425, true);
+		TestGame.CastleMouse(665, 445, true);
+		TestGame.CastleMouse(665, 445, false);
 		Assert.Equal(V(430, 320), target.Pos);
 		Assert.Equal(V(230, 120), target.Size);
 		Assert.Equal(V(230, 120), widget.SEButton.Pos);
@@ -161,8 +154,7 @@ public class CastleWindowTests {
 	public void LayoutModelShowsTheLayoutWithItsTexts() {
 		TestGame.Boot();
 		var wm = cuiWindowManager_Unity.get();
-		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
+		string dir = TestGame.TempDir();
 		string uid = "title" + Guid.NewGuid().ToString("N");
 		File.WriteAllText(Path.Combine(dir, "texts.xml"), "<castle_dynamictext><text><uid>" + uid + "</uid><value>Robot Band</value></text></castle_dynamictext>");
 		File.WriteAllText(Path.Combine(dir, "page.xml"), @"<castle_layout>

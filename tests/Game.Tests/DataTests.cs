@@ -9,26 +9,14 @@ using Menu = NewMenuManager.Menu;
 public class DataTests {
 	static string SongFile(string name) => GlobalUtils.GetXMLSavePath(GameManager.songDataPath + name);
 
-	// Boots (or reloads the menu) and waits until the menu shows its first page.
-	static void ToMenu(bool boot = true) {
-		if (boot) {
-			TestGame.Boot();
-		} else {
-			GameManager.singleton.LoadMenu();
-		}
-		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Menu) && NewMenuManager.SingletonExists() && NewMenuManager.singleton.currentMenu != null, "menu not shown");
-	}
-
-	static CampaignGameData PlayedCampaign() {
-		GameManager.singleton.LoadCampaignData();
-		var campaign = (CampaignGameData)GameManager.singleton.campaignGameData;
-		campaign.firstTimePlaying = false;
-		return campaign;
+	static void BackToMenu() {
+		GameManager.singleton.LoadMenu();
+		TestGame.RunUntil(TestGame.MainMenuShown, "menu not shown");
 	}
 
 	[Fact]
 	public void CreativeSongCreatedListedRenamedPlayedAndDeleted() {
-		ToMenu();
+		TestGame.Boot();
 		var gm = GameManager.singleton;
 		NewMenuManager.singleton.ShowMenu(Menu.CreativeSongSelectionMenu);
 		Assert.Equal(Menu.SongSettings, NewMenuManager.singleton.currentMenuType);
@@ -41,7 +29,7 @@ public class DataTests {
 		Assert.True(File.Exists(SongFile("My Song")));
 		Assert.True(GlobalUtils.XMLFileExists(GameManager.creativeSaveFileName));
 
-		ToMenu(false);
+		BackToMenu();
 		NewMenuManager.singleton.ShowMenu(Menu.CreativeSongSelectionMenu);
 		var songs = NewCreateSongMenu.singleton;
 		Assert.Equal("My Song", songs.GetTopPosterName());
@@ -63,7 +51,7 @@ public class DataTests {
 		Assert.True(GameManager.playingCreativeSong);
 		Assert.Equal("Renamed", gm.currentSongName);
 
-		ToMenu(false);
+		BackToMenu();
 		NewMenuManager.singleton.ShowMenu(Menu.CreativeSongSelectionMenu);
 		NewMenuManager.singleton.ShowMenu(Menu.SongSettings);
 		settings = NewSongSettings.singleton;
@@ -90,7 +78,7 @@ public class DataTests {
 	[InlineData("Holy SHITSTORM", false)]
 	[InlineData("Scunthorpe Nights", true)]
 	public void SongNameWithBadWordIsRefused(string name, bool created) {
-		ToMenu();
+		TestGame.Boot();
 		NewMenuManager.singleton.ShowMenu(Menu.SongSettings);
 		var settings = NewSongSettings.singleton;
 		settings.input.text = name;
@@ -101,13 +89,13 @@ public class DataTests {
 
 	[Fact]
 	public void CampaignProgressSavedAndLoadedBack() {
-		ToMenu();
+		TestGame.Boot();
 		var gm = GameManager.singleton;
 		gm.LoadCampaignData();
 		gm.SaveGame();
 		Assert.False(GlobalUtils.XMLFileExists(GameManager.campaignSaveFileName)); // not during the first play
 
-		var campaign = PlayedCampaign();
+		var campaign = TestGame.PlayedCampaign();
 		campaign.money = 42;
 		campaign.songData[GameManager.campaignSong2Name].complete = true;
 		gm.SaveGame();
@@ -130,18 +118,15 @@ public class DataTests {
 
 	[Fact]
 	public void ClearCampaignAndCreativeDataWithConfirmation() {
-		ToMenu();
+		TestGame.Boot();
 		var buttons = Object.FindObjectsOfType<NewClearDataButton>().OrderBy(b => b.dataToClear).ToArray();
 		Assert.All(buttons, b => Assert.False(b.button.interactable));
 
-		foreach (var brain in PlayedCampaign().songData[GameManager.campaignSong1Name].brainData) {
-			foreach (var level in brain.levels.Values) {
-				level.complete = true;
-			}
-		}
+		TestGame.PlayedCampaign();
+		TestGame.CompleteSong(GameManager.campaignSong1Name);
 		GameManager.singleton.LoadGameMode(GameModes.create, "Song", false);
 		ModularRobotsManager.singleton.SaveRobot(new CustomModRobData("Bot"));
-		ToMenu(false);
+		BackToMenu();
 		var robots = ModularRobotsManager.singleton.robotSaveFullPath;
 		Assert.True(GlobalUtils.XMLFileExists(GameManager.campaignSaveFileName) && GlobalUtils.XMLFileExists(GameManager.creativeSaveFileName));
 		NewStoryMenu.singleton.UnlockPosters();

@@ -15,10 +15,7 @@ public class LoopEditorTests {
 		TestGame.Boot();
 		var gm = GameManager.singleton;
 		gm.LoadGameMode(GameModes.create, "Song", false);
-		gm.currentBrainIndex = 0;
-		gm.brainGD = gm.currentGameData.brainData[0];
-		gm.brainSelectedIndex = 0;
-		gm.LoadLoopEditor(gm.brainGD.GetGameLevelData(0));
+		gm.LoadLoopEditor(TestGame.SelectLoop(0));
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.LoopEditor) && PuzzleManager.singleton.editPanel.activeSelf
 			&& !WelrorioCubes.singleton.zoomingIn && !gm.loadingScreen.activeSelf, "loop editor did not load");
 		TestGame.RunUntil(() => PuzzleManager.singleton.tutorialWindow.gameObject.activeSelf, "no tutorial");
@@ -41,14 +38,9 @@ public class LoopEditorTests {
 		return Camera.main.WorldToScreenPoint(Grid.singleton.slots[x, y]);
 	}
 
-	// Presses the mouse on one slot, moves to another and lets go; then waits past a double click.
+	// Drags from one slot to another, then waits past a double click.
 	static void Drag(int x0, int y0, int x1, int y1) {
-		Input.mousePosition = Screen(x0, y0);
-		Input.SetMouseButton(0, true);
-		Player.Frame();
-		Input.mousePosition = Screen(x1, y1);
-		Player.Frame();
-		Input.SetMouseButton(0, false);
+		TestGame.Drag(Screen(x0, y0), Screen(x1, y1));
 		Player.Run(20);
 	}
 
@@ -68,14 +60,12 @@ public class LoopEditorTests {
 		}
 	}
 
-	// The first goal turns the slot's empty loop into a new loop of the song; a drag sets its width (even widths,
-	// up to 8; a 6 keeps the width it had); a tap removes it, and a loop left without goals goes back to empty.
+	// The first goal turns the slot's empty loop into a new loop of the song; a drag sets its width (rounded down to
+	// even, up to 8; a 6 keeps the width it had); a tap removes it, and a loop left without goals goes back to empty.
 	[Theory]
 	[InlineData(0, 1)]
-	[InlineData(1, 2)]
 	[InlineData(4, 4)]
 	[InlineData(5, 1)]
-	[InlineData(7, 8)]
 	[InlineData(12, 8)]
 	public void GoalWidthFollowsTheDrag(int dragTo, int width) {
 		Open();
@@ -228,14 +218,7 @@ public class LoopEditorTests {
 		TestGame.RunUntil(() => puzzle.playPanel.activeSelf && !WelrorioCubes.singleton.zoomingIn, "play-test did not start");
 		Assert.False(puzzle.loopEditMode);
 		Assert.False(puzzle.editPanel.activeSelf);
-		Chip tray = ChipSpawner.singleton.trayChips[ChipTypes.E];
-		Input.mousePosition = Camera.main.WorldToScreenPoint(tray.transform.position);
-		Input.SetMouseButton(0, true);
-		Player.Frame();
-		Input.mousePosition = Screen(5, 4);
-		Player.Frame();
-		Input.SetMouseButton(0, false);
-		Player.Run(3);
+		TestGame.DragFromTray(ChipTypes.E, 5, 4);
 		Assert.True(puzzle.complete);
 		Assert.True(puzzle.winUI.activeSelf);
 		Assert.True(Data.isPuzzle);

@@ -13,28 +13,8 @@ public class MenuTests {
 	static GameManager Game => GameManager.singleton;
 	static CampaignPoster[] Posters => NewStoryMenu.singleton.posters;
 
-	static void BootToMainMenu() {
-		TestGame.Boot();
-		TestGame.RunUntil(() => Menus.currentMenu == Menus.mainMenu, "main menu not shown");
-	}
-
 	static void Click(MenuCanvas canvas, string path) {
 		EventSystem.Click(canvas.transform.Find(path).gameObject);
-	}
-
-	static void PressKey(KeyCode key) {
-		Input.SetKey(key, true);
-		Player.Frame();
-		Input.SetKey(key, false);
-		Player.Frame();
-	}
-
-	static void CompleteSong(string song) {
-		foreach (var brain in Game.campaignGameData.songData[song].brainData) {
-			foreach (var level in brain.levels.Values) {
-				level.complete = true;
-			}
-		}
 	}
 
 	[Fact]
@@ -42,7 +22,6 @@ public class MenuTests {
 		TestGame.Boot();
 		Assert.Equal(GameModes.campaign, Game.currentGameMode);
 		Assert.False(Game.loadingScreen.activeSelf);
-		TestGame.RunUntil(() => Menus.currentMenu == Menus.mainMenu, "main menu not shown");
 		Assert.Equal("version 1.0.0", Menus.mainMenu.transform.Find("Version").GetComponent<Text>().text);
 		// The shipped game text holds every chip description the puzzle asks for.
 		Assert.All(new[] { "Stimulus", "16th", "8th", "Quarter", "Half", "Whole", "Relay", "Excitatory", "Inhibitory", "Broken", "Receptor" },
@@ -51,7 +30,7 @@ public class MenuTests {
 
 	[Fact]
 	public void NavigationButtonShowsMenuAndEscapeGoesBackThenQuits() {
-		BootToMainMenu();
+		TestGame.Boot();
 		Click(Menus.mainMenu, "Options");
 		Assert.Equal(Menu.OptionsMenu, Menus.currentMenuType);
 		Assert.True(Menus.optionsMenu.gameObject.activeSelf && Menus.optionsMenu.activeMenu);
@@ -59,17 +38,17 @@ public class MenuTests {
 		var camera = MenuCameraController.singleton.transform;
 		TestGame.RunUntil(() => Mathf.Abs(camera.position.x - Menus.optionsMenu.transform.position.x) < 0.1f, "camera did not move to the options");
 
-		PressKey(KeyCode.Escape);
+		TestGame.PressKey(KeyCode.Escape);
 		Assert.Equal(Menu.MainMenu, Menus.currentMenuType);
 		Assert.False(Menus.optionsMenu.gameObject.activeSelf);
-		PressKey(KeyCode.Escape);
+		TestGame.PressKey(KeyCode.Escape);
 		Assert.True(Player.Quitting);
 	}
 
 	[Fact]
 	public void PauseFocusLossAndQuitSaveAndEscapeLeavesTheStudio() {
-		BootToMainMenu();
-		((CampaignGameData)Game.campaignGameData).firstTimePlaying = false;
+		TestGame.Boot();
+		TestGame.PlayedCampaign();
 		string file = GlobalUtils.GetXMLSavePath(GameManager.campaignSaveFileName);
 		Player.Pause(true);
 		Assert.True(File.Exists(file));
@@ -79,17 +58,17 @@ public class MenuTests {
 
 		Game.LoadGameMode(GameModes.campaign, GameManager.campaignSong1Name);
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio), "studio did not load");
-		PressKey(KeyCode.Escape);
-		TestGame.RunUntil(() => NewMenuManager.SingletonExists() && Menus.currentMenu == Menus.mainMenu, "menu did not come back");
+		TestGame.PressKey(KeyCode.Escape);
+		TestGame.RunUntil(TestGame.MainMenuShown, "menu did not come back");
 		File.Delete(file);
-		PressKey(KeyCode.Escape);
+		TestGame.PressKey(KeyCode.Escape);
 		Assert.True(Player.Quitting);
 		Assert.True(File.Exists(file));
 	}
 
 	[Fact]
 	public void CreativeSongListWithoutSongsGoesToSongSettingsThenBack() {
-		BootToMainMenu();
+		TestGame.Boot();
 		Menus.ShowMenu(Menu.CreativeSongSelectionMenu);
 		Assert.Equal(Menu.SongSettings, Menus.currentMenuType);
 		Assert.Equal("Create Song", NewSongSettings.singleton.saveButtonLabel.text);
@@ -101,12 +80,12 @@ public class MenuTests {
 
 	[Fact]
 	public void FreshCampaignOpensFirstPosterAndCompletingSongOneOpensTheSecond() {
-		BootToMainMenu();
+		TestGame.Boot();
 		Assert.False(Posters[0].locked);
 		Assert.All(Posters.Skip(1), p => Assert.True(p.locked));
 		Assert.Equal("locked", Posters[1].completionPercentLabel.text);
 
-		CompleteSong(GameManager.campaignSong1Name);
+		TestGame.CompleteSong(GameManager.campaignSong1Name);
 		NewStoryMenu.singleton.UnlockPosters();
 		Assert.False(Posters[1].locked);
 		Assert.True(Posters[2].locked);
@@ -126,9 +105,9 @@ public class MenuTests {
 	[InlineData(false)]
 	[InlineData(true)]
 	public void PlayStartsCutsceneZeroUntilTheFirstPuzzleIsSolved(bool firstPuzzleSolved) {
-		BootToMainMenu();
+		TestGame.Boot();
 		if (firstPuzzleSolved) {
-			CompleteSong(GameManager.campaignSong1Name);
+			TestGame.CompleteSong(GameManager.campaignSong1Name);
 		}
 		EventSystem.Click(Menus.mainMenu.transform.Find("Play").gameObject);
 		Assert.Equal(!firstPuzzleSolved, ((CampaignGameData)Game.campaignGameData).firstTimePlaying);
@@ -142,7 +121,7 @@ public class MenuTests {
 
 	[Fact]
 	public void QualityAndResolutionSlidersApplyTheirLevels() {
-		BootToMainMenu();
+		TestGame.Boot();
 		Menus.ShowMenu(Menu.QualityMenu);
 		var quality = Menus.qualityMenu.GetComponentInChildren<QualitySlider>();
 		Assert.StartsWith("Fantastic (current)", quality.qualityText.text);
@@ -173,16 +152,16 @@ public class MenuTests {
 
 	[Fact]
 	public void F12TakesAScreenshotAtEachResolutionWhenActive() {
-		BootToMainMenu();
+		TestGame.Boot();
 		string dir = Path.Combine(Application.persistentDataPath, "Screenshots");
-		PressKey(KeyCode.F12);
+		TestGame.PressKey(KeyCode.F12);
 		Assert.False(Directory.Exists(dir));
 		Menus.ShowMenu(Menu.OptionsMenu);
 		var toggles = Menus.optionsMenu.GetComponentInChildren<ScreenshotToggles>();
 		try {
 			toggles.screenshotsActive.isOn = true;
 			Assert.True(toggles.hideUI.interactable);
-			PressKey(KeyCode.F12);
+			TestGame.PressKey(KeyCode.F12);
 			Assert.All(Object.FindObjectsOfType<Canvas>(), c => Assert.False(c.enabled));
 			Player.Run(30);
 			Assert.Equal(6, Directory.GetFiles(dir, "*.png", SearchOption.AllDirectories).Length);
@@ -196,7 +175,7 @@ public class MenuTests {
 
 	[Fact]
 	public void ExpoModeStartsACampaignSongAfterIdleAndAKeyReturnsToTheMenu() {
-		BootToMainMenu();
+		TestGame.Boot();
 		Menus.ShowMenu(Menu.OptionsMenu);
 		Menus.optionsMenu.GetComponentInChildren<Toggle>().isOn = true;
 		Assert.True(Game.GetExpoMode());
@@ -206,12 +185,9 @@ public class MenuTests {
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio), "studio did not load");
 		Assert.StartsWith("00", Game.currentSongName);
 
-		Input.SetKey(KeyCode.Space, true);
-		Player.Frame();
-		Input.SetKey(KeyCode.Space, false);
+		TestGame.PressKey(KeyCode.Space);
 		Assert.Equal(GameModes.campaign, Game.currentGameMode);
-		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Menu) && !TestGame.IsLoaded(Scenes.Studio), "menu did not come back");
-		TestGame.RunUntil(() => NewMenuManager.SingletonExists() && Menus.currentMenu == Menus.mainMenu, "main menu not shown");
+		TestGame.RunUntil(() => TestGame.MainMenuShown() && !TestGame.IsLoaded(Scenes.Studio), "menu did not come back");
 		Assert.False(Menus.quitButton.activeSelf);
 	}
 
@@ -246,7 +222,7 @@ public class MenuTests {
 
 	[Fact]
 	public void OlderMenuSongButtonPlaysACampaignSong() {
-		BootToMainMenu();
+		TestGame.Boot();
 		var menu = BuildOlderMenu();
 		Player.Run(30);
 		Assert.Equal(MenuManager.Menu.MainMenu, menu.currentMenu);
@@ -263,7 +239,7 @@ public class MenuTests {
 
 	[Fact]
 	public void OlderMenuNewCreativeSongAsksForANameThenOpensTheStudio() {
-		BootToMainMenu();
+		TestGame.Boot();
 		var menu = BuildOlderMenu();
 		Player.Run(30);
 		menu.ShowMenu(MenuManager.Menu.CreativeSelectionMenu);

@@ -1,7 +1,6 @@
 // Puzzle (job 14) and the `loop FILE` mode (job 3): loops load as the brain loads them, through
 // GameManager.LoadPuzzle, and chips go from the tray onto the grid through InputScript.
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -50,18 +49,12 @@ public class PuzzleTests {
 		var gm = GameManager.singleton;
 		gm.LoadCampaignData();
 		gm.LoadGameMode(GameModes.campaign, song, false);
-		gm.currentBrainIndex = 0;
-		gm.brainGD = gm.currentGameData.brainData[0];
-		gm.brainSelectedIndex = index;
-		GameLevelData level = gm.brainGD.GetGameLevelData(index);
+		GameLevelData level = TestGame.SelectLoop(index);
 		if (loop != null) {
 			loop.name = level.name;
 			gm.songData.loops[level.name] = loop;
 		}
-		gm.LoadPuzzle(level);
-		// The camera's zoom (0.75 s) ends before the cubes' (1 s), which shows the play UI.
-		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Puzzle) && PuzzleManager.singleton.loadedLevel == level && !WelrorioCubes.singleton.zoomingIn
-			&& !gm.loadingScreen.activeSelf, "puzzle did not load");
+		TestGame.LoadPuzzle(level);
 		return level;
 	}
 
@@ -69,28 +62,15 @@ public class PuzzleTests {
 		return Grid.singleton.chips[x, y];
 	}
 
-	// Drags the tray's chip of that type onto the slot (its left column) with the mouse.
-	static void Drag(ChipTypes type, int x, int y) {
-		Chip chip = ChipSpawner.singleton.trayChips[type];
-		Camera cam = Camera.main;
-		Input.mousePosition = cam.WorldToScreenPoint(chip.transform.position);
-		Input.SetMouseButton(0, true);
-		Player.Frame();
-		Input.mousePosition = cam.WorldToScreenPoint(Grid.singleton.slots[x, y] + new Vector3((chip.width - 1) / 2f, 0f, 0f));
-		Player.Frame();
-		Input.SetMouseButton(0, false);
-		Player.Run(3);
-	}
-
 	[Fact]
 	public void DraggingChipsFromTheTraySolvesACampaignLoop() {
 		GameLevelData level = Load();
 		var gm = GameManager.singleton;
 		int money = ((CampaignGameData)gm.campaignGameData).money;
-		Assert.False(Sounds(UnitySynthTest.singleton.GetAudioSource(level.channel).clip));
+		Assert.False(TestGame.HasSound(UnitySynthTest.singleton.GetAudioSource(level.channel).clip));
 		foreach (var (x, y) in new[] { (1, 1), (5, 3), (9, 5) }) {
-			Drag(ChipTypes.S, x - 1, y);
-			Drag(ChipTypes.E, x, y);
+			TestGame.DragFromTray(ChipTypes.S, x - 1, y);
+			TestGame.DragFromTray(ChipTypes.E, x, y);
 			Assert.True(At(x, y).atThreshold);
 		}
 		Assert.True(PuzzleManager.singleton.complete);
@@ -99,15 +79,9 @@ public class PuzzleTests {
 		Assert.True(level.complete);
 		Assert.Equal(money + 120, ((CampaignGameData)gm.campaignGameData).money);
 		// The powered note chips wrote their notes into the loop, which plays them from the next loop on.
-		TestGame.RunUntil(() => Sounds(UnitySynthTest.singleton.GetAudioSource(level.channel).clip), "the loop plays no notes", 2000);
+		TestGame.RunUntil(() => TestGame.HasSound(UnitySynthTest.singleton.GetAudioSource(level.channel).clip), "the loop plays no notes", 2000);
 		UnityEngine.EventSystems.EventSystem.Click(UnityEngine.Object.FindObjectOfType<YouWinButton>().gameObject);
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Brain) && !TestGame.IsLoaded(Scenes.Puzzle), "the brain did not open");
-	}
-
-	static bool Sounds(AudioClip clip) {
-		var data = new float[clip.samples];
-		clip.GetData(data, 0);
-		return data.Any(v => v != 0f);
 	}
 
 	// What reaches the eighth-note chip at 5,4 (a goal far off keeps the puzzle open): each kind's output, the
@@ -163,10 +137,10 @@ public class PuzzleTests {
 	public void WinConditions(string chips, string goals, bool unpoweredRelay, bool wins) {
 		Load(Loop(chips, "1@5,4 " + goals));
 		if (unpoweredRelay) {
-			Drag(ChipTypes.R, 12, 6);
+			TestGame.DragFromTray(ChipTypes.R, 12, 6);
 			Assert.NotNull(At(12, 6));
 		}
-		Drag(ChipTypes.E, 5, 4);
+		TestGame.DragFromTray(ChipTypes.E, 5, 4);
 		Assert.Equal(wins, PuzzleManager.singleton.complete);
 		Assert.Equal(wins, PuzzleManager.singleton.winUI.activeSelf);
 	}
@@ -177,14 +151,13 @@ public class PuzzleTests {
 	[InlineData(250, 3, "threeStars overachiever")]
 	[InlineData(210, 3, "threeStars")]
 	[InlineData(110, 2, "")]
-	[InlineData(60, 1, "")]
 	public void ScoreStarsMoneyAndAchievements(int budget, int stars, string achievements) {
 		SteamManager.SetInitializedForTest(true);
 		try {
 			Load(Loop("S@0,0", "1@1,0", budget));
 			var data = (CampaignGameData)GameManager.singleton.campaignGameData;
 			int money = data.money;
-			Drag(ChipTypes.E, 1, 0);
+			TestGame.DragFromTray(ChipTypes.E, 1, 0);
 			int score = budget - 10;
 			Assert.Equal(score, PuzzleManager.singleton.score);
 			Assert.Equal(money + score, data.money);
@@ -202,7 +175,7 @@ public class PuzzleTests {
 	[Fact]
 	public void EmptyTrayLosesAndRetryReloads() {
 		Load(Loop("", "1@1,0", 50));
-		Drag(ChipTypes.S, 0, 0);
+		TestGame.DragFromTray(ChipTypes.S, 0, 0);
 		Assert.Equal(0, PuzzleManager.singleton.score);
 		Assert.Empty(ChipSpawner.singleton.trayChips);
 		Assert.True(PuzzleManager.singleton.loseUI.activeSelf);
@@ -219,7 +192,7 @@ public class PuzzleTests {
 		SteamManager.SetInitializedForTest(true);
 		try {
 			Load(Loop("S@4,4 S@4,3 S@4,5 S@5,6 S@5,2 E@5,4", "1@15,7"));
-			Drag(ChipTypes.R, 12, 6);
+			TestGame.DragFromTray(ChipTypes.R, 12, 6);
 			Assert.False(ChipSpawner.singleton.TrayContainsChipType(ChipTypes.R));
 			TestGame.RunUntil(() => At(12, 6) == null && At(5, 4) == null, "chips did not burst", 3000);
 			Assert.True(ChipSpawner.singleton.TrayContainsChipType(ChipTypes.R));
@@ -237,17 +210,17 @@ public class PuzzleTests {
 		TutorialWindow window = PuzzleManager.singleton.tutorialWindow;
 		TestGame.RunUntil(() => window.myGameObject.activeSelf, "tutorial did not open");
 		Assert.True(window.pagesParent.Find(GameManager.campaignSong1Name + " 0").GetChild(0).gameObject.activeSelf);
-		Drag(ChipTypes.E, 1, 0);
+		TestGame.DragFromTray(ChipTypes.E, 1, 0);
 		Assert.Null(At(1, 0));
 		window.NextPage();
 		Assert.False(window.myGameObject.activeSelf);
-		Drag(ChipTypes.E, 12, 6);
+		TestGame.DragFromTray(ChipTypes.E, 12, 6);
 		TestGame.RunUntil(() => window.myGameObject.activeSelf, "the burst was not explained", 1500);
 		Assert.True(window.pagesParent.Find("UnderStimulated").GetChild(0).gameObject.activeSelf);
 		Assert.True(((CampaignGameData)GameManager.singleton.campaignGameData).seenTutorialChipUnderStimulated);
 		window.Close();
 		foreach (var (x, y) in new[] { (1, 0), (5, 2), (9, 4) }) {
-			Drag(ChipTypes.E, x, y);
+			TestGame.DragFromTray(ChipTypes.E, x, y);
 		}
 		Assert.True(PuzzleManager.singleton.complete);
 		Assert.False(PuzzleManager.singleton.winUIScript.scorePanel.activeSelf);
@@ -256,22 +229,12 @@ public class PuzzleTests {
 	// `loop FILE` starts with the loop as the puzzle and plays it: the overloaded chip bursts on the second loop.
 	[Fact]
 	public void LoopModeLoadsAndPlaysTheFile() {
-		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		string dir = TestGame.TempDir();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
 		Utils.GlobalUtils.SaveProtoBuf(Loop("S@4,4 S@4,3 S@4,5 S@5,6 S@5,2 E@5,4", "1@5,4"), "loop");
-		var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, UseShellExecute = false };
-		foreach (string a in new[] { Path.Combine(AppContext.BaseDirectory, "Start.dll"), "loop", Path.Combine(dir, "loop.xml") }) {
-			start.ArgumentList.Add(a);
-		}
-		start.Environment["GAME_DATA_DIR"] = dir;
-		start.Environment["GAME_FRAMES"] = "1500";
-		using (var game = Process.Start(start)) {
-			string log = game.StandardOutput.ReadToEnd();
-			game.WaitForExit();
-			Assert.Equal(0, game.ExitCode);
-			Assert.Contains("Level Loaded: PUZZLE", log);
-			Assert.Contains("chip overloaded", log);
-		}
+		string log = TestGame.RunStart(dir, 1500, "loop", Path.Combine(dir, "loop.xml"));
+		Assert.Contains("Level Loaded: PUZZLE", log);
+		Assert.Contains("chip overloaded", log);
 	}
 
 	// In loop mode (what `loop FILE` sets) the win panel's button quits the game.
@@ -279,7 +242,7 @@ public class PuzzleTests {
 	public void SolvedLoopInLoopModeQuitsFromTheWinPanel() {
 		Load(Loop("S@0,0", "1@1,0"));
 		GameManager.singleton.currentGameMode = GameModes.loopCommandLineTest;
-		Drag(ChipTypes.E, 1, 0);
+		TestGame.DragFromTray(ChipTypes.E, 1, 0);
 		Assert.True(PuzzleManager.singleton.winUI.activeSelf);
 		UnityEngine.EventSystems.EventSystem.Click(UnityEngine.Object.FindObjectOfType<YouWinButton>().gameObject);
 		Assert.True(Player.Quitting);

@@ -15,9 +15,7 @@ public class SableTests : IDisposable {
 	readonly PortalServer portal;
 
 	public SableTests() {
-		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
-		string accounts = Path.Combine(dir, "accounts.json");
+		string accounts = Path.Combine(TestGame.TempDir(), "accounts.json");
 		File.WriteAllText(accounts, "{\"accounts\":[{\"email\":\"" + Email + "\",\"password\":\"" + Password + "\",\"course_sections\":[{\"id\":\"7\",\"name\":\"Music\"}]}]}");
 		portal = new PortalServer(accounts);
 		portal.Start();
@@ -33,7 +31,7 @@ public class SableTests : IDisposable {
 		cmConfiguration.Write(cmFactory.getLocalAppDataLocation(), new cmConfiguration {
 			Server = cmConfiguration.ServerType.SABLEv2, AuthenticationURL = portal.AuthenticationURL, AssignmentURL = portal.AssignmentURL,
 			MetricURL = portal.MetricURL, ForgotPasswordURL = portal.ForgotPasswordURL, DataSaveURL = portal.DataSaveURL });
-		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Menu) && NewMenuManager.singleton.currentMenu != null, "main menu not shown");
+		TestGame.RunUntil(TestGame.MainMenuShown, "main menu not shown");
 		NewMenuManager.singleton.ShowMenu(NewMenuManager.Menu.SableMenu);
 		Player.Frame();
 		return NewSableUIMenu.singleton;
@@ -105,12 +103,8 @@ public class SableTests : IDisposable {
 		string attempt = Connection.AssignmentID;
 
 		// The first song complete, then saved to the portal instead of the local file.
-		var campaign = (CampaignGameData)game.campaignGameData;
-		campaign.firstTimePlaying = false;
-		campaign.money = 123;
-		foreach (var brain in campaign.songData[song].brainData) {
-			foreach (var level in brain.levels.Values) level.complete = true;
-		}
+		TestGame.PlayedCampaign().money = 123;
+		TestGame.CompleteSong(song);
 		game.SaveGame();
 		Await(() => portal.StoredData(attempt) != null, "campaign not stored");
 		Assert.False(File.Exists(Utils.GlobalUtils.GetXMLSavePath(GameManager.campaignSaveFileName)));
@@ -151,12 +145,7 @@ public class SableTests : IDisposable {
 		Await(() => portal.Metrics.Any(m => m.AttemptId == attempt && (string)m.Metric["id"] == early), "waiting metric not sent");
 
 		// The brain's first loop as a puzzle, then a retry as the restart button makes it.
-		game.currentBrainIndex = 0;
-		game.brainGD = game.currentGameData.brainData[0];
-		game.brainSelectedIndex = 0;
-		GameLevelData level = game.brainGD.GetGameLevelData(0);
-		game.LoadPuzzle(level);
-		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Puzzle) && PuzzleManager.singleton.loadedLevel == level, "puzzle did not load");
+		TestGame.LoadPuzzle(TestGame.SelectLoop(0));
 		PuzzleManager.singleton.ReloadPuzzle();
 		Await(() => portal.Metrics.Any(m => m.AttemptId == attempt && (string)m.Metric["value"] == "retry"), "no metric");
 		var metric = portal.Metrics.First(m => m.AttemptId == attempt && (string)m.Metric["value"] == "retry").Metric;
@@ -166,9 +155,7 @@ public class SableTests : IDisposable {
 
 	// A click on the Castle window at a castle-space point (top-left origin), then the typed text to the focused window.
 	static void ClickAndType(int x, int y, string text = "") {
-		Input.mousePosition = new Vector3(x, Screen.height - y, 0);
-		Input.SetMouseButton(0, true);
-		Player.Frame();
+		TestGame.CastleMouse(x, y, true);
 		Input.SetMouseButton(0, false);
 		Input.SetInputString(text);
 		Player.Run(2);
@@ -206,14 +193,6 @@ public class SableTests : IDisposable {
 	[Fact]
 	public void ForgotPasswordOpensThePortalPage() {
 		var menu = BootToSignIn();
-		var log = new StringWriter();
-		var console = Console.Out;
-		Console.SetOut(log);
-		try {
-			menu.ForgotPasswordSelected();
-		} finally {
-			Console.SetOut(console);
-		}
-		Assert.Contains("OpenURL: " + portal.ForgotPasswordURL, log.ToString());
+		Assert.Contains("OpenURL: " + portal.ForgotPasswordURL, TestGame.ConsoleOf(menu.ForgotPasswordSelected));
 	}
 }

@@ -1,5 +1,5 @@
-// Issue 15: shared songs through the Firebase stand-in (job 29), Steam Workshop and achievements (job 30),
-// Everyplay (job 31).
+// Issue 15: shared songs through the Firebase stand-in (job 29), Steam Workshop (job 30; achievements are in
+// PuzzleTests), Everyplay (job 31).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -136,44 +136,22 @@ public class SharedSongsTests {
 	public void SteamWorkshopCreatesAndUploadsOnlyWithSteam(bool steam) {
 		TestGame.Boot();
 		SteamManager.SetInitializedForTest(steam);
-		var console = Console.Out;
-		var log = new StringWriter();
-		Console.SetOut(log);
 		try {
-			var workshop = new GameObject("SteamWorkshop").AddComponent<SteamWorkshop>();
-			workshop.gameObject.AddComponent<SteamManager>();
-			workshop.CreateItem();
-			Player.Run(2);
-			workshop.UploadItem("Song", "A song", "content", "preview.png", "first");
-			Player.Run(2);
+			string log = TestGame.ConsoleOf(() => {
+				var workshop = new GameObject("SteamWorkshop").AddComponent<SteamWorkshop>();
+				workshop.gameObject.AddComponent<SteamManager>();
+				workshop.CreateItem();
+				Player.Run(2);
+				workshop.UploadItem("Song", "A song", "content", "preview.png", "first");
+				Player.Run(2);
+			});
 			Assert.Equal(steam ? new[] { "Song first 1" } : new string[0],
 				SteamUGC.Items.Values.Select(i => i.Title + " " + i.ChangeNote + " " + i.Submissions).ToArray());
-			Assert.Equal(!steam, log.ToString().Contains("Steam is not initialized, no workshop item created"));
-			Assert.Equal(!steam, log.ToString().Contains("Steam is not initialized, nothing uploaded"));
+			Assert.Equal(!steam, log.Contains("Steam is not initialized, no workshop item created"));
+			Assert.Equal(!steam, log.Contains("Steam is not initialized, nothing uploaded"));
 		} finally {
-			Console.SetOut(console);
 			SteamManager.SetInitializedForTest(false);
 		}
-	}
-
-	// A puzzle win without Steam still records its achievement; the user name is empty.
-	[Fact]
-	public void PuzzleWinRecordsAchievementWithoutSteam() {
-		TestGame.Boot();
-		var gm = GameManager.singleton;
-		gm.LoadCampaignData();
-		gm.LoadGameMode(GameModes.campaign, GameManager.campaignSong2Name, false);
-		gm.currentBrainIndex = 0;
-		gm.brainGD = gm.currentGameData.brainData[0];
-		GameLevelData level = gm.brainGD.GetGameLevelData(0);
-		gm.songData.loops[level.name].budget = 250;
-		gm.LoadPuzzle(level);
-		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Puzzle) && PuzzleManager.singleton.loadedLevel == level, "puzzle did not load");
-		AchievementManager.completed.Clear();
-		PuzzleManager.singleton.OnPuzzleComplete();
-		Assert.Equal(new[] { "threeStars", "overachiever" }, AchievementManager.completed);
-		Assert.Empty(SteamUserStats.Achievements);
-		Assert.Equal("", AchievementManager.GetUserName());
 	}
 
 	// Everyplay records a studio play and offers to share it, and shows the game's videos, only where supported.
@@ -183,8 +161,7 @@ public class SharedSongsTests {
 	public void EveryplayRecordsSharesAndShowsVideosOnlyWhereSupported(bool supported) {
 		TestGame.Boot();
 		var gm = GameManager.singleton;
-		gm.LoadCampaignData();
-		((CampaignGameData)gm.campaignGameData).firstTimePlaying = false;
+		TestGame.PlayedCampaign();
 		gm.LoadGameMode(GameModes.campaign, GameManager.campaignSong1Name);
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio) && !gm.loadingScreen.activeSelf, "studio did not load");
 		Everyplay.SetSupportedForTest(supported);

@@ -1,7 +1,4 @@
 // Issue 7: the studio, the rack, the instrument switcher, band rearranging and the `song FILE` mode.
-using System;
-using Process = System.Diagnostics.Process;
-using ProcessStartInfo = System.Diagnostics.ProcessStartInfo;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -25,12 +22,9 @@ public class StudioTests {
 	static StudioManager OpenCampaignSong(bool solved) {
 		TestGame.Boot();
 		var gm = GameManager.singleton;
-		gm.LoadCampaignData();
-		((CampaignGameData)gm.campaignGameData).firstTimePlaying = false;
-		foreach (var brain in gm.campaignGameData.songData[Song].brainData) {
-			foreach (var level in brain.levels.Values) {
-				level.complete = solved;
-			}
+		TestGame.PlayedCampaign();
+		if (solved) {
+			TestGame.CompleteSong(Song);
 		}
 		gm.LoadGameMode(GameModes.campaign, Song);
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio) && !gm.loadingScreen.activeSelf, "studio did not load");
@@ -41,31 +35,12 @@ public class StudioTests {
 	static StudioManager OpenCreativeSong(int bpm = 110) {
 		TestGame.Boot();
 		var gm = GameManager.singleton;
-		gm.LoadCreativeData();
 		var sd = CreativeCopy(Song);
 		sd.bpm = bpm;
-		GlobalUtils.SaveProtoBuf(sd, GameManager.songDataPath + "Remix");
-		gm.creativeGameData.songData.Add("Remix", new GameSongData(sd, "Remix"));
+		TestGame.AddCreativeSong("Remix", sd);
 		gm.LoadGameMode(GameModes.create, "Remix");
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.CreativeUI) && !gm.loadingScreen.activeSelf, "creative studio did not load");
 		return StudioManager.singleton;
-	}
-
-	static bool HasSound(AudioClip clip) {
-		var data = new float[clip.samples];
-		clip.GetData(data, 0);
-		return data.Any(s => s != 0);
-	}
-
-	// A mouse press and release at a screen point, through InputScript.
-	static void Mouse(Vector2 from, Vector2 to) {
-		Input.mousePosition = from;
-		Input.SetMouseButton(0, true);
-		Player.Frame();
-		Input.mousePosition = to;
-		Player.Run(2);
-		Input.SetMouseButton(0, false);
-		Player.Frame();
 	}
 
 	static Vector2 OnScreen(Vector3 world) {
@@ -74,25 +49,12 @@ public class StudioTests {
 
 	[Fact]
 	public void SongFileOpensInStudioWithItsBandAndRobots() {
-		string dir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-		Directory.CreateDirectory(dir);
+		string dir = TestGame.TempDir();
 		string file = Path.Combine(dir, "Drop It Remix.xml");
 		using (var stream = File.Create(file)) {
 			ProtoBuf.Serializer.Serialize(stream, CreativeCopy("004 Drop It"));
 		}
-
-		var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
-		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Start.dll"));
-		start.ArgumentList.Add("song");
-		start.ArgumentList.Add(file);
-		start.Environment["GAME_FRAMES"] = "200";
-		start.Environment["GAME_DATA_DIR"] = dir;
-		string log;
-		using (var game = Process.Start(start)) {
-			var errors = game.StandardError.ReadToEndAsync();
-			log = game.StandardOutput.ReadToEnd() + errors.Result;
-			game.WaitForExit();
-		}
+		string log = TestGame.RunStart(dir, 200, "song", file);
 		var lines = log.Split('\n').Select(l => l.Trim()).ToList();
 		Assert.Contains("Level Loaded: STUDIO", lines);
 		Assert.Contains("load env 14 -1", lines);
@@ -120,7 +82,7 @@ public class StudioTests {
 		TestGame.RunUntil(() => (camMoved |= cam.position != home) && studio.timeLine.slider.value > 0.3f, "playhead or camera did not move", 3000);
 		for (int i = 0; i < 5; i++) {
 			Assert.Equal("001-" + i + "A", synth.audioSources[i].clip.name);
-			Assert.True(HasSound(synth.audioSources[i].clip));
+			Assert.True(TestGame.HasSound(synth.audioSources[i].clip));
 			Assert.True(studio.robots[i].robotAnimator.anim.GetBool("dance"));
 		}
 		Assert.True(studio.timeLine.thisGameObject.activeSelf);
@@ -140,12 +102,12 @@ public class StudioTests {
 		var gm = GameManager.singleton;
 		// Slot 1 stays locked until brain 0 is solved: its click does nothing.
 		Vector2 locked = OnScreen(studio.robots[1].boxCollider.bounds.center);
-		Mouse(locked, locked);
+		TestGame.Drag(locked, locked);
 		Assert.False(studio.isLoadingBrain);
 		Assert.Equal("0% complete", studio.channelCompletionlabels[1].label.text);
 
 		Vector2 first = OnScreen(studio.robots[0].boxCollider.bounds.center);
-		Mouse(first, first);
+		TestGame.Drag(first, first);
 		Assert.True(studio.isLoadingBrain);
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Brain), "brain did not load");
 		Assert.Equal(0, gm.currentBrainIndex);
@@ -162,7 +124,7 @@ public class StudioTests {
 		var song = GameManager.singleton.songData;
 		Assert.Equal(205, song.bpm);
 		studio.PlaySong(true);
-		TestGame.RunUntil(() => synth.audioSources[0].clip.name == "001-0A" && HasSound(synth.audioSources[0].clip), "loop not rendered", 3000);
+		TestGame.RunUntil(() => synth.audioSources[0].clip.name == "001-0A" && TestGame.HasSound(synth.audioSources[0].clip), "loop not rendered", 3000);
 		int oldLength = synth.audioSources[0].clip.samples;
 
 		// The slider's middle is 165 BPM; the song restarts and its loops are rendered again at the new length.
@@ -172,9 +134,8 @@ public class StudioTests {
 		Assert.Equal(165, synth.midiBPM);
 		Assert.Equal("165", rack.displayRackBPMLabel.text);
 		Assert.True(studio.isPlaying);
-		TestGame.RunUntil(() => synth.audioSources[0].clip.name == "001-0A" && synth.audioSources[0].clip.samples != oldLength && HasSound(synth.audioSources[0].clip), "loop not rendered again", 3000);
+		TestGame.RunUntil(() => synth.audioSources[0].clip.name == "001-0A" && synth.audioSources[0].clip.samples > oldLength && TestGame.HasSound(synth.audioSources[0].clip), "loop not rendered again", 3000);
 		Assert.Equal(synth.midiSequencer.EndSampleTime, synth.audioSources[0].clip.samples);
-		Assert.True(synth.audioSources[0].clip.samples > oldLength);
 
 		rack.ShowKeyRack();
 		EventSystem.Click(rack.keySpriteGO.transform.Find("E_4_").gameObject);
@@ -247,7 +208,7 @@ public class StudioTests {
 		Assert.True(song.channels[0].isDrums);
 		Assert.Equal("drums", studio.robots[0].robotAnimator.name);
 		// The scale preview of the new instrument plays on the channel.
-		TestGame.RunUntil(() => synth.audioSources[0].clip.name == "scalenur drum" && HasSound(synth.audioSources[0].clip), "scale preview not played", 3000);
+		TestGame.RunUntil(() => synth.audioSources[0].clip.name == "scalenur drum" && TestGame.HasSound(synth.audioSources[0].clip), "scale preview not played", 3000);
 
 		panel.PreviousInstrument();
 		Assert.Equal("nursynth", song.channels[0].instrumentName);
@@ -284,7 +245,7 @@ public class StudioTests {
 
 		// Drag the leftmost robot to the back right of the stage, seen from the top camera.
 		Vector3 from = moved.transform.position;
-		Mouse(OnScreen(from), OnScreen(new Vector3(4f, from.y, 8.5f)));
+		TestGame.Drag(OnScreen(from), OnScreen(new Vector3(4f, from.y, 8.5f)));
 		Assert.Equal(4f, moved.transform.position.x, 1);
 		Assert.Equal(8.5f, moved.transform.position.z, 1);
 
@@ -311,9 +272,7 @@ public class StudioTests {
 		Assert.Equal(0, studio.data.GetCompletionPercent());
 		try {
 			Debug.isDebugBuild = true;
-			Input.SetKey(KeyCode.Return, true);
-			Player.Frame();
-			Input.SetKey(KeyCode.Return, false);
+			TestGame.PressKey(KeyCode.Return);
 			Assert.Equal(100, studio.data.GetCompletionPercent());
 			Assert.Equal("100% complete", studio.songCompletionLabel.label.text);
 		} finally {

@@ -7,12 +7,12 @@ using System.Threading;
 
 namespace Castle.Threading {
 	/// <summary>
-	/// Sends a connection's packets over HTTP one after another on its own background thread: a packet
-	/// with a message is POSTed as JSON, one without is a GET. Its reply fields and status are filled in,
-	/// then its OnReply handlers run on this thread.
+	/// Sends a connection's packets over HTTP one after another on its own background thread: each is
+	/// POSTed with its message as JSON. Its reply fields and status are filled in, then its OnReply
+	/// handlers run on this thread.
 	/// </summary>
 	public class cmPacketWorker {
-		public static int TimeoutSeconds = 15;
+		private const int TimeoutSeconds = 15;
 
 		private readonly cmPacketQueue queue = new cmPacketQueue();
 		private readonly SemaphoreSlim signal = new SemaphoreSlim(0);
@@ -87,9 +87,8 @@ namespace Castle.Threading {
 		private void process(cmPacket packet) {
 			packet.Status = cmPacket.STATUS.SENDING;
 			try {
-				bool post = !string.IsNullOrEmpty(packet.SendMessage);
-				HttpRequestMessage request = new HttpRequestMessage(post ? HttpMethod.Post : HttpMethod.Get, packet.getCompleteURL());
-				if (post) request.Content = new StringContent(packet.SendMessage, Encoding.UTF8, "application/json");
+				HttpRequestMessage request = new HttpRequestMessage(HttpMethod.Post, packet.getCompleteURL());
+				request.Content = new StringContent(packet.SendMessage, Encoding.UTF8, "application/json");
 				using (HttpResponseMessage response = Client.Send(request)) {
 					packet.ReplyStatusCode = ((int)response.StatusCode).ToString();
 					packet.ReplyStatus = response.ReasonPhrase ?? string.Empty;

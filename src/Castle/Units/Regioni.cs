@@ -13,7 +13,5 @@ namespace Castle.Units {
 		}
 
 		public Vector2i Position { get { return new Vector2i(x, y); } }
-
-		public override string ToString() { return x + "," + y + "," + width + "," + height; }
 	}
 }

@@ -18,5 +18,16 @@ namespace Castle.Utilities {
 			if (!Path.HasExtension(full)) full += ".xml";
 			return full;
 		}
+
+		/// <summary>
+		/// The text of a file path, of a file under the Resources folder, or of a Resources text asset,
+		/// in that order; null when none is found.
+		/// </summary>
+		public static string readText(string path) {
+			if (File.Exists(path)) return File.ReadAllText(path);
+			if (isResourcePath(path) && File.Exists(makeFullPathFromResource(path))) return File.ReadAllText(makeFullPathFromResource(path));
+			TextAsset asset = Resources.Load<TextAsset>(Path.HasExtension(path) ? Path.ChangeExtension(path, null) : path);
+			return asset != null ? asset.text : null;
+		}
 	}
 }

@@ -25,7 +25,6 @@ namespace CSharpSynth.Banks
 		internal class SfzRegion
 		{
 			public int LoKey = 0, HiKey = 127, KeyCenter = 60;
-			public string SamplePath;
 			public float[] Data;
 			public int Rate;
 		}
@@ -144,8 +143,8 @@ namespace CSharpSynth.Banks
 			if (all.TryGetValue("hikey", out v)) r.HiKey = ParseKey(v);
 			if (all.TryGetValue("pitch_keycenter", out v)) r.KeyCenter = ParseKey(v);
 			if (all.TryGetValue("sample", out v)) {
-				r.SamplePath = Path.Combine(dir, v.Replace('\\', Path.DirectorySeparatorChar));
-				if (File.Exists(r.SamplePath)) r.Data = ReadWav(r.SamplePath, out r.Rate);
+				string sample = Path.Combine(dir, v.Replace('\\', Path.DirectorySeparatorChar));
+				if (File.Exists(sample)) r.Data = ReadWav(sample, out r.Rate);
 			}
 			return r;
 		}

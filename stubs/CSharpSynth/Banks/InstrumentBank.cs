@@ -17,8 +17,6 @@ namespace CSharpSynth.Banks
 			ReadList();
 		}
 
-		internal int Count { get { return instruments.Count; } }
-
 		// Reads the list from the Resources text asset.
 		internal static string ReadBankText(string bankPath)
 		{

@@ -1,8 +1,4 @@
-// Stand-in for Unity's Post-processing Stack v1 (absent): the behaviour keeps its profile; no image effect runs.
+// Stand-in for Unity's Post-processing Stack v1 (absent): a behaviour that is only switched on and off; no image effect runs.
 namespace UnityEngine.PostProcessing {
-	public class PostProcessingProfile : ScriptableObject { }
-
-	public class PostProcessingBehaviour : MonoBehaviour {
-		public PostProcessingProfile profile;
-	}
+	public class PostProcessingBehaviour : MonoBehaviour { }
 }
