@@ -15,7 +15,7 @@ namespace UnityEngine {
 		public static double AudioTime;
 		// Set once Application.Quit has run; Run and Frame stop.
 		public static bool Quitting { get; private set; }
-		// Called once per frame after Update and coroutines, before LateUpdate.
+		// Called once per frame after Update and coroutines, before LateUpdate and OnGUI.
 		public static event Action OnFrame;
 
 		internal static readonly List<GameObject> gameObjects = new List<GameObject>();
@@ -73,6 +73,7 @@ namespace UnityEngine {
 				RunInvokes();
 				if (OnFrame != null) foreach (Action a in OnFrame.GetInvocationList()) Guard(a);
 				Message("LateUpdate");
+				Message("OnGUI");
 				RunDestroys();
 				endOfFrame = true;
 				foreach (var c in coroutines.ToArray()) if (!c.done && c.kind == Coroutine.EndOfFrame && Time.frames >= c.readyFrame) c.Step();
@@ -91,7 +92,7 @@ namespace UnityEngine {
 
 		// Destroys everything and resets time, scenes, registered assets, input and settings (between tests).
 		public static void Reset() {
-			foreach (var go in gameObjects.ToArray()) if (go.tr.parent == null) Guard(() => DestroyNow(go));
+			foreach (var go in gameObjects.ToArray().Reverse()) if (go.tr.parent == null) Guard(() => DestroyNow(go));
 			gameObjects.Clear(); behaviours.Clear(); coroutines.Clear(); invokes.Clear(); destroyQueue.Clear();
 			operations.Clear(); pendingWake.Clear();
 			buildDepth = 0; fixedSteps = 0; quitRequested = false; Quitting = false; AudioTime = 0;
@@ -112,7 +113,8 @@ namespace UnityEngine {
 			if (Quitting) return;
 			Broadcast("OnApplicationQuit");
 			Quitting = true;
-			foreach (var go in gameObjects.ToArray()) if (!go.destroyed && go.tr.parent == null && go.SceneData != null) Guard(() => DestroyNow(go));
+			// The loaded scenes' objects go before the persistent scene's managers they use: reverse creation order.
+			foreach (var go in gameObjects.ToArray().Reverse()) if (!go.destroyed && go.tr.parent == null && go.SceneData != null) Guard(() => DestroyNow(go));
 		}
 
 		static void Broadcast(string msg, params object[] args) {
