@@ -38,7 +38,6 @@ public class SteamWorkshop : MonoBehaviour
     {
         if ( !SteamManager.Initialized )
         {
-            Debug.LogWarning( "Steam is not initialized, no workshop item created" );
             return;
         }
 
@@ -91,7 +90,6 @@ public class SteamWorkshop : MonoBehaviour
     {
         if( !SteamManager.Initialized )
         {
-            Debug.LogWarning( "Steam is not initialized, nothing uploaded" );
             return;
         }
 

@@ -21,10 +21,6 @@ namespace Castle {
 			return inst;
 		}
 
-		public string SessionPrefix {
-			get { return sessionPrefix; }
-		}
-
 		private void startWriter() {
 			if (writerStarted) return;
 			CastleSetup setup = CastleSetup.get();

@@ -3,6 +3,7 @@
 // rearranging (its cameras and UI). Controls call their handlers as their inspector events do.
 using System;
 using CSharpSynthHelpers;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -21,26 +22,33 @@ public static partial class GameStart {
 		rack.myGameObject = rack.gameObject;
 		rack.creativeModeUIParent = creativeUI;
 		rack.closeOutsideButton = Add<Button>("CloseOutside", rack.transform).gameObject;
-		rack.closeOutsideButton.GetComponent<Button>().onClick.AddListener(rack.Close);
+		UnityEventTools.AddPersistentListener(rack.closeOutsideButton.GetComponent<Button>().onClick, rack.Close);
 
 		var display = StudioParts.Rect("Display", rack.transform, new Vector2(1200, 100));
 		rack.displayParentTransform = display;
 		rack.displayRackKeyImage = Add<Image>("Key", display);
 		rack.displayRackScaleImage = Add<Image>("Scale", display);
 		rack.displayRackBPMLabel = Add<Text>("BPM", display);
+		UnityEventTools.AddPersistentListener(rack.displayRackBPMLabel.gameObject.AddComponent<Button>().onClick, rack.ShowBPMRack);
+		UnityEventTools.AddPersistentListener(rack.displayRackKeyImage.gameObject.AddComponent<Button>().onClick, rack.ShowKeyRack);
+		UnityEventTools.AddPersistentListener(rack.displayRackScaleImage.gameObject.AddComponent<Button>().onClick, rack.ShowScaleRack);
 		rack.mixerButton = Add<Toggle>("MixerButton", display);
-		rack.mixerButton.onValueChanged.AddListener(on => rack.ShowMixer());
+		UnityEventTools.AddVoidPersistentListener(rack.mixerButton.onValueChanged, rack.ShowMixer);
 
 		rack.bpmRackParentTransform = StudioParts.Rect("BPMRack", display, new Vector2(1200, 200));
 		rack.bpmRackParentImage = rack.bpmRackParentTransform.gameObject.AddComponent<Image>();
 		rack.bpmRackLabel = Add<Text>("BPMLabel", rack.bpmRackParentTransform);
 		rack.bpmSlider = Add<Slider>("BPMSlider", rack.bpmRackParentTransform);
-		rack.bpmSlider.onValueChanged.AddListener(v => rack.BPMSliderChanged());
+		UnityEventTools.AddVoidPersistentListener(rack.bpmSlider.onValueChanged, rack.BPMSliderChanged);
+		UnityEventTools.AddPersistentListener(Add<Button>("BPMUp", rack.bpmRackParentTransform).onClick, rack.BPMUpOne);
+		UnityEventTools.AddPersistentListener(Add<Button>("BPMDown", rack.bpmRackParentTransform).onClick, rack.BPMDownOne);
 
 		// Key and scale cells: one button and one picture for each key 60-71 and each scale.
 		var keyScale = StudioParts.Rect("KeyScaleRack", display, new Vector2(1200, 150));
 		rack.scaleKeyRackParentTransform = keyScale;
 		rack.selectionIndicator = StudioParts.Rect("Selection", keyScale, Vector2.zero);
+		UnityEventTools.AddPersistentListener(Add<Button>("Up", keyScale).onClick, rack.KeyScaleUpOne);
+		UnityEventTools.AddPersistentListener(Add<Button>("Down", keyScale).onClick, rack.KeyScaleDownOne);
 		rack.keySpriteGO = Blank("Keys", keyScale);
 		rack.scaleSpriteGO = Blank("Scales", keyScale);
 		rack.keySprites = new KeySprite[12];
@@ -69,11 +77,11 @@ public static partial class GameStart {
 			channel.position = channel.channel = i;
 			rack.soundboardChannels[i] = channel;
 			rack.sliders[i] = Add<Slider>("Volume", channel.transform);
-			rack.sliders[i].onValueChanged.AddListener(channel.SliderChange);
+			UnityEventTools.AddPersistentListener(rack.sliders[i].onValueChanged, channel.SliderChange);
 			rack.muteButtons[i] = Add<Toggle>("Mute", channel.transform);
-			rack.muteButtons[i].onValueChanged.AddListener(on => channel.Mute());
+			UnityEventTools.AddVoidPersistentListener(rack.muteButtons[i].onValueChanged, channel.Mute);
 			rack.soloButtons[i] = Add<Toggle>("Solo", channel.transform);
-			rack.soloButtons[i].onValueChanged.AddListener(on => channel.Solo());
+			UnityEventTools.AddVoidPersistentListener(rack.soloButtons[i].onValueChanged, channel.Solo);
 			var meter = Add<RackVUMeter>("VUMeter", channel.transform);
 			meter.soundboardChannel = channel;
 			meter.lights = new GameObject[5];
@@ -88,7 +96,7 @@ public static partial class GameStart {
 			button.channel = i;
 			button.canvasRectTransform = canvas;
 			button.rectTransform = button.gameObject.AddComponent<RectTransform>();
-			button.gameObject.AddComponent<Button>().onClick.AddListener(button.OnClick);
+			UnityEventTools.AddPersistentListener(button.gameObject.AddComponent<Button>().onClick, button.OnClick);
 			rack.switchButtons[i] = button;
 		}
 
@@ -100,8 +108,12 @@ public static partial class GameStart {
 		panel.window = StudioParts.Rect("Window", panel.transform, new Vector2(400, 400));
 		panel.sfzName = Add<Text>("Instrument", panel.window);
 		panel.robotName = Add<Text>("Robot", panel.window);
+		UnityEventTools.AddPersistentListener(Add<Button>("NextInstrument", panel.window).onClick, panel.NextInstrument);
+		UnityEventTools.AddPersistentListener(Add<Button>("PreviousInstrument", panel.window).onClick, panel.PreviousInstrument);
+		UnityEventTools.AddPersistentListener(Add<Button>("NextRobot", panel.window).onClick, panel.NextRobot);
+		UnityEventTools.AddPersistentListener(Add<Button>("PreviousRobot", panel.window).onClick, panel.PreviousRobot);
 		panel.dropdown = Add<Dropdown>("RobotType", panel.window);
-		panel.dropdown.onValueChanged.AddListener(panel.OnDropdownValueChange);
+		UnityEventTools.AddPersistentListener(panel.dropdown.onValueChanged, panel.OnDropdownValueChange);
 		panel.hideOnPlay = new[] { rearrangeButton.gameObject };
 
 		// Rearranging: the front and top cameras over the stage, and the UI shown while rearranging.

@@ -1,5 +1,6 @@
 // The menu scene (Scenes.Menu): NewMenuManager with its 17 canvases and the story posters, the story, creative,
 // song settings and data menus, the options objects and the menu camera. Blank placeholders for what code reaches.
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -13,7 +14,7 @@ public static partial class GameStart {
 
 	// Menus that other issues fill: SABLE sign-in (issue 14), shared songs (15).
 	static partial void BuildSableMenu(MenuCanvas canvas);
-	static partial void BuildDownloadSongsMenu(MenuCanvas canvas);
+	static partial void BuildDownloadSongsMenu(MenuCanvas canvas, FirebaseHelper firebase);
 
 	static void BuildMenuScene(Scene scene) {
 		// First, so its Awake hides the toggled canvases before the menus on them wake.
@@ -24,12 +25,15 @@ public static partial class GameStart {
 		// Main menu: play, navigation, quit and the version label.
 		var main = menu.mainMenu = MenuCanvas(menu, "MainMenu", false);
 		var play = Add<Button>("Play", main.transform);
-		play.onClick.AddListener(play.gameObject.AddComponent<NewMenuPlayButton>().OnClick);
+		UnityEventTools.AddPersistentListener(play.onClick, play.gameObject.AddComponent<NewMenuPlayButton>().OnClick);
 		Nav(main, "Create", Menu.CreativeMenu);
 		Nav(main, "Options", Menu.OptionsMenu);
+		UnityEventTools.AddPersistentListener(Add<Button>("Achievements", main.transform).onClick, menu.OpenAchievements);
+		var videos = Add<EveryplayWatchVideos>("WatchVideos", main.transform);
+		UnityEventTools.AddPersistentListener(videos.gameObject.AddComponent<Button>().onClick, videos.OpenEveryplayVideos);
 		var quit = Add<QuitGameButton>("Quit", main.transform);
 		quit.canvasGroup = quit.gameObject.AddComponent<CanvasGroup>();
-		quit.gameObject.AddComponent<Button>().onClick.AddListener(quit.Click);
+		UnityEventTools.AddPersistentListener(quit.gameObject.AddComponent<Button>().onClick, quit.Click);
 		menu.quitButton = quit.gameObject;
 		var version = Add<AutoVersionUIText>("Version", main.transform);
 		version.label = version.gameObject.AddComponent<Text>();
@@ -44,7 +48,7 @@ public static partial class GameStart {
 			poster.index = i;
 			poster.songNameLabel = Add<Text>("SongName", poster.transform);
 			poster.completionPercentLabel = Add<Text>("Completion", poster.transform);
-			poster.gameObject.AddComponent<Button>().onClick.AddListener(poster.OnClick);
+			UnityEventTools.AddPersistentListener(poster.gameObject.AddComponent<Button>().onClick, poster.OnClick);
 			menu.storyPosters[i] = (RectTransform)poster.transform;
 			poster.transform.localPosition = new Vector3(2f * i, 0f, 0f);
 		}
@@ -52,21 +56,33 @@ public static partial class GameStart {
 		// Creative: the song posters (one pool a band scene) and the song settings.
 		menu.creativeMenu = MenuCanvas(menu, "CreativeMenu", false);
 		Nav(menu.creativeMenu, "Songs", Menu.CreativeSongSelectionMenu);
-		Nav(menu.creativeMenu, "NewSong", Menu.SongSettings);
+		var newSong = Nav(menu.creativeMenu, "NewSong", Menu.SongSettings);
+		Nav(menu.creativeMenu, "RobotEditor", Menu.RobotEditor);
+		Nav(menu.creativeMenu, "SharedSongs", Menu.DownloadSongs);
 		var songs = menu.creativeSongSelectionMenu = MenuCanvas(menu, "CreativeSongSelectionMenu", true);
 		var create = songs.gameObject.AddComponent<NewCreateSongMenu>();
 		create.posterPrefabs = PosterPrefabs(songs.transform);
 		create.posterParent = Blank("Posters", songs.transform).transform;
 		create.songOptionsParent = Blank("SongOptions", songs.transform);
+		var firebase = Add<FirebaseHelper>("FirebaseHelper");
 		create.publishButton = Add<Button>("Publish", create.songOptionsParent.transform);
+		UnityEventTools.AddPersistentListener(create.publishButton.onClick, firebase.PublishSong);
 		create.publishButtonText = Add<Text>("Label", create.publishButton.transform);
 		create.deletePublished = Add<Button>("DeletePublished", create.songOptionsParent.transform);
-		Add<Button>("Edit", create.songOptionsParent.transform).onClick.AddListener(create.LoadTopPosterToEdit);
-		Add<Button>("Play", create.songOptionsParent.transform).onClick.AddListener(create.LoadTopPosterToPlay);
+		UnityEventTools.AddPersistentListener(create.deletePublished.onClick, firebase.DeleteSong);
+		// The Steam Workshop item of a creative song, with its status texts and upload progress.
+		var workshop = Add<SteamWorkshop>("Workshop", create.songOptionsParent.transform);
+		UnityEventTools.AddPersistentListener(workshop.gameObject.AddComponent<Button>().onClick, workshop.CreateItem);
+		workshop.createStatusText = Add<Text>("CreateStatus", workshop.transform);
+		workshop.uploadProgressBar = Add<Slider>("UploadProgress", workshop.transform);
+		workshop.uploadStatusText = Add<Text>("UploadStatus", workshop.transform);
+		UnityEventTools.AddPersistentListener(Add<Button>("Edit", create.songOptionsParent.transform).onClick, create.LoadTopPosterToEdit);
+		UnityEventTools.AddPersistentListener(Add<Button>("Play", create.songOptionsParent.transform).onClick, create.LoadTopPosterToPlay);
 
 		var settingsCanvas = menu.songSettingsMenu = MenuCanvas(menu, "SongSettings", true);
 		var settings = settingsCanvas.gameObject.AddComponent<NewSongSettings>();
-		Nav(songs, "Settings", Menu.SongSettings).button.onClick.AddListener(() => settings.SetEditExisting(true));
+		UnityEventTools.AddBoolPersistentListener(newSong.button.onClick, settings.SetEditExisting, false);
+		UnityEventTools.AddBoolPersistentListener(Nav(songs, "Settings", Menu.SongSettings).button.onClick, settings.SetEditExisting, true);
 		settings.input = Add<InputField>("Name", settingsCanvas.transform);
 		var bands = Add<ToggleGroup>("BandScenes", settingsCanvas.transform);
 		settings.basementToggle = BandToggle(bands, "Basement");
@@ -75,18 +91,17 @@ public static partial class GameStart {
 		settings.spaceToggle = BandToggle(bands, "Space");
 		settings.basementToggle.isOn = true;
 		var save = Add<Button>("Save", settingsCanvas.transform);
-		save.onClick.AddListener(settings.OnSaveClick);
+		UnityEventTools.AddPersistentListener(save.onClick, settings.OnSaveClick);
 		settings.saveButtonLabel = Add<Text>("Label", save.transform);
 		var deleteSong = Add<Button>("DeleteSong", settingsCanvas.transform);
-		deleteSong.onClick.AddListener(settings.DeleteSongClick);
+		UnityEventTools.AddPersistentListener(deleteSong.onClick, settings.DeleteSongClick);
 		settings.deleteSongButton = deleteSong.gameObject;
 		settings.clearPlayProgressButton = Add<Button>("ClearPlayProgress", settingsCanvas.transform);
-		settings.clearPlayProgressButton.onClick.AddListener(settings.ClearPlayProgressClick);
+		UnityEventTools.AddPersistentListener(settings.clearPlayProgressButton.onClick, settings.ClearPlayProgressClick);
 		var confirmSong = menu.confirmSongMenu = MenuCanvas(menu, "ConfirmSongMenu", true);
 		settings.confirmDeleteText = Add<Text>("ConfirmText", confirmSong.transform);
-		Add<Button>("Confirm", confirmSong.transform).onClick.AddListener(settings.ActuallyDelete);
+		UnityEventTools.AddPersistentListener(Add<Button>("Confirm", confirmSong.transform).onClick, settings.ActuallyDelete);
 		Nav(confirmSong, "Cancel", Menu.CreativeSongSelectionMenu);
-		Add<FirebaseHelper>("FirebaseHelper");
 
 		menu.storeMenu = MenuCanvas(menu, "StoreMenu", false);
 		menu.creditsMenu = MenuCanvas(menu, "CreditsMenu", false);
@@ -95,13 +110,13 @@ public static partial class GameStart {
 		// Options: expo mode, screenshots, and the quality, resolution, data and sign-in menus.
 		var options = menu.optionsMenu = MenuCanvas(menu, "OptionsMenu", true);
 		var expo = Add<Toggle>("ExpoMode", options.transform);
-		expo.onValueChanged.AddListener(expo.gameObject.AddComponent<ExpoModeToggle>().ToggleExpoMode);
+		UnityEventTools.AddPersistentListener(expo.onValueChanged, expo.gameObject.AddComponent<ExpoModeToggle>().ToggleExpoMode);
 		expo.GetComponent<ExpoModeToggle>().toggle = expo;
 		var shots = Add<ScreenshotToggles>("Screenshots", options.transform);
 		shots.screenshotsActive = Add<Toggle>("Active", shots.transform);
-		shots.screenshotsActive.onValueChanged.AddListener(shots.ToggleScreenshotsActive);
+		UnityEventTools.AddPersistentListener(shots.screenshotsActive.onValueChanged, shots.ToggleScreenshotsActive);
 		shots.hideUI = Add<Toggle>("HideUI", shots.transform);
-		shots.hideUI.onValueChanged.AddListener(shots.ToggleHideUI);
+		UnityEventTools.AddPersistentListener(shots.hideUI.onValueChanged, shots.ToggleHideUI);
 		Nav(options, "Quality", Menu.QualityMenu);
 		Nav(options, "Resolution", Menu.ResolutionSettings);
 		Nav(options, "Data", Menu.DataMenu);
@@ -113,20 +128,20 @@ public static partial class GameStart {
 		var qualityCanvas = menu.qualityMenu = MenuCanvas(menu, "QualityMenu", false);
 		var quality = Add<QualitySlider>("Quality", qualityCanvas.transform);
 		quality.qualitySlider = WholeSlider("QualityLevel", quality.transform, QualitySettings.names.Length - 1);
-		quality.qualitySlider.onValueChanged.AddListener(quality.OnGraphicsQualityChange);
+		UnityEventTools.AddPersistentListener(quality.qualitySlider.onValueChanged, quality.OnGraphicsQualityChange);
 		quality.qualityText = Add<Text>("QualityText", quality.transform);
 		quality.frameRateSlider = WholeSlider("FrameRate", quality.transform, 2);
-		quality.frameRateSlider.onValueChanged.AddListener(v => quality.OnFrameRateSliderChange());
+		UnityEventTools.AddVoidPersistentListener(quality.frameRateSlider.onValueChanged, quality.OnFrameRateSliderChange);
 		quality.frameRateText = Add<Text>("FrameRateText", quality.transform);
-		Add<Button>("Apply", quality.transform).onClick.AddListener(quality.ApplyQuality);
+		UnityEventTools.AddPersistentListener(Add<Button>("Apply", quality.transform).onClick, quality.ApplyQuality);
 
 		var resolutionCanvas = menu.resolutionMenu = MenuCanvas(menu, "ResolutionSettings", false);
 		var resolution = Add<ResolutionSlider>("Resolution", resolutionCanvas.transform);
 		resolution.slider = WholeSlider("Size", resolution.transform, 1);
-		resolution.slider.onValueChanged.AddListener(v => resolution.SliderChanged());
+		UnityEventTools.AddVoidPersistentListener(resolution.slider.onValueChanged, resolution.SliderChanged);
 		resolution.text = Add<Text>("Text", resolution.transform);
 		resolution.toggle = Add<Toggle>("FullScreen", resolution.transform);
-		Add<Button>("Apply", resolution.transform).onClick.AddListener(resolution.ApplyResolution);
+		UnityEventTools.AddPersistentListener(Add<Button>("Apply", resolution.transform).onClick, resolution.ApplyResolution);
 
 		// Data: clear campaign or creative data, confirmed on its own menu.
 		var data = Add<NewDataMenu>("NewDataMenu");
@@ -145,7 +160,7 @@ public static partial class GameStart {
 		// The robot editor's own objects (ModularRobotCustomizeUI) come from RegisterRobotEditor.
 		menu.robotEditorMenu = MenuCanvas(menu, "RobotEditor", false);
 		menu.downloadSongsMenu = MenuCanvas(menu, "DownloadSongs", true);
-		BuildDownloadSongsMenu(menu.downloadSongsMenu);
+		BuildDownloadSongsMenu(menu.downloadSongsMenu, firebase);
 	}
 
 	// A menu canvas under the manager, each at its own place for the camera to move to.
@@ -170,7 +185,7 @@ public static partial class GameStart {
 			poster.LoopsNum = Add<Text>("Loops", poster.transform);
 			poster.PuzzlesNum = Add<Text>("Puzzles", poster.transform);
 			poster.artistNameText = Add<Text>("Artist", poster.transform);
-			poster.gameObject.AddComponent<Button>().onClick.AddListener(poster.OnClick);
+			UnityEventTools.AddPersistentListener(poster.gameObject.AddComponent<Button>().onClick, poster.OnClick);
 			posters[i] = poster.gameObject;
 		}
 		return posters;
@@ -180,7 +195,7 @@ public static partial class GameStart {
 		var nav = Add<MenuNavigationButton>(name, parent.transform);
 		nav.button = nav.gameObject.AddComponent<Button>();
 		nav.navigateToMenu = to;
-		nav.button.onClick.AddListener(nav.OnClickEvent);
+		UnityEventTools.AddPersistentListener(nav.button.onClick, nav.OnClickEvent);
 		return nav;
 	}
 

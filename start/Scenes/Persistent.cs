@@ -54,6 +54,7 @@ public static partial class GameStart {
 		quality.antialiasing.cam = quality.cam;
 
 		Add<InputScript>("InputScript");
+		Add<SteamManager>("SteamManager");
 
 		// The background cubes of the puzzle, brain and loop-editor scenes, with their own camera; hidden until shown.
 		var cubes = Add<WelrorioCubes>("WelrorioCubes");

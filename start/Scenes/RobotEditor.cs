@@ -3,7 +3,9 @@
 // robots (ModularRobotLoader) and the RobotEditor canvas objects ModularRobotCustomizeUI references.
 using System.Collections.Generic;
 using System.Linq;
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -97,8 +99,11 @@ public static partial class GameStart {
 		var canvas = ui.canvas.transform;
 		ui.hsvPicker = Add<HSVPicker>("ColorPicker", canvas);
 		ui.backButton = Blank("BackButton", canvas);
+		UnityEventTools.AddPersistentListener(ui.backButton.AddComponent<Button>().onClick, ui.PrevStep);
 		ui.nextButton = Blank("NextButton", canvas);
+		UnityEventTools.AddPersistentListener(ui.nextButton.AddComponent<Button>().onClick, ui.NextStep);
 		ui.switchRobotButtons = Blank("SwitchRobotButtons", canvas);
+		StepButtons(ui.switchRobotButtons.transform, "Robot", ui.NextRobotIndex, ui.PrevRobotIndex);
 		ui.robotIndexName = Add<Text>("RobotName", canvas);
 		ui.stepUIParents = new[] { Blank("Step0", canvas), Blank("Step1", canvas), Blank("Step2", canvas) };
 		var step0 = ui.stepUIParents[0].transform;
@@ -106,8 +111,13 @@ public static partial class GameStart {
 		var step2 = ui.stepUIParents[2].transform;
 		ui.bodyTypeText = Add<Text>("BodyType", step0);
 		ui.bodyStyleText = Add<Text>("BodyStyle", step0);
+		StepButtons(step0, "BodyType", ui.NextBodyType, ui.PrevBodyType);
+		StepButtons(step0, "BodyStyle", ui.NextBodyStyle, ui.PrevBodyStyle);
 		ui.bodyPartText = Add<Text>("BodyPart", step1);
 		ui.bodyPartStyleText = Add<Text>("BodyPartStyle", step1);
+		StepButtons(step1, "BodyPart", ui.NextPart, ui.PrevPart);
+		StepButtons(step1, "BodyPartStyle", ui.NextPartStyle, ui.PrevPartStyle);
+		UnityEventTools.AddPersistentListener(Add<Button>("Randomize", step1).onClick, ui.RandomizeRobotParts);
 
 		// The clickable parts of the one body type, named as the customizable parts.
 		var partParent = Add<ModularPartParentUI>("ClickableParts_" + robotBodyType, lab.transform);
@@ -124,12 +134,23 @@ public static partial class GameStart {
 		toggle.SetActive(false);
 		var savedToggle = toggle.AddComponent<SavedRobotToggle>();
 		savedToggle.toggle = toggle.AddComponent<Toggle>();
+		UnityEventTools.AddVoidPersistentListener(savedToggle.toggle.onValueChanged, ui.LoadRobot);
 		savedToggle.label = Add<Text>("Label", toggle.transform);
 		ui.savedRobotTogglePrefab = toggle;
 		ui.loadRobotScrollPanel = Blank("LoadRobotList", step2).transform;
 		ui.loadRobotToggleGroup = Add<ToggleGroup>("LoadRobotGroup", step2);
+		UnityEventTools.AddPersistentListener(Add<Button>("Save", step2).onClick, ui.SaveRobot);
 		ui.deleteButton = Blank("DeleteButton", step2);
+		UnityEventTools.AddPersistentListener(ui.deleteButton.AddComponent<Button>().onClick, ui.DeleteButton);
 		ui.confirmParent = Blank("ConfirmDelete", step2);
 		ui.confirmText = Add<Text>("ConfirmText", ui.confirmParent.transform);
+		UnityEventTools.AddPersistentListener(Add<Button>("Confirm", ui.confirmParent.transform).onClick, ui.ActuallyDelete);
+		UnityEventTools.AddPersistentListener(Add<Button>("Cancel", ui.confirmParent.transform).onClick, ui.CancelDelete);
+	}
+
+	// A step's next and previous buttons.
+	static void StepButtons(Transform parent, string name, UnityAction next, UnityAction previous) {
+		UnityEventTools.AddPersistentListener(Add<Button>("Next" + name, parent).onClick, next);
+		UnityEventTools.AddPersistentListener(Add<Button>("Previous" + name, parent).onClick, previous);
 	}
 }

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Castle;
 using UnityEngine;
 using Xunit;
@@ -48,7 +49,7 @@ public class CastleTests {
 		cmManager.AddEvent(id + "high", cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.BEGIN, "a \"quoted\" & line\nbreak", "v1");
 		cmManager.AddEvent(id + "low", cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.LOW, cmEvent.EventInstance.BEGIN, string.Empty, "v2");
 		cmManager.AddEvent(string.Empty, cmEvent.EventClass.USER_CHOICE, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.BEGIN, id + "noid", "v3");
-		string log = Path.Combine(Application.dataPath, SessionLogManager.get().SessionPrefix + "_" + CastleSetup.get().applicationName + ".log");
+		string log = Directory.GetFiles(Application.dataPath, "session_*_" + CastleSetup.get().applicationName + ".log").OrderBy(File.GetLastWriteTimeUtc).Last();
 		string text = File.ReadAllText(log);
 		Assert.Contains(id + "high", text);
 		Assert.DoesNotContain(id + "low", text);

@@ -14,63 +14,83 @@ public class DataTests {
 		TestGame.RunUntil(TestGame.MainMenuShown, "menu not shown");
 	}
 
+	static NewMenuManager Menus => NewMenuManager.singleton;
+	static NewCreateSongMenu Songs => NewCreateSongMenu.singleton;
+
+	static void Click(MenuCanvas canvas, string path) {
+		EventSystem.Click(canvas.transform.Find(path).gameObject);
+	}
+
+	// Names the song on the song settings and saves it, as its field and Save button do.
+	static void SaveSong(string name) {
+		NewSongSettings.singleton.input.text = name;
+		Click(Menus.songSettingsMenu, "Save");
+	}
+
 	[Fact]
 	public void CreativeSongCreatedListedRenamedPlayedAndDeleted() {
 		TestGame.Boot();
 		var gm = GameManager.singleton;
-		NewMenuManager.singleton.ShowMenu(Menu.CreativeSongSelectionMenu);
-		Assert.Equal(Menu.SongSettings, NewMenuManager.singleton.currentMenuType);
-		var settings = NewSongSettings.singleton;
-		settings.input.text = "My Song";
-		settings.clubToggle.isOn = true;
-		settings.OnSaveClick();
+		Click(Menus.mainMenu, "Create");
+		Click(Menus.creativeMenu, "Songs");
+		Assert.Equal(Menu.SongSettings, Menus.currentMenuType);
+		NewSongSettings.singleton.clubToggle.isOn = true;
+		SaveSong("My Song");
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio) && TestGame.IsLoaded(Scenes.Club), "new song not in the studio");
 		Assert.Equal(GameModes.create, gm.currentGameMode);
 		Assert.True(File.Exists(SongFile("My Song")));
 		Assert.True(GlobalUtils.XMLFileExists(GameManager.creativeSaveFileName));
 
 		BackToMenu();
-		NewMenuManager.singleton.ShowMenu(Menu.CreativeSongSelectionMenu);
-		var songs = NewCreateSongMenu.singleton;
-		Assert.Equal("My Song", songs.GetTopPosterName());
-		Assert.Equal(12, songs.GetTopPosterBandScene());
+		Menus.ShowMenu(Menu.CreativeSongSelectionMenu);
+		Assert.Equal("My Song", Songs.GetTopPosterName());
+		Assert.Equal(12, Songs.GetTopPosterBandScene());
 
-		NewMenuManager.singleton.ShowMenu(Menu.SongSettings);
-		settings = NewSongSettings.singleton;
-		settings.SetEditExisting(true);
-		settings.input.text = "Renamed";
-		settings.arenaToggle.isOn = true;
-		settings.OnSaveClick();
+		Click(Menus.creativeSongSelectionMenu, "Settings");
+		Assert.Equal("My Song", NewSongSettings.singleton.input.text);
+		NewSongSettings.singleton.arenaToggle.isOn = true;
+		SaveSong("Renamed");
 		Assert.False(File.Exists(SongFile("My Song")));
 		Assert.Equal(13, GlobalUtils.DeserializeTextAssetFromPath<SongData>(SongFile("Renamed")).bandScene);
 		Assert.Equal(new[] { "Renamed" }, gm.creativeGameData.songData.Keys.ToArray());
-		Assert.Equal("Renamed", songs.GetTopPosterName());
+		Assert.Equal("Renamed", Songs.GetTopPosterName());
 
-		songs.LoadTopPosterToPlay();
+		// New Song after a song's settings creates a song beside it.
+		Click(Menus.creativeMenu, "NewSong");
+		SaveSong("Fresh Tune");
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio), "second song not in the studio");
+		Assert.Equal(new[] { "Fresh Tune", "Renamed" }, gm.creativeGameData.songData.Keys.OrderBy(k => k).ToArray());
+		BackToMenu();
+		Menus.ShowMenu(Menu.CreativeSongSelectionMenu);
+		// A click on the top poster shows the next one.
+		string top = Songs.GetTopPosterName();
+		EventSystem.Click(Songs.posterParent.GetComponentsInChildren<CreatePoster>().Single(p => p.songName == top).gameObject);
+		string next = Songs.GetTopPosterName();
+		Assert.NotEqual(top, next);
+
+		Click(Menus.creativeSongSelectionMenu, "SongOptions/Play");
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio) && TestGame.IsLoaded(Scenes.Arena), "song not played");
 		Assert.True(GameManager.playingCreativeSong);
-		Assert.Equal("Renamed", gm.currentSongName);
+		Assert.Equal(next, gm.currentSongName);
 
 		BackToMenu();
-		NewMenuManager.singleton.ShowMenu(Menu.CreativeSongSelectionMenu);
-		NewMenuManager.singleton.ShowMenu(Menu.SongSettings);
-		settings = NewSongSettings.singleton;
-		settings.SetEditExisting(true);
-		var level = gm.creativeGameData.songData["Renamed"].brainData[0].levels[GameManager.empty];
+		Menus.ShowMenu(Menu.CreativeSongSelectionMenu);
+		string edited = Songs.GetTopPosterName();
+		var level = gm.creativeGameData.songData[edited].brainData[0].levels[GameManager.empty];
 		level.complete = level.unlocked = true;
-		settings.ClearPlayProgressClick();
-		settings.ActuallyDelete();
+		Click(Menus.creativeSongSelectionMenu, "Settings");
+		// (its button is for songs with puzzles done; this one has none, so its handler is called)
+		NewSongSettings.singleton.ClearPlayProgressClick();
+		Click(Menus.confirmSongMenu, "Confirm");
 		Assert.False(level.complete || level.unlocked);
 
-		NewMenuManager.singleton.ShowMenu(Menu.SongSettings);
-		settings.SetEditExisting(true);
-		settings.DeleteSongClick();
-		Assert.Equal(Menu.ConfirmSongMenu, NewMenuManager.singleton.currentMenuType);
-		settings.ActuallyDelete();
-		Assert.False(File.Exists(SongFile("Renamed")));
-		Assert.Empty(gm.creativeGameData.songData);
-		Assert.False(GlobalUtils.XMLFileExists(GameManager.creativeSaveFileName));
-		Assert.Equal(Menu.CreativeMenu, NewMenuManager.singleton.currentMenuType);
+		Click(Menus.creativeSongSelectionMenu, "Settings");
+		Click(Menus.songSettingsMenu, "DeleteSong");
+		Assert.Equal(Menu.ConfirmSongMenu, Menus.currentMenuType);
+		Click(Menus.confirmSongMenu, "Confirm");
+		Assert.False(File.Exists(SongFile(edited)));
+		Assert.Equal(new[] { "Fresh Tune", "Renamed" }.Where(n => n != edited), gm.creativeGameData.songData.Keys.ToArray());
+		Assert.Equal(Menu.CreativeSongSelectionMenu, Menus.currentMenuType);
 	}
 
 	// The profanity filter refuses a name with a bad word at the start of a word, nothing else.

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -8,17 +9,24 @@ public class RobotEditorTests {
 	static CreativeGameData Creative => (CreativeGameData)GameManager.singleton.creativeGameData;
 	static string RobotFile(string name) => Utils.GlobalUtils.GetXMLSavePath(GameManager.robotDataPath + name);
 
+	// Opens the robot editor from the creative menu's button.
 	static ModularRobotCustomizeUI OpenEditor() {
-		NewMenuManager.singleton.ShowMenu(NewMenuManager.Menu.RobotEditor);
+		NewMenuManager.singleton.ShowMenu(NewMenuManager.Menu.CreativeMenu);
+		EventSystem.Click(NewMenuManager.singleton.creativeMenu.transform.Find("RobotEditor").gameObject);
 		var ui = ModularRobotCustomizeUI.singleton;
 		Assert.True(ui.canvas.activeSelf);
 		return ui;
 	}
 
-	// Turns on the saved-robot toggle with that label (the step 2 list).
+	// Clicks a button of the editor's canvas.
+	static void Click(ModularRobotCustomizeUI ui, string path) {
+		EventSystem.Click(ui.canvas.transform.Find(path).gameObject);
+	}
+
+	// Turns on the saved-robot toggle with that label (the step 2 list), as a click on it does.
 	static void PickSaved(ModularRobotCustomizeUI ui, string name) {
 		var t = ui.loadRobotScrollPanel.GetComponentsInChildren<SavedRobotToggle>().Single(s => s.label.text == name);
-		t.toggle.isOn = true;
+		EventSystem.Click(t.gameObject);
 	}
 
 	static bool HasPart(ModularRobot robot, string part) {
@@ -34,31 +42,35 @@ public class RobotEditorTests {
 		var robot = ModularRobotLoader.singleton.modRobs[0];
 		Assert.Equal("Bolt", robot.customData.robotName);
 
-		ui.NextBodyStyle();
+		Click(ui, "Step0/NextBodyStyle");
 		Assert.Equal("chrome", ui.bodyStyleText.text);
 		Assert.Equal("chrome", robot.customData.bodyStyle);
 		ui.hsvPicker.AssignColor(Color.red);
 		Assert.Equal((Color32)Color.red, robot.customData.color);
 
-		ui.NextStep();
+		Click(ui, "NextButton");
 		Assert.Equal("Head", ui.bodyPartText.text);
-		ui.NextPartStyle();
+		Click(ui, "Step1/NextBodyPartStyle");
 		Assert.Equal("classic", ui.bodyPartStyleText.text);
 		Assert.Equal("classic", robot.customData.partParentStyleDictionary["character_Head"]);
 		Assert.True(HasPart(robot, "classic_head"));
 
-		ui.NextStep();
+		Click(ui, "NextButton");
 		ui.nameInputField.text = "Red/Bot";
-		ui.SaveRobot();
+		Click(ui, "Step2/Save");
 		Assert.True(File.Exists(RobotFile("Red_Bot")));
 		GameManager.singleton.creativeGameData = null;
 		GameManager.singleton.LoadCreativeData();
 		Assert.Equal("Red_Bot", Creative.labRobots[0]);
 		TestGame.RunUntil(() => ui.loadRobotScrollPanel.childCount == 1, "saved robot not listed");
+		// A second robot of one's own joins the list.
+		ui.nameInputField.text = "Blue";
+		Click(ui, "Step2/Save");
+		TestGame.RunUntil(() => ui.loadRobotScrollPanel.childCount == 2, "second saved robot not listed");
 
-		ui.NextRobotIndex();
+		// Picking a saved robot loads it into the current lab slot.
+		Click(ui, "SwitchRobotButtons/NextRobot");
 		PickSaved(ui, "Red_Bot");
-		ui.LoadRobot();
 		var second = ModularRobotLoader.singleton.modRobs[1];
 		Assert.Equal("Red/Bot", second.customData.robotName);
 		Assert.Equal("chrome", second.customData.bodyStyle);
@@ -73,30 +85,32 @@ public class RobotEditorTests {
 		Assert.True(HasPart(second, "classic_head"));
 
 		ui = OpenEditor();
-		ui.NextStep();
-		ui.RandomizeRobotParts();
+		Click(ui, "NextButton");
+		Click(ui, "Step1/Randomize");
 		Assert.Equal("", ModularRobotLoader.singleton.modRobs[0].customData.robotName);
 		Assert.Equal(2, ModularRobotLoader.singleton.modRobs[0].customData.partParentStyleDictionary.Count(p => p.Key.Contains("Arm")));
 
-		ui.NextStep();
-		PickSaved(ui, "Red_Bot");
-		ui.DeleteButton();
-		Assert.Contains("Red_Bot", ui.confirmText.text);
-		ui.ActuallyDelete();
-		Assert.False(File.Exists(RobotFile("Red_Bot")));
-		TestGame.RunUntil(() => ui.loadRobotScrollPanel.childCount == 0, "deleted robot still listed");
+		Click(ui, "NextButton");
+		TestGame.RunUntil(() => ui.loadRobotScrollPanel.childCount == 2, "saved robots not listed");
+		PickSaved(ui, "Blue");
+		Click(ui, "Step2/DeleteButton");
+		Assert.Contains("Blue", ui.confirmText.text);
+		Click(ui, "Step2/ConfirmDelete/Confirm");
+		Assert.False(File.Exists(RobotFile("Blue")));
+		Assert.True(File.Exists(RobotFile("Red_Bot")));
+		TestGame.RunUntil(() => ui.loadRobotScrollPanel.childCount == 1, "deleted robot still listed");
 	}
 
 	[Fact]
 	public void CreativeSongBandUsesLabRobots() {
 		TestGame.Boot();
 		var ui = OpenEditor();
-		ui.NextRobotIndex();
-		ui.NextBodyStyle();
-		ui.NextStep();
-		ui.NextStep();
+		Click(ui, "SwitchRobotButtons/NextRobot");
+		Click(ui, "Step0/NextBodyStyle");
+		Click(ui, "NextButton");
+		Click(ui, "NextButton");
 		ui.nameInputField.text = "Drummer";
-		ui.SaveRobot();
+		Click(ui, "Step2/Save");
 
 		GameManager.singleton.LoadGameMode(GameModes.create, "Band Song");
 		TestGame.RunUntil(() => StudioManager.SingletonExists() && StudioManager.singleton.robots.All(r => r.robot != null), "band not loaded");

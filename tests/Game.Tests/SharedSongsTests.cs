@@ -22,19 +22,36 @@ public class SharedSongsTests {
 		return File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject();
 	}
 
-	// A new creative song with its band scene, autosaved; then the creative songs menu.
+	// A new creative song with its band scene and a loop (so it can be published), autosaved; then the creative
+	// songs menu.
 	static void CreateSong(string name, int bandScene) {
-		GameManager.singleton.LoadGameMode(GameModes.create, name, false, bandScene);
-		GameManager.singleton.SaveGame();
+		var gm = GameManager.singleton;
+		gm.LoadGameMode(GameModes.create, name, false, bandScene);
+		// Its first slot's loop, as the loop editor stores a new one.
+		var level = new GameLevelData("Loop 1", 0, 0) { data = new LevelData("Loop 1") };
+		gm.currentGameData.brainData[0].levels.Add(level.name, level);
+		gm.songData.channels[0].levels[0] = level.name;
+		gm.SaveGame();
 		NewMenuManager.singleton.ShowMenu(Menu.CreativeSongSelectionMenu);
 	}
 
 	// Publishes the top poster's song as its button does and waits until its data is up; gives its key.
 	static string Publish() {
 		string name = NewCreateSongMenu.singleton.GetTopPosterName();
-		FirebaseHelper.singleton.PublishSong();
+		Click("Publish");
 		TestGame.RunUntil(() => NewCreateSongMenu.singleton.publishButtonText.text == "Published", "song not published");
 		return FirebaseHelper.singleton.GetSongKey(name);
+	}
+
+	// Clicks a button of the creative songs' options.
+	static void Click(string name) {
+		EventSystem.Click(NewCreateSongMenu.singleton.songOptionsParent.transform.Find(name).gameObject);
+	}
+
+	// Clicks the top poster of the creative songs, which shows the next one.
+	static void ClickTopPoster() {
+		string top = NewCreateSongMenu.singleton.GetTopPosterName();
+		EventSystem.Click(NewCreateSongMenu.singleton.posterParent.GetComponentsInChildren<CreatePoster>().Single(p => p.songName == top).gameObject);
 	}
 
 	static string[] Shown() {
@@ -59,7 +76,8 @@ public class SharedSongsTests {
 			// Gone here, it comes back from the latest songs under its name, with its robot.
 			GameManager.singleton.DeleteCreativeModeSong("Shared Song");
 			ModularRobotsManager.singleton.DeleteRobot("Drummer");
-			NewMenuManager.singleton.ShowMenu(Menu.DownloadSongs);
+			NewMenuManager.singleton.ShowMenu(Menu.CreativeMenu);
+			EventSystem.Click(NewMenuManager.singleton.creativeMenu.transform.Find("SharedSongs").gameObject);
 			TestGame.RunUntil(() => DownloadSongsFirebase.singleton.GetTopPosterName() == "Shared Song", "song not listed");
 			Assert.Equal("By Ada", DownloadSongsFirebase.singleton.posterParent.GetComponentInChildren<CreatePoster>().artistNameText.text);
 			EventSystem.Click(DownloadSongsFirebase.singleton.songOptionsParent.transform.Find("Download").gameObject);
@@ -68,7 +86,7 @@ public class SharedSongsTests {
 			Assert.Equal(12, NewCreateSongMenu.singleton.GetTopPosterBandScene());
 			Assert.True(File.Exists(GlobalUtils.GetXMLSavePath(GameManager.robotDataPath + "Drummer")));
 
-			FirebaseHelper.singleton.DeleteSong();
+			Click("DeletePublished");
 			TestGame.RunUntil(() => !Creative.publishedSongKeys.ContainsKey("Shared Song"), "song not deleted");
 			Assert.Null(Db()["songs"]?[key]);
 			Assert.Null(Db()["songData"]?[key]);
@@ -83,11 +101,11 @@ public class SharedSongsTests {
 		TestGame.Boot();
 		CreateSong("Club Song", 12);
 		CreateSong("Arena Song", 13);
-		NewCreateSongMenu.singleton.ShuffleToNextPoster();
+		ClickTopPoster();
 		string club = Publish();
-		NewCreateSongMenu.singleton.ShuffleToNextPoster();
+		ClickTopPoster();
 		Publish();
-		NewCreateSongMenu.singleton.ShuffleToNextPoster();
+		ClickTopPoster();
 		Assert.Equal("Update published song", NewCreateSongMenu.singleton.publishButtonText.text);
 		Assert.Equal(club, Publish());
 		var uploaded = GlobalUtils.ProtoBufFromString<SongDataWithRobots>((string)Db()["songData"][club]);
@@ -117,6 +135,10 @@ public class SharedSongsTests {
 		};
 		page(null, 1, 8, 12);
 		Assert.False(list.previousButton.interactable);
+		// A click on the top poster shows the next one.
+		string top = list.GetTopPosterName();
+		EventSystem.Click(list.posterParent.GetComponentsInChildren<CreatePoster>().Single(p => p.songName == top).gameObject);
+		Assert.NotEqual(top, list.GetTopPosterName());
 		page("Next", 2, 3, 7);
 		page("Next", 3, 1, 2);
 		Assert.False(list.nextButton.interactable);
@@ -128,8 +150,8 @@ public class SharedSongsTests {
 		TestGame.RunUntil(() => Shown().SequenceEqual(new[] { "Song 5" }), "featured song not shown");
 	}
 
-	// Without Steam the workshop creates and uploads nothing and logs why; with Steam an item is created, then
-	// uploaded under the created id.
+	// The creative songs' Workshop button: without Steam it creates and uploads nothing; with Steam an item is
+	// created, then uploaded under the created id.
 	[Theory]
 	[InlineData(false)]
 	[InlineData(true)]
@@ -137,18 +159,14 @@ public class SharedSongsTests {
 		TestGame.Boot();
 		SteamManager.SetInitializedForTest(steam);
 		try {
-			string log = TestGame.ConsoleOf(() => {
-				var workshop = new GameObject("SteamWorkshop").AddComponent<SteamWorkshop>();
-				workshop.gameObject.AddComponent<SteamManager>();
-				workshop.CreateItem();
-				Player.Run(2);
-				workshop.UploadItem("Song", "A song", "content", "preview.png", "first");
-				Player.Run(2);
-			});
+			CreateSong("Workshop Song", 11);
+			Click("Workshop");
+			Player.Run(2);
+			Assert.Equal(steam ? 1 : 0, SteamUGC.Items.Count);
+			NewCreateSongMenu.singleton.songOptionsParent.GetComponentInChildren<SteamWorkshop>().UploadItem("Song", "A song", "content", "preview.png", "first");
+			Player.Run(2);
 			Assert.Equal(steam ? new[] { "Song first 1" } : new string[0],
 				SteamUGC.Items.Values.Select(i => i.Title + " " + i.ChangeNote + " " + i.Submissions).ToArray());
-			Assert.Equal(!steam, log.Contains("Steam is not initialized, no workshop item created"));
-			Assert.Equal(!steam, log.Contains("Steam is not initialized, nothing uploaded"));
 		} finally {
 			SteamManager.SetInitializedForTest(false);
 		}
@@ -171,7 +189,9 @@ public class SharedSongsTests {
 			Player.Run(10);
 			StudioManager.singleton.PlaySong(false);
 			Assert.False(Everyplay.IsRecording());
-			new GameObject("Videos").AddComponent<EveryplayWatchVideos>().OpenEveryplayVideos();
+			GameManager.singleton.LoadMenu();
+			TestGame.RunUntil(TestGame.MainMenuShown, "menu not shown");
+			EventSystem.Click(NewMenuManager.singleton.mainMenu.transform.Find("WatchVideos").gameObject);
 			Assert.Equal(supported ? new[] { "sharing", "/feed/game" } : new string[0], Everyplay.Shown);
 			Assert.Equal(supported ? GameManager.campaignSong1Name : null, Everyplay.Metadata.GetValueOrDefault("songName"));
 		} finally {

@@ -1,4 +1,5 @@
 // Issue 7: the studio, the rack, the instrument switcher, band rearranging and the `song FILE` mode.
+using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -128,7 +129,7 @@ public class StudioTests {
 		int oldLength = synth.audioSources[0].clip.samples;
 
 		// The slider's middle is 165 BPM; the song restarts and its loops are rendered again at the new length.
-		rack.ShowBPMRack();
+		EventSystem.Click(rack.displayRackBPMLabel.gameObject);
 		rack.bpmSlider.value = 0.5f;
 		Assert.Equal(165, song.bpm);
 		Assert.Equal(165, synth.midiBPM);
@@ -136,23 +137,27 @@ public class StudioTests {
 		Assert.True(studio.isPlaying);
 		TestGame.RunUntil(() => synth.audioSources[0].clip.name == "001-0A" && synth.audioSources[0].clip.samples > oldLength && TestGame.HasSound(synth.audioSources[0].clip), "loop not rendered again", 3000);
 		Assert.Equal(synth.midiSequencer.EndSampleTime, synth.audioSources[0].clip.samples);
+		EventSystem.Click(rack.bpmRackParentTransform.Find("BPMUp").gameObject);
+		Assert.Equal(166, song.bpm);
+		EventSystem.Click(rack.bpmRackParentTransform.Find("BPMDown").gameObject);
+		Assert.Equal(165, song.bpm);
 
-		rack.ShowKeyRack();
+		EventSystem.Click(rack.displayRackKeyImage.gameObject);
 		EventSystem.Click(rack.keySpriteGO.transform.Find("E_4_").gameObject);
 		Assert.Equal(CSharpSynthHelpers.MidiMiddleRowNotes.E_4_, song.key);
 		Assert.Equal(CSharpSynthHelpers.MidiMiddleRowNotes.E_4_, synth.sequencedMidiFile.Key);
 		Assert.Equal("E_4_", rack.displayRackKeyImage.sprite.name);
-		rack.ShowScaleRack();
+		EventSystem.Click(rack.displayRackScaleImage.gameObject);
 		EventSystem.Click(rack.scaleSpriteGO.transform.Find("Scale_2").gameObject);
 		Assert.Equal(CSharpSynthHelpers.Scales.Scale_2, song.scale);
 		Assert.Equal(CSharpSynthHelpers.Scales.Scale_2, synth.sequencedMidiFile.Scale);
 		// The arrows wrap around the ends: the first scale goes down to the last, the last key up to the first.
 		rack.ChangeScale(CSharpSynthHelpers.Scales.Scale_1);
-		rack.KeyScaleDownOne();
+		EventSystem.Click(rack.scaleKeyRackParentTransform.Find("Down").gameObject);
 		Assert.Equal(CSharpSynthHelpers.Scales.Scale_12, synth.sequencedMidiFile.Scale);
-		rack.ShowKeyRack();
+		EventSystem.Click(rack.displayRackKeyImage.gameObject);
 		rack.ChangeKey(CSharpSynthHelpers.MidiMiddleRowNotes.B_4_);
-		rack.KeyScaleUpOne();
+		EventSystem.Click(rack.scaleKeyRackParentTransform.Find("Up").gameObject);
 		Assert.Equal(CSharpSynthHelpers.MidiMiddleRowNotes.C_4_, synth.sequencedMidiFile.Key);
 	}
 
@@ -203,24 +208,25 @@ public class StudioTests {
 		Assert.Equal("nursynth", panel.sfzName.text);
 		Assert.Equal("keytar", studio.robots[0].robotAnimator.name);
 
-		panel.NextInstrument();
+		Action<string> click = name => EventSystem.Click(panel.window.Find(name).gameObject);
+		click("NextInstrument");
 		Assert.Equal("nur drum", song.channels[0].instrumentName);
 		Assert.True(song.channels[0].isDrums);
 		Assert.Equal("drums", studio.robots[0].robotAnimator.name);
 		// The scale preview of the new instrument plays on the channel.
 		TestGame.RunUntil(() => synth.audioSources[0].clip.name == "scalenur drum" && TestGame.HasSound(synth.audioSources[0].clip), "scale preview not played", 3000);
 
-		panel.PreviousInstrument();
+		click("PreviousInstrument");
 		Assert.Equal("nursynth", song.channels[0].instrumentName);
 		Assert.False(song.channels[0].isDrums);
 		Assert.Equal("keytar", studio.robots[0].robotAnimator.name);
 
 		// The robot switcher steps from the modular robot to the single-instrument robot of the channel's instrument.
-		panel.NextRobot();
+		click("NextRobot");
 		Assert.Equal("leadBot", panel.robotName.text);
 		Assert.Equal(RobotType.SingleInstrumentRobot, song.channels[0].robotData.robotType);
 		Assert.IsType<SingleInstrumentRobot>(studio.robots[0].robot);
-		panel.PreviousRobot();
+		click("PreviousRobot");
 		Assert.Equal(RobotType.ModularRobot, song.channels[0].robotData.robotType);
 		Assert.IsType<ModularRobot>(studio.robots[0].robot);
 		panel.CloseWindow();
