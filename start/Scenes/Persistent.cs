@@ -9,7 +9,16 @@ public static partial class GameStart {
 		var castle = Add<CastleSetup>("CastleSetup");
 		castle.gameObject.AddComponent<cuiWindowManager_Unity>();
 		castle.gameObject.AddComponent<Camera>();
-		Add<SableHelper>("SableHelper");
+		// The inspector's rubric version id of each campaign song on each site; CastleSetup's site picks the four used.
+		var sable = Add<SableHelper>("SableHelper");
+		sable.song1ProductionRubricVersionID = "101";
+		sable.song2ProductionRubricVersionID = "102";
+		sable.song3ProductionRubricVersionID = "103";
+		sable.song4ProductionRubricVersionID = "104";
+		sable.song1StagingRubricVersionID = "201";
+		sable.song2StagingRubricVersionID = "202";
+		sable.song3StagingRubricVersionID = "203";
+		sable.song4StagingRubricVersionID = "204";
 
 		// Each channel plays through a player object carrying its A and B audio sources; effect filters go on them.
 		var synth = Add<UnitySynthTest>("UnitySynthTest");

@@ -1,8 +1,9 @@
 // Stand-in for the SABLE learning portal, a sign-in service that is not here: an HTTP server on 127.0.0.1 that
 // answers the JSON POSTs of the game's SABLE v2 client. It knows the accounts of its settings file, gives each
 // sign-in a token and the account's course sections, creates assignment attempts, keeps data-store entries per
-// attempt, and records the metrics it gets (Metrics) so tests can read them. Replies are
-// {"success": bool, "message": string, ...}; a refused request answers 401 or 404 with success false.
+// attempt, and records the attempts it gives with their user and rubric version id (Attempts, also printed) and the
+// metrics it gets (Metrics) so tests can read them. Replies are {"success": bool, "message": string, ...}; a refused
+// request answers 401 or 404 with success false.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -25,7 +26,8 @@ namespace SablePortal {
 		public class Section { public string id, name; }
 		public class Account { public string email, password; public Section[] course_sections = new Section[0]; }
 		class Settings { public Account[] accounts = new Account[0]; }
-		class Attempt { public string id, email, courseSection, data, updated; }
+		class Attempt { public string id, email, courseSection, rubricVersionId, data, updated; }
+		public class AttemptRecord { public string Id, Email, RubricVersionId; }
 		public class MetricRecord { public string AttemptId; public JObject Metric; }
 
 		readonly Account[] accounts;
@@ -75,6 +77,10 @@ namespace SablePortal {
 
 		public List<MetricRecord> Metrics {
 			get { lock (gate) return metrics.ToList(); }
+		}
+
+		public List<AttemptRecord> Attempts {
+			get { lock (gate) return attempts.Values.Select(a => new AttemptRecord { Id = a.id, Email = a.email, RubricVersionId = a.rubricVersionId }).ToList(); }
 		}
 
 		public string StoredData(string attemptId) {
@@ -159,8 +165,9 @@ namespace SablePortal {
 		}
 
 		JObject newAttempt(string email, JObject body) {
-			Attempt a = new Attempt { id = (nextAttempt++).ToString(), email = email, courseSection = (string)body["course_section_id"] };
+			Attempt a = new Attempt { id = (nextAttempt++).ToString(), email = email, courseSection = (string)body["course_section_id"], rubricVersionId = (string)body["rubric_version_id"] };
 			attempts[a.id] = a;
+			Console.WriteLine("SablePortal: assignment attempt " + a.id + " for " + email + ", rubric version id " + a.rubricVersionId);
 			JObject reply = ok();
 			reply["assignment_attempt_id"] = a.id;
 			return reply;

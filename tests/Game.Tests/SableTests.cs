@@ -129,28 +129,41 @@ public class SableTests : IDisposable {
 		Await(() => NewMenuManager.singleton.currentMenuType == NewMenuManager.Menu.MainMenu, "menu not back");
 	}
 
+	// Plays a campaign song as the story menu does and waits for its assignment attempt.
+	static string PlayCampaignSong(string song) {
+		GameManager.singleton.LoadGameMode(GameModes.campaign, song, false);
+		Await(() => SableHelper.singleton.HasAssignmentID() && !Connection.AssignmentID.StartsWith("New"), "no assignment attempt");
+		return Connection.AssignmentID;
+	}
+
 	[Fact]
-	public void PuzzleAnswerReachesThePortalAsAMetric() {
+	public void EachSongHasItsOwnAttemptWhereItsPuzzleAnswersGo() {
 		var menu = BootToSignIn();
 		SignIn(menu, Email, Password);
 		Await(() => NewMenuManager.singleton.currentMenuType == NewMenuManager.Menu.MainMenu, "data store list not loaded");
 		// An event before there is an assignment attempt waits for one.
 		string early = "early" + Guid.NewGuid().ToString("N");
 		cmManager.AddEvent(early, cmEvent.EventClass.USER_ACTION, cmEvent.EventPriority.HIGH, cmEvent.EventInstance.INSTANCE, string.Empty, "x");
-		var game = GameManager.singleton;
-		game.LoadCampaignData();
-		game.LoadGameMode(GameModes.campaign, GameManager.campaignSong2Name, false);
-		Await(() => SableHelper.singleton.HasAssignmentID() && !Connection.AssignmentID.StartsWith("New"), "no assignment attempt");
-		string attempt = Connection.AssignmentID;
-		Await(() => portal.Metrics.Any(m => m.AttemptId == attempt && (string)m.Metric["id"] == early), "waiting metric not sent");
+		GameManager.singleton.LoadCampaignData();
+		string first = PlayCampaignSong(GameManager.campaignSong1Name);
+		Await(() => portal.Metrics.Any(m => m.AttemptId == first && (string)m.Metric["id"] == early), "waiting metric not sent");
 
-		// The brain's first loop as a puzzle, then a retry as the restart button makes it.
-		TestGame.LoadPuzzle(TestGame.SelectLoop(0));
-		PuzzleManager.singleton.ReloadPuzzle();
-		Await(() => portal.Metrics.Any(m => m.AttemptId == attempt && (string)m.Metric["value"] == "retry"), "no metric");
-		var metric = portal.Metrics.First(m => m.AttemptId == attempt && (string)m.Metric["value"] == "retry").Metric;
-		Assert.StartsWith("CydedorS2P", (string)metric["id"]);
-		Assert.Equal("USER_CHOICE", (string)metric["class"]);
+		// The next song gets its own attempt, under its own rubric (the start's site is production).
+		string attempt = PlayCampaignSong(GameManager.campaignSong2Name);
+		Assert.NotEqual(first, attempt);
+		var sable = SableHelper.singleton;
+		Assert.Equal(CastleSetup.cogentSite.PRODUCTION, CastleSetup.get().site);
+		Assert.Contains(portal.Attempts, a => a.Id == first && a.Email == Email && a.RubricVersionId == sable.song1ProductionRubricVersionID);
+		Assert.Contains(portal.Attempts, a => a.Id == attempt && a.Email == Email && a.RubricVersionId == sable.song2ProductionRubricVersionID);
+
+		// Two puzzles of the song, each retried as the restart button does, answer into the song's attempt.
+		foreach (int loop in new[] { 0, 1 }) {
+			TestGame.LoadPuzzle(TestGame.SelectLoop(loop));
+			PuzzleManager.singleton.ReloadPuzzle();
+		}
+		Func<string[]> retried = () => portal.Metrics.Where(m => m.AttemptId == attempt && (string)m.Metric["value"] == "retry").Select(m => (string)m.Metric["id"]).Distinct().ToArray();
+		Await(() => retried().Length == 2, "no metric per puzzle");
+		Assert.All(retried(), id => Assert.StartsWith("CydedorS2P", id));
 	}
 
 	// A click on the Castle window at a castle-space point (top-left origin), then the typed text to the focused window.
