@@ -10,12 +10,22 @@ public static partial class GameStart {
 	// Scene builders by build index; the partial files under Scenes/ add theirs.
 	static readonly Dictionary<int, Action<Scene>> builders = new Dictionary<int, Action<Scene>>();
 
+	// Scenes in no build that the editor opens beside the persistent scene (start -- scene NAME), by name.
+	public static readonly Dictionary<string, Action<Scene>> editorScenes = new Dictionary<string, Action<Scene>> {
+		{ "Speech", BuildSpeechScene },
+		{ "VoiceRecorder", BuildVoiceRecorderScene },
+		{ "VoiceGenerator", BuildVoiceGeneratorScene },
+		{ "OldMenu", BuildOldMenuScene },
+	};
+
 	// Resets the engine, registers every scene and queues the persistent scene (index 0), which loads on the
-	// first frame, as the player does at launch.
-	public static void Setup() {
+	// first frame, as the player does at launch. With an editor scene's name, that scene loads beside it and
+	// Application.isEditor is true, as when the editor plays the two.
+	public static void Setup(string editorScene = null) {
 		Player.Reset();
 		builders.Clear();
 		RegisterScenes();
+		Application.isEditor = editorScene != null;
 		SceneManager.Register(0, "Loading", BuildPersistentScene);
 		foreach (Scenes s in Enum.GetValues(typeof(Scenes))) {
 			Action<Scene> build;
@@ -23,6 +33,9 @@ public static partial class GameStart {
 			SceneManager.Register((int)s, s.ToString(), build);
 		}
 		SceneManager.LoadSceneAsync(0);
+		if (editorScene != null) {
+			SceneManager.OpenInEditor(editorScene, editorScenes[editorScene]);
+		}
 	}
 
 	// Each scene file under Scenes/ adds its builder here.

@@ -21,7 +21,8 @@ namespace UnityEngine {
 			}
 		}
 		public static string dataPath => AppContext.BaseDirectory.TrimEnd('/', '\\');
-		public static bool isEditor => false;
+		// False, as in a player; the start sets it (the stand-in's own setter) when it plays scenes as the editor does.
+		public static bool isEditor { get; set; }
 		public static bool isPlaying => true;
 		public static bool isLoadingLevel => false;
 		public static RuntimePlatform platform =>

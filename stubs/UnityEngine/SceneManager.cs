@@ -1,6 +1,7 @@
-// Stand-in for UnityEngine.SceneManagement (engine absent): scenes by build index and name. What a scene holds is
-// what the start registers (SceneManager.Register, the stand-in's own); objects made while it loads belong to it and
-// go when it unloads. Loads finish at the start of the next frame.
+// Stand-in for UnityEngine.SceneManagement (engine absent): scenes by build index and name, and scenes in no build
+// that the editor opens (OpenInEditor). What a scene holds is what the start registers (SceneManager.Register, the
+// stand-in's own); objects made while it loads belong to it and go when it unloads. Loads finish at the start of the
+// next frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -87,9 +88,19 @@ namespace UnityEngine.SceneManagement {
 			return op;
 		}
 
+		// The stand-in's own: opens a scene that is in no build (build index -1) beside the loaded ones, as the editor
+		// plays the scenes open in it; it loads with the next frame's loads.
+		public static void OpenInEditor(string name, Action<Scene> build) {
+			Player.operations.Add(new AsyncOperation { run = () => Load(-1, name, build, LoadSceneMode.Additive) });
+		}
+
 		static void Load(int index, LoadSceneMode mode) {
-			if (mode == LoadSceneMode.Single) foreach (var s in loaded.ToArray()) Unload(s);
 			var (name, build) = registry[index];
+			Load(index, name, build, mode);
+		}
+
+		static void Load(int index, string name, Action<Scene> build, LoadSceneMode mode) {
+			if (mode == LoadSceneMode.Single) foreach (var s in loaded.ToArray()) Unload(s);
 			var sd = new SceneData { name = name, buildIndex = index, handle = ++handles };
 			loaded.Add(sd);
 			if (mode == LoadSceneMode.Single || active == null) active = sd;

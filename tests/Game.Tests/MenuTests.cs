@@ -191,67 +191,40 @@ public class MenuTests {
 		Assert.False(Menus.quitButton.activeSelf);
 	}
 
-	// The older menu has no scene of its own: it is set up here as the start sets up a scene.
-	static MenuManager BuildOlderMenu() {
-		MenuManager menu = null;
-		Player.Build(() => {
-			menu = new GameObject("MenuManager").AddComponent<MenuManager>();
-			menu.mainMenu = new GameObject("Main");
-			menu.songSelectionMenu = new GameObject("Songs");
-			menu.creativeSelectionMenu = new GameObject("Creative");
-			menu.inputMenu = new GameObject("Input");
-			menu.optionsMenu = new GameObject("Options");
-			menu.sableMenu = new GameObject("Sable");
-			menu.playSongScrollPanel = new GameObject("PlayList").transform;
-			menu.createSongScrollPanel = new GameObject("CreateList").transform;
-			menu.songButtonPrefab = new GameObject("SongButton", typeof(RectTransform));
-			menu.songButtonPrefab.SetActive(false);
-			menu.songButtonPrefab.AddComponent<SongMenuButton>();
-			new GameObject("Label", typeof(Text)).transform.SetParent(menu.songButtonPrefab.transform, false);
-			menu.mainMenu.AddComponent<NewGameButton>().gameMode = GameModes.create;
-			var input = menu.inputMenu.AddComponent<MenuInputButton>();
-			input.input = new GameObject("Name", typeof(InputField)).GetComponent<InputField>();
-			input.buttonLabel = new GameObject("Label", typeof(Text)).GetComponent<Text>();
-			input.deleteButton = new GameObject("Delete");
-			var options = menu.optionsMenu.AddComponent<OptionsMenu>();
-			options.options = new GameObject("OptionList");
-			options.confirm = new GameObject("Confirm");
-		});
+	// The older menu as the start opens it (scene OldMenu), with its main page shown and the menu song loaded.
+	static MenuManager OlderMenu() {
+		TestGame.OpenScene("OldMenu");
+		var menu = MenuManager.singleton;
+		TestGame.RunUntil(() => Game.currentSongName == "menu", "the menu song did not load");
+		Assert.Equal(MenuManager.Menu.MainMenu, menu.currentMenu);
+		Assert.False(TestGame.IsLoaded(Scenes.Menu));
 		return menu;
 	}
 
 	[Fact]
-	public void OlderMenuSongButtonPlaysACampaignSong() {
-		TestGame.Boot();
-		var menu = BuildOlderMenu();
-		Player.Run(30);
-		Assert.Equal(MenuManager.Menu.MainMenu, menu.currentMenu);
-		Assert.Equal("menu", Game.currentSongName);
-		Assert.Equal(4, menu.playSongScrollPanel.childCount);
-		var button = menu.playSongScrollPanel.Find(GameManager.campaignSong2Name + " Button").GetComponent<SongMenuButton>();
-		Assert.Equal("Secret Tunnels", button.text.text);
-
-		EventSystem.Click(button.gameObject);
+	public void OlderMenuPlayStartsTheFirstCampaignSong() {
+		var menu = OlderMenu();
+		EventSystem.Click(menu.mainMenu.transform.Find("Play").gameObject);
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio), "studio did not load");
-		Assert.Equal(GameManager.campaignSong2Name, Game.currentSongName);
+		Assert.Equal(GameManager.campaignSong1Name, Game.currentSongName);
 		Assert.Equal(GameModes.campaign, Game.currentGameMode);
+		Assert.False(MenuManager.SingletonExists());
 	}
 
 	[Fact]
 	public void OlderMenuNewCreativeSongAsksForANameThenOpensTheStudio() {
-		TestGame.Boot();
-		var menu = BuildOlderMenu();
-		Player.Run(30);
+		var menu = OlderMenu();
+		// Without creative songs the creative list sends the player back to the main page.
 		menu.ShowMenu(MenuManager.Menu.CreativeSelectionMenu);
 		Assert.Equal(MenuManager.Menu.MainMenu, menu.currentMenu);
-		EventSystem.Click(menu.mainMenu);
+		EventSystem.Click(menu.mainMenu.transform.Find("Create").gameObject);
 		Assert.Equal(MenuManager.Menu.InputMenu, menu.currentMenu);
-		var input = menu.inputMenu.GetComponent<MenuInputButton>();
+		var input = menu.inputMenu.GetComponentInChildren<MenuInputButton>();
 		Assert.Equal("Create", input.buttonLabel.text);
-		input.OnClick();
+		EventSystem.Click(input.gameObject);
 		Assert.Equal(MenuManager.Menu.InputMenu, menu.currentMenu);
 		input.input.text = "Night Drive";
-		input.OnClick();
+		EventSystem.Click(input.gameObject);
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio), "studio did not load");
 		Assert.Equal(GameModes.create, Game.currentGameMode);
 		Assert.True(Game.creativeGameData.songData.ContainsKey("Night Drive"));

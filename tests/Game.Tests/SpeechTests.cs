@@ -4,23 +4,18 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using Xunit;
 
 public class SpeechTests {
-	// The speech test screen: the start's reader with the kal voice and the dictionary, and the screen's fields.
+	// The speech test screen as the start opens it, with its reader (the kal voice and the dictionary).
 	static TTSTestUI TestScreen() {
-		Player.Reset();
-		TTSTestUI ui = null;
-		Player.Build(() => {
-			GameStart.AddReader();
-			ui = GameStart.Add<TTSTestUI>("TTSTestUI");
-			ui.inputField = GameStart.Add<InputField>("Input", ui.transform);
-			ui.currentWordsText = GameStart.Add<Text>("Words", ui.transform);
-			ui.currentPhonemesText = GameStart.Add<Text>("Phonemes", ui.transform);
-		});
-		Player.Frame();
-		return ui;
+		TestGame.OpenScene("Speech");
+		return UnityEngine.Object.FindObjectOfType<TTSTestUI>();
+	}
+
+	static void Click(Component page, string button) {
+		EventSystem.Click(page.transform.Find(button).gameObject);
 	}
 
 	[Fact]
@@ -32,7 +27,7 @@ public class SpeechTests {
 		// "zap" is not in the dictionary: it is sounded out letter by letter.
 		const string text = "Hello robots, <b>zap</b> the band!";
 		ui.inputField.text = text;
-		ui.OnSpeakButtonClick();
+		Click(ui, "Speak");
 		var clips = new List<string>();
 		var shown = new List<string>();
 		Assert.True(Player.RunUntil(() => {
@@ -76,7 +71,8 @@ public class SpeechTests {
 	}
 
 	// A 16-bit mono PCM WAV file's samples, its header checked.
-	static short[] ReadWav(string path, int rate) {
+	static short[] ReadWav(string path) {
+		const int rate = 44100;
 		var r = new BinaryReader(File.OpenRead(path));
 		Assert.Equal("RIFF", Tag(r));
 		int riffSize = r.ReadInt32();
@@ -101,30 +97,10 @@ public class SpeechTests {
 
 	[Fact]
 	public void RecorderRecordsEachPhonemeAndSavesTrimmedWavs() {
-		TestGame.Boot(false);
-		TTSVoiceRecorder recorder = null;
-		Player.Build(() => {
-			var reader = GameStart.AddReader();
-			recorder = reader.recorder = GameStart.Add<TTSVoiceRecorder>("Recorder");
-			recorder.reader = reader;
-			recorder.instructionsParent = GameStart.Blank("Instructions");
-			recorder.readRecordParent = GameStart.Blank("ReadRecord");
-			recorder.adjustParent = GameStart.Blank("Adjust");
-			recorder.reviewSaveParent = GameStart.Blank("ReviewSave");
-			recorder.recordingText = GameStart.Blank("Recording");
-			recorder.readSlider = GameStart.Add<Slider>("Read");
-			recorder.startSlider = GameStart.Add<Slider>("Start");
-			recorder.endSlider = GameStart.Add<Slider>("End");
-			recorder.startSlider.onValueChanged.AddListener(v => recorder.OnSliderChange());
-			recorder.endSlider.onValueChanged.AddListener(v => recorder.OnSliderChange());
-			recorder.adjustPhonemeName = GameStart.Add<Text>("Phoneme");
-			recorder.number = GameStart.Add<Text>("Number");
-			recorder.voiceName = GameStart.Add<InputField>("VoiceName");
-			recorder.voiceName.text = "Mine";
-		});
+		TestGame.OpenScene("VoiceRecorder");
+		var recorder = UnityEngine.Object.FindObjectOfType<TTSVoiceRecorder>();
 		Microphone.SetInput(Enumerable.Range(0, 12 * 44100).Select(Signal).ToArray());
-		Player.Frame();
-		recorder.OnStartButtonClick();
+		Click(recorder.instructionsParent.transform, "Start");
 		TestGame.RunUntil(() => recorder.adjustParent.activeSelf, "the three readings did not end", 3000);
 		// Each phoneme is played back from the recording; AA is trimmed with the sliders first (the end kept past the start).
 		foreach (string phoneme in Enum.GetNames(typeof(Phonemes))) {
@@ -133,19 +109,24 @@ public class SpeechTests {
 				recorder.startSlider.value = 0.5f;
 				recorder.endSlider.value = 0.4f;
 			}
-			recorder.OnAdjustPlayRecordingPhoneme();
-			recorder.OnAdjustNextButton();
+			Click(recorder.adjustParent.transform, "PlayRecording");
+			Click(recorder.adjustParent.transform, "Next");
 		}
 		Assert.True(recorder.reviewSaveParent.activeSelf);
-		recorder.OnSaveButtonClick();
+		recorder.voiceName.text = "Mine";
+		// The preview speaks with the recorded clips (44.1 kHz; the kal voice's are 8 kHz).
+		Click(recorder.reviewSaveParent.transform, "Preview");
+		TestGame.RunUntil(() => recorder.reader.audioSource.isPlaying, "the preview did not speak");
+		Assert.Equal(44100, recorder.reader.audioSource.clip.frequency);
+		Click(recorder.reviewSaveParent.transform, "Save");
 
 		string folder = Path.Combine(Application.persistentDataPath, "Voices", "Mine");
 		Assert.Equal(39, Directory.GetFiles(folder, "*.wav").Length);
-		var aa = ReadWav(Path.Combine(folder, "AA.wav"), 44100);
+		var aa = ReadWav(Path.Combine(folder, "AA.wav"));
 		Assert.InRange(aa.Length, 5291, 5293);
 		Assert.Equal(264600 % 20000, aa[0]);
 		// An untrimmed phoneme spans the frames its reference clip played, from the recorded signal in order.
-		var zh = ReadWav(Path.Combine(folder, "ZH.wav"), 44100);
+		var zh = ReadWav(Path.Combine(folder, "ZH.wav"));
 		float played = GameStart.KalVoice().GetPhonemeClipWithEnumVal(Phonemes.ZH).audioClip.length * 44100;
 		Assert.InRange(zh.Length, played - 735, played + 2 * 735);
 		for (int i = 1; i < zh.Length; i++) {
@@ -154,28 +135,16 @@ public class SpeechTests {
 	}
 
 	[Fact]
-	public void FliteVoiceGeneratorWritesOneWavPerPhoneme() {
-		Player.Reset();
-		string folder = Path.Combine(Application.dataPath, "Voices", "kals1.3");
+	public void FliteVoiceGeneratorWritesTheKalVoiceAsShipped() {
+		string folder = Path.Combine(Application.dataPath, "Voices", "kal");
 		if (Directory.Exists(folder)) {
 			Directory.Delete(folder, true);
 		}
-		FliteVoiceGenerator generator = null;
-		Player.Build(() => generator = GameStart.Add<FliteVoiceGenerator>("FliteVoiceGenerator"));
-		generator.fliteFilePath = "flite";
-		generator.useStretch = true;
-		generator.stretch = 1.3f;
-		generator.run = true;
-		Player.Frame();
-		try {
-			foreach (string phoneme in Enum.GetNames(typeof(Phonemes))) {
-				var samples = ReadWav(Path.Combine(folder, phoneme + ".wav"), 8000);
-				// Stretched, each clip is longer than the shipped voice's (made at stretch 1).
-				Assert.True(samples.Length > GameStart.KalVoice().GetPhonemeClipWithStringVal(phoneme).audioClip.samples, phoneme);
-			}
-			Assert.Equal(39, Directory.GetFiles(folder).Length);
-		} finally {
-			Directory.Delete(folder, true);
+		// The scene's generator runs flite for each phoneme as it opens; flite makes the voice the game ships.
+		TestGame.OpenScene("VoiceGenerator");
+		foreach (string phoneme in Enum.GetNames(typeof(Phonemes))) {
+			Assert.Equal(Resources.Load<TextAsset>("Voices/kal/" + phoneme).bytes, File.ReadAllBytes(Path.Combine(folder, phoneme + ".wav")));
 		}
+		Assert.Equal(39, Directory.GetFiles(folder).Length);
 	}
 }

@@ -13,16 +13,23 @@ using Xunit;
 public static class TestGame {
 	// A fresh persistent data folder, then the start's setup; frames run until the menu has loaded and shows its
 	// main page.
-	public static void Boot(bool toMenu = true) {
+	public static void Boot(bool toMenu = true, string editorScene = null) {
 		string dir = TempDir();
 		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
 		Environment.SetEnvironmentVariable("FIREBASE_DIR", Path.Combine(dir, "firebase"));
 		DG.Tweening.DOTween.KillAll();
 		ClearStaticEvents();
-		GameStart.Setup();
+		GameStart.Setup(editorScene);
 		if (toMenu) {
 			RunUntil(() => MainMenuShown() && IsLoaded(Scenes.VUNav) && !GameManager.singleton.loadingScreen.activeSelf, "menu did not load");
 		}
+	}
+
+	// Opens the editor scene beside the persistent scene, as the start's `scene NAME` does; GameManager takes its
+	// editor path (no menu).
+	public static void OpenScene(string name) {
+		Boot(false, name);
+		RunUntil(() => SceneManager.GetSceneByName(name).isLoaded && GameManager.singleton.editorTest, name + " did not open");
 	}
 
 	// A new game process starts with no handlers on the game's (and the synth's) static events; the last test's
