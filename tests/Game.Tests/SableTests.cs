@@ -184,6 +184,7 @@ public class SableTests : IDisposable {
 			startup.setup = CastleSetup.get();
 		});
 		Player.Frame();
+		Assert.Same(startup.windowMgr.getTopWindow(), cuiWindowManager_Unity.get().getTopWindow());
 		var login = startup.windowMgr.getTopWindow().getWindowByName("Login");
 		var status = (cuiTextControl)login.getWindowByName("Status");
 		int x = login.ScreenPos.x, y = login.ScreenPos.y;
@@ -199,7 +200,6 @@ public class SableTests : IDisposable {
 		ClickAndType(x + 220, y + 105);
 		Await(() => login.Parent == null, "login window not closed");
 		Assert.Equal(cmWebConnectionState.AUTH_SUCCESS, Connection.AuthenticationStatus);
-		Assert.Same(startup.windowMgr.getTopWindow(), cuiWindowManager_Unity.get().getTopWindow());
 		TestGame.RunUntil(() => Application.loadedLevel == level + 1, "next level not loaded");
 	}
 
