@@ -45,6 +45,8 @@ public class NewGameButton : MonoBehaviour, IPointerUpHandler
 			}
 			else
 			{
+				// The list is built here too, as the menu woke before the campaign data was loaded.
+				MonoBehaviorSingleton<MenuManager>.singleton.GetMenuSongButtons(MonoBehaviorSingleton<GameManager>.singleton.campaignGameData, GameModes.campaign, MonoBehaviorSingleton<MenuManager>.singleton.playSongScrollPanel);
 				MonoBehaviorSingleton<MenuManager>.singleton.ShowMenu(MenuManager.Menu.SongSelectionMenu);
 			}
 		}

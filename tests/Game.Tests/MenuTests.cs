@@ -201,6 +201,20 @@ public class MenuTests {
 		return menu;
 	}
 
+	// A returning player's Play lists the campaign songs; a song's button plays it.
+	[Fact]
+	public void OlderMenuListsTheCampaignSongsAndPlaysOne() {
+		var menu = OlderMenu();
+		TestGame.PlayedCampaign();
+		EventSystem.Click(menu.mainMenu.transform.Find("Play").gameObject);
+		Assert.Equal(MenuManager.Menu.SongSelectionMenu, menu.currentMenu);
+		var songs = menu.playSongScrollPanel.GetComponentsInChildren<SongMenuButton>();
+		Assert.Equal(Game.campaignGameData.songData.Keys, songs.Select(b => b.songName));
+		EventSystem.Click(songs[1].gameObject);
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio), "studio did not load");
+		Assert.Equal(songs[1].songName, Game.currentSongName);
+	}
+
 	[Fact]
 	public void OlderMenuPlayStartsTheFirstCampaignSong() {
 		var menu = OlderMenu();
