@@ -353,7 +353,7 @@ public class PuzzleManager : MonoBehaviorSingleton<PuzzleManager> {
 
 			}
 
-			if (MonoBehaviorSingleton<GameManager>.singleton.currentGameData.GetThreeStarCompletionPerecent() == 100) {
+			if (MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.campaign && MonoBehaviorSingleton<GameManager>.singleton.currentGameData.GetThreeStarCompletionPerecent() == 100) {
 
                 string songName = MonoBehaviorSingleton<GameManager>.singleton.currentGameData.songName;
                 switch(songName){

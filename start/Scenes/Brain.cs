@@ -2,6 +2,7 @@
 // sequence (BrainSeq, its item prefab and the "add loop" tile), the brain line (BrainNav with the loop sphere, the
 // play node and the effect node prefab), the connection lines, the background colour, the effect parameter window
 // and the copy/paste button. Prefabs are blank placeholders under an inactive holder, as assets would be.
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -67,9 +68,10 @@ public static partial class GameStart {
 		seq.brainSeqItem = item.gameObject;
 		seq.AddLoopBrainSeqItem = Add<AddLoopBrainSeqItem>("AddLoop", seq.transform);
 
-		// The 2D UI: BrainManager finds it by name and hides it while zooming into a loop.
+		// The 2D UI, BrainManager's uiRoot: hidden while zooming into a loop; the brain's clicks need it shown.
 		var canvas = Blank("Canvas 2D").transform;
 		var manager = Add<BrainManager>("BrainManager");
+		manager.uiRoot = canvas.gameObject;
 		manager.brainBGCamera = bg.cam;
 		manager.bgCubesRenderTexture = new RenderTexture(64, 32, 0);
 		manager.foregroundCamerasParentTransform = foreground;
@@ -81,7 +83,7 @@ public static partial class GameStart {
 		var playSong = play.gameObject.AddComponent<BrainPlaySong>();
 		playSong.node = play;
 		playSong.label = Add<Text>("Label", play.transform);
-		play.gameObject.AddComponent<Button>().onClick.AddListener(playSong.Clicked);
+		UnityEventTools.AddPersistentListener(play.gameObject.AddComponent<Button>().onClick, playSong.Clicked);
 		manager.playSongButton = play.gameObject;
 
 		var window = Add<BrainEffectsParamWindow>("EffectParamWindow", canvas);
@@ -90,6 +92,7 @@ public static partial class GameStart {
 		var widget = Add<ParamWidget>("ParamWidget", holder);
 		widget.label = Add<Text>("Label", widget.transform);
 		widget.slider = Add<Slider>("Slider", widget.transform);
+		UnityEventTools.AddVoidPersistentListener(widget.slider.onValueChanged, widget.OnValueChange);
 		window.paramWidgetPrefab = widget.gameObject;
 		manager.effectParamWindowGO = window.gameObject;
 		manager.brainEffectsParamWindow = window;
@@ -98,12 +101,13 @@ public static partial class GameStart {
 		copy.copyPasteButton = Add<CopyPasteButton>("CopyPasteButton", copy.transform);
 		copy.copyPasteButton.label = Add<Text>("Label", copy.copyPasteButton.transform);
 		copy.copyPasteButton.button = copy.copyPasteButton.gameObject.AddComponent<Button>();
-		copy.copyPasteButton.button.onClick.AddListener(copy.Clicked);
+		UnityEventTools.AddPersistentListener(copy.copyPasteButton.button.onClick, copy.Clicked);
 	}
 
-	// A loop tile: its picture and cube background quads, labels, status icon, stars and start/end arrows.
+	// A loop tile: its collider for clicks, its picture and cube background quads, labels, status icon, stars and start/end arrows.
 	static GameObject BrainLoopPrefab(Transform holder) {
 		var loop = Add<BrainLoop>("BrainLoop", holder);
+		loop.gameObject.AddComponent<BoxCollider>();
 		loop.loopTexture = BrainQuad("LoopTexture", loop.transform).gameObject;
 		loop.cubeBGQuad = BrainQuad("CubeBG", loop.transform);
 		loop.cubeBGRenderer = loop.cubeBGQuad.GetComponent<Renderer>();

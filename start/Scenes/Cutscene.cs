@@ -2,6 +2,7 @@
 // fade panel and the controls. Cutscene 0 has one scene, "Intro" (build index 15, loaded by name): its
 // CutsceneSequenceManager sets the arena as the environment and steps through a line, the arena show and a line.
 using System.Collections.Generic;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.SceneManagement;
@@ -37,7 +38,7 @@ public static partial class GameStart {
 
 	static GameObject CutsceneButton(CutsceneControls controls, string name, UnityAction onClick) {
 		var button = Add<Button>(name, controls.transform);
-		button.onClick.AddListener(onClick);
+		UnityEventTools.AddPersistentListener(button.onClick, onClick);
 		return button.gameObject;
 	}
 

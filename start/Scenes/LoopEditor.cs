@@ -1,6 +1,7 @@
 // The loop editor scene (Scenes.LoopEditor): the puzzle scene's managers, plus LoopEditorManager, the grid's edit
 // input and the edit panel with its buttons. The grid input's collider lies just in front of the grid, so it takes
 // touches on goal notes and preplaced chips; the threshold mode button switches it off so touches reach the chips.
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -49,7 +50,7 @@ public static partial class GameStart {
 		Button(play.gameObject, play.OnClick);
 		editor.playPuzzleButton = play.gameObject;
 
-		// One button a mode.
+		// One button a mode, wired at runtime: the stand-in has no persistent form for SetEditMode's int argument.
 		foreach (LoopEditorManager.EditMode mode in System.Enum.GetValues(typeof(LoopEditorManager.EditMode))) {
 			var button = Blank(mode.ToString(), panel).AddComponent<Button>();
 			button.onClick.AddListener(() => editor.SetEditMode((int)mode));
@@ -59,9 +60,9 @@ public static partial class GameStart {
 		// The play-test's panel: back to editing the loop, with the player's chips taken off.
 		puzzle.playPanel = puzzle.playCanvasGroup.gameObject;
 		var back = Blank("BackToEdit", puzzle.playPanel.transform).AddComponent<Button>();
-		back.onClick.AddListener(puzzle.BackToEdit);
-		back.onClick.AddListener(spawner.ClearCurrentChips);
-		back.onClick.AddListener(puzzle.ReloadPuzzle);
+		UnityEventTools.AddPersistentListener(back.onClick, puzzle.BackToEdit);
+		UnityEventTools.AddPersistentListener(back.onClick, spawner.ClearCurrentChips);
+		UnityEventTools.AddPersistentListener(back.onClick, puzzle.ReloadPuzzle);
 	}
 
 	static Modifiers ModifierMarkers(GameObject prefab) {

@@ -66,7 +66,7 @@ public static partial class GameStart {
 		Button(replay.gameObject, replay.OnClick);
 
 		// Tutorial pages: a group for each puzzle of the tutorial song (song name and puzzle number), the loop
-		// editor's, and the explanations of a burst chip. Shown one page at a time.
+		// editor's, and the explanations of a burst chip. Shown one page at a time; Next pages on, Close shuts it.
 		puzzle.tutorialCanvasGroup = Add<CanvasGroup>("Tutorial", puzzle.transform);
 		var tutorial = Add<TutorialWindowCampaign>("TutorialWindow", puzzle.tutorialCanvasGroup.transform);
 		tutorial.myGameObject = tutorial.gameObject;
@@ -78,6 +78,8 @@ public static partial class GameStart {
 		foreach (string g in groups) {
 			Blank("Page", Blank(g, tutorial.pagesParent).transform);
 		}
+		Button(Blank("Next", tutorial.transform), tutorial.NextPage);
+		Button(Blank("Close", tutorial.transform), tutorial.Close);
 		tutorial.gameObject.SetActive(false);
 		puzzle.tutorialWindow = tutorial;
 
@@ -85,7 +87,7 @@ public static partial class GameStart {
 	}
 
 	static void Button(GameObject go, UnityEngine.Events.UnityAction onClick) {
-		go.AddComponent<Button>().onClick.AddListener(onClick);
+		UnityEditor.Events.UnityEventTools.AddPersistentListener(go.AddComponent<Button>().onClick, onClick);
 	}
 
 	// The tray and the prefabs its pools instantiate. The prefabs sit under an inactive holder, as assets would.

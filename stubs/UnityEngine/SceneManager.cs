@@ -122,7 +122,8 @@ namespace UnityEngine.SceneManagement {
 
 		static void Unload(SceneData sd) {
 			if (!loaded.Contains(sd)) return;
-			foreach (var go in new Scene(sd).GetRootGameObjects()) Player.DestroyNow(go);
+			// Reverse creation order, as at quit: objects go before the scene's managers they use.
+			foreach (var go in new Scene(sd).GetRootGameObjects().Reverse()) Player.DestroyNow(go);
 			loaded.Remove(sd);
 			sd.loaded = false;
 			if (active == sd) active = loaded.FirstOrDefault();

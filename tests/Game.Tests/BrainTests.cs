@@ -41,6 +41,12 @@ public class BrainTests {
 		return UnitySynthTest.singleton.audioSources[0].clip;
 	}
 
+	// Clicks a loop tile with the mouse, through its collider.
+	static void ClickTile(BrainLoop tile) {
+		Vector2 at = Camera.main.WorldToScreenPoint(tile.transform.position);
+		TestGame.Drag(at, at);
+	}
+
 	// Clicks a node of the brain line, as its collider's click does.
 	static void ClickNode(Transform node) {
 		node.GetComponent<BrainNavNode>().Clicked(null);
@@ -102,7 +108,7 @@ public class BrainTests {
 	}
 
 	[Fact]
-	public void LockedLoopStaysShutUnlockedOneOpensItsPuzzleAndAWinUnlocksTheNext() {
+	public void LockedLoopStaysShutAClickedTileOpensItsPuzzleAWinUnlocksTheNextAndTheLastPlaysTheChannel() {
 		var brain = OpenCampaignBrain(false, false);
 		var gm = GameManager.singleton;
 		BrainLoop first = BrainSeq.singleton.brainSeqItems[0].brainLoop;
@@ -121,16 +127,9 @@ public class BrainTests {
 		Assert.Equal(2, gm.brainGD.levelSequence.Count);
 
 		GameLevelData level = first.data;
-		first.Clicked(null);
+		ClickTile(first);
 		Assert.False(brain.uiRoot.activeSelf);
-		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Puzzle) && PuzzleManager.singleton.loadedLevel == level && !gm.loadingScreen.activeSelf, "puzzle did not load");
-		Assert.Same(level, gm.puzzleBD);
-
-		// A first win, then the win panel's continue button goes back to the brain, which unlocks the next loop.
-		PuzzleManager.singleton.OnPuzzleComplete();
-		Assert.True(BrainManager.unlockCurrentLoop);
-		Object.FindObjectsOfType<YouWinButton>().Single(b => b.winUI).OnClickLoadBrain();
-		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Brain) && !gm.loadingScreen.activeSelf, "brain did not load again");
+		WinAndContinue(level);
 		// The unlock is shown: the won loop is checked off, then the list moves on to the next one, which opens.
 		first = BrainSeq.singleton.brainSeqItems[0].brainLoop;
 		second = BrainSeq.singleton.brainSeqItems[1].brainLoop;
@@ -139,6 +138,23 @@ public class BrainTests {
 		TestGame.RunUntil(() => second.statusQuadSprite.sprite == second.unlockedSprite, "next loop not shown unlocked");
 		Assert.Same(first.checkmarkSprite, first.statusQuadSprite.sprite);
 		Assert.Equal(1, BrainSeq.singleton.selectedIndex);
+
+		// The last loop won, the brain comes back playing the channel.
+		Player.Run(60);
+		ClickTile(second);
+		WinAndContinue(second.data);
+		Assert.False(BrainManager.singleton.stopped);
+		Assert.Equal("stop song", BrainPlaySong.singleton.label.text);
+	}
+
+	// Once the loop's puzzle has loaded: a win, then the win panel's continue button goes back to the brain.
+	static void WinAndContinue(GameLevelData level) {
+		var gm = GameManager.singleton;
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Puzzle) && PuzzleManager.singleton.loadedLevel == level && !gm.loadingScreen.activeSelf, "puzzle did not load");
+		Assert.Same(level, gm.puzzleBD);
+		PuzzleManager.singleton.OnPuzzleComplete();
+		EventSystem.Click(Object.FindObjectsOfType<YouWinButton>().Single(b => b.winUI).gameObject);
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Brain) && !gm.loadingScreen.activeSelf, "brain did not load again");
 	}
 
 	[Fact]
@@ -203,7 +219,6 @@ public class BrainTests {
 		ParamWidget cutoff = Widget("cutoffFrequency");
 		Assert.Equal(5000f, cutoff.leftValue + (cutoff.rightValue - cutoff.leftValue) * cutoff.slider.value, 1);
 		cutoff.slider.value = 0.5f;
-		cutoff.OnValueChange();
 		Assert.Equal(11005f, player.GetComponent<AudioLowPassFilter>().cutoffFrequency, 1);
 		Assert.Equal(11005f, first.lowPassCutoffFrequency, 1);
 
@@ -240,7 +255,6 @@ public class BrainTests {
 		Assert.Equal(1000f, lf.rightValue);
 		Assert.Equal((250f - 20f) / 980f, lf.slider.value, 3);
 		lf.slider.value = 0f;
-		lf.OnValueChange();
 		Assert.Equal(20f, EffectsManager.singleton.midiChannelPlayers[0].GetComponent<AudioReverbFilter>().lfReference);
 		Assert.Equal(20f, loop.reverblFReference);
 	}

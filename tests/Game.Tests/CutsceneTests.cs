@@ -10,11 +10,17 @@ public class CutsceneTests {
 		return CutsceneSequenceManager.singleton;
 	}
 
+	// Song 1's brain 0 loads and, on the first play, opens its first loop's puzzle; leaving the brain logs nothing.
 	static void AssertInSong1Brain() {
-		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Brain) && !TestGame.IsLoaded(Scenes.Cutscene), "song 1's brain did not load");
-		Assert.Equal(GameModes.campaign, GameManager.singleton.currentGameMode);
-		Assert.Equal(GameManager.campaignSong1Name, GameManager.singleton.currentSongName);
-		Assert.Equal(0, GameManager.singleton.currentBrainIndex);
+		string log = TestGame.ConsoleOf(() => {
+			TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Brain) && !TestGame.IsLoaded(Scenes.Cutscene), "song 1's brain did not load");
+			Assert.Equal(GameModes.campaign, GameManager.singleton.currentGameMode);
+			Assert.Equal(GameManager.campaignSong1Name, GameManager.singleton.currentSongName);
+			Assert.Equal(0, GameManager.singleton.currentBrainIndex);
+			TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Puzzle) && !TestGame.IsLoaded(Scenes.Brain) && !GameManager.singleton.loadingScreen.activeSelf, "the first loop did not open");
+		});
+		Assert.Equal(0, PuzzleManager.singleton.loadedLevel.levelIndex);
+		Assert.DoesNotContain("Exception", log);
 	}
 
 	[Fact]

@@ -47,7 +47,7 @@ public class PuzzleTests {
 	static GameLevelData Load(LevelData loop = null, string song = Song, int index = 0) {
 		TestGame.Boot();
 		var gm = GameManager.singleton;
-		gm.LoadCampaignData();
+		TestGame.PlayedCampaign();
 		gm.LoadGameMode(GameModes.campaign, song, false);
 		GameLevelData level = TestGame.SelectLoop(index);
 		if (loop != null) {
@@ -212,13 +212,13 @@ public class PuzzleTests {
 		Assert.True(window.pagesParent.Find(GameManager.campaignSong1Name + " 0").GetChild(0).gameObject.activeSelf);
 		TestGame.DragFromTray(ChipTypes.E, 1, 0);
 		Assert.Null(At(1, 0));
-		window.NextPage();
+		UnityEngine.EventSystems.EventSystem.Click(window.transform.Find("Next").gameObject);
 		Assert.False(window.myGameObject.activeSelf);
 		TestGame.DragFromTray(ChipTypes.E, 12, 6);
 		TestGame.RunUntil(() => window.myGameObject.activeSelf, "the burst was not explained", 1500);
 		Assert.True(window.pagesParent.Find("UnderStimulated").GetChild(0).gameObject.activeSelf);
 		Assert.True(((CampaignGameData)GameManager.singleton.campaignGameData).seenTutorialChipUnderStimulated);
-		window.Close();
+		UnityEngine.EventSystems.EventSystem.Click(window.transform.Find("Close").gameObject);
 		foreach (var (x, y) in new[] { (1, 0), (5, 2), (9, 4) }) {
 			TestGame.DragFromTray(ChipTypes.E, x, y);
 		}
@@ -237,14 +237,27 @@ public class PuzzleTests {
 		Assert.Contains("chip overloaded", log);
 	}
 
-	// In loop mode (what `loop FILE` sets) the win panel's button quits the game.
+	// In loop mode (what `loop FILE` sets: no campaign loaded, the file's loop the song's only puzzle) a three-star
+	// win shows the win panel, whose button quits the game.
 	[Fact]
 	public void SolvedLoopInLoopModeQuitsFromTheWinPanel() {
-		Load(Loop("S@0,0", "1@1,0"));
-		GameManager.singleton.currentGameMode = GameModes.loopCommandLineTest;
-		TestGame.DragFromTray(ChipTypes.E, 1, 0);
-		Assert.True(PuzzleManager.singleton.winUI.activeSelf);
-		UnityEngine.EventSystems.EventSystem.Click(UnityEngine.Object.FindObjectOfType<YouWinButton>().gameObject);
+		GameLevelData loop = Load(Loop("S@0,0", "1@1,0"));
+		var gm = GameManager.singleton;
+		foreach (GameLevelData other in gm.currentGameData.brainData.SelectMany(b => b.levels.Values).Where(l => l != loop)) {
+			other.complete = true;
+			other.score = 200;
+		}
+		gm.currentGameMode = GameModes.loopCommandLineTest;
+		gm.campaignGameData = null;
+		string log = TestGame.ConsoleOf(() => {
+			TestGame.DragFromTray(ChipTypes.E, 1, 0);
+			Assert.True(PuzzleManager.singleton.winUI.activeSelf);
+			UnityEngine.EventSystems.EventSystem.Click(UnityEngine.Object.FindObjectOfType<YouWinButton>().gameObject);
+			Player.Frame();
+		});
 		Assert.True(Player.Quitting);
+		Assert.DoesNotContain("Exception", log);
+		// The whole song won, the studio would play on load; a new game starts without it.
+		StudioManager.playOnLoad = false;
 	}
 }

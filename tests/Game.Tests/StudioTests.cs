@@ -96,6 +96,22 @@ public class StudioTests {
 		Assert.False(studio.timeLine.thisGameObject.activeSelf);
 	}
 
+	// A part-solved song plays what is solved: with brains 0 and 1 solved and brain 2's first loop, channel 2 plays
+	// that loop and the channels above it stay silent.
+	[Fact]
+	public void PartSolvedSongPlaysItsSolvedLoops() {
+		OpenCampaignSong(false);
+		var synth = UnitySynthTest.singleton;
+		GameBrainData[] brains = GameManager.singleton.currentGameData.brainData;
+		foreach (GameLevelData level in brains.Take(2).SelectMany(b => b.levels.Values)) {
+			level.complete = true;
+		}
+		brains[2].GetGameLevelData(0).complete = true;
+		EventSystem.Click(UnityEngine.Object.FindObjectOfType<StudioPlaySongButton>().gameObject);
+		TestGame.RunUntil(() => synth.audioSources[2].clip.name == "001-2A" && TestGame.HasSound(synth.audioSources[2].clip), "channel 2 is silent", 3000);
+		Assert.Equal(GameManager.empty, synth.audioSources[3].clip.name);
+	}
+
 	[Fact]
 	public void ClickingAnUnlockedRobotLoadsItsChannelsBrain() {
 		var studio = OpenCampaignSong(false);
