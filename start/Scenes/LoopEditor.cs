@@ -50,11 +50,12 @@ public static partial class GameStart {
 		Button(play.gameObject, play.OnClick);
 		editor.playPuzzleButton = play.gameObject;
 
-		// One button a mode, wired at runtime: the stand-in has no persistent form for SetEditMode's int argument.
+		// One button a mode; it also sets the grid input's collider (its enabled property) on or off.
+		var setColliderEnabled = (UnityEngine.Events.UnityAction<bool>)System.Delegate.CreateDelegate(typeof(UnityEngine.Events.UnityAction<bool>), inputCollider, "set_enabled");
 		foreach (LoopEditorManager.EditMode mode in System.Enum.GetValues(typeof(LoopEditorManager.EditMode))) {
 			var button = Blank(mode.ToString(), panel).AddComponent<Button>();
-			button.onClick.AddListener(() => editor.SetEditMode((int)mode));
-			button.onClick.AddListener(() => inputCollider.enabled = mode != LoopEditorManager.EditMode.thresholdToggle);
+			UnityEventTools.AddIntPersistentListener(button.onClick, editor.SetEditMode, (int)mode);
+			UnityEventTools.AddBoolPersistentListener(button.onClick, setColliderEnabled, mode != LoopEditorManager.EditMode.thresholdToggle);
 		}
 
 		// The play-test's panel: back to editing the loop, with the player's chips taken off.

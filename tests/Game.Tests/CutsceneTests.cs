@@ -59,6 +59,15 @@ public class CutsceneTests {
 		}
 	}
 
+	// Quitting mid-cutscene takes the scene's objects down before the managers they use.
+	[Fact]
+	public void QuittingDuringTheCutsceneLogsNoException() {
+		StartIntro();
+		string log = TestGame.ConsoleOf(Application.Quit);
+		Assert.True(Player.Quitting);
+		Assert.DoesNotContain("Exception", log);
+	}
+
 	[Fact]
 	public void ArenaShowPlaysItsSongWithLightsLasersAndFlares() {
 		var sequence = StartIntro();

@@ -182,7 +182,7 @@ public class MenuTests {
 		Assert.False(Menus.quitButton.activeSelf);
 		TestGame.RunUntil(() => Game.currentGameMode == GameModes.expo, "expo did not start", 60 * 185);
 		Assert.True(Time.realtimeSinceStartup > 180f);
-		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio), "studio did not load");
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio) && StudioManager.singleton.isPlaying, "studio did not play");
 		Assert.StartsWith("00", Game.currentSongName);
 
 		TestGame.PressKey(KeyCode.Space);
