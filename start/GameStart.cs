@@ -56,6 +56,11 @@ public static partial class GameStart {
 		return Blank(name, parent).AddComponent<T>();
 	}
 
+	// A button on the object whose click calls the handler, as the inspector wires it.
+	public static void Button(GameObject go, UnityEngine.Events.UnityAction onClick) {
+		UnityEditor.Events.UnityEventTools.AddPersistentListener(go.AddComponent<UnityEngine.UI.Button>().onClick, onClick);
+	}
+
 	// A blank placeholder object.
 	public static GameObject Blank(string name, Transform parent = null) {
 		var go = new GameObject(name);

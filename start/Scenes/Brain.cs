@@ -83,7 +83,7 @@ public static partial class GameStart {
 		var playSong = play.gameObject.AddComponent<BrainPlaySong>();
 		playSong.node = play;
 		playSong.label = Add<Text>("Label", play.transform);
-		UnityEventTools.AddPersistentListener(play.gameObject.AddComponent<Button>().onClick, playSong.Clicked);
+		Button(play.gameObject, playSong.Clicked);
 		manager.playSongButton = play.gameObject;
 
 		var window = Add<BrainEffectsParamWindow>("EffectParamWindow", canvas);

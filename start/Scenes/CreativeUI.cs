@@ -29,9 +29,9 @@ public static partial class GameStart {
 		rack.displayRackKeyImage = Add<Image>("Key", display);
 		rack.displayRackScaleImage = Add<Image>("Scale", display);
 		rack.displayRackBPMLabel = Add<Text>("BPM", display);
-		UnityEventTools.AddPersistentListener(rack.displayRackBPMLabel.gameObject.AddComponent<Button>().onClick, rack.ShowBPMRack);
-		UnityEventTools.AddPersistentListener(rack.displayRackKeyImage.gameObject.AddComponent<Button>().onClick, rack.ShowKeyRack);
-		UnityEventTools.AddPersistentListener(rack.displayRackScaleImage.gameObject.AddComponent<Button>().onClick, rack.ShowScaleRack);
+		Button(rack.displayRackBPMLabel.gameObject, rack.ShowBPMRack);
+		Button(rack.displayRackKeyImage.gameObject, rack.ShowKeyRack);
+		Button(rack.displayRackScaleImage.gameObject, rack.ShowScaleRack);
 		rack.mixerButton = Add<Toggle>("MixerButton", display);
 		UnityEventTools.AddVoidPersistentListener(rack.mixerButton.onValueChanged, rack.ShowMixer);
 
@@ -40,15 +40,15 @@ public static partial class GameStart {
 		rack.bpmRackLabel = Add<Text>("BPMLabel", rack.bpmRackParentTransform);
 		rack.bpmSlider = Add<Slider>("BPMSlider", rack.bpmRackParentTransform);
 		UnityEventTools.AddVoidPersistentListener(rack.bpmSlider.onValueChanged, rack.BPMSliderChanged);
-		UnityEventTools.AddPersistentListener(Add<Button>("BPMUp", rack.bpmRackParentTransform).onClick, rack.BPMUpOne);
-		UnityEventTools.AddPersistentListener(Add<Button>("BPMDown", rack.bpmRackParentTransform).onClick, rack.BPMDownOne);
+		Button(Blank("BPMUp", rack.bpmRackParentTransform), rack.BPMUpOne);
+		Button(Blank("BPMDown", rack.bpmRackParentTransform), rack.BPMDownOne);
 
 		// Key and scale cells: one button and one picture for each key 60-71 and each scale.
 		var keyScale = StudioParts.Rect("KeyScaleRack", display, new Vector2(1200, 150));
 		rack.scaleKeyRackParentTransform = keyScale;
 		rack.selectionIndicator = StudioParts.Rect("Selection", keyScale, Vector2.zero);
-		UnityEventTools.AddPersistentListener(Add<Button>("Up", keyScale).onClick, rack.KeyScaleUpOne);
-		UnityEventTools.AddPersistentListener(Add<Button>("Down", keyScale).onClick, rack.KeyScaleDownOne);
+		Button(Blank("Up", keyScale), rack.KeyScaleUpOne);
+		Button(Blank("Down", keyScale), rack.KeyScaleDownOne);
 		rack.keySpriteGO = Blank("Keys", keyScale);
 		rack.scaleSpriteGO = Blank("Scales", keyScale);
 		rack.keySprites = new KeySprite[12];
@@ -96,7 +96,7 @@ public static partial class GameStart {
 			button.channel = i;
 			button.canvasRectTransform = canvas;
 			button.rectTransform = button.gameObject.AddComponent<RectTransform>();
-			UnityEventTools.AddPersistentListener(button.gameObject.AddComponent<Button>().onClick, button.OnClick);
+			Button(button.gameObject, button.OnClick);
 			rack.switchButtons[i] = button;
 		}
 
@@ -108,10 +108,10 @@ public static partial class GameStart {
 		panel.window = StudioParts.Rect("Window", panel.transform, new Vector2(400, 400));
 		panel.sfzName = Add<Text>("Instrument", panel.window);
 		panel.robotName = Add<Text>("Robot", panel.window);
-		UnityEventTools.AddPersistentListener(Add<Button>("NextInstrument", panel.window).onClick, panel.NextInstrument);
-		UnityEventTools.AddPersistentListener(Add<Button>("PreviousInstrument", panel.window).onClick, panel.PreviousInstrument);
-		UnityEventTools.AddPersistentListener(Add<Button>("NextRobot", panel.window).onClick, panel.NextRobot);
-		UnityEventTools.AddPersistentListener(Add<Button>("PreviousRobot", panel.window).onClick, panel.PreviousRobot);
+		Button(Blank("NextInstrument", panel.window), panel.NextInstrument);
+		Button(Blank("PreviousInstrument", panel.window), panel.PreviousInstrument);
+		Button(Blank("NextRobot", panel.window), panel.NextRobot);
+		Button(Blank("PreviousRobot", panel.window), panel.PreviousRobot);
 		panel.dropdown = Add<Dropdown>("RobotType", panel.window);
 		UnityEventTools.AddPersistentListener(panel.dropdown.onValueChanged, panel.OnDropdownValueChange);
 		panel.hideOnPlay = new[] { rearrangeButton.gameObject };

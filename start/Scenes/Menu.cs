@@ -28,12 +28,12 @@ public static partial class GameStart {
 		UnityEventTools.AddPersistentListener(play.onClick, play.gameObject.AddComponent<NewMenuPlayButton>().OnClick);
 		Nav(main, "Create", Menu.CreativeMenu);
 		Nav(main, "Options", Menu.OptionsMenu);
-		UnityEventTools.AddPersistentListener(Add<Button>("Achievements", main.transform).onClick, menu.OpenAchievements);
+		Button(Blank("Achievements", main.transform), menu.OpenAchievements);
 		var videos = Add<EveryplayWatchVideos>("WatchVideos", main.transform);
-		UnityEventTools.AddPersistentListener(videos.gameObject.AddComponent<Button>().onClick, videos.OpenEveryplayVideos);
+		Button(videos.gameObject, videos.OpenEveryplayVideos);
 		var quit = Add<QuitGameButton>("Quit", main.transform);
 		quit.canvasGroup = quit.gameObject.AddComponent<CanvasGroup>();
-		UnityEventTools.AddPersistentListener(quit.gameObject.AddComponent<Button>().onClick, quit.Click);
+		Button(quit.gameObject, quit.Click);
 		menu.quitButton = quit.gameObject;
 		var version = Add<AutoVersionUIText>("Version", main.transform);
 		version.label = version.gameObject.AddComponent<Text>();
@@ -48,7 +48,7 @@ public static partial class GameStart {
 			poster.index = i;
 			poster.songNameLabel = Add<Text>("SongName", poster.transform);
 			poster.completionPercentLabel = Add<Text>("Completion", poster.transform);
-			UnityEventTools.AddPersistentListener(poster.gameObject.AddComponent<Button>().onClick, poster.OnClick);
+			Button(poster.gameObject, poster.OnClick);
 			menu.storyPosters[i] = (RectTransform)poster.transform;
 			poster.transform.localPosition = new Vector3(2f * i, 0f, 0f);
 		}
@@ -72,12 +72,12 @@ public static partial class GameStart {
 		UnityEventTools.AddPersistentListener(create.deletePublished.onClick, firebase.DeleteSong);
 		// The Steam Workshop item of a creative song, with its status texts and upload progress.
 		var workshop = Add<SteamWorkshop>("Workshop", create.songOptionsParent.transform);
-		UnityEventTools.AddPersistentListener(workshop.gameObject.AddComponent<Button>().onClick, workshop.CreateItem);
+		Button(workshop.gameObject, workshop.CreateItem);
 		workshop.createStatusText = Add<Text>("CreateStatus", workshop.transform);
 		workshop.uploadProgressBar = Add<Slider>("UploadProgress", workshop.transform);
 		workshop.uploadStatusText = Add<Text>("UploadStatus", workshop.transform);
-		UnityEventTools.AddPersistentListener(Add<Button>("Edit", create.songOptionsParent.transform).onClick, create.LoadTopPosterToEdit);
-		UnityEventTools.AddPersistentListener(Add<Button>("Play", create.songOptionsParent.transform).onClick, create.LoadTopPosterToPlay);
+		Button(Blank("Edit", create.songOptionsParent.transform), create.LoadTopPosterToEdit);
+		Button(Blank("Play", create.songOptionsParent.transform), create.LoadTopPosterToPlay);
 
 		var settingsCanvas = menu.songSettingsMenu = MenuCanvas(menu, "SongSettings", true);
 		var settings = settingsCanvas.gameObject.AddComponent<NewSongSettings>();
@@ -100,7 +100,7 @@ public static partial class GameStart {
 		UnityEventTools.AddPersistentListener(settings.clearPlayProgressButton.onClick, settings.ClearPlayProgressClick);
 		var confirmSong = menu.confirmSongMenu = MenuCanvas(menu, "ConfirmSongMenu", true);
 		settings.confirmDeleteText = Add<Text>("ConfirmText", confirmSong.transform);
-		UnityEventTools.AddPersistentListener(Add<Button>("Confirm", confirmSong.transform).onClick, settings.ActuallyDelete);
+		Button(Blank("Confirm", confirmSong.transform), settings.ActuallyDelete);
 		Nav(confirmSong, "Cancel", Menu.CreativeSongSelectionMenu);
 
 		menu.storeMenu = MenuCanvas(menu, "StoreMenu", false);
@@ -133,7 +133,7 @@ public static partial class GameStart {
 		quality.frameRateSlider = WholeSlider("FrameRate", quality.transform, 2);
 		UnityEventTools.AddVoidPersistentListener(quality.frameRateSlider.onValueChanged, quality.OnFrameRateSliderChange);
 		quality.frameRateText = Add<Text>("FrameRateText", quality.transform);
-		UnityEventTools.AddPersistentListener(Add<Button>("Apply", quality.transform).onClick, quality.ApplyQuality);
+		Button(Blank("Apply", quality.transform), quality.ApplyQuality);
 
 		var resolutionCanvas = menu.resolutionMenu = MenuCanvas(menu, "ResolutionSettings", false);
 		var resolution = Add<ResolutionSlider>("Resolution", resolutionCanvas.transform);
@@ -141,7 +141,7 @@ public static partial class GameStart {
 		UnityEventTools.AddVoidPersistentListener(resolution.slider.onValueChanged, resolution.SliderChanged);
 		resolution.text = Add<Text>("Text", resolution.transform);
 		resolution.toggle = Add<Toggle>("FullScreen", resolution.transform);
-		UnityEventTools.AddPersistentListener(Add<Button>("Apply", resolution.transform).onClick, resolution.ApplyResolution);
+		Button(Blank("Apply", resolution.transform), resolution.ApplyResolution);
 
 		// Data: clear campaign or creative data, confirmed on its own menu.
 		var data = Add<NewDataMenu>("NewDataMenu");
@@ -185,7 +185,7 @@ public static partial class GameStart {
 			poster.LoopsNum = Add<Text>("Loops", poster.transform);
 			poster.PuzzlesNum = Add<Text>("Puzzles", poster.transform);
 			poster.artistNameText = Add<Text>("Artist", poster.transform);
-			UnityEventTools.AddPersistentListener(poster.gameObject.AddComponent<Button>().onClick, poster.OnClick);
+			Button(poster.gameObject, poster.OnClick);
 			posters[i] = poster.gameObject;
 		}
 		return posters;

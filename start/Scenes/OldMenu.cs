@@ -42,11 +42,11 @@ public static partial class GameStart {
 		// Name a new song or rename one; delete it.
 		menu.inputMenu = Blank("Input", menu.transform);
 		var input = Add<MenuInputButton>("Button", menu.inputMenu.transform);
-		UnityEventTools.AddPersistentListener(input.gameObject.AddComponent<Button>().onClick, input.OnClick);
+		Button(input.gameObject, input.OnClick);
 		input.buttonLabel = Add<Text>("Label", input.transform);
 		input.input = Add<InputField>("Name", menu.inputMenu.transform);
 		var delete = Add<DeleteCreativeModeSongButton>("Delete", menu.inputMenu.transform);
-		UnityEventTools.AddPersistentListener(delete.gameObject.AddComponent<Button>().onClick, delete.Clicked);
+		Button(delete.gameObject, delete.Clicked);
 		input.deleteButton = delete.gameObject;
 		BackButton("Back", menu.inputMenu, MenuManager.Menu.CreativeSelectionMenu);
 

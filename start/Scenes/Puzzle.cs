@@ -86,10 +86,6 @@ public static partial class GameStart {
 		BuildChipSpawner();
 	}
 
-	static void Button(GameObject go, UnityEngine.Events.UnityAction onClick) {
-		UnityEditor.Events.UnityEventTools.AddPersistentListener(go.AddComponent<Button>().onClick, onClick);
-	}
-
 	// The tray and the prefabs its pools instantiate. The prefabs sit under an inactive holder, as assets would.
 	static void BuildChipSpawner() {
 		var spawner = Add<ChipSpawner>("ChipSpawner");

@@ -99,9 +99,9 @@ public static partial class GameStart {
 		var canvas = ui.canvas.transform;
 		ui.hsvPicker = Add<HSVPicker>("ColorPicker", canvas);
 		ui.backButton = Blank("BackButton", canvas);
-		UnityEventTools.AddPersistentListener(ui.backButton.AddComponent<Button>().onClick, ui.PrevStep);
+		Button(ui.backButton, ui.PrevStep);
 		ui.nextButton = Blank("NextButton", canvas);
-		UnityEventTools.AddPersistentListener(ui.nextButton.AddComponent<Button>().onClick, ui.NextStep);
+		Button(ui.nextButton, ui.NextStep);
 		ui.switchRobotButtons = Blank("SwitchRobotButtons", canvas);
 		StepButtons(ui.switchRobotButtons.transform, "Robot", ui.NextRobotIndex, ui.PrevRobotIndex);
 		ui.robotIndexName = Add<Text>("RobotName", canvas);
@@ -117,7 +117,7 @@ public static partial class GameStart {
 		ui.bodyPartStyleText = Add<Text>("BodyPartStyle", step1);
 		StepButtons(step1, "BodyPart", ui.NextPart, ui.PrevPart);
 		StepButtons(step1, "BodyPartStyle", ui.NextPartStyle, ui.PrevPartStyle);
-		UnityEventTools.AddPersistentListener(Add<Button>("Randomize", step1).onClick, ui.RandomizeRobotParts);
+		Button(Blank("Randomize", step1), ui.RandomizeRobotParts);
 
 		// The clickable parts of the one body type, named as the customizable parts.
 		var partParent = Add<ModularPartParentUI>("ClickableParts_" + robotBodyType, lab.transform);
@@ -139,18 +139,18 @@ public static partial class GameStart {
 		ui.savedRobotTogglePrefab = toggle;
 		ui.loadRobotScrollPanel = Blank("LoadRobotList", step2).transform;
 		ui.loadRobotToggleGroup = Add<ToggleGroup>("LoadRobotGroup", step2);
-		UnityEventTools.AddPersistentListener(Add<Button>("Save", step2).onClick, ui.SaveRobot);
+		Button(Blank("Save", step2), ui.SaveRobot);
 		ui.deleteButton = Blank("DeleteButton", step2);
-		UnityEventTools.AddPersistentListener(ui.deleteButton.AddComponent<Button>().onClick, ui.DeleteButton);
+		Button(ui.deleteButton, ui.DeleteButton);
 		ui.confirmParent = Blank("ConfirmDelete", step2);
 		ui.confirmText = Add<Text>("ConfirmText", ui.confirmParent.transform);
-		UnityEventTools.AddPersistentListener(Add<Button>("Confirm", ui.confirmParent.transform).onClick, ui.ActuallyDelete);
-		UnityEventTools.AddPersistentListener(Add<Button>("Cancel", ui.confirmParent.transform).onClick, ui.CancelDelete);
+		Button(Blank("Confirm", ui.confirmParent.transform), ui.ActuallyDelete);
+		Button(Blank("Cancel", ui.confirmParent.transform), ui.CancelDelete);
 	}
 
 	// A step's next and previous buttons.
 	static void StepButtons(Transform parent, string name, UnityAction next, UnityAction previous) {
-		UnityEventTools.AddPersistentListener(Add<Button>("Next" + name, parent).onClick, next);
-		UnityEventTools.AddPersistentListener(Add<Button>("Previous" + name, parent).onClick, previous);
+		Button(Blank("Next" + name, parent), next);
+		Button(Blank("Previous" + name, parent), previous);
 	}
 }

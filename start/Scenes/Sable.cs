@@ -1,7 +1,6 @@
 // The SABLE sign-in menu (issue 14) on the menu scene's SableMenu canvas: NewSableUIMenu with its fields and the
 // log in, log out and forgot password buttons; the sign-in state label on the options menu's Sable button; the
 // scene's event system, which the sign-in menu reads for the selected field.
-using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -13,10 +12,10 @@ public static partial class GameStart {
 		var login = sable.loginControlsParent = Blank("LoginControls", canvas.transform);
 		sable.email = Add<InputField>("Email", login.transform);
 		sable.password = Add<InputField>("Password", login.transform);
-		UnityEventTools.AddPersistentListener(Add<Button>("Login", login.transform).onClick, sable.LoginButtonSelected);
-		UnityEventTools.AddPersistentListener(Add<Button>("ForgotPassword", login.transform).onClick, sable.ForgotPasswordSelected);
+		Button(Blank("Login", login.transform), sable.LoginButtonSelected);
+		Button(Blank("ForgotPassword", login.transform), sable.ForgotPasswordSelected);
 		sable.logoutControlsParent = Blank("LogoutControls", canvas.transform);
-		UnityEventTools.AddPersistentListener(Add<Button>("Logout", sable.logoutControlsParent.transform).onClick, sable.LogoutButtonSelected);
+		Button(Blank("Logout", sable.logoutControlsParent.transform), sable.LogoutButtonSelected);
 		sable.statusText = Add<Text>("Status", canvas.transform);
 		sable.retryStatusText = Add<Text>("RetryStatus", canvas.transform);
 		sable.backButton = Nav(canvas, "Back", NewMenuManager.Menu.OptionsMenu).gameObject;

@@ -10,9 +10,9 @@ public static partial class GameStart {
 		download.posterPrefabs = PosterPrefabs(canvas.transform);
 		download.posterParent = Blank("Posters", canvas.transform).transform;
 		download.songOptionsParent = Blank("SongOptions", canvas.transform);
-		UnityEventTools.AddPersistentListener(Add<Button>("Download", download.songOptionsParent.transform).onClick, download.Download);
-		UnityEventTools.AddPersistentListener(Add<Button>("Edit", download.songOptionsParent.transform).onClick, download.LoadTopPosterToEdit);
-		UnityEventTools.AddPersistentListener(Add<Button>("Play", download.songOptionsParent.transform).onClick, download.LoadTopPosterToPlay);
+		Button(Blank("Download", download.songOptionsParent.transform), download.Download);
+		Button(Blank("Edit", download.songOptionsParent.transform), download.LoadTopPosterToEdit);
+		Button(Blank("Play", download.songOptionsParent.transform), download.LoadTopPosterToPlay);
 		download.previousButton = Add<Button>("Previous", canvas.transform);
 		UnityEventTools.AddPersistentListener(download.previousButton.onClick, firebase.PreviousButton);
 		download.nextButton = Add<Button>("Next", canvas.transform);

@@ -1,6 +1,5 @@
 // The Studio scene (build index 4): StudioManager with its five robot slots, studio camera, UI (play button,
 // completion labels, timeline) and the robot managers; and the robot and instrument prefabs that Resources loads.
-using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -38,7 +37,7 @@ public static partial class GameStart {
 		studio.canvasGroup = studio.UIParent.AddComponent<CanvasGroup>();
 		var play = Add<StudioPlaySongButton>("PlaySongButton", studio.UIParent.transform);
 		play.label = Add<Text>("Label", play.transform);
-		UnityEventTools.AddPersistentListener(play.gameObject.AddComponent<Button>().onClick, play.OnClick);
+		Button(play.gameObject, play.OnClick);
 
 		studio.songNotPlayingUI = Blank("SongNotPlayingUI", canvas);
 		studio.songCompletionLabel = Add<SongCompletionLabel>("SongCompletionLabel", studio.songNotPlayingUI.transform);

@@ -3,7 +3,6 @@
 // code reaches; the controls wired as the inspector does.
 using UnityEditor.Events;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
@@ -15,7 +14,7 @@ public static partial class GameStart {
 		ui.inputField = Add<InputField>("Input", ui.transform);
 		ui.currentWordsText = Add<Text>("Words", ui.transform);
 		ui.currentPhonemesText = Add<Text>("Phonemes", ui.transform);
-		WiredButton("Speak", ui.transform, ui.OnSpeakButtonClick);
+		Button(Blank("Speak", ui.transform), ui.OnSpeakButtonClick);
 	}
 
 	// TTSVoiceRecorder with its four pages: instructions, reading and recording the sentence, adjusting each
@@ -26,13 +25,13 @@ public static partial class GameStart {
 		recorder.reader = reader;
 
 		recorder.instructionsParent = Blank("Instructions", recorder.transform);
-		WiredButton("Start", recorder.instructionsParent.transform, recorder.OnStartButtonClick);
+		Button(Blank("Start", recorder.instructionsParent.transform), recorder.OnStartButtonClick);
 
 		var read = (recorder.readRecordParent = Blank("ReadRecord", recorder.transform)).transform;
 		recorder.readSlider = Add<Slider>("Progress", read);
 		recorder.number = Add<Text>("Number", read);
 		recorder.recordingText = Blank("Recording", read);
-		WiredButton("Cancel", read, recorder.OnCancelButtonClick);
+		Button(Blank("Cancel", read), recorder.OnCancelButtonClick);
 
 		var adjust = (recorder.adjustParent = Blank("Adjust", recorder.transform)).transform;
 		recorder.adjustPhonemeName = Add<Text>("Phoneme", adjust);
@@ -40,15 +39,15 @@ public static partial class GameStart {
 		UnityEventTools.AddVoidPersistentListener(recorder.startSlider.onValueChanged, recorder.OnSliderChange);
 		recorder.endSlider = Add<Slider>("End", adjust);
 		UnityEventTools.AddVoidPersistentListener(recorder.endSlider.onValueChanged, recorder.OnSliderChange);
-		WiredButton("PlayReference", adjust, recorder.OnAdjustPlayReferencePhoneme);
-		WiredButton("PlayRecording", adjust, recorder.OnAdjustPlayRecordingPhoneme);
-		WiredButton("Back", adjust, recorder.OnAdjustBackButton);
-		WiredButton("Next", adjust, recorder.OnAdjustNextButton);
+		Button(Blank("PlayReference", adjust), recorder.OnAdjustPlayReferencePhoneme);
+		Button(Blank("PlayRecording", adjust), recorder.OnAdjustPlayRecordingPhoneme);
+		Button(Blank("Back", adjust), recorder.OnAdjustBackButton);
+		Button(Blank("Next", adjust), recorder.OnAdjustNextButton);
 
 		var review = (recorder.reviewSaveParent = Blank("ReviewSave", recorder.transform)).transform;
 		recorder.voiceName = Add<InputField>("VoiceName", review);
-		WiredButton("Preview", review, recorder.OnPreviewButton);
-		WiredButton("Save", review, recorder.OnSaveButtonClick);
+		Button(Blank("Preview", review), recorder.OnPreviewButton);
+		Button(Blank("Save", review), recorder.OnSaveButtonClick);
 	}
 
 	// FliteVoiceGenerator as saved: Debian's flite, the kal voice, `run` ticked, so it writes the voice's phoneme
@@ -57,12 +56,5 @@ public static partial class GameStart {
 		var generator = Add<FliteVoiceGenerator>("FliteVoiceGenerator");
 		generator.fliteFilePath = "flite";
 		generator.run = true;
-	}
-
-	// A button whose click calls the handler.
-	static Button WiredButton(string name, Transform parent, UnityAction handler) {
-		var button = Add<Button>(name, parent);
-		UnityEventTools.AddPersistentListener(button.onClick, handler);
-		return button;
 	}
 }

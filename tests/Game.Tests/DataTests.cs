@@ -64,7 +64,7 @@ public class DataTests {
 		Menus.ShowMenu(Menu.CreativeSongSelectionMenu);
 		// A click on the top poster shows the next one.
 		string top = Songs.GetTopPosterName();
-		EventSystem.Click(Songs.posterParent.GetComponentsInChildren<CreatePoster>().Single(p => p.songName == top).gameObject);
+		TestGame.ClickPoster(Songs.posterParent, top);
 		string next = Songs.GetTopPosterName();
 		Assert.NotEqual(top, next);
 

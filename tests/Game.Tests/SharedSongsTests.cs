@@ -50,8 +50,7 @@ public class SharedSongsTests {
 
 	// Clicks the top poster of the creative songs, which shows the next one.
 	static void ClickTopPoster() {
-		string top = NewCreateSongMenu.singleton.GetTopPosterName();
-		EventSystem.Click(NewCreateSongMenu.singleton.posterParent.GetComponentsInChildren<CreatePoster>().Single(p => p.songName == top).gameObject);
+		TestGame.ClickPoster(NewCreateSongMenu.singleton.posterParent, NewCreateSongMenu.singleton.GetTopPosterName());
 	}
 
 	static string[] Shown() {
@@ -137,7 +136,7 @@ public class SharedSongsTests {
 		Assert.False(list.previousButton.interactable);
 		// A click on the top poster shows the next one.
 		string top = list.GetTopPosterName();
-		EventSystem.Click(list.posterParent.GetComponentsInChildren<CreatePoster>().Single(p => p.songName == top).gameObject);
+		TestGame.ClickPoster(list.posterParent, top);
 		Assert.NotEqual(top, list.GetTopPosterName());
 		page("Next", 2, 3, 7);
 		page("Next", 3, 1, 2);

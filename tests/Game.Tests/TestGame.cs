@@ -99,6 +99,11 @@ public static class TestGame {
 		return data.Any(s => s != 0);
 	}
 
+	// Clicks the poster of that song among the posters under the parent.
+	public static void ClickPoster(Transform posterParent, string songName) {
+		UnityEngine.EventSystems.EventSystem.Click(posterParent.GetComponentsInChildren<CreatePoster>().Single(p => p.songName == songName).gameObject);
+	}
+
 	public static void PressKey(KeyCode key) {
 		Input.SetKey(key, true);
 		Player.Frame();
