@@ -60,6 +60,8 @@ public class NewGameButton : MonoBehaviour, IPointerUpHandler
 			}
 			else
 			{
+				// Built here too, as the menu woke before the creative data was loaded.
+				MonoBehaviorSingleton<MenuManager>.singleton.ReloadCreativeMenuSongButtons();
 				MonoBehaviorSingleton<MenuManager>.singleton.ShowMenu(MenuManager.Menu.CreativeSelectionMenu);
 			}
 		}

@@ -168,6 +168,7 @@ public class TTSVoiceRecorder : MonoBehaviour {
 	}
 
 	public void OnCancelButtonClick() {
+		StopAllCoroutines();
 		SetAllInactive();
 		instructionsParent.SetActive(true);
 	}

@@ -1,5 +1,5 @@
 // The older menu (OldMenu), opened with `scene OldMenu` beside the persistent scene: MenuManager with its six
-// menus, the buttons of its classes and the lab robots. Blank placeholders for what code reaches.
+// menus and the buttons of its classes; then the lab robots (RobotLab). Blank placeholders for what code reaches.
 using System.Collections.Generic;
 using UnityEditor.Events;
 using UnityEngine;
@@ -65,7 +65,12 @@ public static partial class GameStart {
 		// The SABLE page, which the menus list; no code reaches into it.
 		menu.sableMenu = Blank("Sable", menu.transform);
 
-		// The five lab robots, whose colours a new creative song's brains take (ModularRobotLoader).
+		// The lab robots' scene loads on the next frame, after GameManager has started, as in the game.
+		SceneManager.OpenInEditor("RobotLab", BuildRobotLabScene);
+	}
+
+	// The five lab robots, whose colours a new creative song's brains take (ModularRobotLoader).
+	static void BuildRobotLabScene(Scene scene) {
 		var lab = Blank("RobotLab");
 		var loader = Add<ModularRobotLoader>("ModularRobotLoader", lab.transform);
 		SetSerialized(loader, "modRobData", new CustomModRobData[5]);

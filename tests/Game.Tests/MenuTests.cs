@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Utils;
 using Xunit;
@@ -191,9 +192,14 @@ public class MenuTests {
 		Assert.False(Menus.quitButton.activeSelf);
 	}
 
-	// The older menu as the start opens it (scene OldMenu), with its main page shown and the menu song loaded.
+	// The older menu as the start opens it (scene OldMenu), with its main page shown, the menu song loaded and the lab
+	// robots in; the open logs no exception.
 	static MenuManager OlderMenu() {
-		TestGame.OpenScene("OldMenu");
+		string log = TestGame.ConsoleOf(() => {
+			TestGame.OpenScene("OldMenu");
+			TestGame.RunUntil(() => SceneManager.GetSceneByName("RobotLab").isLoaded, "the lab did not load");
+		});
+		Assert.DoesNotContain("Exception", log);
 		var menu = MenuManager.singleton;
 		TestGame.RunUntil(() => Game.currentSongName == "menu", "the menu song did not load");
 		Assert.Equal(MenuManager.Menu.MainMenu, menu.currentMenu);
@@ -241,6 +247,44 @@ public class MenuTests {
 		EventSystem.Click(input.gameObject);
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio), "studio did not load");
 		Assert.Equal(GameModes.create, Game.currentGameMode);
-		Assert.True(Game.creativeGameData.songData.ContainsKey("Night Drive"));
+		// The five brains take the five lab robots' colours.
+		var colours = Game.creativeGameData.songData["Night Drive"].brainData.Select(b => b.color);
+		var robots = ModularRobotsManager.singleton.defaultModRobots.Take(5).Select(r => GlobalUtils.ProtoBufFromByteArray<CustomModRobData>(r.bytes).color);
+		Assert.Equal(robots, colours);
+		Assert.Equal(5, colours.Distinct().Count());
+	}
+
+	// A returning player's Create lists the saved creative songs; one is renamed and one deleted through their buttons.
+	[Fact]
+	public void OlderMenuListsCreativeSongsToRenameAndDelete() {
+		var menu = OlderMenu();
+		var song = GlobalUtils.DeserializeTextAssetFromResources<SongData>(GameManager.songDataPath + GameManager.campaignSong2Name);
+		TestGame.AddCreativeSong("First", song);
+		TestGame.AddCreativeSong("Second", song);
+		EventSystem.Click(menu.mainMenu.transform.Find("Create").gameObject);
+		Assert.Equal(MenuManager.Menu.CreativeSelectionMenu, menu.currentMenu);
+		Assert.Equal(new[] { "First", "Second" }, CreativeSongs(menu));
+
+		menu.renameCreativeSongButton.toggle.isOn = true;
+		EventSystem.Click(menu.createSongScrollPanel.Find("First Button").gameObject);
+		var input = menu.inputMenu.GetComponentInChildren<MenuInputButton>();
+		Assert.Equal("Rename", input.buttonLabel.text);
+		input.input.text = "Renamed";
+		EventSystem.Click(input.gameObject);
+		Player.Frame();
+		Assert.Equal(new[] { "Renamed", "Second" }, CreativeSongs(menu).OrderBy(n => n));
+
+		menu.renameCreativeSongButton.toggle.isOn = true;
+		EventSystem.Click(menu.createSongScrollPanel.Find("Second Button").gameObject);
+		EventSystem.Click(menu.inputMenu.transform.Find("Delete").gameObject);
+		EventSystem.Click(menu.optionsMenu.transform.Find("Confirm/Yes").gameObject);
+		Player.Frame();
+		Assert.Equal(new[] { "Renamed" }, CreativeSongs(menu));
+		Assert.Equal(new[] { "Renamed" }, Game.creativeGameData.songData.Keys);
+		Assert.False(File.Exists(GlobalUtils.GetXMLSavePath(GameManager.songDataPath + "Second")));
+	}
+
+	static string[] CreativeSongs(MenuManager menu) {
+		return menu.createSongScrollPanel.GetComponentsInChildren<SongMenuButton>().Select(b => b.songName).ToArray();
 	}
 }

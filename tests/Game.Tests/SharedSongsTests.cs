@@ -22,16 +22,18 @@ public class SharedSongsTests {
 		return File.Exists(file) ? JObject.Parse(File.ReadAllText(file)) : new JObject();
 	}
 
-	// A new creative song with its band scene and a loop (so it can be published), autosaved; then the creative
-	// songs menu.
+	// A new creative song with its band scene, once its studio has loaded, and a loop (so it can be published); then
+	// back in the menu (which saves it), the creative songs menu. The posters go by the files' write times.
 	static void CreateSong(string name, int bandScene) {
 		var gm = GameManager.singleton;
-		gm.LoadGameMode(GameModes.create, name, false, bandScene);
+		gm.LoadGameMode(GameModes.create, name, true, bandScene);
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio) && !gm.loadingScreen.activeSelf, "studio did not load");
 		// Its first slot's loop, as the loop editor stores a new one.
 		var level = new GameLevelData("Loop 1", 0, 0) { data = new LevelData("Loop 1") };
 		gm.currentGameData.brainData[0].levels.Add(level.name, level);
 		gm.songData.channels[0].levels[0] = level.name;
-		gm.SaveGame();
+		gm.LoadMenu();
+		TestGame.RunUntil(TestGame.MainMenuShown, "menu not shown");
 		NewMenuManager.singleton.ShowMenu(Menu.CreativeSongSelectionMenu);
 	}
 

@@ -134,6 +134,22 @@ public class SpeechTests {
 		}
 	}
 
+	// Cancel while the sentence is read stops the reading; Start after it reads the three passes once.
+	[Fact]
+	public void RecorderCancelStopsTheReading() {
+		TestGame.OpenScene("VoiceRecorder");
+		var recorder = UnityEngine.Object.FindObjectOfType<TTSVoiceRecorder>();
+		Click(recorder.instructionsParent.transform, "Start");
+		Player.Run(6 * 60);
+		Click(recorder.readRecordParent.transform, "Cancel");
+		Player.Run(6 * 60);
+		Assert.True(recorder.instructionsParent.activeSelf);
+		Click(recorder.instructionsParent.transform, "Start");
+		float started = Time.time;
+		TestGame.RunUntil(() => recorder.adjustParent.activeSelf, "the three readings did not end", 3000);
+		Assert.True(Time.time - started >= 36f);
+	}
+
 	[Fact]
 	public void FliteVoiceGeneratorWritesTheKalVoiceAsShipped() {
 		string folder = Path.Combine(Application.dataPath, "Voices", "kal");
