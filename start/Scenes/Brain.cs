@@ -29,8 +29,12 @@ public static partial class GameStart {
 
 		// The brain line runs from the sequence node on the left to its end on the right.
 		var nav = Add<BrainNav>("BrainNav");
+		// Nodes are tapped through a collider of a loop picture's size (1x2), behind the 1x1 tile (or effect label) that
+		// sits in front of their middle: the tile takes taps there, the node above and below it.
+		var nodeSize = new Vector3(1f, 2f, 0.5f);
 		var seqNode = Add<BrainNavNode>("SeqNode", nav.transform);
 		seqNode.node = BrainNav.Nodes.Seq;
+		seqNode.gameObject.AddComponent<BoxCollider>().size = nodeSize;
 		nav.seqNode = seqNode.transform;
 		nav.seqNode.position = new Vector3(-6f, 0f, 0f);
 		nav.brainLineStart = nav.seqNode;
@@ -39,16 +43,22 @@ public static partial class GameStart {
 		nav.center = Blank("Center", nav.transform).transform;
 		var loopNode = Add<BrainNavNode>("LoopNode", nav.transform);
 		loopNode.node = BrainNav.Nodes.Loops;
+		loopNode.gameObject.AddComponent<BoxCollider>().size = nodeSize;
 		nav.loopNode = loopNode.transform;
 		nav.loopSphere = Add<BrainLoopSphere>("LoopSphere", loopNode.transform);
+		// An open sphere's collider (1.5 times its radius) would enclose its tags: it ignores raycasts.
 		nav.loopSphere.gameObject.AddComponent<SphereCollider>();
+		nav.loopSphere.gameObject.layer = 2;
 		nav.loopSphere.tagPrefab = BrainLoopPrefab(holder);
 
 		var effectNode = Add<BrainNavNode>("EffectNode", holder);
 		effectNode.node = BrainNav.Nodes.Effects;
+		effectNode.gameObject.AddComponent<BoxCollider>().size = nodeSize;
 		var effectSphere = Add<BrainEffectSphere>("EffectSphere", effectNode.transform);
 		effectSphere.gameObject.AddComponent<SphereCollider>();
+		effectSphere.gameObject.layer = 2;
 		var effect = Add<BrainEffect>("BrainEffect", holder);
+		effect.gameObject.AddComponent<BoxCollider>();
 		effect.label = Add<TextMesh>("Label", effect.transform);
 		effectSphere.tagPrefab = effect.gameObject;
 		nav.effectNodePrefab = effectNode.gameObject;
@@ -67,6 +77,7 @@ public static partial class GameStart {
 		item.scaleParent = Blank("Scale", item.transform).transform;
 		seq.brainSeqItem = item.gameObject;
 		seq.AddLoopBrainSeqItem = Add<AddLoopBrainSeqItem>("AddLoop", seq.transform);
+		seq.AddLoopBrainSeqItem.gameObject.AddComponent<BoxCollider>();
 
 		// The 2D UI, BrainManager's uiRoot: hidden while zooming into a loop; the brain's clicks need it shown.
 		var canvas = Blank("Canvas 2D").transform;
@@ -85,6 +96,8 @@ public static partial class GameStart {
 		playSong.label = Add<Text>("Label", play.transform);
 		Button(play.gameObject, playSong.Clicked);
 		manager.playSongButton = play.gameObject;
+		var studio = Add<LoadStudio>("StudioButton", canvas);
+		Button(studio.gameObject, studio.OnClickLoadStudio);
 
 		var window = Add<BrainEffectsParamWindow>("EffectParamWindow", canvas);
 		window.effectNameLabel = Add<Text>("EffectName", window.transform);

@@ -41,24 +41,33 @@ public class BrainTests {
 		return UnitySynthTest.singleton.audioSources[0].clip;
 	}
 
-	// Clicks a loop tile with the mouse, through its collider.
-	static void ClickTile(BrainLoop tile) {
-		Vector2 at = Camera.main.WorldToScreenPoint(tile.transform.position);
+	// Taps with the mouse through InputScript's raycast, at the object (or that far above it) once it has stopped moving.
+	static void Tap(Component obj, float up = 0f) {
+		Vector3? was = null;
+		TestGame.RunUntil(() => was == (was = obj.transform.position), obj.name + " did not stop moving");
+		Vector2 at = Camera.main.WorldToScreenPoint(obj.transform.position + Vector3.up * up);
 		TestGame.Drag(at, at);
 	}
 
-	// Clicks a node of the brain line, as its collider's click does.
+	// Taps a node of the brain line above the loop tile (or effect label) in front of its middle.
 	static void ClickNode(Transform node) {
-		node.GetComponent<BrainNavNode>().Clicked(null);
+		Tap(node, 0.75f);
 	}
 
-	// Opens the effect node's sphere and clicks the effect's tag in it.
+	// Taps the loop node with the key held, which marks the selected slot.
+	static void MarkSlot(KeyCode key) {
+		Input.SetKey(key, true);
+		ClickNode(BrainNav.singleton.loopNode);
+		Input.SetKey(key, false);
+	}
+
+	// Opens the effect node's sphere and taps the effect's tag in it.
 	static BrainEffect PickEffect(int node, string type) {
 		BrainEffectSphere sphere = BrainNav.singleton.effectNodes[node].sphere;
 		ClickNode(sphere.node.myTransform);
 		TestGame.RunUntil(() => sphere.isOpen, "effect sphere did not open");
 		BrainEffect tag = sphere.GetComponentsInChildren<BrainEffect>().First(e => e.type == type);
-		tag.Clicked(null);
+		Tap(tag);
 		return tag;
 	}
 
@@ -127,7 +136,7 @@ public class BrainTests {
 		Assert.Equal(2, gm.brainGD.levelSequence.Count);
 
 		GameLevelData level = first.data;
-		ClickTile(first);
+		Tap(first);
 		Assert.False(brain.uiRoot.activeSelf);
 		WinAndContinue(level);
 		// The unlock is shown: the won loop is checked off, then the list moves on to the next one, which opens.
@@ -141,7 +150,7 @@ public class BrainTests {
 
 		// The last loop won, the brain comes back playing the channel.
 		Player.Run(60);
-		ClickTile(second);
+		Tap(second);
 		WinAndContinue(second.data);
 		Assert.False(BrainManager.singleton.stopped);
 		Assert.Equal("stop song", BrainPlaySong.singleton.label.text);
@@ -168,33 +177,40 @@ public class BrainTests {
 
 		// While the channel plays no slot is added.
 		BrainPlaySong.singleton.Clicked();
-		seq.AddLoopBrainSeqItem.Clicked(null);
+		Tap(seq.AddLoopBrainSeqItem);
 		Assert.Equal(2, gm.brainGD.levelSequence.Count);
 		BrainPlaySong.singleton.Clicked();
 
-		seq.AddLoopBrainSeqItem.Clicked(null);
+		Tap(seq.AddLoopBrainSeqItem);
 		Assert.Equal(new[] { "002-0A", "002-0B", GameManager.empty }, gm.brainGD.levelSequence);
 		Assert.Equal(3, seq.length);
 		Assert.Equal(2, seq.selectedIndex);
 		Assert.True(seq.AddLoopBrainSeqItem.gameObject.activeSelf);
 		Assert.All(gm.songData.channels, c => Assert.Equal(3, c.levels.Count));
 
-		// Key 1 held: the loop node marks the selected slot as the channel's start puzzle.
-		Input.SetKey(KeyCode.Alpha1, true);
-		ClickNode(nav.loopNode);
-		Input.SetKey(KeyCode.Alpha1, false);
-		Assert.Equal(2, gm.songData.channels[0].startPuzzleIndex);
-		Assert.True(seq.brainSeqItems[2].brainLoop.startArrow.activeSelf);
+		// Key 2 held: the loop node marks the selected slot as the channel's end puzzle; key 1, a tapped row as the start.
+		MarkSlot(KeyCode.Alpha2);
+		Assert.Equal(2, gm.songData.channels[0].endPuzzleIndex);
+		Assert.True(seq.brainSeqItems[2].brainLoop.endArrow.activeSelf);
+		Tap(seq.brainSeqItems[1]);
+		MarkSlot(KeyCode.Alpha1);
+		Assert.Equal(1, gm.songData.channels[0].startPuzzleIndex);
+		Assert.True(seq.brainSeqItems[1].brainLoop.startArrow.activeSelf);
 		Assert.False(nav.loopSphere.isOpen);
 
-		// The loop sphere offers the channel's other loops; picking one puts it in the slot.
+		// The loop sphere offers the channel's other loops; picking one puts it in the new slot.
+		Tap(seq.brainSeqItems[2]);
 		ClickNode(nav.loopNode);
 		TestGame.RunUntil(() => nav.loopSphere.isOpen, "loop sphere did not open");
 		// The slot's own tile sits in the middle as the selected tag.
 		var tags = nav.loopSphere.GetComponentsInChildren<BrainLoop>().Where(t => t.gameObject != nav.loopSphere.selectedTag).ToList();
 		Assert.Equal(new[] { "002-0A", "002-0B" }, tags.Select(t => t.data.name).OrderBy(n => n));
-		tags.Single(t => t.data.name == "002-0B").Clicked(null);
+		Tap(tags.Single(t => t.data.name == "002-0B"));
 		Assert.Equal(new[] { "002-0A", "002-0B", "002-0B" }, gm.brainGD.levelSequence);
+
+		// The Studio button leads out of the brain.
+		EventSystem.Click(Object.FindObjectOfType<LoadStudio>().gameObject);
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio) && !TestGame.IsLoaded(Scenes.Brain), "studio did not load");
 	}
 
 	[Fact]
@@ -212,8 +228,8 @@ public class BrainTests {
 		GameObject player = effects.midiChannelPlayers[0];
 		Assert.Equal(5000f, player.GetComponent<AudioLowPassFilter>().cutoffFrequency);
 
-		// The picked effect clicked again opens its parameters and plays the loop through them.
-		lowPass.Clicked(null);
+		// The picked effect tapped again in the sphere's middle opens its parameters and plays the loop through them.
+		Tap(lowPass);
 		Assert.True(brain.effectParamWindowGO.activeSelf);
 		Assert.True(UnitySynthTest.singleton.playAudio);
 		ParamWidget cutoff = Widget("cutoffFrequency");
@@ -249,7 +265,7 @@ public class BrainTests {
 	public void ReverbLfReferenceSliderSpansItsRange() {
 		var brain = OpenCreativeBrain();
 		LevelData loop = brain.data.levels["002-0B"].data;
-		PickEffect(0, "Reverb").Clicked(null);
+		Tap(PickEffect(0, "Reverb"));
 		ParamWidget lf = Widget("lfReference");
 		Assert.Equal(20f, lf.leftValue);
 		Assert.Equal(1000f, lf.rightValue);
