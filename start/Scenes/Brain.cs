@@ -1,7 +1,8 @@
 // The Brain scene (Scenes.Brain): one channel's brain. BrainManager with its cameras and render texture, the loop
 // sequence (BrainSeq, its item prefab and the "add loop" tile), the brain line (BrainNav with the loop sphere, the
 // play node and the effect node prefab), the connection lines, the background colour, the effect parameter window
-// and the copy/paste button. Prefabs are blank placeholders under an inactive holder, as assets would be.
+// with its close button, the copy/paste button and the Studio button. Prefabs are blank placeholders under an
+// inactive holder, as assets would be.
 using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -102,6 +103,7 @@ public static partial class GameStart {
 		var window = Add<BrainEffectsParamWindow>("EffectParamWindow", canvas);
 		window.effectNameLabel = Add<Text>("EffectName", window.transform);
 		window.scrollParent = Blank("Params", window.transform).transform;
+		Button(Blank("Close", window.transform), manager.HideEffectsParamWindow);
 		var widget = Add<ParamWidget>("ParamWidget", holder);
 		widget.label = Add<Text>("Label", widget.transform);
 		widget.slider = Add<Slider>("Slider", widget.transform);

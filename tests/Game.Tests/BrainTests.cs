@@ -219,7 +219,7 @@ public class BrainTests {
 		var seq = BrainSeq.singleton;
 		var effects = EffectsManager.singleton;
 		LevelData first = brain.data.levels["002-0A"].data, second = brain.data.levels["002-0B"].data;
-		seq.ScrollTo(0);
+		Tap(seq.brainSeqItems[0]);
 		Assert.Single(BrainNav.singleton.effectNodes);
 
 		BrainEffect lowPass = PickEffect(0, "LowPass");
@@ -244,7 +244,7 @@ public class BrainTests {
 		var lines = BrainConnectionManager.singleton.brainConnections.Select(l => l.GetComponent<AudioLowPassFilter>()).Where(f => f != null).ToList();
 		Assert.NotEmpty(lines);
 		Assert.All(lines, f => Assert.Equal(11005f, f.cutoffFrequency, 1));
-		brain.HideEffectsParamWindow();
+		EventSystem.Click(brain.effectParamWindowGO.transform.Find("Close").gameObject);
 
 		// Copy from this loop, paste onto the other one, which has no effects.
 		var button = BrainCopyEffects.singleton.copyPasteButton;
@@ -253,7 +253,7 @@ public class BrainTests {
 		Assert.Equal(button.copiedText, button.label.text);
 		ClickNode(BrainNav.singleton.seqNode);
 		TestGame.RunUntil(() => seq.isOpen, "sequence did not open");
-		seq.ScrollTo(1);
+		Tap(seq.brainSeqItems[1]);
 		Assert.Equal(button.pasteText, button.label.text);
 		EventSystem.Click(button.gameObject);
 		Assert.Equal(new[] { EffectsManager.EffectType.LowPass }, second.effects);
