@@ -13,10 +13,13 @@ public static partial class GameStart {
 	static void BuildLoopEditorScene(Scene scene) {
 		BuildPuzzleScene(scene);
 		var puzzle = PuzzleManager.singleton;
-		// The editor's modifier taps show their markers on note chips and goal notes.
+		// The editor's modifier taps show their markers on every chip kind and on goal notes.
 		var spawner = ChipSpawner.singleton;
 		foreach (GameObject prefab in new[] { spawner.sixteenthNoteChipPrePlacedPrefab, spawner.eightNoteChipPrePlacedPrefab,
-			spawner.quarterNoteChipPrePlacedPrefab, spawner.halfNoteChipPrePlacedPrefab, spawner.wholeNoteChipPrePlacedPrefab }) {
+			spawner.quarterNoteChipPrePlacedPrefab, spawner.halfNoteChipPrePlacedPrefab, spawner.wholeNoteChipPrePlacedPrefab,
+			spawner.stimulusChipPrePlacedPrefab, spawner.relayChipPrePlacedPrefab, spawner.excitatoryChipPrePlacedPrefab,
+			spawner.inhibitoryChipPrePlacedPrefab, spawner.glialScarChipPrePlacedPrefab,
+			spawner.horizontalReceptorChipPrePlacedPrefab, spawner.verticalReceptorChipPrePlacedPrefab }) {
 			prefab.GetComponent<Chip>().modifiers = ModifierMarkers(prefab);
 		}
 		spawner.goalNotePrefab.GetComponent<GoalNote>().modifiers = ModifierMarkers(spawner.goalNotePrefab);

@@ -123,25 +123,33 @@ public class LoopEditorTests {
 		Assert.Null(Grid.singleton.chips[5, 1]);
 	}
 
-	// Octave and step modifiers, input and output shapes and the threshold cycle with taps on the chip.
+	// Octave and step modifiers, input and output shapes and the threshold cycle with taps on the chip (an E chip,
+	// or with two taps an S chip), logging no exception.
 	[Theory]
 	[InlineData(Mode.octaveModifiers, "1 -1 -5 0")]
 	[InlineData(Mode.stepModifiers, "1 -1 0 1")]
+	[InlineData(Mode.octaveModifiers, "1 -1 -5 0", 2)]
+	[InlineData(Mode.stepModifiers, "1 -1 0 1", 2)]
 	[InlineData(Mode.inputSignalType, "Diamond Square Sqiamond Circle")]
 	[InlineData(Mode.outputSignalType, "Diamond Square Sqiamond Circle")]
 	[InlineData(Mode.thresholdToggle, "2 3 4 1")]
-	public void ModifiersShapesAndThresholdsCycle(Mode mode, string cycle) {
+	public void ModifiersShapesAndThresholdsCycle(Mode mode, string cycle, int chipTaps = 1) {
 		Open();
 		Tap(15, 7);
 		SetMode(Mode.preplacedChips);
-		Tap(4, 4);
+		for (int i = 0; i < chipTaps; i++) {
+			Tap(4, 4);
+		}
 		SetMode(mode);
 		var seen = new System.Collections.Generic.List<string>();
-		for (int i = 0; i < 4; i++) {
-			Tap(4, 4);
-			seen.Add(Value(mode));
-		}
+		string log = TestGame.ConsoleOf(() => {
+			for (int i = 0; i < 4; i++) {
+				Tap(4, 4);
+				seen.Add(Value(mode));
+			}
+		});
 		Assert.Equal(cycle, string.Join(" ", seen));
+		Assert.DoesNotContain("Exception", log);
 	}
 
 	// A membrane is drawn by a drag; taps on its sides put edge chips there, not on its corners.
