@@ -37,6 +37,11 @@ public static partial class GameStart {
 		puzzle.scoreUI.AddComponent<Text>();
 		puzzle.coinAnim = puzzle.scoreUI.AddComponent<Animation>();
 		puzzle.playCanvasGroup = Add<CanvasGroup>("Play", puzzle.transform);
+		// Mid-play: restart the puzzle, or back to the brain without winning (winUI false).
+		var restart = Add<RestartPuzzleButton>("Restart", puzzle.playCanvasGroup.transform);
+		Button(restart.gameObject, restart.OnClick);
+		var brain = Add<YouWinButton>("Brain", puzzle.playCanvasGroup.transform);
+		Button(brain.gameObject, brain.OnClickLoadBrain);
 		puzzle.loseUI = Blank("LosePanel", puzzle.transform);
 		var retry = Add<RestartPuzzleButton>("Retry", puzzle.loseUI.transform);
 		Button(retry.gameObject, retry.OnClick);

@@ -80,7 +80,7 @@ public class PuzzleTests {
 		Assert.Equal(money + 120, ((CampaignGameData)gm.campaignGameData).money);
 		// The powered note chips wrote their notes into the loop, which plays them from the next loop on.
 		TestGame.RunUntil(() => TestGame.HasSound(UnitySynthTest.singleton.GetAudioSource(level.channel).clip), "the loop plays no notes", 2000);
-		UnityEngine.EventSystems.EventSystem.Click(UnityEngine.Object.FindObjectOfType<YouWinButton>().gameObject);
+		UnityEngine.EventSystems.EventSystem.Click(PuzzleManager.singleton.winUIButtons.transform.Find("Continue").gameObject);
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Brain) && !TestGame.IsLoaded(Scenes.Puzzle), "the brain did not open");
 	}
 
@@ -186,6 +186,20 @@ public class PuzzleTests {
 		Assert.True(ChipSpawner.singleton.TrayContainsChipType(ChipTypes.S));
 	}
 
+	// Mid-play, the play panel's Restart reloads the loop with a full tray and its Brain button goes back to the brain.
+	[Fact]
+	public void PlayPanelRestartsAndGoesBackToTheBrain() {
+		Load(Loop("", "1@1,0"));
+		TestGame.DragFromTray(ChipTypes.S, 0, 0);
+		Assert.Equal(250, PuzzleManager.singleton.score);
+		Transform panel = PuzzleManager.singleton.playCanvasGroup.transform;
+		UnityEngine.EventSystems.EventSystem.Click(panel.Find("Restart").gameObject);
+		Assert.Equal(300, PuzzleManager.singleton.score);
+		Assert.Null(At(0, 0));
+		UnityEngine.EventSystems.EventSystem.Click(panel.Find("Brain").gameObject);
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Brain) && !TestGame.IsLoaded(Scenes.Puzzle), "the brain did not open");
+	}
+
 	// Unpowered placed chips and overloaded chips burst on the second loop; a placed one comes back to the tray.
 	[Fact]
 	public void UnderAndOverStimulatedChipsBurst() {
@@ -252,7 +266,7 @@ public class PuzzleTests {
 		string log = TestGame.ConsoleOf(() => {
 			TestGame.DragFromTray(ChipTypes.E, 1, 0);
 			Assert.True(PuzzleManager.singleton.winUI.activeSelf);
-			UnityEngine.EventSystems.EventSystem.Click(UnityEngine.Object.FindObjectOfType<YouWinButton>().gameObject);
+			UnityEngine.EventSystems.EventSystem.Click(PuzzleManager.singleton.winUIButtons.transform.Find("Continue").gameObject);
 			Player.Frame();
 		});
 		Assert.True(Player.Quitting);
