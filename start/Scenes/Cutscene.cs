@@ -65,6 +65,10 @@ public static partial class GameStart {
 			show.robots[i].gameObject.AddComponent<Animator>();
 		}
 
+		// The crowd, a sound made for Module 1, cheers as the show starts.
+		var crowd = Add<PlaySFX>("CrowdSFX", show.transform);
+		crowd.sfx = SFXManager.SFX.m1CutsceneCrowd;
+
 		sequence.steps = new[] {
 			CutsceneStep(sequence, "Welcome", CutsceneSequenceStep.NextStepEvents.TTSReaderDoneReading, () => {
 				sequence.FadeIn(1f);
@@ -72,6 +76,7 @@ public static partial class GameStart {
 			}),
 			CutsceneStep(sequence, "Show", CutsceneSequenceStep.NextStepEvents.Other, () => {
 				show.PlayArenaSong();
+				crowd.Play();
 				show.PlayLights(1f);
 				show.ToggleLasers(true);
 				show.FireFlares();

@@ -161,6 +161,17 @@ public static partial class GameStart {
 		menu.robotEditorMenu = MenuCanvas(menu, "RobotEditor", false);
 		menu.downloadSongsMenu = MenuCanvas(menu, "DownloadSongs", true);
 		BuildDownloadSongsMenu(menu.downloadSongsMenu, firebase);
+		ClickSounds(menu.transform);
+	}
+
+	// The click sound on every button under root, but not on the posters, which are swiped and shuffled (with their
+	// own sound), not pressed.
+	static void ClickSounds(Transform root) {
+		foreach (var b in root.GetComponentsInChildren<Button>(true)) {
+			if (b.GetComponent<CampaignPoster>() == null && b.GetComponent<CreatePoster>() == null) {
+				b.gameObject.AddComponent<ButtonClickSound>();
+			}
+		}
 	}
 
 	// A menu canvas under the manager, each at its own place for the camera to move to.

@@ -146,6 +146,7 @@ public static partial class GameStart {
 		ui.confirmText = Add<Text>("ConfirmText", ui.confirmParent.transform);
 		Button(Blank("Confirm", ui.confirmParent.transform), ui.ActuallyDelete);
 		Button(Blank("Cancel", ui.confirmParent.transform), ui.CancelDelete);
+		ClickSounds(ui.transform);
 	}
 
 	// A step's next and previous buttons.

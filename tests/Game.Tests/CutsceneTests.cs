@@ -69,9 +69,10 @@ public class CutsceneTests {
 	}
 
 	[Fact]
-	public void ArenaShowPlaysItsSongWithLightsLasersAndFlares() {
+	public void ArenaShowPlaysItsSongWithLightsLasersFlaresAndCrowd() {
 		var sequence = StartIntro();
 		TestGame.RunUntil(() => sequence.currentStep == 1, "the show did not start");
+		Assert.True(TestGame.PlaysSound(SFXManager.SFX.m1CutsceneCrowd));
 		var show = ArenaEventHelper.singleton;
 		var arena = ArenaManager.singleton;
 		Assert.True(show.isPlaying);

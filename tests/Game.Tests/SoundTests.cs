@@ -3,7 +3,6 @@ using System;
 using CSharpSynth.Sequencer;
 using CSharpSynthHelpers;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class SoundTests : IDisposable {
@@ -112,14 +111,14 @@ public class SoundTests : IDisposable {
 		}
 	}
 
+	// A menu button's click plays the button sound, which is not silent.
 	[Fact]
 	public void ButtonClickPlaysANonSilentSound() {
 		TestGame.Boot();
-		var button = new GameObject("Button").AddComponent<Button>().gameObject.AddComponent<ButtonClickSound>();
-		button.OnPointerUp(null);
+		UnityEngine.EventSystems.EventSystem.Click(NewMenuManager.singleton.mainMenu.transform.Find("Options").gameObject);
 
+		Assert.True(TestGame.PlaysSound(SFXManager.SFX.ButtonPressed));
 		var player = SFXManager.singleton.GetComponentInChildren<SfxrAudioPlayer>();
-		Assert.True(player.audioSource.isPlaying);
 		var data = Samples(player.audioSource.clip, 0, player.audioSource.clip.samples);
 		Assert.Contains(data, s => Math.Abs(s) > 0.05f);
 	}

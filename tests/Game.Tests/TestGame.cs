@@ -94,9 +94,22 @@ public static class TestGame {
 	}
 
 	public static bool HasSound(AudioClip clip) {
+		return Samples(clip).Any(s => s != 0);
+	}
+
+	static float[] Samples(AudioClip clip) {
 		var data = new float[clip.samples];
 		clip.GetData(data, 0);
-		return data.Any(s => s != 0);
+		return data;
+	}
+
+	// Whether one of SFXManager's players is playing that effect's sound (what a player makes of its parameters).
+	public static bool PlaysSound(SFXManager.SFX sfx) {
+		var reference = new GameObject("Reference").AddComponent<SfxrAudioPlayer>();
+		reference.PlaySoundWithParameters(SFXManager.singleton.soundEffects[sfx]);
+		float[] expected = Samples(reference.audioSource.clip);
+		UnityEngine.Object.Destroy(reference.gameObject);
+		return SFXManager.singleton.GetComponentsInChildren<SfxrAudioPlayer>().Any(p => p.audioSource.isPlaying && Samples(p.audioSource.clip).SequenceEqual(expected));
 	}
 
 	// Clicks the poster of that song among the posters under the parent.
