@@ -74,16 +74,29 @@ public class InputScript : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The TouchableObject on the nearest collider under the screen point, or null.
+	/// The TouchableObject on the nearest collider under the screen point, or null. A press on an open tag sphere
+	/// goes to the nearest of its tags along the ray, else to the sphere itself, which turns when dragged.
 	/// </summary>
 	TouchableObject ObjectAt(Vector2 pos)
 	{
-		RaycastHit hit;
-		if (Physics.Raycast(mainCamera.ScreenPointToRay(pos), out hit))
+		RaycastHit[] hits = Physics.RaycastAll(mainCamera.ScreenPointToRay(pos));
+		if (hits.Length == 0)
 		{
-			return hit.collider.GetComponent<TouchableObject>();
+			return null;
 		}
-		return null;
+		System.Array.Sort(hits, (a, b) => a.distance.CompareTo(b.distance));
+		TagCloudSphere sphere = hits[0].collider.GetComponent<TagCloudSphere>();
+		if (sphere != null && sphere.isOpen)
+		{
+			foreach (RaycastHit hit in hits)
+			{
+				if (hit.collider.transform.parent == sphere.transform)
+				{
+					return hit.collider.GetComponent<TouchableObject>();
+				}
+			}
+		}
+		return hits[0].collider.GetComponent<TouchableObject>();
 	}
 
 	static bool IsAlive(TouchableObject obj)

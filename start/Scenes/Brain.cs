@@ -47,9 +47,10 @@ public static partial class GameStart {
 		loopNode.gameObject.AddComponent<BoxCollider>().size = nodeSize;
 		nav.loopNode = loopNode.transform;
 		nav.loopSphere = Add<BrainLoopSphere>("LoopSphere", loopNode.transform);
-		// An open sphere's collider (1.5 times its radius) would enclose its tags: it ignores raycasts.
+		// An open sphere's collider (1.5 times its radius) encloses its tags: a press goes to a tag along the ray, else
+		// to the sphere, which turns in place when dragged.
 		nav.loopSphere.gameObject.AddComponent<SphereCollider>();
-		nav.loopSphere.gameObject.layer = 2;
+		nav.loopSphere.Draggable = false;
 		nav.loopSphere.tagPrefab = BrainLoopPrefab(holder);
 
 		var effectNode = Add<BrainNavNode>("EffectNode", holder);
@@ -57,7 +58,7 @@ public static partial class GameStart {
 		effectNode.gameObject.AddComponent<BoxCollider>().size = nodeSize;
 		var effectSphere = Add<BrainEffectSphere>("EffectSphere", effectNode.transform);
 		effectSphere.gameObject.AddComponent<SphereCollider>();
-		effectSphere.gameObject.layer = 2;
+		effectSphere.Draggable = false;
 		var effect = Add<BrainEffect>("BrainEffect", holder);
 		effect.gameObject.AddComponent<BoxCollider>();
 		effect.label = Add<TextMesh>("Label", effect.transform);

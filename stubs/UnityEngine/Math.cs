@@ -279,6 +279,7 @@ namespace UnityEngine {
 
 	public struct RaycastHit {
 		public Collider collider { get; set; }
+		public float distance { get; set; }
 	}
 
 	public enum Space { World, Self }

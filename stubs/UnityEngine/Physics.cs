@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (engine absent): colliders and rigidbodies keep their settings and give world bounds; no simulation.
-// Physics.Raycast tests the ray against the enabled colliders' shapes (box, sphere; others by their bounds).
+// Physics.Raycast and RaycastAll test the ray against the enabled colliders' shapes (box, sphere; others by their bounds).
 namespace UnityEngine {
 	public class Collider : Component {
 		public bool enabled { get; set; } = true;
@@ -33,10 +33,20 @@ namespace UnityEngine {
 				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				if (c.Hit(ray, out float t) && t <= best) {
 					best = t; any = true;
-					hit = new RaycastHit { collider = c };
+					hit = new RaycastHit { collider = c, distance = t };
 				}
 			}
 			return any;
+		}
+		// Every hit along the ray, in no particular order.
+		public static RaycastHit[] RaycastAll(Ray ray) {
+			var hits = new System.Collections.Generic.List<RaycastHit>();
+			foreach (var c in Object.FindObjectsOfType<Collider>()) {
+				if (c.enabled && (DefaultRaycastLayers & (1 << c.gameObject.layer)) != 0 && c.Hit(ray, out float t)) {
+					hits.Add(new RaycastHit { collider = c, distance = t });
+				}
+			}
+			return hits.ToArray();
 		}
 	}
 

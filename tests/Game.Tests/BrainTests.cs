@@ -214,6 +214,34 @@ public class BrainTests {
 	}
 
 	[Fact]
+	public void DragOnTheOpenLoopSphereTurnsItInPlaceAndPicksNoTag() {
+		OpenCreativeBrain();
+		var gm = GameManager.singleton;
+		TagCloudSphere sphere = BrainNav.singleton.loopSphere;
+		ClickNode(BrainNav.singleton.loopNode);
+		float opened = Time.time;
+		TestGame.RunUntil(() => sphere.isOpen && Time.time > opened + 1.1f, "loop sphere did not open");
+		Vector3 at = sphere.transform.position;
+		Quaternion rotation = sphere.transform.rotation;
+
+		// Pressed inside the sphere beside its tags, moved and held past the click time.
+		Vector2 press = Camera.main.WorldToScreenPoint(at + Vector3.right * 4f);
+		Input.mousePosition = press;
+		Input.SetMouseButton(0, true);
+		Player.Frame();
+		Input.mousePosition = press + new Vector2(0f, 40f);
+		float pressed = Time.time;
+		TestGame.RunUntil(() => Time.time > pressed + 0.3f, "time did not pass");
+		Input.SetMouseButton(0, false);
+		Player.Frame();
+
+		Assert.NotEqual(rotation, sphere.transform.rotation);
+		Assert.Equal(at, sphere.transform.position);
+		Assert.True(sphere.isOpen);
+		Assert.Equal(new[] { "002-0A", "002-0B" }, gm.brainGD.levelSequence);
+	}
+
+	[Fact]
 	public void EffectParameterSetsTheChannelFilterAndEffectsCopyToAnotherLoop() {
 		var brain = OpenCreativeBrain();
 		var seq = BrainSeq.singleton;
