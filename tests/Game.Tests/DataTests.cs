@@ -68,8 +68,10 @@ public class DataTests {
 		string next = Songs.GetTopPosterName();
 		Assert.NotEqual(top, next);
 
+		// (the posters' order is the files' write times, which two saves a few milliseconds apart may share)
 		Click(Menus.creativeSongSelectionMenu, "SongOptions/Play");
-		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio) && TestGame.IsLoaded(Scenes.Arena), "song not played");
+		var stage = (Scenes)gm.creativeGameData.songData[next].bandScene;
+		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio) && TestGame.IsLoaded(stage), "song not played");
 		Assert.True(GameManager.playingCreativeSong);
 		Assert.Equal(next, gm.currentSongName);
 

@@ -23,10 +23,13 @@ public class SharedSongsTests {
 	}
 
 	// A new creative song with its band scene, once its studio has loaded, and a loop (so it can be published); then
-	// back in the menu (which saves it), the creative songs menu. The posters go by the files' write times.
+	// back in the menu (which saves it), the creative songs menu. The posters go by the files' write times, which
+	// the file system keeps in ticks of some milliseconds: the new song's saves come a user's pause after the last
+	// song's.
 	static void CreateSong(string name, int bandScene) {
 		var gm = GameManager.singleton;
 		gm.LoadGameMode(GameModes.create, name, true, bandScene);
+		System.Threading.Thread.Sleep(50);
 		TestGame.RunUntil(() => TestGame.IsLoaded(Scenes.Studio) && !gm.loadingScreen.activeSelf, "studio did not load");
 		// Its first slot's loop, as the loop editor stores a new one.
 		var level = new GameLevelData("Loop 1", 0, 0) { data = new LevelData("Loop 1") };
