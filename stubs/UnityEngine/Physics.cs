@@ -29,24 +29,22 @@ namespace UnityEngine {
 		// Nearest hit among enabled colliders on active objects in the layer mask (a ray starting inside a collider does not hit it).
 		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask) {
 			hit = default(RaycastHit); bool any = false; float best = maxDistance;
-			foreach (var c in Object.FindObjectsOfType<Collider>()) {
-				if (!c.enabled || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
-				if (c.Hit(ray, out float t) && t <= best) {
-					best = t; any = true;
-					hit = new RaycastHit { collider = c, distance = t };
+			foreach (var h in Hits(ray, layerMask)) {
+				if (h.distance <= best) {
+					best = h.distance; any = true;
+					hit = h;
 				}
 			}
 			return any;
 		}
 		// Every hit along the ray, in no particular order.
-		public static RaycastHit[] RaycastAll(Ray ray) {
-			var hits = new System.Collections.Generic.List<RaycastHit>();
+		public static RaycastHit[] RaycastAll(Ray ray) => System.Linq.Enumerable.ToArray(Hits(ray, DefaultRaycastLayers));
+		static System.Collections.Generic.IEnumerable<RaycastHit> Hits(Ray ray, int layerMask) {
 			foreach (var c in Object.FindObjectsOfType<Collider>()) {
-				if (c.enabled && (DefaultRaycastLayers & (1 << c.gameObject.layer)) != 0 && c.Hit(ray, out float t)) {
-					hits.Add(new RaycastHit { collider = c, distance = t });
+				if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Hit(ray, out float t)) {
+					yield return new RaycastHit { collider = c, distance = t };
 				}
 			}
-			return hits.ToArray();
 		}
 	}
 
