@@ -75,7 +75,8 @@ public class InputScript : MonoBehaviour
 
 	/// <summary>
 	/// The TouchableObject on the nearest collider under the screen point, or null. A press on an open tag sphere
-	/// goes to the nearest of its tags along the ray, else to the sphere itself, which turns when dragged.
+	/// goes to the nearest of its tags or of the other brain nodes along the ray, else to the sphere itself, which
+	/// turns when dragged (the sphere encloses the node it opens from).
 	/// </summary>
 	TouchableObject ObjectAt(Vector2 pos)
 	{
@@ -90,7 +91,8 @@ public class InputScript : MonoBehaviour
 		{
 			foreach (RaycastHit hit in hits)
 			{
-				if (hit.collider.transform.parent == sphere.transform)
+				Transform t = hit.collider.transform;
+				if (t.parent == sphere.transform || (t != sphere.transform.parent && t.GetComponent<BrainNavNode>() != null))
 				{
 					return hit.collider.GetComponent<TouchableObject>();
 				}

@@ -36,6 +36,7 @@ public static partial class GameStart {
 		var seqNode = Add<BrainNavNode>("SeqNode", nav.transform);
 		seqNode.node = BrainNav.Nodes.Seq;
 		seqNode.gameObject.AddComponent<BoxCollider>().size = nodeSize;
+		seqNode.Draggable = false;
 		nav.seqNode = seqNode.transform;
 		nav.seqNode.position = new Vector3(-6f, 0f, 0f);
 		nav.brainLineStart = nav.seqNode;
@@ -45,10 +46,12 @@ public static partial class GameStart {
 		var loopNode = Add<BrainNavNode>("LoopNode", nav.transform);
 		loopNode.node = BrainNav.Nodes.Loops;
 		loopNode.gameObject.AddComponent<BoxCollider>().size = nodeSize;
+		loopNode.Draggable = false;
 		nav.loopNode = loopNode.transform;
 		nav.loopSphere = Add<BrainLoopSphere>("LoopSphere", loopNode.transform);
-		// An open sphere's collider (1.5 times its radius) encloses its tags: a press goes to a tag along the ray, else
-		// to the sphere, which turns in place when dragged.
+		// An open sphere's collider (1.5 times its radius) encloses its tags and reaches the nodes beside it: a press goes
+		// to a tag or another node along the ray, else to the sphere, which turns in place when dragged. Nodes and tags
+		// stay in place when dragged.
 		nav.loopSphere.gameObject.AddComponent<SphereCollider>();
 		nav.loopSphere.Draggable = false;
 		nav.loopSphere.tagPrefab = BrainLoopPrefab(holder);
@@ -56,11 +59,13 @@ public static partial class GameStart {
 		var effectNode = Add<BrainNavNode>("EffectNode", holder);
 		effectNode.node = BrainNav.Nodes.Effects;
 		effectNode.gameObject.AddComponent<BoxCollider>().size = nodeSize;
+		effectNode.Draggable = false;
 		var effectSphere = Add<BrainEffectSphere>("EffectSphere", effectNode.transform);
 		effectSphere.gameObject.AddComponent<SphereCollider>();
 		effectSphere.Draggable = false;
 		var effect = Add<BrainEffect>("BrainEffect", holder);
 		effect.gameObject.AddComponent<BoxCollider>();
+		effect.Draggable = false;
 		effect.label = Add<TextMesh>("Label", effect.transform);
 		effectSphere.tagPrefab = effect.gameObject;
 		nav.effectNodePrefab = effectNode.gameObject;
@@ -124,6 +129,7 @@ public static partial class GameStart {
 	static GameObject BrainLoopPrefab(Transform holder) {
 		var loop = Add<BrainLoop>("BrainLoop", holder);
 		loop.gameObject.AddComponent<BoxCollider>();
+		loop.Draggable = false;
 		loop.loopTexture = BrainQuad("LoopTexture", loop.transform).gameObject;
 		loop.cubeBGQuad = BrainQuad("CubeBG", loop.transform);
 		loop.cubeBGRenderer = loop.cubeBGQuad.GetComponent<Renderer>();

@@ -214,7 +214,7 @@ public class BrainTests {
 	}
 
 	[Fact]
-	public void DragOnTheOpenLoopSphereTurnsItInPlaceAndPicksNoTag() {
+	public void DragOnTheOpenLoopSphereTurnsItInPlaceAndPicksNoTagAndTheSequenceNodeStillOpensTheSequence() {
 		OpenCreativeBrain();
 		var gm = GameManager.singleton;
 		TagCloudSphere sphere = BrainNav.singleton.loopSphere;
@@ -224,8 +224,8 @@ public class BrainTests {
 		Vector3 at = sphere.transform.position;
 		Quaternion rotation = sphere.transform.rotation;
 
-		// Pressed inside the sphere beside its tags, moved and held past the click time.
-		Vector2 press = Camera.main.WorldToScreenPoint(at + Vector3.right * 4f);
+		// Pressed inside the sphere below its tags and the nodes, moved and held past the click time.
+		Vector2 press = Camera.main.WorldToScreenPoint(at - Vector3.up * 4f);
 		Input.mousePosition = press;
 		Input.SetMouseButton(0, true);
 		Player.Frame();
@@ -239,6 +239,11 @@ public class BrainTests {
 		Assert.Equal(at, sphere.transform.position);
 		Assert.True(sphere.isOpen);
 		Assert.Equal(new[] { "002-0A", "002-0B" }, gm.brainGD.levelSequence);
+
+		// The sequence node beside the open sphere takes a tap: the sphere closes and the sequence opens.
+		ClickNode(BrainNav.singleton.seqNode);
+		TestGame.RunUntil(() => BrainSeq.singleton.isOpen, "sequence did not open");
+		Assert.False(sphere.isOpen);
 	}
 
 	[Fact]
