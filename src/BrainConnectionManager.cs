@@ -69,9 +69,9 @@ public class BrainConnectionManager : MonoBehaviorSingleton<BrainConnectionManag
 		if (MonoBehaviorSingleton<BrainNav>.singleton.effectNodes.Count > 0) {
 			GetNewConnectionLine (MonoBehaviorSingleton<BrainNav>.singleton.loopNode, MonoBehaviorSingleton<BrainNav>.singleton.effectNodes [0].myTransform);
 			
-			// The bound is Count - 2, so the last effect-to-effect link is not created here; with
-			// three nodes only the link from node 0 to node 1 is made.
-			for (int i = 0; i < MonoBehaviorSingleton<BrainNav>.singleton.effectNodes.Count - 2; i++) {
+			// The bound is Count - 1, so every effect-to-effect link is created here; with
+			// three nodes the links from node 0 to node 1 and node 1 to node 2 are made.
+			for (int i = 0; i < MonoBehaviorSingleton<BrainNav>.singleton.effectNodes.Count - 1; i++) {
 				GetNewConnectionLine (MonoBehaviorSingleton<BrainNav>.singleton.effectNodes [i].myTransform, MonoBehaviorSingleton<BrainNav>.singleton.effectNodes [i + 1].myTransform);
 			}
 			
