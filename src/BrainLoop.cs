@@ -58,6 +58,8 @@ public class BrainLoop : ObjectInputManager
 	/// </summary>
 	WaitForSeconds wait = new WaitForSeconds(0.5f);
 
+	private bool zoomPending = false;
+
 	void OnEnable()
 	{
 		// Subscribing in OnEnable and removing in OnDisable keeps pooled or disabled tiles from
@@ -68,6 +70,7 @@ public class BrainLoop : ObjectInputManager
 	void OnDisable()
 	{
 		OnClick -= Clicked;
+		zoomPending = false;
 	}
 
 	void Awake()
@@ -285,7 +288,11 @@ public class BrainLoop : ObjectInputManager
 			{
 				// With one level or none there is nothing to swap, so the tile zooms in after the
 				// half-second wait.
-				StartCoroutine (waitAndZoomLoad());
+				if (!zoomPending)
+				{
+					zoomPending = true;
+					StartCoroutine (waitAndZoomLoad());
+				}
 			}
 			else
 			{
@@ -313,6 +320,7 @@ public class BrainLoop : ObjectInputManager
 	{
 		yield return wait;
 
+		zoomPending = false;
 		ZoomAndLoadLevel ();
 	}
 
