@@ -198,7 +198,7 @@ public class BrainSeq : MonoBehaviorSingleton<BrainSeq>
             float distanceToItem;
             distanceToItem = brainSeqItems[i].myTransform.position.y - myParentTransform.position.y;
 
-            GameLevelData data = BrainManager.singleton.data.levels[BrainManager.singleton.data.levelSequence[i]];
+            GameLevelData data = GameManager.singleton.currentGameMode == GameModes.create ? default(GameLevelData) : BrainManager.singleton.data.levels[BrainManager.singleton.data.levelSequence[i]];
             // In play mode only unlocked puzzle levels can be chosen. In create mode every item
             // can be chosen.
             if (GameManager.singleton.currentGameMode == GameModes.create || (data.unlocked && data.data.isPuzzle))
