@@ -233,6 +233,8 @@ namespace Castle {
         state = STATE.REPOS;
         mouse_init_x = Input.mousePosition.x;
         mouse_init_y = Input.mousePosition.y;
+        target_init_x = targetWindow.Pos.x;
+        target_init_y = targetWindow.Pos.y;
         }
       }
 
