@@ -69,14 +69,20 @@ namespace Castle
 		}
 		/// <summary>
 		/// Dequeue on an empty queue throws from Queue.Dequeue while the mutex is held, and the
-		/// release line is then skipped.
+		/// mutex is still released before the exception leaves.
 		/// </summary>
 		public cmPacket dequeue()
 		{
 			cmPacket packet = null;
 			mutex.WaitOne();
-			packet = (cmPacket)packets.Dequeue();
-			mutex.ReleaseMutex();
+			try
+			{
+				packet = (cmPacket)packets.Dequeue();
+			}
+			finally
+			{
+				mutex.ReleaseMutex();
+			}
 			return packet;
 		}
 		
