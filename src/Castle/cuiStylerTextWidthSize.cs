@@ -71,7 +71,9 @@ namespace Castle {
 				newRegion.Size = new Vector2i(this.SourceText.getRequiredWidth(), region.Size.y) + this.AppliableOffset;
 				if(newRegion.Size != region.Size){
 					newRegion.calculateSizeFromWindow(window, cuiWindow.Coordinates.Local);
+					return true;
 				}
+				return false;
 			}
 			else if (this.useRelativeRange == true && this.relativeRange.min == 0.0f && this.relativeRange.max == 0.0f)
 			{
