@@ -126,9 +126,9 @@ namespace Castle
 		public virtual cuiWindowDataType calcAppliedWindowData(cuiWindow ancestorOfTarget)
 		{
 			if(Target != null) {
-				// Throws when ancestorOfTarget is a strict ancestor; it returns data only when it
-				// is the target itself or not one of its ancestors.
-				if(!this.Target.isDescendantOf(ancestorOfTarget) || this.Target == ancestorOfTarget) {
+				// Returns data only when ancestorOfTarget is the target itself or one of its
+				// ancestors; otherwise it throws.
+				if(this.Target.isDescendantOf(ancestorOfTarget) || this.Target == ancestorOfTarget) {
 					return ancestorOfTarget.getWindowData();
 				} else {
 					throw new Exception("cuiStyler_Base.calcAppliedWindowData: ancestorOfTarget is NOT ancestor of Target Window");
