@@ -96,7 +96,7 @@ namespace Castle {
 					findSourceWindow_ByPath (this.sourcePath);
 				}
 			}
-			if (Target != null && this.Source == null && sourcePath != string.Empty && SearchSourcePath_UntilFound) {
+			if (Target != null && Target.WindowManager != null && this.Source == null && sourcePath != string.Empty && SearchSourcePath_UntilFound) {
 				// Removing before adding keeps exactly one pending subscription when this runs
 				// every frame.
 				Target.WindowManager.OnNextFrameUpdate -= this.searchForSource;
