@@ -43,7 +43,7 @@ namespace Castle {
 				return SourceText;
 			}
 			set {
-				if (value is cuiTextControl) {
+				if (value == null || value is cuiTextControl) {
 					this.SourceText = (cuiTextControl)value;
 				}
 			}
