@@ -118,10 +118,10 @@ namespace Castle {
 				return tempRawValue;
 			}
 			set {
-				// A value assigned before the alias target exists is dropped, not kept.
+				// A value assigned before the alias target exists is kept in tempRawValue.
+				tempRawValue = value;
 				if ( aliasedText != null )
 				{
-					tempRawValue = value;
 					aliasedText.RawValue = value;
 				} // if the aliased text has been set
 			}
@@ -149,6 +149,7 @@ namespace Castle {
 		private void setAlias( dtTextInterface text )
 		{
 			aliasedText = text;
+			_AliasedTextUID = text != null ? text.getUID() : string.Empty;
 		} // setAlias
 
 		#endregion
