@@ -859,12 +859,13 @@ public class Chip : ObjectInputManager {
 		for(int i = 0; i < connectedUnknown.Count; i++) {
 			Chip cu = connectedUnknown[i];
 			
-			if(connections.ContainsKey(cu)) {
+			if(connections.ContainsKey(cu) && !connectedTo.Contains(cu)) {
 				ChipSpawner.singleton.connectionPool.ReturnObjectToPool(connections[cu].gameObject);
 			}
 			
 			if(cu.connections.ContainsKey(this)) {
 				ChipSpawner.singleton.connectionPool.ReturnObjectToPool(cu.connections[this].gameObject);
+				cu.connections.Remove(this);
 			}
 			
 			cu.connectedUnknown.Remove(this);
