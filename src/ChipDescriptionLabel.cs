@@ -14,9 +14,9 @@ public class ChipDescriptionLabel : MonoBehaviorSingleton<ChipDescriptionLabel> 
 
     public void Set(ChipTypes type) {
         label.enabled = true;
-        // The label text is rebuilt only when the type changes. A type with no case keeps the old
-        // text, but still becomes currentType.
-        if (currentType != type) {
+        // The label text is rebuilt only when the type changes or the label was cleared. A type with
+        // no case keeps the old text, but still becomes currentType.
+        if (currentType != type || string.IsNullOrEmpty(label.text)) {
             switch (type) {
                 case ChipTypes.S:
                     label.text = GameTextManager.singleton.GetGameText("chipClickStimulus");
@@ -58,7 +58,7 @@ public class ChipDescriptionLabel : MonoBehaviorSingleton<ChipDescriptionLabel> 
     }
 
     /// <summary>
-    /// currentType is not reset here, so calling Set again with the same type shows the old text.
+    /// currentType is not reset here; Set rebuilds the text because the label is left empty.
     /// </summary>
     public void Clear() {
         label.text = string.Empty;
