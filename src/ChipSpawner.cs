@@ -666,7 +666,7 @@ public class ChipSpawner : MonoBehaviorSingleton<ChipSpawner>
 
 					//if we dragged in the sensory input in the tutorial
 					//spawn a new one
-					if( GameManager.singleton.tutorialMode && chip is StimulusChip ) SpawnNewChipInTray( ChipTypes.S );
+					if( GameManager.singleton.tutorialMode && chip is StimulusChip && ! trayChips.ContainsKey( ChipTypes.S ) ) SpawnNewChipInTray( ChipTypes.S );
 				}
 				else
 				{
