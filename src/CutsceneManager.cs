@@ -37,11 +37,13 @@ public class CutsceneManager : MonoBehaviorSingleton<CutsceneManager>
     }
 
     /// <summary>
-    /// Assumes currentUnityScene is still -1, since it is never reset here.
+    /// Unloads any scene of the previous cutscene and resets currentUnityScene to -1.
     /// </summary>
     public void LoadCutScene(int index)
     {
+        UnloadCurrentCutscene(currentUnityScene);
         currentCutScene = index;
+        currentUnityScene = -1;
         LoadNextUnityScene();
         startTime = Time.time;
     }
