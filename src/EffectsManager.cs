@@ -28,9 +28,8 @@ public class EffectsManager : MonoBehaviorSingleton<EffectsManager> {
 			midiChannelPlayerEffectsA [i] = new Dictionary<EffectType, Behaviour>();
 			midiChannelPlayerEffectsB [i] = new Dictionary<EffectType, Behaviour>();
 		}
-		// The active dictionary array is switched as a whole, not per channel, so it follows
-		// whichever channel last changed set.
-		midiChannelPlayerEffects = midiChannelPlayerEffectsA;
+		// The active dictionary is switched per channel, so it follows that channel's player set.
+		midiChannelPlayerEffects = (Dictionary<EffectType, Behaviour>[])midiChannelPlayerEffectsA.Clone();
 	}
 
 	/// <summary>
@@ -134,10 +133,10 @@ public class EffectsManager : MonoBehaviorSingleton<EffectsManager> {
 		//check if we're on the same track
 		if (MonoBehaviorSingleton<UnitySynthTest>.singleton.audioSources[channel] == MonoBehaviorSingleton<UnitySynthTest>.singleton.audioSourcesA[channel] && midiChannelPlayers[channel] == midiChannelPlayersB[channel]) {
 			midiChannelPlayers[channel] = midiChannelPlayersA[channel];
-			midiChannelPlayerEffects = midiChannelPlayerEffectsA;
+			midiChannelPlayerEffects[channel] = midiChannelPlayerEffectsA[channel];
 		} else if (MonoBehaviorSingleton<UnitySynthTest>.singleton.audioSources[channel] == MonoBehaviorSingleton<UnitySynthTest>.singleton.audioSourcesB[channel] && midiChannelPlayers[channel] == midiChannelPlayersA[channel]) {
 			midiChannelPlayers[channel] = midiChannelPlayersB[channel];
-			midiChannelPlayerEffects = midiChannelPlayerEffectsB;
+			midiChannelPlayerEffects[channel] = midiChannelPlayerEffectsB[channel];
 		}
 
 		//remove old
