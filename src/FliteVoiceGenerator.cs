@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Diagnostics;
 using System.IO;
+using System.Globalization;
 
 /// <summary>
 /// Update also runs in the editor, so the test and run flags act as inspector buttons.
@@ -133,15 +134,15 @@ public class FliteVoiceGenerator : MonoBehaviour
                 }
                 if( useStretch )
                 {
-                    fliteProcess.StartInfo.Arguments += " --setf duration_stretch=" + stretch.ToString( "0.0" );
+                    fliteProcess.StartInfo.Arguments += " --setf duration_stretch=" + stretch.ToString( "0.0", CultureInfo.InvariantCulture );
                 }
                 if( useTargetMean )
                 {
-                    fliteProcess.StartInfo.Arguments += " --setf int_f0_target_mean=" + targetMean.ToString( "0.0" );
+                    fliteProcess.StartInfo.Arguments += " --setf int_f0_target_mean=" + targetMean.ToString( "0.0", CultureInfo.InvariantCulture );
                 }
                 if( useStdDev )
                 {
-                    fliteProcess.StartInfo.Arguments += " --setf int_f0_target_stddev=" + stdDev.ToString( "0.0" );
+                    fliteProcess.StartInfo.Arguments += " --setf int_f0_target_stddev=" + stdDev.ToString( "0.0", CultureInfo.InvariantCulture );
                 }
                 UnityEngine.Debug.Log( fliteProcess.StartInfo.FileName + " " + fliteProcess.StartInfo.Arguments );
                 fliteProcess.Start();
