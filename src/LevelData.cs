@@ -42,7 +42,7 @@ public class SongData {
         /// <summary>
         /// Default to the performance level
         /// </summary>
-        [ProtoMember(9, DataFormat = DataFormat.FixedSize)]
+        [ProtoMember(9, IsRequired = true, DataFormat = DataFormat.FixedSize)]
         [global::System.ComponentModel.DefaultValueAttribute(10)]
         public int bandScene = 11;
 
