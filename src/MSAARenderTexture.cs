@@ -90,6 +90,10 @@ public class MSAARenderTexture : MonoBehaviour
             //if screen size changes then adjust the msaa texture size to match
             if (lastCamWidth != cam.pixelWidth || lastCamHeight != cam.pixelHeight)
             {
+                if (msaaRenderTexture != null)
+                {
+                    Destroy(msaaRenderTexture);
+                }
                 msaaRenderTexture = new RenderTexture(cam.pixelWidth, cam.pixelHeight, 24, RenderTextureFormat.ARGBHalf, RenderTextureReadWrite.sRGB);
                 msaaRenderTexture.antiAliasing = samples;
             }
