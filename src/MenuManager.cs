@@ -232,9 +232,9 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 		Menu[] array = (Menu[])Enum.GetValues(typeof(Menu));
 		foreach (Menu menu in array)
 		{
-			if (currentMenu != menu || !currentMenu.HasValue)
+			if ((currentMenu != menu || !currentMenu.HasValue) && menus.ContainsKey(menu))
 			{
-				// Every enum value must be in menus, or this indexer throws.
+				// Enum values without an entry in menus are skipped.
 				menus[menu].SetActive(value: false);
 			}
 		}
