@@ -308,7 +308,7 @@ public class ModularRobot : MultipleInstrumentRobot
         }
         else
         {
-             // Searches from the robot root, so both detail levels get the first match under it.
+             // Searches from the robot root, where the LOD0 body is parented first, so its match is found.
              parent_LOD0 = FindChildRecursive(transform, parentNameString);
             bodyLOD0.partParentTransformDictionary.Add(parentNameString, parent_LOD0);
         }
@@ -329,8 +329,8 @@ public class ModularRobot : MultipleInstrumentRobot
         }
         else
         {
-            parent_LOD1 = FindChildRecursive(transform, parentNameString);
-            bodyLOD1.partParentTransformDictionary.Add(parentNameString, parent_LOD0);
+            parent_LOD1 = FindChildRecursive(bodyLOD1.transform, parentNameString);
+            bodyLOD1.partParentTransformDictionary.Add(parentNameString, parent_LOD1);
         }
         if(parent_LOD1 == null)
         {
