@@ -13,7 +13,7 @@ public class ModularRobotBody : RobotAnimatorIK
     /// <summary>
     /// Built once from the serialized pairs; Add throws if two pairs share a name.
     /// </summary>
-    void Awake()
+    protected void Awake()
     {
         if(partParentTransformDictionary == null)
         {

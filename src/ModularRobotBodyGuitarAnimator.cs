@@ -40,6 +40,8 @@ public class ModularRobotBodyGuitarAnimator : ModularRobotBody
     /// </summary>
     void Awake()
     {
+        base.Awake();
+
         strumHash = Animator.StringToHash("strum");
 
         ikPosition = fretLocators[0].position;

@@ -35,6 +35,8 @@ public class ModularRobotBodyKeytarAnimator : ModularRobotBody
     /// </summary>
     void Awake()
     {
+        base.Awake();
+
         strumHash = Animator.StringToHash("strum");
 
         ikPosition = fretLocators[0].position;
