@@ -53,7 +53,7 @@ public class ModularRobotLoader : MonoBehaviorSingleton<ModularRobotLoader>
 
 			if (savedCustomRobotNames != null)
 			{
-				for (int i = 0; i < savedCustomRobotNames.Length; i++)
+				for (int i = 0; i < savedCustomRobotNames.Length && i < modRobs.Count; i++)
 				{
 					modRobs[i].ReturnRobotToPool();
 					// An empty slot loads the default robot with the same index, so
@@ -77,7 +77,7 @@ public class ModularRobotLoader : MonoBehaviorSingleton<ModularRobotLoader>
 			}
 			else
 			{
-				for (int i = 0; i < ModularRobotsManager.singleton.defaultModRobots.Length; i++)
+				for (int i = 0; i < ModularRobotsManager.singleton.defaultModRobots.Length && i < modRobs.Count; i++)
                 {
 					modRobs[i].ReturnRobotToPool();
 					CustomModRobData defaultData = Utils.GlobalUtils.ProtoBufFromByteArray<CustomModRobData>(ModularRobotsManager.singleton.defaultModRobots[i].bytes);
