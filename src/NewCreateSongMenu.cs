@@ -94,6 +94,7 @@ public class NewCreateSongMenu : MonoBehaviorSingleton<NewCreateSongMenu>
 				currentPosters.Add(poolObject);
 			}
 		}
+		songOptionsParent.SetActive(currentPosters.Count > 0);
 		if(currentPosters.Count > 0)
 		{
 			CheckIfTopPosterIsPublishable();
