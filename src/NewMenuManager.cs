@@ -214,8 +214,9 @@ public class NewMenuManager : MonoBehaviorSingleton<NewMenuManager> {
 
 	void DisableInactiveMenus () {
 		foreach (Menu m in System.Enum.GetValues(typeof(Menu))) {
-			if (currentMenuType != m) {
-				menus[m].SetActiveMenu (false);
+			MenuCanvas canvas;
+			if (currentMenuType != m && menus.TryGetValue (m, out canvas)) {
+				canvas.SetActiveMenu (false);
 			}
 		}
 	}
