@@ -77,8 +77,8 @@ public class ParamWidget : MonoBehaviour
 				// 30000 / bpm is half a beat in milliseconds, e.g. 120 bpm gives 250; the echo
 				// delay slider then spans 125 to 1000.
 				float beatTime = 30000 / MonoBehaviorSingleton<UnitySynthTest>.singleton.midiBPM;
-				leftValue = beatTime / 2;
-				rightValue = beatTime * 4;
+				this.leftValue = leftValue = beatTime / 2;
+				this.rightValue = rightValue = beatTime * 4;
 
 				// Snaps the current delay down to a whole multiple of beatTime; a result of 0
 				// falls back to leftValue so the slider never reads empty.
