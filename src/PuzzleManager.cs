@@ -136,6 +136,7 @@ public class PuzzleManager : MonoBehaviorSingleton<PuzzleManager> {
 
 		MonoBehaviorSingleton<UnitySynthTest>.singleton.PlayLoop (ld.channel,ld.levelIndex, ld, 1f, false, false);
 		_complete = false;
+		loopsAfterComplete = 0;
 
 		startTime = Time.realtimeSinceStartup;
 		attemptID = Guid.NewGuid().ToString();
