@@ -29,7 +29,7 @@ public class RobotData
     [ProtoMember(1)]
     public string robotName = string.Empty;
 
-    [ProtoMember(2), DefaultValue("")]
+    [ProtoMember(2, IsRequired = true), DefaultValue("")]
     public string instrumentName = string.Empty;
 
     [ProtoMember(3)]
