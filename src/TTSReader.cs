@@ -119,7 +119,7 @@ public class TTSReader : MonoBehaviorSingleton<TTSReader>
 
     public void StopSpeaking()
     {
-        DOTween.Kill( tweeningWord );
+        DOTween.Kill( this );
         if( readCoroutine != null )
         {
             StopCoroutine( readCoroutine );
@@ -289,15 +289,18 @@ public class TTSReader : MonoBehaviorSingleton<TTSReader>
                     }
                     // Searching from the last position maps repeated words to the right
                     // occurrence.
-                    indexInOriginalText = text.IndexOf( words[j], indexInOriginalText, StringComparison.Ordinal );
+                    int wordIndex = text.IndexOf( words[j], indexInOriginalText, StringComparison.Ordinal );
+                    // A tag inside the word splits it in the text, so the tagged form is used instead.
+                    int wordLengthInText = wordIndex >= 0 ? words[j].Length : wordWithTags.Length;
+                    indexInOriginalText = wordIndex >= 0 ? wordIndex : text.IndexOf( wordWithTags, indexInOriginalText, StringComparison.Ordinal );
                     UpdateCurrentWords( text, indexInOriginalText );
-                    indexInOriginalText += words[j].Length;
+                    indexInOriginalText += wordLengthInText;
                     // Reveals the word character by character over its spoken length.
                     DOTween.To(
                         () => tweeningWord,
                         x => tweeningWord = x,
                         words[j],
-                        pronunciationLength ).SetEase( Ease.Linear ).OnUpdate( UpdateCurrentWordsOnTweenUpdate );
+                        pronunciationLength ).SetEase( Ease.Linear ).SetId( this ).OnUpdate( UpdateCurrentWordsOnTweenUpdate );
 
                     for( int k = 0; k < phonemesInWord.Length; k++ )
                     {
@@ -396,7 +399,7 @@ public class TTSReader : MonoBehaviorSingleton<TTSReader>
 
     private void UpdateCurrentWords( string text, int indexInOriginalText )
     {
-        DOTween.Kill( tweeningWord );
+        DOTween.Kill( this );
         // An index past the end shows the whole text.
         if( indexInOriginalText >= text.Length )
         {

@@ -33,12 +33,12 @@ namespace DG.Tweening {
 			return s;
 		}
 
-		// Kills the tweens whose target is targetOrId (tweens nested in a Sequence are not reached).
+		// Kills the tweens whose target or id is targetOrId (tweens nested in a Sequence are not reached).
 		public static int Kill(object targetOrId, bool complete = false) {
 			if (targetOrId == null) return 0;
 			int n = 0;
 			foreach (var t in TweenManager.Snapshot())
-				if (t.active && ReferenceEquals(t.target, targetOrId)) { t.DoKill(complete); n++; }
+				if (t.active && (ReferenceEquals(t.target, targetOrId) || Equals(t.id, targetOrId))) { t.DoKill(complete); n++; }
 			return n;
 		}
 

@@ -24,6 +24,10 @@ namespace DG.Tweening {
 			if (t != null && t.active) t.easeType = ease;
 			return t;
 		}
+		public static T SetId<T>(this T t, object id) where T : Tween {
+			if (t != null && t.active) t.id = id;
+			return t;
+		}
 		public static T SetDelay<T>(this T t, float delay) where T : Tween {
 			if (!Open(t)) return t;
 			t.delay = delay; t.elapsedDelay = 0; t.delayComplete = delay <= 0;

@@ -7,7 +7,7 @@ using UnityEngine;
 
 namespace DG.Tweening {
 	public abstract class Tween {
-		internal object target;
+		internal object target, id;
 		internal float duration, delay, elapsedDelay, fullPos;
 		internal int loops = 1, completedLoops;
 		internal LoopType loopType;

@@ -59,6 +59,8 @@ public class SpeechTests {
 		Assert.Equal(0, done);
 		Assert.Same(clip, reader.audioSource.clip);
 		Assert.Equal("", reader.currentPhonemes);
+		// The word being revealed stops with the reading.
+		Assert.Equal("", reader.currentWords);
 	}
 
 	// A handed-in signal whose 16-bit value is its sample index (mod 20000), so each saved sample tells where it came from.
