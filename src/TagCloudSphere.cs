@@ -126,8 +126,9 @@ public class TagCloudSphere : ObjectInputManager {
 
 	#region Open/Close
 	public virtual void Open() {
-		StartOpen(currentTags.Count);
-		for(int i=0;i<currentTags.Count;i++) {
+		int numTags = currentTags.Count;
+		StartOpen(numTags);
+		for(int i=0;i<numTags;i++) {
 			OpenGetTag();
 
 			IterateZandLon();
