@@ -538,7 +538,7 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 	/// </summary>
 	public void StopAudio(bool stop = true)
 	{
-		if (playAudio == stop)
+		if (playAudio == stop || (stop && AudioListener.pause))
 		{
 			playAudio = !stop;
 			AudioListener.pause = false;
