@@ -88,8 +88,8 @@ public class WinPanelUI : MonoBehaviour {
 	IEnumerator CountUpScore() {
 		int i = 0;
 		finalScore.text = i.ToString();
-		// Counts up by 2 on each fixed update. If the score is odd, the last value shown is
-		// score−1.
+		// Counts up by 2 on each fixed update. If the score is odd, the last step is 1, so the
+		// last value shown is the score.
 		while(i <= score) {
 			finalScore.text = i.ToString();
 
@@ -111,7 +111,7 @@ public class WinPanelUI : MonoBehaviour {
 					starFlashs[j].SetActive(true);
 				}
 			}
-			i += 2;
+			i = (i < score && i + 2 > score) ? score : i + 2;
 			yield return waitForFixedUpdate;
 		}
 
@@ -137,8 +137,8 @@ public class WinPanelUI : MonoBehaviour {
     IEnumerator AddToBank(int diff) {
         int bankScoreInt = bank;
 		while(bankScoreInt < bank + diff) {
-			// Steps by 2, so an odd difference ends 1 above the target.
-			bankScoreInt += 2;
+			// Steps by 2, and the last step stops at the target.
+			bankScoreInt = Mathf.Min(bankScoreInt + 2, bank + diff);
             bankScore.text = bankScoreInt.ToString();
 			yield return waitForFixedUpdate;
 		}

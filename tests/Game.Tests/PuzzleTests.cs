@@ -145,12 +145,13 @@ public class PuzzleTests {
 		Assert.Equal(wins, PuzzleManager.singleton.winUI.activeSelf);
 	}
 
-	// The score is the budget less the chips taken from the tray; a star for each 100 counted up from 0, money
+	// The score is the budget less the chips taken from the tray; a star for each 100 counted up from 0 to the score, odd or even, money
 	// for the first win, and achievements from 200 on.
 	[Theory]
 	[InlineData(250, 3, "threeStars overachiever")]
 	[InlineData(210, 3, "threeStars")]
 	[InlineData(110, 2, "")]
+	[InlineData(111, 2, "")]
 	public void ScoreStarsMoneyAndAchievements(int budget, int stars, string achievements) {
 		SteamManager.SetInitializedForTest(true);
 		try {
@@ -162,7 +163,7 @@ public class PuzzleTests {
 			Assert.Equal(score, PuzzleManager.singleton.score);
 			Assert.Equal(money + score, data.money);
 			WinPanelUI win = PuzzleManager.singleton.winUIScript;
-			TestGame.RunUntil(() => win.finalScore.text == (score - score % 2).ToString(), "score was not counted up");
+			TestGame.RunUntil(() => win.finalScore.text == score.ToString(), "score was not counted up");
 			Assert.Equal(stars, win.stars.Count(s => s.sprite == win.activeStarSprite));
 			Assert.Equal(achievements, string.Join(" ", Steamworks.SteamUserStats.Achievements));
 		} finally {
