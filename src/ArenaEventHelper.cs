@@ -190,9 +190,9 @@ public class ArenaEventHelper : MonoBehaviorSingleton<ArenaEventHelper>
         float timeSample = MonoBehaviorSingleton<UnitySynthTest>.singleton.timerAudioSource.timeSamples;
         
         //offset the animation
-        float animationletOffset = GetAnimationOffsetSeconds(ROBOT_ANIMATION_WINDUP_FRAMES);
+        float animationOffsetSeconds = GetAnimationOffsetSeconds(ROBOT_ANIMATION_WINDUP_FRAMES);
         //get the time that is in sync to the animation
-        float animationOffsetTime = -1 * animationletOffset * 44100;
+        float animationOffsetTime = -1 * animationOffsetSeconds * 44100;
         
         //offset the sample times so its still playing that much earlier
 
@@ -264,7 +264,7 @@ public class ArenaEventHelper : MonoBehaviorSingleton<ArenaEventHelper>
                             // A goal of 16 plays two notes half a beat apart instead of one.
                             if (goalVal == ROBOT_ANIMATION_DANCE_WINDUP_FRAMES) //super fast run
                             {
-                                float offsetToUse = .5f * animationletOffset; //half a beat length offset
+                                float offsetToUse = .5f * animationOffsetSeconds; //half a beat length offset
                                 StartCoroutine(AnimateSixteenth(robots[c].robotAnimator, offsetToUse, noteVal, octaveModifier));
                                 float sixteethBeatOffset = .5f * secondsPerBeat;
                                 float newOffset = sixteethBeatOffset + offsetToUse;

@@ -58,8 +58,8 @@ public class ChannelCompletionLabel : MonoBehaviour
         Bounds bounds = MonoBehaviorSingleton<StudioManager>.singleton.robots[channel].boxCollider.bounds;
         // This is the bottom of the collider, centre.y minus extents.y, so the label sits under
         // the robot.
-        Vector3 topRobot = new Vector3(bounds.center.x, bounds.center.y - bounds.extents.y, bounds.center.z);
-        Vector3 newPosition = InputScript.mainCamera.WorldToViewportPoint(topRobot);
+        Vector3 robotBottom = new Vector3(bounds.center.x, bounds.center.y - bounds.extents.y, bounds.center.z);
+        Vector3 newPosition = InputScript.mainCamera.WorldToViewportPoint(robotBottom);
         if (yVal == -1)
         {
             // Viewport y is 0 to 1, so on a 600-high canvas a y of 0.5 gives 300 - 60 = 240.

@@ -93,13 +93,13 @@ namespace Castle {
 
 		public override bool containsScreenPos (Vector2i point)
 		{
-			bool des = base.containsScreenPos(point);
-			if(des == true){
+			bool hit = base.containsScreenPos(point);
+			if(hit == true){
 				// A point inside the rectangle counts as a hit only when the texture pixel there
 				// is not fully transparent.
-				des = TextureOpaquePixel(point);
+				hit = TextureOpaquePixel(point);
 			}
-			return des;
+			return hit;
 		}
 
 		protected virtual bool TextureOpaquePixel(Vector2i position)

@@ -359,13 +359,13 @@ namespace Castle
 			base.receiveMouseInput (mouseEvent);
 		}
 		
-		void clicked (cuiMouseEvent mousePos)
+		void clicked (cuiMouseEvent mouseEvent)
 		{
 			// The event is consumed only on an anchor hit, so clicks on plain text still reach the
 			// windows below.
-			if (doesHitAnchor (mousePos.Pos, out clickedAnchor)) { //test did it hit something that could be an anchor.
+			if (doesHitAnchor (mouseEvent.Pos, out clickedAnchor)) { //test did it hit something that could be an anchor.
 				State = cuiButton.ButtonState.Depressed;
-				mousePos.use ();
+				mouseEvent.use ();
 			}
 			
 		}

@@ -168,9 +168,9 @@ namespace Castle
                 // The change is worked out before the field is written, because afterwards old and
                 // new would compare equal. The value is always stored, but the event fires only on
                 // a real change.
-                bool flag = resolution != value;
+                bool changed = resolution != value;
                 resolution = value;
-                if (flag && OnResolutionChange != null)
+                if (changed && OnResolutionChange != null)
                 {
                     OnResolutionChange(resolution);
                 }

@@ -45,7 +45,7 @@ namespace Castle {
 		/// classes that use the text should register delegates
 		/// that use text.getString to update the UI component
 		/// </summary>
-		private Defines.SetStringDelegate gi;
+		private Defines.SetStringDelegate valueChangeHandlers;
 
 		/// <summary>
 		/// This is the initialization function for basic text. Note that this should be
@@ -303,7 +303,7 @@ namespace Castle {
 
 			//and inform the outside groups that our value has change e.g. the font this text is
 			//assigned to
-			if ( gi != null ) gi( Value );
+			if ( valueChangeHandlers != null ) valueChangeHandlers( Value );
 		}
 
 		/// <summary>
@@ -488,7 +488,7 @@ namespace Castle {
 					}
 
 					// Notification follows interpret so listeners read the newly resolved value.
-					if ( gi != null ) gi( Value );
+					if ( valueChangeHandlers != null ) valueChangeHandlers( Value );
 				}//fi if the value is different
 			}//setImpl
 		}//RawValue
@@ -517,14 +517,14 @@ namespace Castle {
 			{
 				Defines.SetStringDelegate temp;
 				Defines.SetStringDelegate target;
-				// Lock-free add: retries until gi is swapped without another thread having changed
-				// it in between.
+				// Lock-free add: retries until valueChangeHandlers is swapped without another thread
+				// having changed it in between.
 				do
 				{
-					temp = gi;
+					temp = valueChangeHandlers;
 					target = (Defines.SetStringDelegate)System.Delegate.Combine(temp, value);
 				}
-				while ((object)System.Threading.Interlocked.CompareExchange(ref gi, target, temp) != (object)temp);
+				while ((object)System.Threading.Interlocked.CompareExchange(ref valueChangeHandlers, target, temp) != (object)temp);
 			}
 			remove
 			{
@@ -532,10 +532,10 @@ namespace Castle {
 				Defines.SetStringDelegate target;
 				do 
 				{
-					temp = gi;
+					temp = valueChangeHandlers;
 					target = (Defines.SetStringDelegate)System.Delegate.Remove( temp, value );
 				}
-				while ( (object)System.Threading.Interlocked.CompareExchange( ref gi, target, temp ) != (object)temp );
+				while ( (object)System.Threading.Interlocked.CompareExchange( ref valueChangeHandlers, target, temp ) != (object)temp );
 			}
 			
 		} // OnValueChanged
