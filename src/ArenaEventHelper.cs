@@ -120,8 +120,7 @@ public class ArenaEventHelper : MonoBehaviorSingleton<ArenaEventHelper>
             reducedBPMValue = (float)ROBOT_ANIMATION_BPM / (float)MonoBehaviorSingleton<GameManager>.singleton.songData.bpm;
         }
 
-        float ret = baseBPMOffset * reducedBPMValue;
-        return ret;
+        return baseBPMOffset * reducedBPMValue;
     }
 
     bool danceDelay = false;

@@ -83,7 +83,7 @@ public class BrainEffect : ObjectInputManager {
 			if (!vertexColoredMeshes.TryGetValue (key, out newMesh)) {
 				// Reading mf.mesh gives this renderer's own mesh instance, and that instance is
 				// what gets recoloured and cached.
-				newMesh = Instantiate (mf.mesh) as Mesh;
+				newMesh = Instantiate (mf.mesh);
 				
 				newMesh.name = key;
 				GlobalUtils.ChangeVertColor (newMesh, color);

@@ -34,8 +34,7 @@ namespace Castle {
 
 		public static cmEvent makeEvent( string _ID, EventClass _class, EventPriority _priority, EventInstance _type, string _description, string _value, EventAccess access = EventAccess.PUBLIC )
 		{
-			cmEvent eventItem = new cmEvent( _ID, _class, _priority, _type, _description, _value, System.DateTime.Now, access );
-			return eventItem;
+			return new cmEvent( _ID, _class, _priority, _type, _description, _value, System.DateTime.Now, access );
 		}
 
 		public override string ToString ()

@@ -77,7 +77,7 @@ namespace Castle
 			mutex.WaitOne();
 			try
 			{
-				packet = (cmPacket)packets.Dequeue();
+				packet = packets.Dequeue();
 			}
 			finally
 			{

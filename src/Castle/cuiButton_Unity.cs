@@ -13,25 +13,21 @@ namespace Castle {
 		protected cuiButton_Unity (cuiWindow parent, dtTextInterface text, string name) : base (parent, text, name) { }
 		
 		public static cuiButton_Unity makeButton_Unity(cuiWindow parent) {
-			cuiButton_Unity newButton = new cuiButton_Unity (parent, string.Empty);
-			return newButton;
+			return new cuiButton_Unity (parent, string.Empty);
 		}
 		
 		public static cuiButton_Unity makeButton_Unity(cuiWindow parent, string name) {
-			cuiButton_Unity newButton = new cuiButton_Unity (parent, name);
-			return newButton;
+			return new cuiButton_Unity (parent, name);
 		}
 
 		public static cuiButton_Unity makeButton_Unity (cuiWindow parent, string val, string name)
 		{
-			cuiButton_Unity newButton = new cuiButton_Unity (parent, val, name);
-			return newButton;
+			return new cuiButton_Unity (parent, val, name);
 		}
 
 		public static cuiButton_Unity makeButton_Unity (cuiWindow parent, dtTextInterface text, string name)
 		{
-			cuiButton_Unity newButton = new cuiButton_Unity (parent, text, name);
-			return newButton;
+			return new cuiButton_Unity (parent, text, name);
 		}
 
 		//Drawing Fucntions:---------------------------------------

@@ -12,12 +12,10 @@ namespace Castle {
 		}
 		
 		public static cuiCameraWindow_Unity makeCameraWindow_Unity(cuiWindow parent, string name = ""){
-			cuiCameraWindow_Unity newWindow = new cuiCameraWindow_Unity (parent, null, name);
-			return newWindow;
+			return new cuiCameraWindow_Unity (parent, null, name);
 		}
 		public static cuiCameraWindow_Unity makeCameraWindow_Unity(cuiWindow parent, Camera camera, string name = ""){
-			cuiCameraWindow_Unity newWindow = new cuiCameraWindow_Unity (parent, camera, name);
-			return newWindow;
+			return new cuiCameraWindow_Unity (parent, camera, name);
 		}
 
 		protected override void destroyThis(){

@@ -72,8 +72,7 @@ namespace Castle {
 
 		//Serializable:
 		public override List<cuiAttributePair> getSerialAttributes() {
-			List<cuiAttributePair> retList = base.getSerialAttributes();
-			return retList;
+			return base.getSerialAttributes();
 		}
 		
 		public override void setSerialAttributes(List<cuiAttributePair> attrList, cuiWindow relativeTo = null) {

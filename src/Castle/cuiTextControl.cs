@@ -223,23 +223,22 @@ namespace Castle
 		
 		protected void textEditEvent ()
 		{
-			string pass = Value;
 			if (onTextEditDelegate != null)
-				onTextEditDelegate.fire (this, pass);
+				onTextEditDelegate.fire (this, Value);
 		}
 		
 		protected cuiTextControl (cuiWindow parent, string name): base(parent, name)
 		{
             // Each constructor guarantees a non-null Text, so the Value setter can dereference
             // textValue.
-            Text = dtText.makeText(null,string.Empty, string.Empty) as dtTextInterface;
+            Text = dtText.makeText(null, string.Empty, string.Empty);
 			onWindowFocus += textControlFocusChange;
 			onWindowShowEvent += textControlShowChange;
 		}
 		
 		protected cuiTextControl (cuiWindow parent, string val, string name): base(parent, name)
 		{
-            Text = dtText.makeText(null, string.Empty, string.Empty) as dtTextInterface;
+            Text = dtText.makeText(null, string.Empty, string.Empty);
             Text.RawValue = val;
 			onWindowFocus += textControlFocusChange;
 			onWindowShowEvent += textControlShowChange;
@@ -249,7 +248,7 @@ namespace Castle
 		{
 			Text = text;
 			if(Text == null) {
-                Text = dtText.makeText(null, string.Empty, string.Empty) as dtTextInterface;
+                Text = dtText.makeText(null, string.Empty, string.Empty);
 			}
 			onWindowFocus += textControlFocusChange;
 			onWindowShowEvent += textControlShowChange;
@@ -495,7 +494,7 @@ namespace Castle
                         // loading does not fail on missing entries.
                         dtTextInterface textValue = dtManager.getDTManager().getText(attr.Value, false);
                         if (textValue == null) {
-                            textValue = dtText.makeText(dtManager.getDTManager(), attr.Value, string.Empty) as dtTextInterface;
+                            textValue = dtText.makeText(dtManager.getDTManager(), attr.Value, string.Empty);
                         }
                         setText(textValue);
                     }

@@ -109,8 +109,7 @@ namespace Castle
             // Dividing by Ratio here mirrors the multiply on the forward path, so a round trip
             // only loses what the integer vectors round away.
             windowPosition = new Vector2i(windowPosition / Ratio);
-            Vector2i result = windowPosition * ViewportZoomFactor + ViewportRegion.Position;
-            return result;
+            return windowPosition * ViewportZoomFactor + ViewportRegion.Position;
         }
 
         /// <summary>

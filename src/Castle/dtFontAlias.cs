@@ -22,7 +22,7 @@ namespace Castle {
 		public GUIStyle UnityStyle {
 			get {
 				dtFontInterface font = manager != null ? manager.getFont(data._aliasedFont) : null;
-				if (font == null || font == (dtFontInterface)this) return GUIStyle.none;
+				if (font == null || font == this) return GUIStyle.none;
 				return font.UnityStyle;
 			}
 		}
