@@ -34,7 +34,7 @@ public class ArenaEventHelper : MonoBehaviorSingleton<ArenaEventHelper>
         songLength = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[0].levels.Count;
 
         //set first loop instrument types
-        for (int a = 0; a < 5; a++)
+        for (int a = 0; a < UnitySynthTest.INSTRUMENTS; a++)
         {
             MonoBehaviorSingleton<UnitySynthTest>.singleton.SetMidiFileProgram(a, MonoBehaviorSingleton<GameManager>.singleton.songData.channels[a].instrumentName);
         }
@@ -74,7 +74,7 @@ public class ArenaEventHelper : MonoBehaviorSingleton<ArenaEventHelper>
         // Assumes a 44100 Hz output rate; another rate would shift every beat time.
         secondsPerBeat = samplesPerBeat / 44100;
 
-        for (int c = 0; c < 5; c++)
+        for (int c = 0; c < UnitySynthTest.INSTRUMENTS; c++)
         {
             if (robots[c] != null && robots[c].robotAnimator != null)
             {
@@ -85,7 +85,7 @@ public class ArenaEventHelper : MonoBehaviorSingleton<ArenaEventHelper>
         // Update skips AnimateRobots while danceDelay is set, so no notes fire during the wind-up.
         StartCoroutine(DelayRobotPlayAnimation(GetAnimationOffsetSeconds(ROBOT_ANIMATION_WINDUP_FRAMES))); //dont play any animations until robots are spun up
 
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
         {
             if (robots[i] == null)
             {
@@ -143,7 +143,7 @@ public class ArenaEventHelper : MonoBehaviorSingleton<ArenaEventHelper>
             MonoBehaviorSingleton<UnitySynthTest>.singleton.StopAudio(true);
 
             //robot animation
-            for (int c = 0; c < 5; c++)
+            for (int c = 0; c < UnitySynthTest.INSTRUMENTS; c++)
             {
                 if (robots[c] != null && robots[c].robotAnimator != null)
                 {
@@ -154,7 +154,7 @@ public class ArenaEventHelper : MonoBehaviorSingleton<ArenaEventHelper>
             return;
         }
         
-        for (int a = 0; a < 5; a++)
+        for (int a = 0; a < UnitySynthTest.INSTRUMENTS; a++)
         {
             // Each channel's level entry indexes into songData.loops to pick the loop for this
             // step.
@@ -230,7 +230,7 @@ public class ArenaEventHelper : MonoBehaviorSingleton<ArenaEventHelper>
                 }
             }
                         
-            for (int c = 4; c >= 0; c--)
+            for (int c = UnitySynthTest.INSTRUMENTS - 1; c >= 0; c--)
             {
                 if (robots[c] == null)
                 {

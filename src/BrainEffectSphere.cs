@@ -124,7 +124,7 @@ public class BrainEffectSphere : TagCloudSphere {
 					
 					// A trailing empty node is added for the next effect, but only while there are
 					// fewer than three slots.
-					if (MonoBehaviorSingleton<BrainNav>.singleton.effectNodes.Count <= effectIndex + 1 && effectIndex + 1 < 3) {
+					if (MonoBehaviorSingleton<BrainNav>.singleton.effectNodes.Count <= effectIndex + 1 && effectIndex + 1 < BrainNav.maxNumEffects) {
 						MonoBehaviorSingleton<BrainNav>.singleton.AddEffectNode (true);
 					}
 					

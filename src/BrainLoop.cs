@@ -215,7 +215,7 @@ public class BrainLoop : ObjectInputManager
 
 				// Star i lights at a score of i*100, so the first star always lights, and 150
 				// lights two stars.
-				if (data.score >= i * 100)
+				if (data.score >= i * WinPanelUI.starScoreStep)
 				{
 					stars[i].sprite = activeStarSprite;
 				}
@@ -333,11 +333,11 @@ public class BrainLoop : ObjectInputManager
 		Vector3 toPos = BrainNav.singleton.loopNode.transform.position + (-BrainNav.singleton.loopNode.transform.forward * 2.25f);
 		// Only this tween has a completion callback, so loading waits for the foreground camera,
 		// which runs as long as the background move.
-		BrainManager.singleton.foregroundCamerasParentTransform.DOMove(toPos, 1.5f).SetEase(Ease.Linear).OnComplete(TweenComplete);
+		BrainManager.singleton.foregroundCamerasParentTransform.DOMove(toPos, GameManager.zoomTime).SetEase(Ease.Linear).OnComplete(TweenComplete);
 
 
 		Vector3 toPosBg = BrainManager.singleton.brainBGCamera.transform.position + (BrainManager.singleton.brainBGCamera.transform.forward * 100f);
-		BrainManager.singleton.brainBGCamera.transform.DOMove(toPosBg, 1.5f).SetEase(Ease.Linear);
+		BrainManager.singleton.brainBGCamera.transform.DOMove(toPosBg, GameManager.zoomTime).SetEase(Ease.Linear);
 
 
 		SFXManager.singleton.PlaySFX(SFXManager.SFX.BrainZoom);

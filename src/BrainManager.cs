@@ -370,8 +370,8 @@ public class BrainManager : MonoBehaviorSingleton <BrainManager>
 	public Texture2D SetLevelDataTexture (GameLevelData ld) {
 		// Exact capacity 16*8 * 8*8 = 8192 pixels; SetPixels32 needs precisely width*height
 		// entries, so every column of every row must add exactly pixelWidth pixels.
-		List <Color32> pixels = new List<Color32> (16 * pixelWidth * (8 * pixelWidth));
-		Texture2D levelDisplayTexture = new Texture2D (16 * pixelWidth, 8 * pixelWidth, TextureFormat.ARGB32, false);
+		List <Color32> pixels = new List<Color32> (Grid.horizontalSlots * pixelWidth * (Grid.verticalSlots * pixelWidth));
+		Texture2D levelDisplayTexture = new Texture2D (Grid.horizontalSlots * pixelWidth, Grid.verticalSlots * pixelWidth, TextureFormat.ARGB32, false);
 		levelDisplayTexture.filterMode = FilterMode.Point;
 		// With no level data the texture is returned blank and unapplied.
 		if (ld != null && ld.data != null) {

@@ -731,7 +731,7 @@ public class ChipSpawner : MonoBehaviorSingleton<ChipSpawner>
 
 		for( x = 0; x < maxChipWidth; x++ )
 		{
-			for( y = 0; y < 8; y++ )
+			for( y = 0; y < GameManager.GRID_HEIGHT; y++ )
 			{
 				bool preplacedChipExists = false;
 
