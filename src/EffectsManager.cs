@@ -82,15 +82,15 @@ public class EffectsManager : MonoBehaviorSingleton<EffectsManager> {
 	}
 
 	public void RemoveEffect(int channel, EffectType type) {
-		Behaviour temp = null;
+		Behaviour effect = null;
 		// A missing or already destroyed entry leaves the dictionary untouched.
-		midiChannelPlayerEffects[channel].TryGetValue (type, out temp);
+		midiChannelPlayerEffects[channel].TryGetValue (type, out effect);
 
-		if (temp != null) {
+		if (effect != null) {
 			midiChannelPlayerEffects[channel].Remove (type);
 			// Destroy is deferred to the end of the frame, which is why AddEffect checks for null
 			// entries.
-			Destroy (temp);
+			Destroy (effect);
 		}
 	}
 

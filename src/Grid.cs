@@ -793,11 +793,11 @@ public class Grid : MonoBehaviorSingleton<Grid> {
 	public List<Quad> wrongNoteQuads;
 
 	Quad PlaceMembraneCorner( Vector2 pos, int corner ){
-		GameObject edgeObject = ChipSpawner.singleton.membraneCornerPool.GetObjectFromPool();
-		Transform edgeTransform = edgeObject.transform;
-		edgeTransform.position = slots[(int)pos.x,(int)pos.y];
-		edgeTransform.parent = transform;
-		Quad quad = edgeObject.GetComponent<Quad>();
+		GameObject cornerObject = ChipSpawner.singleton.membraneCornerPool.GetObjectFromPool();
+		Transform cornerTransform = cornerObject.transform;
+		cornerTransform.position = slots[(int)pos.x,(int)pos.y];
+		cornerTransform.parent = transform;
+		Quad quad = cornerObject.GetComponent<Quad>();
 		quad.Rebuild( 0.95f, 0.95f, true, corner);
 
 		return quad;

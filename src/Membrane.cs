@@ -53,8 +53,8 @@ public class Membrane
 
 	public bool IsOnMembrane(Vector2 pos)
 	{
-		int num = (int)pos.x;
-		int num2 = (int)pos.y;
+		int x = (int)pos.x;
+		int y = (int)pos.y;
 		// The float rect spans only width-1 by height-1 units, so a point on the far edge passes
 		// only on the exact boundary value.
 		if (!membraneRect.Contains(pos, allowInverse: true))
@@ -63,7 +63,7 @@ public class Membrane
 		}
 		// A point counts as border when it sits on either horizontal line within the x range, or
 		// on either vertical line within the y range.
-		if ((num >= topLeft.x && num <= topRight.x && (num2 == start.y || num2 == end.y)) || ((num == start.x || num == end.x) && num2 >= bottomLeft.y && num2 <= topLeft.y))
+		if ((x >= topLeft.x && x <= topRight.x && (y == start.y || y == end.y)) || ((x == start.x || x == end.x) && y >= bottomLeft.y && y <= topLeft.y))
 		{
 			return true;
 		}
@@ -90,14 +90,14 @@ public class Membrane
 
 	public bool IsInsideMembrane(Vector2 pos)
 	{
-		int num = (int)pos.x;
-		int num2 = (int)pos.y;
+		int x = (int)pos.x;
+		int y = (int)pos.y;
 		if (!membraneRect.Contains(pos, allowInverse: true))
 		{
 			return false;
 		}
 		// Interior means strictly off all four border lines.
-		if (num != start.x && num != end.x && num2 != start.y && num2 != end.y)
+		if (x != start.x && x != end.x && y != start.y && y != end.y)
 		{
 			return true;
 		}

@@ -38,21 +38,21 @@ public class MenuCameraController : MonoBehaviorSingleton<MenuCameraController>
 		{
 			GlobalUtils.DebugLog("MenuCameraController valid new position");
 			lookAt = rectTransform;
-			float num = Vector3.Distance(base.transform.position, lookAt.position - lookAt.forward * 2f) * (0.2f / speedFactor);
-			float num2 = Quaternion.Angle(base.transform.rotation, lookAt.rotation) * (0.02f / speedFactor);
+			float duration = Vector3.Distance(base.transform.position, lookAt.position - lookAt.forward * 2f) * (0.2f / speedFactor);
+			float rotateDuration = Quaternion.Angle(base.transform.rotation, lookAt.rotation) * (0.02f / speedFactor);
 			// The duration is the smaller of the distance-based and angle-based times. For
 			// example, 10 units gives 2s and 30 degrees gives 0.6s, so 0.6s is used at speedFactor
 			// 1.
-			num = ((!(num2 >= num)) ? num : num2);
+			duration = ((!(rotateDuration >= duration)) ? duration : rotateDuration);
 			canvasCorners = new Vector3[4];
 			rectTransform.GetWorldCorners(canvasCorners);
 			// Pulls back far enough for the canvas diagonal to fill the field of view: half the
 			// diagonal divided by tan(fov/2).
-			float num3 = Vector3.Distance(canvasCorners[0], canvasCorners[2]) / 2f / Mathf.Tan(Mathf.Deg2Rad * (menuCamera.fieldOfView * 0.5f));
+			float viewDistance = Vector3.Distance(canvasCorners[0], canvasCorners[2]) / 2f / Mathf.Tan(Mathf.Deg2Rad * (menuCamera.fieldOfView * 0.5f));
 			move.Pause();
 			rotate.Pause();
-			move = base.transform.DOMove(lookAt.position - lookAt.forward * num3, num).SetEase(Ease.OutCirc);
-			rotate = base.transform.DORotate(lookAt.eulerAngles, num).SetEase(Ease.OutCirc);
+			move = base.transform.DOMove(lookAt.position - lookAt.forward * viewDistance, duration).SetEase(Ease.OutCirc);
+			rotate = base.transform.DORotate(lookAt.eulerAngles, duration).SetEase(Ease.OutCirc);
 			lastPosition = rectTransform.position;
 		}
 	}

@@ -131,9 +131,9 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 		{
 			return;
 		}
-		int num = 0;
-		float num2 = 30f;
-		float num3 = 110f;
+		int buttonIndex = 0;
+		float topMargin = 30f;
+		float buttonSpacing = 110f;
 		foreach (string key in gameData.songData.Keys)
 		{
 			// Songs whose names contain " old" are hidden from campaign lists outside debug
@@ -148,12 +148,12 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 			obj.SetParent(scrollParent, worldPositionStays: false);
 			// Buttons stack downward 110 units apart after a 30 unit top margin, so the third one
 			// sits at y -250.
-			obj.anchoredPosition = new Vector2(0f, (float)(-num) * num3 - num2);
+			obj.anchoredPosition = new Vector2(0f, (float)(-buttonIndex) * buttonSpacing - topMargin);
 			obj.SetAsLastSibling();
 			SongMenuButton component = objectFromPool.GetComponent<SongMenuButton>();
 			component.gameMode = gameMode;
 			component.songName = key;
-			num++;
+			buttonIndex++;
 		}
 	}
 

@@ -134,35 +134,35 @@ public class ModularRobot : MultipleInstrumentRobot
 
         var robotType = instrument.ModularBandMember; // i.e. drums, bass, etc...
         var modularRobotName = MonoBehaviorSingleton<MultipleInstrumentRobotManager>.singleton.instrumentNames[robotType];
-        GameObject temp = Resources.Load<GameObject>("Instruments/Multiple/" + modularRobotName + "_" + customData.bodyType);
+        GameObject instrumentPrefab = Resources.Load<GameObject>("Instruments/Multiple/" + modularRobotName + "_" + customData.bodyType);
 
-        if(temp == null)
+        if(instrumentPrefab == null)
         {
-            temp = Resources.Load<GameObject>("Instruments/Multiple/" + modularRobotName);
+            instrumentPrefab = Resources.Load<GameObject>("Instruments/Multiple/" + modularRobotName);
         }
 
         // The prefab must hold the LOD0 model as child 0 and the LOD1 model as child 1.
-        instrumentLOD0 = (GameObject)Instantiate(temp.transform.GetChild(0).gameObject, robotAnimatorLOD0.transform, false);
-        instrumentLOD1 = (GameObject)Instantiate(temp.transform.GetChild(1).gameObject, robotAnimatorLOD1.transform, false);
+        instrumentLOD0 = (GameObject)Instantiate(instrumentPrefab.transform.GetChild(0).gameObject, robotAnimatorLOD0.transform, false);
+        instrumentLOD1 = (GameObject)Instantiate(instrumentPrefab.transform.GetChild(1).gameObject, robotAnimatorLOD1.transform, false);
 
         // The drum prefab is named differently from its controller and object name, so it is
         // mapped to "drums" here.
-        if(temp.name == "eDrum")
+        if(instrumentPrefab.name == "eDrum")
             modularRobotName = "drums";
 
         instrumentLOD0.name = instrumentLOD1.name = modularRobotName;
 
         // Rotation is saved before swapping controllers and put back afterwards, so a new
         // controller cannot leave the body turned.
-        var robScale = robotAnimatorLOD0.transform.eulerAngles;
+        var robRotation = robotAnimatorLOD0.transform.eulerAngles;
         var ctl = robotAnimatorLOD0.anim;
 
         var runtimeController = Resources.Load<RuntimeAnimatorController>("Instruments/modRob_" + customData.bodyType + "_" + modularRobotName + "_controller");
         robotAnimatorLOD1.anim.runtimeAnimatorController = runtimeController;
 
         ctl.runtimeAnimatorController = runtimeController;
-        robotAnimatorLOD0.transform.eulerAngles = robScale;
-        robotAnimatorLOD1.transform.eulerAngles = robScale;
+        robotAnimatorLOD0.transform.eulerAngles = robRotation;
+        robotAnimatorLOD1.transform.eulerAngles = robRotation;
 
         UpdateLODs();
 

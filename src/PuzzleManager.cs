@@ -428,11 +428,11 @@ public class PuzzleManager : MonoBehaviorSingleton<PuzzleManager> {
 			// Reads the first three characters of the song name as a number, so the name must
 			// start with three digits, otherwise Convert.ToInt32 throws. This is only reached in
 			// campaign mode while logged in.
-			int currentSongName = System.Convert.ToInt32 (MonoBehaviorSingleton<GameManager>.singleton.currentGameData.songName.Substring(0,3));
-			int currentLevelName = tutorialWindow.CalculateLevelIndex () + 1;
+			int currentSongNumber = System.Convert.ToInt32 (MonoBehaviorSingleton<GameManager>.singleton.currentGameData.songName.Substring(0,3));
+			int currentLevelNumber = tutorialWindow.CalculateLevelIndex () + 1;
 
-			Utils.GlobalUtils.DebugLog ("logged into SABLE, attempting to add event "+answerValue+" song "+currentSongName+" level "+currentLevelName);
-			Castle.cmManager.AddEvent ("CydedorS"+currentSongName+"P"+currentLevelName, Castle.cmEvent.EventClass.USER_CHOICE, Castle.cmEvent.EventPriority.HIGH, Castle.cmEvent.EventInstance.BEGIN, string.Empty, answerValue);
+			Utils.GlobalUtils.DebugLog ("logged into SABLE, attempting to add event "+answerValue+" song "+currentSongNumber+" level "+currentLevelNumber);
+			Castle.cmManager.AddEvent ("CydedorS"+currentSongNumber+"P"+currentLevelNumber, Castle.cmEvent.EventClass.USER_CHOICE, Castle.cmEvent.EventPriority.HIGH, Castle.cmEvent.EventInstance.BEGIN, string.Empty, answerValue);
 		}
 	}
 

@@ -27,7 +27,7 @@ public class RandomModularRobot : MonoBehaviour
         {
             // Parts load from Resources under ModRobParts/bodyType/childName; if none are found, a
             // warning is logged and the slot is left empty.
-            Object[] parentArray = Resources.LoadAll("ModRobParts/" + bodyType + "/" + parentData.pairs[i].childName, typeof(GameObject));
+            Object[] partPrefabs = Resources.LoadAll("ModRobParts/" + bodyType + "/" + parentData.pairs[i].childName, typeof(GameObject));
             Transform t = FindChildRecursive(this.transform, "modRob_" + bodyType + "_" + parentData.pairs[i].parentName);
 
             foreach (Transform oldChild in t)
@@ -40,9 +40,9 @@ public class RandomModularRobot : MonoBehaviour
                 }
             }
             
-            if (parentArray.Length > 0)
+            if (partPrefabs.Length > 0)
             {
-                GameObject newChild = (GameObject)Instantiate(parentArray[Random.Range(0, parentArray.Length)]);
+                GameObject newChild = (GameObject)Instantiate(partPrefabs[Random.Range(0, partPrefabs.Length)]);
                 // Removing "(Clone)" keeps the part's name equal to its prefab name.
                 newChild.name = newChild.name.Replace("(Clone)", string.Empty);
                 newChild.transform.SetParent(t);

@@ -129,7 +129,7 @@ public class Robot : MonoBehaviour
         SetRobotDetailMaskColor(lastColor = prefabColor);
 	}
 
-	void UseLightProbesRecursive(Transform t)
+	void DisableLightProbesRecursive(Transform t)
 	{
 		Renderer renderer = t.GetComponent<Renderer>();
 		if(renderer != null)
@@ -139,7 +139,7 @@ public class Robot : MonoBehaviour
 
 		foreach(Transform c in t)
 		{
-			UseLightProbesRecursive(c);
+			DisableLightProbesRecursive(c);
 		}
 	}
 

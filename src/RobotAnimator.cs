@@ -123,7 +123,7 @@ public class RobotAnimator : MonoBehaviour
 		if(danceLoopCoroutine != null)
 			StopCoroutine(danceLoopCoroutine);
 
-        bool idleFound = false;
+        bool needsIdle = false;
 
         // Looks for a layer that has an idle state and is either not in it or still in a
         // transition.
@@ -133,13 +133,13 @@ public class RobotAnimator : MonoBehaviour
             {
                 if (anim.GetCurrentAnimatorStateInfo(i).shortNameHash != idleHash || anim.IsInTransition(i))
                 {
-                    idleFound = true;
+                    needsIdle = true;
                     break;
                 }
             }
         }
 
-        if (idleFound)
+        if (needsIdle)
         {
 			anim.SetTrigger(idleHash);
 			anim.Update(0f);//Force animator tick, without it when we change note speed via morph or rig, we would not snap to idle
