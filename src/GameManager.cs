@@ -633,8 +633,7 @@ public class GameManager : MonoBehaviorSingleton<GameManager> {
 
 					//don't save until we have a real id
 					if(!conn.AssignmentID.StartsWith("New")) {
-						cmWebConnection_SableAPI_v2.ReplyDataStoreDelegate del = new cmWebConnection_SableAPI_v2.ReplyDataStoreDelegate(MonoBehaviorSingleton<SableHelper>.singleton.SaveToDataStoreReplyCallback);
-						conn.saveToDataStore(conn.AssignmentID,savData,del);
+						conn.saveToDataStore(conn.AssignmentID,savData,MonoBehaviorSingleton<SableHelper>.singleton.SaveToDataStoreReplyCallback);
 					}
 				} else {
 					GlobalUtils.SaveProtoBuf<CampaignGameData>(campaignGameData as CampaignGameData,campaignSaveFileName);

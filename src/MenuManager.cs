@@ -200,9 +200,7 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 			DOTween.Kill(menus[type].transform);
 			if (currentMenu.HasValue && menus.ContainsKey(currentMenu.Value))
 			{
-				Tweener tweener = menus[currentMenu.Value].transform.DOLocalMove(endValue, animationTime).SetEase(Ease.OutQuint);
-				TweenCallback target = DisableInactiveMenus;
-				tweener.OnComplete(target);
+				menus[currentMenu.Value].transform.DOLocalMove(endValue, animationTime).SetEase(Ease.OutQuint).OnComplete(DisableInactiveMenus);
 			}
 			menus[type].SetActive(value: true);
 			// The new menu arrives half a second late, with overshoot, while the old one slides
@@ -229,8 +227,7 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 
 	private void DisableInactiveMenus()
 	{
-		Menu[] array = (Menu[])Enum.GetValues(typeof(Menu));
-		foreach (Menu menu in array)
+		foreach (Menu menu in Enum.GetValues(typeof(Menu)))
 		{
 			if ((currentMenu != menu || !currentMenu.HasValue) && menus.ContainsKey(menu))
 			{

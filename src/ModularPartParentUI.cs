@@ -20,8 +20,7 @@ public class ModularPartParentUI : MonoBehaviour
 
 	public void ResetColor()
 	{
-		ModularPartUI[] array = partUIs;
-		foreach (ModularPartUI modularPartUI in array)
+		foreach (ModularPartUI modularPartUI in partUIs)
 		{
 			modularPartUI.SetColor(clearColor);
 		}
@@ -29,8 +28,7 @@ public class ModularPartParentUI : MonoBehaviour
 
 	public void ResetColor(string selectedPartName)
 	{
-		ModularPartUI[] array = partUIs;
-		foreach (ModularPartUI modularPartUI in array)
+		foreach (ModularPartUI modularPartUI in partUIs)
 		{
 			// Parts are matched by GameObject name, so duplicate names highlight more than one
 			// part.

@@ -42,8 +42,7 @@ public class ModularPartUI : MonoBehaviour
 		// replaces any block already set on them.
 		MaterialPropertyBlock materialPropertyBlock = new MaterialPropertyBlock();
 		materialPropertyBlock.SetColor("_Color", color);
-		Renderer[] array = partRenderers;
-		foreach (Renderer renderer in array)
+		foreach (Renderer renderer in partRenderers)
 		{
 			renderer.SetPropertyBlock(materialPropertyBlock);
 		}

@@ -142,8 +142,8 @@ public class ModularRobot : MultipleInstrumentRobot
         }
 
         // The prefab must hold the LOD0 model as child 0 and the LOD1 model as child 1.
-        instrumentLOD0 = (GameObject)Instantiate(instrumentPrefab.transform.GetChild(0).gameObject, robotAnimatorLOD0.transform, false);
-        instrumentLOD1 = (GameObject)Instantiate(instrumentPrefab.transform.GetChild(1).gameObject, robotAnimatorLOD1.transform, false);
+        instrumentLOD0 = Instantiate(instrumentPrefab.transform.GetChild(0).gameObject, robotAnimatorLOD0.transform, false);
+        instrumentLOD1 = Instantiate(instrumentPrefab.transform.GetChild(1).gameObject, robotAnimatorLOD1.transform, false);
 
         // The drum prefab is named differently from its controller and object name, so it is
         // mapped to "drums" here.

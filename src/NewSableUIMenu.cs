@@ -232,8 +232,7 @@ public class NewSableUIMenu : MonoBehaviorSingleton<NewSableUIMenu>
 						MonoBehaviorSingleton<SableHelper>.singleton.ClearGameData();
 					}
 
-					cmWebConnection_SableAPI_v2.ReplyDataStoreListDelegate del = MonoBehaviorSingleton<SableHelper>.singleton.HandleDataStoreList;
-                    connection_v2.requestDataStoreList(del);
+                    connection_v2.requestDataStoreList(MonoBehaviorSingleton<SableHelper>.singleton.HandleDataStoreList);
 
                     loginControlsParent.SetActive(false);
                     logoutControlsParent.SetActive(true);

@@ -35,12 +35,10 @@ public class ParticleConnectionSprite : ConnectionSprite
 	{
 
 		base.StartAnimation();
-		// Speed is reset to 1 before reading the clip length so stateInfo.length is not already
+		// Speed is reset to 1 before reading the clip length so it is not already
 		// scaled.
 		anim.speed = 1;
-		float clipLength;
-		AnimatorStateInfo stateInfo = anim.GetCurrentAnimatorStateInfo(0);
-		clipLength = stateInfo.length;
+		float clipLength = anim.GetCurrentAnimatorStateInfo(0).length;
 
 		float connectionTime = TimerBar.singleton.secondsPerSample * connectionLength;
 

@@ -633,7 +633,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
     {
         // Cells fill down the columns, four per column; index 5 gives column 1, row 1, which is
         // 342.4 right and 29.9 down from the top-left cell.
-        int col = (int) (index / keyScaleRows);
+        int col = index / keyScaleRows;
         int row = (index % keyScaleRows);
         MoveSelectionIndicator(col, row);
     }
