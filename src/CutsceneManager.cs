@@ -102,7 +102,7 @@ public class CutsceneManager : MonoBehaviorSingleton<CutsceneManager>
             case 0:
                 MonoBehaviorSingleton<UnitySynthTest>.singleton.StopAudio(true);
                 MonoBehaviorSingleton<GameManager>.singleton.LoadGameMode(GameModes.campaign, "001 Holo-Horizon", false, 11);
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
                 {
                     MonoBehaviorSingleton<UnitySynthTest>.singleton.SetMidiFileProgram(i, MonoBehaviorSingleton<GameManager>.singleton.songData.channels[i].instrumentName);
                 }

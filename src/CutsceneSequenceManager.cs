@@ -178,7 +178,7 @@ public class CutsceneSequenceManager : MonoBehaviorSingleton<CutsceneSequenceMan
 
         MonoBehaviorSingleton<GameManager>.singleton.LoadSongFromResources(songName);
         MonoBehaviorSingleton<UnitySynthTest>.singleton.songData = MonoBehaviorSingleton<GameManager>.singleton.songData;
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
         {
             MonoBehaviorSingleton<UnitySynthTest>.singleton.SetMidiFileProgram(i, MonoBehaviorSingleton<GameManager>.singleton.songData.channels[i].instrumentName);
         }
@@ -206,7 +206,7 @@ public class CutsceneSequenceManager : MonoBehaviorSingleton<CutsceneSequenceMan
             MidiSequencer.SequencerLoadNext -= LoadNext;
             return;
         }
-        for (int channel = 0; channel < 5; channel++)
+        for (int channel = 0; channel < UnitySynthTest.INSTRUMENTS; channel++)
         {
             // The level index looks up the loop in songData.loops. Null entries are skipped for
             // that channel.

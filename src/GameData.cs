@@ -137,7 +137,7 @@ public class CampaignGameData : GameData {
 
                 if (!songData.Keys.Contains(song.name)) {
                     songData.Add(song.name, new GameSongData(song.name));
-                    for(int j=0; j<5; j++) {
+                    for(int j=0; j<UnitySynthTest.INSTRUMENTS; j++) {
                         // The first five brains of each new song have their empty level marked
                         // complete.
                         songData[song.name].brainData[j].levels[GameManager.empty].complete = true;

@@ -137,12 +137,12 @@ public class GameManager : MonoBehaviorSingleton<GameManager> {
 			currentGameData.brainData[0] = brainGD;
 
 			//set the bank file to nursynth for all channels
-			for(int i = 0; i < 5; i++) {
+			for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
 				UnitySynthTest.singleton.songData.channels[i].instrumentName = "nursynth";
 			}
 			UnitySynthTest.singleton.ReloadBankFile();
 
-			for(int i = 0; i < 5; i++) {
+			for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
 				UnitySynthTest.singleton.SetMidiFileProgram(i,"nursynth");
 			}
 
@@ -160,7 +160,7 @@ public class GameManager : MonoBehaviorSingleton<GameManager> {
 			currentGameData = gsd;
 
 			LoadSongFullPath(songPath,songName);
-			for(int i = 0; i < 5; i++) {
+			for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
 				// Each of the five brains must already have a level keyed "empty", otherwise this
 				// throws KeyNotFoundException.
 				gsd.brainData[i].levels[GameManager.empty].complete = true;
@@ -317,7 +317,7 @@ public class GameManager : MonoBehaviorSingleton<GameManager> {
 				newSongData.channels[2].instrumentName = "nurguitar";
 				newSongData.channels[3].instrumentName = "Nur Sq3";
 				newSongData.channels[4].instrumentName = "nur bass 3";
-				for(int i = 0; i < 5; i++) {
+				for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
 					RobotData rd = new RobotData();
 					rd.robotType = RobotType.ModularRobot;
 					// labRobots and ModularRobotLoader.modRobs must each hold at least five
@@ -334,7 +334,7 @@ public class GameManager : MonoBehaviorSingleton<GameManager> {
 				songData = newSongData;
 
 				UnitySynthTest.singleton.songData = songData;
-				for(int i = 0; i < 5; i++) {
+				for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
 					currentGameData.brainData[i].color = ModularRobotLoader.singleton.modRobs[i].customData.color;
 					// Every channel and brain starts with a single empty slot.
 					newSongData.channels[i].levels.Add(empty);

@@ -27,15 +27,15 @@ public class GameSongData {
 	/// channels that each hold only the empty entry.
 	/// </summary>
 	public GameSongData() {
-		brainData = new GameBrainData[5];
-		for (int i = 0; i < 5; i++) {
+		brainData = new GameBrainData[UnitySynthTest.INSTRUMENTS];
+		for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
 			brainData[i] = new GameBrainData(i);
 		}
 	}
 	
 	public GameSongData(string name) {
-		brainData = new GameBrainData[5];
-		for (int i = 0; i < 5; i++) {
+		brainData = new GameBrainData[UnitySynthTest.INSTRUMENTS];
+		for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
 			brainData[i] = new GameBrainData(i);
 		}
 
@@ -56,8 +56,8 @@ public class GameSongData {
 	}
 
 	public GameSongData(SongData sd, string name) {
-		brainData = new GameBrainData[5];
-		for (int i = 0; i < 5; i++) {
+		brainData = new GameBrainData[UnitySynthTest.INSTRUMENTS];
+		for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
 			brainData[i] = new GameBrainData(i);
 		}
 
@@ -130,7 +130,7 @@ public class GameSongData {
 	/// afterwards with index -1. Duplicates and the empty name are skipped in both passes.
 	/// </summary>
 	private void AddSongDataLevelsToBrainData(SongData sd) {
-		for (int channel = 0; channel < 5; channel++) {
+		for (int channel = 0; channel < UnitySynthTest.INSTRUMENTS; channel++) {
 			for (int i = 0; i < sd.channels[channel].levels.Count; i++) {
 				string name = sd.channels[channel].levels[i];
 				if (name != GameManager.empty && !brainData[channel].levels.ContainsKey(name)) {
@@ -150,7 +150,7 @@ public class GameSongData {
 	}
 
 	public bool SongContainsLoopName(string name) {
-		for (int channel = 0; channel < 5; channel++) {
+		for (int channel = 0; channel < UnitySynthTest.INSTRUMENTS; channel++) {
 			foreach (string key in brainData[channel].levels.Keys) {
 				if (key == name) {
 					return true;
@@ -163,7 +163,7 @@ public class GameSongData {
 	public int GetNumPuzzles() {
 		int n = 0;
 
-		for (int channel = 0; channel < 5; channel++) {
+		for (int channel = 0; channel < UnitySynthTest.INSTRUMENTS; channel++) {
 			foreach (string key in brainData[channel].levels.Keys) {
 				if (key != GameManager.empty && brainData[channel].levels[key].data.isPuzzle) {
 					n++;
@@ -181,7 +181,7 @@ public class GameSongData {
 	public int GetNumUniqueLoops() {
 		int n = 0;
 
-		for (int channel = 0; channel < 5; channel++) {
+		for (int channel = 0; channel < UnitySynthTest.INSTRUMENTS; channel++) {
 			if (brainData[channel].levels.Keys.Count > 1) {
 				n += brainData[channel].levels.Keys.Count - 1; // -1 because they always have the "empty" loop
 			}
@@ -199,7 +199,7 @@ public class GameSongData {
 
 		float numPuzzles = 0;
 		float numPuzzlesComplete = 0;
-		for (int channel = 0; channel < 5; channel++) {
+		for (int channel = 0; channel < UnitySynthTest.INSTRUMENTS; channel++) {
 			foreach (string key in brainData[channel].levels.Keys) {
 				if (key != GameManager.empty && brainData[channel].levels[key].data.isPuzzle) {
 					numPuzzles++;
@@ -232,7 +232,7 @@ public class GameSongData {
 		int s = 0;
 		float numPuzzles = 0;
 		float numPuzzlesComplete = 0;
-		for (int channel = 0; channel < 5; ++channel) {
+		for (int channel = 0; channel < UnitySynthTest.INSTRUMENTS; ++channel) {
 			foreach (string key in brainData[channel].levels.Keys) {
 				if (key != GameManager.empty && brainData[channel].levels[key].data.isPuzzle) {
 					numPuzzles++;
@@ -259,7 +259,7 @@ public class GameSongData {
 	/// </summary>
 	public int GetLastCompletedPuzzlePosition() {
 		int latestPuzzlePosition = -1;
-		for (int channel = 0; channel < 5; channel++) {
+		for (int channel = 0; channel < UnitySynthTest.INSTRUMENTS; channel++) {
 			if (brainData[channel].lastCompletedPuzzle != -1) {
 				latestPuzzlePosition = brainData[channel].lastCompletedPuzzle;
 			} else {
@@ -270,7 +270,7 @@ public class GameSongData {
 	}
 
 	public bool HasPuzzles() {
-		for (int channel = 0; channel < 5; channel++) {
+		for (int channel = 0; channel < UnitySynthTest.INSTRUMENTS; channel++) {
 			foreach (string key in brainData[channel].levels.Keys) {
 				if (key != GameManager.empty && brainData[channel].levels[key].data.isPuzzle) {
 					return true;
@@ -288,7 +288,7 @@ public class GameSongData {
 	public int GetCreativeModeSongLength(bool countEmpties = false) {
 		int length = 1;
 
-		for (int channel = 0; channel < 5; channel++) {
+		for (int channel = 0; channel < UnitySynthTest.INSTRUMENTS; channel++) {
 			// Slots below the current length cannot raise it, so each scan starts at the length
 			// found so far.
 			for (int i = length; i < brainData[channel].levelSequence.Count; i++) { //start one over song length
@@ -314,7 +314,7 @@ public class GameSongData {
 	/// </summary>
 	public void SetSongLength(int length) {
 		//fill levelSequence with "empty" to acheive desired length if neccesary, or remove if overlength
-		for (int channel = 0; channel < 5; channel++) {
+		for (int channel = 0; channel < UnitySynthTest.INSTRUMENTS; channel++) {
 			if (brainData[channel].levelSequence.Count > length) {
 				brainData[channel].levelSequence.RemoveRange(length, brainData[channel].levelSequence.Count - (length)); //get rid of extra
 			}

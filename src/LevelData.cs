@@ -52,12 +52,12 @@ public class SongData {
         /// </summary>
         public SongData()
         {
-            channels = new LevelCollection[5];
+            channels = new LevelCollection[UnitySynthTest.INSTRUMENTS];
             loops = new SerializableDictionary<string, LevelData>();
             string emptyName = GameManager.empty;
             loops.Add(emptyName, new LevelData(emptyName));
             loops[emptyName].levelDataChanged = false;
-            for (int i = 0; i < 5; i++)
+            for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
             {
                 channels[i] = new LevelCollection();
                 channels[i].levels.Add(emptyName);
@@ -68,7 +68,7 @@ public class SongData {
         {
             // Returns null for an out-of-range channel or index, or for a loop name missing from
             // loops; negative arguments are not checked.
-            if (channel < 5 && index < channels[channel].levels.Count)
+            if (channel < UnitySynthTest.INSTRUMENTS && index < channels[channel].levels.Count)
             {
                 string key = channels[channel].levels[index];
                 if (loops.ContainsKey(key))

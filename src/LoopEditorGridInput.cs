@@ -162,8 +162,8 @@ public class LoopEditorGridInput : ObjectInputManager
   void RemoveMembrane(Membrane m) {
     if (m == null) { return; }
 
-    for (int i = 0; i < 16; i++) {
-      for (int j = 0; j < 8; j++) {
+    for (int i = 0; i < Grid.horizontalSlots; i++) {
+      for (int j = 0; j < Grid.verticalSlots; j++) {
         Chip preplacedChip = Grid.singleton.chips[i, j];
         if (preplacedChip != null && preplacedChip.membrane == m) {
           RemoveSingelWidePPChip(preplacedChip);
@@ -878,8 +878,8 @@ public class LoopEditorGridInput : ObjectInputManager
 
         // After a membrane is placed, edge chips that no longer sit on an edge or that now sit on
         // a corner are removed.
-        for (int i = 0; i < 16; i++) {
-          for (int j = 0; j < 8; j++) {
+        for (int i = 0; i < Grid.horizontalSlots; i++) {
+          for (int j = 0; j < Grid.verticalSlots; j++) {
             Chip preplacedChip = Grid.singleton.chips[i, j];
             if (preplacedChip != null && (preplacedChip.chipType == ChipTypes.VR || preplacedChip.chipType == ChipTypes.HR)) {
               if (!preplacedChip.OnMembrane || preplacedChip.OnMembraneCorner) {
@@ -932,8 +932,8 @@ public class LoopEditorGridInput : ObjectInputManager
     }
 
     if (LoopEditorManager.singleton.loadedLevel.data.HasPreplacedChips || LoopEditorManager.singleton.loadedLevel.data.HasGoalData()) {
-      for (int i = 0; i < 16; i++) {
-        for (int j = 0; j < 8; j++) {
+      for (int i = 0; i < Grid.horizontalSlots; i++) {
+        for (int j = 0; j < Grid.verticalSlots; j++) {
           Chip preplacedChip = Grid.singleton.chips[i, j];
           // Edge chips are allowed on the edge. Any other chip or goal note on the edge rejects
           // the membrane.

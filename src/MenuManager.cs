@@ -210,7 +210,7 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 		currentMenu = type;
 		// Channels 1 to 4 fade out on the main menu and fade in elsewhere; channel 0 is never
 		// touched.
-		for (int i = 1; i < 5; i++)
+		for (int i = 1; i < UnitySynthTest.INSTRUMENTS; i++)
 		{
 			if (!(currentMenu != Menu.MainMenu) || !currentMenu.HasValue)
 			{
@@ -244,13 +244,13 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 		yield return waitAQuaterSecond;
 		MonoBehaviorSingleton<GameManager>.singleton.LoadSongFromResources("menu");
 		MonoBehaviorSingleton<UnitySynthTest>.singleton.songData = MonoBehaviorSingleton<GameManager>.singleton.songData;
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
 		{
 			MonoBehaviorSingleton<UnitySynthTest>.singleton.SetMidiFileProgram(i, MonoBehaviorSingleton<GameManager>.singleton.songData.channels[i].instrumentName);
 		}
 		MonoBehaviorSingleton<UnitySynthTest>.singleton.ChangeBPM(MonoBehaviorSingleton<GameManager>.singleton.songData.bpm);
 		MidiSequencer.SequencerLoadNext += LoadNext;
-		for (int j = 1; j < 5; j++)
+		for (int j = 1; j < UnitySynthTest.INSTRUMENTS; j++)
 		{
 			MonoBehaviorSingleton<UnitySynthTest>.singleton.audioSourcesA[j].volume = 0f;
 			MonoBehaviorSingleton<UnitySynthTest>.singleton.audioSourcesB[j].volume = 0f;
@@ -262,7 +262,7 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 
 	private void LoadNext()
 	{
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
 		{
 			// Called by the sequencer to queue the next loop of each of the five channels at the
 			// shared step index.

@@ -272,17 +272,17 @@ public class MultiWideChip : Chip
 
 	/// <summary>
 	/// slotX is the rightmost slot on entry. Right-side overlays go first, then slotX is moved back
-	/// to the leftmost slot for left-side ones. Bounds 16 and 8 are the board size used here.
+	/// to the leftmost slot for left-side ones. The bounds are the board size used here.
 	/// </summary>
 	private void AddDragOverlays (int slotX, int slotY, List<Vector2> connList) 
 	{
-		if (slotY >= 0 && slotX >= 0 && slotY < 8 && slotX < 16)
+		if (slotY >= 0 && slotX >= 0 && slotY < Grid.verticalSlots && slotX < Grid.horizontalSlots)
 		{
-			if (slotX + 1 < 16 && slotY + 1 < 8 && !connList.Contains (new Vector2 (slotX + 1, slotY + 1)))
+			if (slotX + 1 < Grid.horizontalSlots && slotY + 1 < Grid.verticalSlots && !connList.Contains (new Vector2 (slotX + 1, slotY + 1)))
 			{
 				GetCutoutOverlay (OverlayPositions.rightDiagUp).transform.position = grid.slots [slotX + 1, slotY + 1];
 			}
-			if (slotX + 1 < 16 && slotY - 1 >= 0 && !connList.Contains (new Vector2 (slotX + 1, slotY - 1)))
+			if (slotX + 1 < Grid.horizontalSlots && slotY - 1 >= 0 && !connList.Contains (new Vector2 (slotX + 1, slotY - 1)))
 			{
 				GetCutoutOverlay (OverlayPositions.rightDiagDown).transform.position = grid.slots [slotX + 1, slotY - 1];
 			}
@@ -290,22 +290,22 @@ public class MultiWideChip : Chip
 			// Both horizontal overlays are suppressed if either cell already holds a link.
 			if (!connList.Contains (new Vector2 (slotX + 2, slotY)) && !connList.Contains (new Vector2 (slotX + 1, slotY)))
 			{
-				if (slotX + 2 < 16)
+				if (slotX + 2 < Grid.horizontalSlots)
 				{
 					GetCutoutOverlay (OverlayPositions.right2).transform.position = grid.slots [slotX + 2, slotY];
 				}
-				if (slotX + 1 < 16)
+				if (slotX + 1 < Grid.horizontalSlots)
 				{
 					GetCutoutOverlay (OverlayPositions.right1).transform.position = grid.slots [slotX + 1, slotY];
 				}
 			}
 			if (!connList.Contains (new Vector2 (slotX, slotY + 1)) && !connList.Contains (new Vector2 (slotX, slotY + 2)))
 			{
-				if (slotY + 1 < 8)
+				if (slotY + 1 < Grid.verticalSlots)
 				{
 					GetCutoutOverlay (OverlayPositions.upRight1).transform.position = grid.slots [slotX, slotY + 1];
 				}
-				if (slotY + 2 < 8)
+				if (slotY + 2 < Grid.verticalSlots)
 				{
 					GetCutoutOverlay (OverlayPositions.upRight2).transform.position = grid.slots [slotX, slotY + 2];
 				}
@@ -325,7 +325,7 @@ public class MultiWideChip : Chip
 			// Example: width 4 at right end 9 gives leftmost slot 6.
 			slotX -= width - 1;
 
-			if (slotX - 1 >= 0 && slotY + 1 < 8 && !connList.Contains (new Vector2 (slotX - 1, slotY + 1)))
+			if (slotX - 1 >= 0 && slotY + 1 < Grid.verticalSlots && !connList.Contains (new Vector2 (slotX - 1, slotY + 1)))
 			{
 				GetCutoutOverlay (OverlayPositions.leftDiagUp).transform.position = grid.slots [slotX - 1, slotY + 1];
 			}
@@ -348,11 +348,11 @@ public class MultiWideChip : Chip
 
 			if (!connList.Contains (new Vector2 (slotX, slotY + 1)) && !connList.Contains (new Vector2 (slotX, slotY + 2)))
 			{
-				if (slotY + 1 < 8)
+				if (slotY + 1 < Grid.verticalSlots)
 				{
 					GetCutoutOverlay (OverlayPositions.upLeft1).transform.position = grid.slots [slotX, slotY + 1];
 				}
-				if (slotY + 2 < 8)
+				if (slotY + 2 < Grid.verticalSlots)
 				{
 					GetCutoutOverlay (OverlayPositions.upLeft2).transform.position = grid.slots [slotX, slotY + 2];
 				}
@@ -390,9 +390,9 @@ public class MultiWideChip : Chip
 			connList.Add (new Vector2 (connectedFrom [i].X + connectedFrom [i].width - 1, connectedFrom [i].Y));
 		}
 
-		if (slotY >= 0 && slotX >= 0 && slotY < 8 && slotX < 16)
+		if (slotY >= 0 && slotX >= 0 && slotY < Grid.verticalSlots && slotX < Grid.horizontalSlots)
 		{			
-			if (slotX - 1 >= 0 && slotY + 1 < 8 && !connList.Contains (new Vector2 (slotX - 1, slotY + 1)))
+			if (slotX - 1 >= 0 && slotY + 1 < Grid.verticalSlots && !connList.Contains (new Vector2 (slotX - 1, slotY + 1)))
 			{
 				GetArrowOverlay (OverlayPositions.leftDiagUp).transform.position = grid.slots [slotX - 1, slotY + 1];
 			}
@@ -415,11 +415,11 @@ public class MultiWideChip : Chip
 
 			if (!connList.Contains (new Vector2 (slotX, slotY + 1)) && !connList.Contains (new Vector2 (slotX, slotY + 2)))
 			{
-				if (slotY + 1 < 8)
+				if (slotY + 1 < Grid.verticalSlots)
 				{
 					GetArrowOverlay (OverlayPositions.upLeft1).transform.position = grid.slots [slotX, slotY + 1];
 				}
-				if (slotY + 2 < 8)
+				if (slotY + 2 < Grid.verticalSlots)
 				{
 					GetArrowOverlay (OverlayPositions.upLeft2).transform.position = grid.slots [slotX, slotY + 2];
 				}

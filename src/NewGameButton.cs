@@ -38,7 +38,7 @@ public class NewGameButton : MonoBehaviour, IPointerUpHandler
 				MonoBehaviorSingleton<GameManager>.singleton.LoadGameMode(GameModes.campaign, firstSongName);
 				// Sets the synth instruments for the first five channels; the loaded song needs at
 				// least five channels.
-				for(int i = 0; i < 5; i++)
+				for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
 				{
 					MonoBehaviorSingleton<UnitySynthTest>.singleton.SetMidiFileProgram(i, MonoBehaviorSingleton<GameManager>.singleton.songData.channels[i].instrumentName);
 				}

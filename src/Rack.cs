@@ -899,7 +899,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
             {
                 // The loop covers exactly five channels, so soundboardChannels, muteButtons and
                 // soloButtons each need at least five entries.
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
                 {
                     if (i != position)
                     {
@@ -933,7 +933,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
             if (!soloed)
             {
                 // Turning off the last solo restores every channel that is not muted.
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
                 {
                     if (!muteButtons[i].isOn)
                     {
@@ -960,7 +960,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
         // Solo is applied first and mute second, so a channel that is both soloed and muted ends
         // silent.
         bool anySoloed = AreAnyChannelsSoloed();
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
         {
             if (soloButtons[i].isOn)
             {
@@ -989,7 +989,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
     /// <returns>Whether or not anything is soloed</returns>
     private bool AreAnyChannelsSoloed()
     {
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
         {
             if (soloButtons[i].isOn)
             {
@@ -1006,7 +1006,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
     /// <returns>Whether or not any other channel is soloed</returns>
     private bool AreAnyOtherChannelsSoloed(int currentChannel)
     {
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
         {
             if (i != currentChannel)
             {
