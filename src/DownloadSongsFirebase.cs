@@ -63,7 +63,7 @@ public class DownloadSongsFirebase : MonoBehaviorSingleton<DownloadSongsFirebase
 		// A full page holds 6 keys; key 0 is skipped and only kept as the pagination cursor, so 5
 		// posters show. Any other count is treated as the final page and every key is shown.
 		int start = 1;
-		int end = 6;
+		int end = FirebaseHelper.numPosters + 1;
 
 		bool last = false;
 		if (keys.Count != end) {

@@ -66,7 +66,7 @@ public class ModularRobotBodyGuitarAnimator : ModularRobotBody
         ikNoteVal = noteVal;
 
         animationStartTime = Time.time;
-        animationOffsetSeconds = MonoBehaviorSingleton<StudioManager>.singleton.GetAnimationOffsetSeconds(8);
+        animationOffsetSeconds = MonoBehaviorSingleton<StudioManager>.singleton.GetAnimationOffsetSeconds(StudioManager.ROBOT_ANIMATION_WINDUP_FRAMES);
     }
 
     public override void HandleOnAnimatorIK(int layerIndex)

@@ -54,7 +54,7 @@ public class ModularRobotBodyKeytarAnimator : ModularRobotBody
         ikNoteVal = noteVal;
 
         animationStartTime = Time.time;
-        animationOffsetSeconds = MonoBehaviorSingleton<StudioManager>.singleton.GetAnimationOffsetSeconds(8);
+        animationOffsetSeconds = MonoBehaviorSingleton<StudioManager>.singleton.GetAnimationOffsetSeconds(StudioManager.ROBOT_ANIMATION_WINDUP_FRAMES);
     }
 
     public override void HandleOnAnimatorIK(int layerIndex)

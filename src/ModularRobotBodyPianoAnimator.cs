@@ -113,7 +113,7 @@ public class ModularRobotBodyPianoAnimator : ModularRobotBody
 
         // The value is shared by both hands and used as the divisor for t, so a zero here would
         // make t infinite or NaN.
-        animationOffsetSeconds = StudioManager.singleton.GetAnimationOffsetSeconds(8);
+        animationOffsetSeconds = StudioManager.singleton.GetAnimationOffsetSeconds(StudioManager.ROBOT_ANIMATION_WINDUP_FRAMES);
 	}
 
 	public override void HandleOnAnimatorIK(int layerIndex)

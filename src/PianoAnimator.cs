@@ -81,7 +81,7 @@ public class PianoAnimator : RobotAnimatorIK
 			animationStartTimeRight = Time.time;
 		}
 
-		animationOffsetSeconds = MonoBehaviorSingleton<StudioManager>.singleton.GetAnimationOffsetSeconds (8);
+		animationOffsetSeconds = MonoBehaviorSingleton<StudioManager>.singleton.GetAnimationOffsetSeconds (StudioManager.ROBOT_ANIMATION_WINDUP_FRAMES);
 	}
 
 	void OnEnable()

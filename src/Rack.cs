@@ -612,7 +612,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
     private void MoveSelectionIndicator(CSharpSynthHelpers.MidiMiddleRowNotes newKey)
     {
         // Keys run from 60 to 71, so the index runs from 0 to 11; for example 65 gives index 5.
-        int index = (int) newKey - 60;
+        int index = (int) newKey - (int) CSharpSynthHelpers.MidiMiddleRowNotes.C_4_;
         MoveSelectionIndicator(index);
     }
 
@@ -683,9 +683,9 @@ public class Rack : MonoBehaviorSingleton<Rack>
             }
 
             // Keys 60 to 71 form one octave, and stepping up from 71 wraps to 60.
-            if ((int) MonoBehaviorSingleton<StudioManager>.singleton.data.key == 71)
+            if (MonoBehaviorSingleton<StudioManager>.singleton.data.key == CSharpSynthHelpers.MidiMiddleRowNotes.B_4_)
             {
-                ChangeKey((CSharpSynthHelpers.MidiMiddleRowNotes)60);
+                ChangeKey(CSharpSynthHelpers.MidiMiddleRowNotes.C_4_);
             }
             else
             {
@@ -727,9 +727,9 @@ public class Rack : MonoBehaviorSingleton<Rack>
             }
 
             // Stepping down from 60 wraps to 71, the top of the same octave.
-            if ((int) MonoBehaviorSingleton<StudioManager>.singleton.data.key == 60)
+            if (MonoBehaviorSingleton<StudioManager>.singleton.data.key == CSharpSynthHelpers.MidiMiddleRowNotes.C_4_)
             {
-                ChangeKey((CSharpSynthHelpers.MidiMiddleRowNotes)71);
+                ChangeKey(CSharpSynthHelpers.MidiMiddleRowNotes.B_4_);
             }
             else
             {

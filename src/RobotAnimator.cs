@@ -103,9 +103,9 @@ public class RobotAnimator : MonoBehaviour
     {
         float speed;
         int bpm = GameManager.singleton.songData.bpm;
-        if (bpm > 90)
+        if (bpm > StudioManager.ROBOT_ANIMATION_BPM)
         {
-            speed = bpm / 90f;
+            speed = bpm / (float)StudioManager.ROBOT_ANIMATION_BPM;
         }
         else
         {
