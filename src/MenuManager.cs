@@ -131,9 +131,9 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 		{
 			return;
 		}
-		int num = 0;
-		float num2 = 30f;
-		float num3 = 110f;
+		int buttonIndex = 0;
+		float topMargin = 30f;
+		float buttonSpacing = 110f;
 		foreach (string key in gameData.songData.Keys)
 		{
 			// Songs whose names contain " old" are hidden from campaign lists outside debug
@@ -148,12 +148,12 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 			obj.SetParent(scrollParent, worldPositionStays: false);
 			// Buttons stack downward 110 units apart after a 30 unit top margin, so the third one
 			// sits at y -250.
-			obj.anchoredPosition = new Vector2(0f, (float)(-num) * num3 - num2);
+			obj.anchoredPosition = new Vector2(0f, (float)(-buttonIndex) * buttonSpacing - topMargin);
 			obj.SetAsLastSibling();
 			SongMenuButton component = objectFromPool.GetComponent<SongMenuButton>();
 			component.gameMode = gameMode;
 			component.songName = key;
-			num++;
+			buttonIndex++;
 		}
 	}
 
@@ -200,9 +200,7 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 			DOTween.Kill(menus[type].transform);
 			if (currentMenu.HasValue && menus.ContainsKey(currentMenu.Value))
 			{
-				Tweener tweener = menus[currentMenu.Value].transform.DOLocalMove(endValue, animationTime).SetEase(Ease.OutQuint);
-				TweenCallback target = DisableInactiveMenus;
-				tweener.OnComplete(target);
+				menus[currentMenu.Value].transform.DOLocalMove(endValue, animationTime).SetEase(Ease.OutQuint).OnComplete(DisableInactiveMenus);
 			}
 			menus[type].SetActive(value: true);
 			// The new menu arrives half a second late, with overshoot, while the old one slides
@@ -212,7 +210,7 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 		currentMenu = type;
 		// Channels 1 to 4 fade out on the main menu and fade in elsewhere; channel 0 is never
 		// touched.
-		for (int i = 1; i < 5; i++)
+		for (int i = 1; i < UnitySynthTest.INSTRUMENTS; i++)
 		{
 			if (!(currentMenu != Menu.MainMenu) || !currentMenu.HasValue)
 			{
@@ -229,8 +227,7 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 
 	private void DisableInactiveMenus()
 	{
-		Menu[] array = (Menu[])Enum.GetValues(typeof(Menu));
-		foreach (Menu menu in array)
+		foreach (Menu menu in Enum.GetValues(typeof(Menu)))
 		{
 			if ((currentMenu != menu || !currentMenu.HasValue) && menus.ContainsKey(menu))
 			{
@@ -247,13 +244,13 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 		yield return waitAQuaterSecond;
 		MonoBehaviorSingleton<GameManager>.singleton.LoadSongFromResources("menu");
 		MonoBehaviorSingleton<UnitySynthTest>.singleton.songData = MonoBehaviorSingleton<GameManager>.singleton.songData;
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
 		{
 			MonoBehaviorSingleton<UnitySynthTest>.singleton.SetMidiFileProgram(i, MonoBehaviorSingleton<GameManager>.singleton.songData.channels[i].instrumentName);
 		}
 		MonoBehaviorSingleton<UnitySynthTest>.singleton.ChangeBPM(MonoBehaviorSingleton<GameManager>.singleton.songData.bpm);
 		MidiSequencer.SequencerLoadNext += LoadNext;
-		for (int j = 1; j < 5; j++)
+		for (int j = 1; j < UnitySynthTest.INSTRUMENTS; j++)
 		{
 			MonoBehaviorSingleton<UnitySynthTest>.singleton.audioSourcesA[j].volume = 0f;
 			MonoBehaviorSingleton<UnitySynthTest>.singleton.audioSourcesB[j].volume = 0f;
@@ -265,7 +262,7 @@ public class MenuManager : MonoBehaviorSingleton<MenuManager>
 
 	private void LoadNext()
 	{
-		for (int i = 0; i < 5; i++)
+		for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
 		{
 			// Called by the sequencer to queue the next loop of each of the five channels at the
 			// shared step index.

@@ -612,7 +612,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
     private void MoveSelectionIndicator(CSharpSynthHelpers.MidiMiddleRowNotes newKey)
     {
         // Keys run from 60 to 71, so the index runs from 0 to 11; for example 65 gives index 5.
-        int index = (int) newKey - 60;
+        int index = (int) newKey - (int) CSharpSynthHelpers.MidiMiddleRowNotes.C_4_;
         MoveSelectionIndicator(index);
     }
 
@@ -633,7 +633,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
     {
         // Cells fill down the columns, four per column; index 5 gives column 1, row 1, which is
         // 342.4 right and 29.9 down from the top-left cell.
-        int col = (int) (index / keyScaleRows);
+        int col = index / keyScaleRows;
         int row = (index % keyScaleRows);
         MoveSelectionIndicator(col, row);
     }
@@ -683,9 +683,9 @@ public class Rack : MonoBehaviorSingleton<Rack>
             }
 
             // Keys 60 to 71 form one octave, and stepping up from 71 wraps to 60.
-            if ((int) MonoBehaviorSingleton<StudioManager>.singleton.data.key == 71)
+            if (MonoBehaviorSingleton<StudioManager>.singleton.data.key == CSharpSynthHelpers.MidiMiddleRowNotes.B_4_)
             {
-                ChangeKey((CSharpSynthHelpers.MidiMiddleRowNotes)60);
+                ChangeKey(CSharpSynthHelpers.MidiMiddleRowNotes.C_4_);
             }
             else
             {
@@ -727,9 +727,9 @@ public class Rack : MonoBehaviorSingleton<Rack>
             }
 
             // Stepping down from 60 wraps to 71, the top of the same octave.
-            if ((int) MonoBehaviorSingleton<StudioManager>.singleton.data.key == 60)
+            if (MonoBehaviorSingleton<StudioManager>.singleton.data.key == CSharpSynthHelpers.MidiMiddleRowNotes.C_4_)
             {
-                ChangeKey((CSharpSynthHelpers.MidiMiddleRowNotes)71);
+                ChangeKey(CSharpSynthHelpers.MidiMiddleRowNotes.B_4_);
             }
             else
             {
@@ -899,7 +899,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
             {
                 // The loop covers exactly five channels, so soundboardChannels, muteButtons and
                 // soloButtons each need at least five entries.
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
                 {
                     if (i != position)
                     {
@@ -933,7 +933,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
             if (!soloed)
             {
                 // Turning off the last solo restores every channel that is not muted.
-                for (int i = 0; i < 5; i++)
+                for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
                 {
                     if (!muteButtons[i].isOn)
                     {
@@ -960,7 +960,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
         // Solo is applied first and mute second, so a channel that is both soloed and muted ends
         // silent.
         bool anySoloed = AreAnyChannelsSoloed();
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
         {
             if (soloButtons[i].isOn)
             {
@@ -989,7 +989,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
     /// <returns>Whether or not anything is soloed</returns>
     private bool AreAnyChannelsSoloed()
     {
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
         {
             if (soloButtons[i].isOn)
             {
@@ -1006,7 +1006,7 @@ public class Rack : MonoBehaviorSingleton<Rack>
     /// <returns>Whether or not any other channel is soloed</returns>
     private bool AreAnyOtherChannelsSoloed(int currentChannel)
     {
-        for (int i = 0; i < 5; i++)
+        for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
         {
             if (i != currentChannel)
             {
