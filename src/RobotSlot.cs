@@ -501,7 +501,7 @@ public class RobotSlot : ObjectInputManager {
 	}
 }
 
-public static class Boundsxtension {
+public static class BoundsExtension {
 
 	/// <summary>
 	/// For axis-aligned boxes, containing both corners means containing the whole box.

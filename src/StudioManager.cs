@@ -214,10 +214,10 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 
 		// Going back from a missing robot (-1) gives nfmod(-2, count), which is the second-to-last
 		// entry.
-		RobotData next = modularRobots[nfmod(modularRobots.FindIndex(x => x.robotName == MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.robotName && x.robotType == MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.robotType) - 1, modularRobots.Count)];
-		next.color = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.color;
-		next.instrumentName = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.instrumentName;
-		MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData = next;
+		RobotData previous = modularRobots[nfmod(modularRobots.FindIndex(x => x.robotName == MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.robotName && x.robotType == MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.robotType) - 1, modularRobots.Count)];
+		previous.color = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.color;
+		previous.instrumentName = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.instrumentName;
+		MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData = previous;
 		return SetRobot(channel, MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData);
 	}
 	
@@ -787,19 +787,19 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		if(condition1 || condition2){
 			// LoadNext has already advanced currentlyPlaying, so the loop now sounding is one
 			// behind. Past the shifted end it is the next loop.
-			int currentBeat = currentlyPlaying-1;
+			int currentLoop = currentlyPlaying-1;
 			if(condition1 && currentTimeSample >= currentEndTime){
-				currentBeat = currentlyPlaying;
+				currentLoop = currentlyPlaying;
 			}
 			
-			if(currentBeat == -1){
+			if(currentLoop == -1){
 				if(currentTimeSample == 0){
-					currentBeat = 0;
+					currentLoop = 0;
 				}
 				else{
 					// -1 at a nonzero sample means the loop counter wrapped. The last loop of
 					// channel 0 is used.
-					currentBeat = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[0].levels.Count-1;
+					currentLoop = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[0].levels.Count-1;
 				}
 			}
 			
@@ -827,10 +827,10 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 						levelData = MonoBehaviorSingleton<SwitchInstrumentPanel>.singleton.gld.data;
 				}
 				else{
-					GameLevelData gld = data.brainData[i].levels[data.brainData[i].levelSequence[currentBeat]];
+					GameLevelData gld = data.brainData[i].levels[data.brainData[i].levelSequence[currentLoop]];
 					levelData = gld.data;
 					
-					if(!songCompleteOverride && IsPuzzleCompleteAndWithinBounds(i, currentBeat, gld) ){
+					if(!songCompleteOverride && IsPuzzleCompleteAndWithinBounds(i, currentLoop, gld) ){
 						songCompleteOverride = true;
 					}
 					

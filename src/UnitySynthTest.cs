@@ -200,19 +200,19 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 				var res = txt.text.Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.None);
 
 				string sfzName = Path.GetFileNameWithoutExtension(files[i]);
-				bool validSoundfont = false;
+				bool alreadyInBank = false;
 				//check bank for sfz
 				foreach (string entry in res)
 				{
 					string[] instString = entry.Split('/');
 					if (instString[0].Equals(sfzName))
 					{
-						validSoundfont = true;
+						alreadyInBank = true;
 						break;
 					}
 				}
 
-				if (validSoundfont)
+				if (alreadyInBank)
 				{
 					GlobalUtils.DebugLog("We already have a soundfont named: " + files[i]);
 					continue;
@@ -636,24 +636,24 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 		// The empty loop name skips the note setup and clears the channel's notes instead.
 		if (levelData.data.name != emptyAudioClip.name)
 		{
-			for (int y = 0; y < 16; y++)
+			for (int x = 0; x < 16; x++)
 			{
-				for (int x = 0; x < 8; x++)
+				for (int y = 0; y < 8; y++)
 				{
 					if (playGoalNotes)
 					{
-						sequencedMidiFile.setSequenceData(channel, y, x, levelData.data.GetGoalData(y, x),
-							levelData.data.HasOctaveModifiers == false ? 0 : levelData.data.GetOctaveModifier(y, x),
-						levelData.data.HasStepModifiers == false ? 0 : levelData.data.GetStepModifier(y, x));
+						sequencedMidiFile.setSequenceData(channel, x, y, levelData.data.GetGoalData(x, y),
+							levelData.data.HasOctaveModifiers == false ? 0 : levelData.data.GetOctaveModifier(x, y),
+						levelData.data.HasStepModifiers == false ? 0 : levelData.data.GetStepModifier(x, y));
 					}
 					//pre-placed chips play
 
-					if (playPPNotes && levelData.data.GetPrePlacedChip(y, x) != ChipTypes.None)
+					if (playPPNotes && levelData.data.GetPrePlacedChip(x, y) != ChipTypes.None)
 					{
-						sequencedMidiFile.setSequenceData(channel, y, x, Chip.ChipTypeToSeqDataLength(
-							levelData.data.GetPrePlacedChip(y, x)),
-							levelData.data.HasOctaveModifiers == false ? 0 : levelData.data.GetOctaveModifier(y, x),
-						levelData.data.HasStepModifiers == false ? 0 : levelData.data.GetStepModifier(y, x));
+						sequencedMidiFile.setSequenceData(channel, x, y, Chip.ChipTypeToSeqDataLength(
+							levelData.data.GetPrePlacedChip(x, y)),
+							levelData.data.HasOctaveModifiers == false ? 0 : levelData.data.GetOctaveModifier(x, y),
+						levelData.data.HasStepModifiers == false ? 0 : levelData.data.GetStepModifier(x, y));
 					}
 				}
 			}
@@ -1053,8 +1053,8 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 		if (idx != -1)
 		{
 			sequencedMidiFile.setProgram(channel, idx);
-			Instrument ebank = midiStreamSynthesizer.SoundBank.getInstrument(idx);
-			sequencedMidiFile.SetChannelDrums(channel, ebank.IsDrums);
+			Instrument instrument = midiStreamSynthesizer.SoundBank.getInstrument(idx);
+			sequencedMidiFile.SetChannelDrums(channel, instrument.IsDrums);
 		}
 		else
 		{
