@@ -146,7 +146,7 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 		// Clips and schedule maths still use 44100.
 		actualSampleRate = 44100;
 
-		//Force the sample rate to 44100, because this is what the FluidSynthe bank uses.
+		//Force the sample rate to 44100, because this is what the FluidSynth bank uses.
 		//This could cause issues with some users, but leave it for now.
 		if (atStart.sampleRate != 44100)
 		{
