@@ -175,8 +175,7 @@ public class SableHelper : MonoBehaviorSingleton<SableHelper> {
             GlobalUtils.DebugLog(reply.packages.Length + " packages");
         }
 
-        var castleConnection = CastleSetup.get().castleConnection;
-        cmWebConnection_SableAPI_v2 cwc = (cmWebConnection_SableAPI_v2)castleConnection;
+        cmWebConnection_SableAPI_v2 cwc = (cmWebConnection_SableAPI_v2)CastleSetup.get().castleConnection;
 
         string targetAssignID = string.Empty;
         // Starting at MinValue lets the first matching package win; on equal dates the earlier
@@ -201,8 +200,7 @@ public class SableHelper : MonoBehaviorSingleton<SableHelper> {
 
             GlobalUtils.DebugLog("newest dataStore: " + targetAssignID + " " + newestDate.ToString());
             
-            cmWebConnection_SableAPI_v2.ReplyDataRetrieveDelegate retrieveCallback = HandleDataStoreData;
-            cwc.loadFromDataStore(targetAssignID, retrieveCallback);
+            cwc.loadFromDataStore(targetAssignID, HandleDataStoreData);
 
         } else {
             // With no packages there is nothing to load, so the menu is told loading has finished.

@@ -76,7 +76,7 @@ public class TTSVoice : ScriptableObject, ISerializationCallbackReceiver {
 	}
 
 	public static TTSVoice CreateInstance() {
-		TTSVoice myAsset = (TTSVoice)CreateInstance<TTSVoice>();
+		TTSVoice myAsset = CreateInstance<TTSVoice>();
 		myAsset.Init();
 		return myAsset;
 	}

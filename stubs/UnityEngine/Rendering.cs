@@ -186,7 +186,7 @@ namespace UnityEngine {
 		}
 		// Nothing is lit, and no code reads normals.
 		public void RecalculateNormals() { }
-		internal Mesh CloneMesh() { var m = (Mesh)MemberwiseClone(); return m; }
+		internal Mesh CloneMesh() => (Mesh)MemberwiseClone();
 	}
 
 	public class MeshFilter : Component {
