@@ -131,7 +131,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		    LevelGeometryLoadedEvent();
 
 		if(MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.create){
-			yield return SceneManager.LoadSceneAsync(6, LoadSceneMode.Additive);
+			yield return SceneManager.LoadSceneAsync((int)Scenes.CreativeUI, LoadSceneMode.Additive);
 
 			MonoBehaviorSingleton<Rack>.singleton.SetNewSoundboardOrder();
 
@@ -332,7 +332,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		timeLine.thisGameObject.SetActive(false);
 
 		//load all the current data
-		for(int i = 0; i < 5; i++)
+		for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
 		{
 			MonoBehaviorSingleton<UnitySynthTest>.singleton.SetMidiFileProgram(i, data.brainData[i].instrumentName);
 		}
@@ -400,7 +400,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		samplesPerBeat = endTimeSample / ROBOT_ANIMATION_DANCE_WINDUP_FRAMES;
 		secondsPerBeat = samplesPerBeat / 44100f;
 		
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 			if(robots[i].robotAnimator != null){
 				robots[i].robotAnimator.SetAnimationTriggers(i);
 			}
@@ -410,7 +410,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		// does not start during the windup.
 		StartCoroutine(DelayRobotPlayAnimation(GetAnimationOffsetSeconds (ROBOT_ANIMATION_WINDUP_FRAMES)));
 		
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 			if(robots[i].emptySlot || (MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.campaign && data.brainData[i].GetCompletionPercent() == 0)){
 				continue;
 			}
@@ -458,7 +458,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 			StudioCamera.transform.localPosition = studioCameraDefaultPosition;
 			StudioCamera.transform.rotation = studioCameraDefaultRotation;
 
-			for(int i = 0; i < 5; i++){
+			for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 				if(MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.campaign && data.brainData[i].GetCompletionPercent() == 0){
 					continue;
 				}
@@ -475,7 +475,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 	}
 
 	public void StopInstrumentPreview(){
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 
 			if(!robots[i].emptySlot && robots[i].gameObject.activeSelf && robots[i].robotModel.activeInHierarchy && robots[i].robotAnimator != null){
 				robots[i].robotAnimator.StopAnimating();
@@ -534,7 +534,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 
 			// Channels go from 4 down to 0. Once one channel passes the completion check, the
 			// override stays set for all lower channels in this loop.
-			for(int i = 4; i >= 0; i--) {
+			for(int i = UnitySynthTest.INSTRUMENTS - 1; i >= 0; i--) {
 				GameLevelData currentLevelData = data.brainData[i].levels[data.brainData[i].levelSequence[currentlyPlaying]];
 				
 				if(!songCompleteOverride && IsPuzzleCompleteAndWithinBounds(i, currentlyPlaying, currentLevelData)){
@@ -601,7 +601,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		// list.
 		pickRobots.Add(CameraPositions.wholeband);
 		
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 			GameLevelData currentLevelData = data.brainData[i].levels[data.brainData[i].levelSequence[currentlyPlaying]];
 			// In campaign mode only solved puzzle loops can get a solo camera shot.
 			if(MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.campaign && (!currentLevelData.data.isPuzzle || !currentLevelData.complete)){
@@ -738,7 +738,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 			}
 			
 			songCompletionLabel.UpdateLabel();
-			for(int i = 0; i < 5; i++){
+			for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 				channelCompletionlabels[i].UpdateLabel(false);
 			}
 		}
@@ -808,7 +808,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 			if(data.complete)
 				songCompleteOverride = true;
 			
-			for(int i = 4; i >= 0; i--){
+			for(int i = UnitySynthTest.INSTRUMENTS - 1; i >= 0; i--){
 				if(!robots[i].unlocked)
 					continue;
 				
@@ -950,13 +950,13 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 	}
 
 	void ReorderChannels(){
-		List<RobotSlot> preProcessSlots = new List<RobotSlot>(5);
+		List<RobotSlot> preProcessSlots = new List<RobotSlot>(UnitySynthTest.INSTRUMENTS);
 		preProcessSlots.AddRange(MonoBehaviorSingleton<StudioManager>.singleton.robots);
 
-		List<RobotSlot> postProcessSlots = new List<RobotSlot>(5);
+		List<RobotSlot> postProcessSlots = new List<RobotSlot>(UnitySynthTest.INSTRUMENTS);
 
 		//sort slots from left to right
-		for(int a = 0; a < 5; a++){
+		for(int a = 0; a < UnitySynthTest.INSTRUMENTS; a++){
 			// Picks the leftmost remaining slot by world x five times, which sorts left to right.
 			// This assumes exactly five slots.
 			RobotSlot leftMost = preProcessSlots[0];
@@ -979,7 +979,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 
 		// Copies are built first so that the writes below cannot overwrite a source channel before
 		// it has been read.
-		for(int c = 0; c < 5; c++){
+		for(int c = 0; c < UnitySynthTest.INSTRUMENTS; c++){
 			newSongData.channels[c] = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[postProcessSlots[c].robotIndex];
 			newGameData.brainData[c] = MonoBehaviorSingleton<GameManager>.singleton.currentGameData.brainData[postProcessSlots[c].robotIndex];
 		}
@@ -989,7 +989,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 			if(key != GameManager.empty){
 				int oldChannel = MonoBehaviorSingleton<GameManager>.singleton.songData.loops[key].channel;
 
-				for(int i = 0; i < 5; i++){
+				for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 					// Loop entries keyed to a channel index are remapped to the new index.
 					if(oldChannel == postProcessSlots[i].robotIndex){
 						MonoBehaviorSingleton<GameManager>.singleton.songData.loops[key].channel = i;
@@ -1000,7 +1000,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		}
 
 		//store tho reordered data
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 			MonoBehaviorSingleton<GameManager>.singleton.songData.robotPositions[i] = new Vector2(postProcessSlots[i].gameObject.transform.localPosition.x, postProcessSlots[i].gameObject.transform.localPosition.z);
 			MonoBehaviorSingleton<GameManager>.singleton.songData.robotRotations[i] = postProcessSlots[i].robotModel == null ? 0 : postProcessSlots[i].robotModel.transform.eulerAngles.y;
 			MonoBehaviorSingleton<GameManager>.singleton.songData.channels[i] = newSongData.channels[i];

@@ -329,7 +329,7 @@ public class SwitchInstrumentPanel : MonoBehaviorSingleton<SwitchInstrumentPanel
             MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].isDrums = MonoBehaviorSingleton<UnitySynthTest>.singleton.songData.channels[channel].isDrums;
 
             // if you choose a different studio instrument we want brain one to hush up.
-            for(int i = 0; i < 5; i++) {
+            for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
                 MonoBehaviorSingleton<UnitySynthTest>.singleton.SetMidiFileProgram(i , MonoBehaviorSingleton<GameManager>.singleton.currentGameData.brainData[i].instrumentName);
             }
 
@@ -367,7 +367,7 @@ public class SwitchInstrumentPanel : MonoBehaviorSingleton<SwitchInstrumentPanel
             MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].isDrums = MonoBehaviorSingleton<UnitySynthTest>.singleton.songData.channels[channel].isDrums;
 
             // if you choose a different studio instrument we want brain one to hush up.
-            for(int i = 0; i < 5; i++) {
+            for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
                 MonoBehaviorSingleton<UnitySynthTest>.singleton.SetMidiFileProgram(i , MonoBehaviorSingleton<GameManager>.singleton.currentGameData.brainData[i].instrumentName);
             }
 

@@ -266,7 +266,7 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 		midiSequencer.Play();
 		// The silent timer clip lasts exactly one sequence loop, so its length sets when each loop
 		// boundary falls.
-		emptyAudioClip = AudioClip.Create(GameManager.empty, midiSequencer.EndSampleTime, 1, 44100, false);
+		emptyAudioClip = AudioClip.Create(GameManager.empty, midiSequencer.EndSampleTime, AUDIO_CHANNELS, 44100, false);
 		songData.loops[GameManager.empty].levelDataChanged = false;
 	}
 
@@ -511,7 +511,7 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 			{
 				Destroy(emptyAudioClip);
 			}
-			emptyAudioClip = AudioClip.Create(GameManager.empty, midiSequencer.EndSampleTime, 1, 44100, false);
+			emptyAudioClip = AudioClip.Create(GameManager.empty, midiSequencer.EndSampleTime, AUDIO_CHANNELS, 44100, false);
 			timerAudioSourceA.clip = emptyAudioClip;
 			timerAudioSourceB.clip = emptyAudioClip;
 		}
@@ -636,9 +636,9 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 		// The empty loop name skips the note setup and clears the channel's notes instead.
 		if (levelData.data.name != emptyAudioClip.name)
 		{
-			for (int x = 0; x < 16; x++)
+			for (int x = 0; x < GameManager.GRID_WIDTH; x++)
 			{
-				for (int y = 0; y < 8; y++)
+				for (int y = 0; y < GameManager.GRID_HEIGHT; y++)
 				{
 					if (playGoalNotes)
 					{
@@ -695,7 +695,7 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 	/// </summary>
 	public void FillAudioClip(int channel, string clipName, float volume)
 	{
-		AudioClip currentAudioClip = AudioClip.Create(clipName, midiSequencer.EndSampleTime, 1, 44100, false);
+		AudioClip currentAudioClip = AudioClip.Create(clipName, midiSequencer.EndSampleTime, AUDIO_CHANNELS, 44100, false);
 		cacheData.AddClipToCache(sequencedMidiFile.programs[channel], clipName, currentAudioClip);
 		SetAudioClip(channel, currentAudioClip, volume);
 		fillingChannel[channel] = true;
@@ -717,7 +717,7 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 		}
 		else
 		{
-			audioClipToSet = AudioClip.Create(clipName, midiSequencer.EndSampleTime, 1, 44100, false);
+			audioClipToSet = AudioClip.Create(clipName, midiSequencer.EndSampleTime, AUDIO_CHANNELS, 44100, false);
 		}
 		if (audioClipToSet == null)
 		{
