@@ -53,7 +53,7 @@ public static partial class GameStart {
 		rack.scaleSpriteGO = Blank("Scales", keyScale);
 		rack.keySprites = new KeySprite[12];
 		for (int i = 0; i < 12; i++) {
-			var key = (MidiMiddleRowNotes)(60 + i);
+			var key = MidiMiddleRowNotes.C_4_ + i;
 			Add<RackKeyButton>(key.ToString(), rack.keySpriteGO.transform).key = key;
 			rack.keySprites[i] = new KeySprite { key = key, sprite = new Sprite { name = key.ToString() } };
 		}
@@ -68,11 +68,11 @@ public static partial class GameStart {
 		var mixer = StudioParts.Rect("Mixer", display, new Vector2(1200, 300));
 		rack.mixerParentTransform = mixer;
 		rack.mixerParentImage = mixer.gameObject.AddComponent<Image>();
-		rack.soundboardChannels = new RackSoundboardChannel[5];
-		rack.sliders = new Slider[5];
-		rack.muteButtons = new Toggle[5];
-		rack.soloButtons = new Toggle[5];
-		for (int i = 0; i < 5; i++) {
+		rack.soundboardChannels = new RackSoundboardChannel[UnitySynthTest.INSTRUMENTS];
+		rack.sliders = new Slider[UnitySynthTest.INSTRUMENTS];
+		rack.muteButtons = new Toggle[UnitySynthTest.INSTRUMENTS];
+		rack.soloButtons = new Toggle[UnitySynthTest.INSTRUMENTS];
+		for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
 			var channel = Add<RackSoundboardChannel>("Channel " + i, mixer);
 			channel.position = channel.channel = i;
 			rack.soundboardChannels[i] = channel;
@@ -90,8 +90,8 @@ public static partial class GameStart {
 			}
 		}
 
-		rack.switchButtons = new SwitchInstrumentButton[5];
-		for (int i = 0; i < 5; i++) {
+		rack.switchButtons = new SwitchInstrumentButton[UnitySynthTest.INSTRUMENTS];
+		for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
 			var button = Add<SwitchInstrumentButton>("SwitchInstrument " + i, creativeUI.transform);
 			button.channel = i;
 			button.canvasRectTransform = canvas;

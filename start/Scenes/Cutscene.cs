@@ -58,8 +58,8 @@ public static partial class GameStart {
 		// The show: the first campaign song played by five blank robots.
 		var show = Add<ArenaEventHelper>("ArenaEventHelper");
 		show.arenaSongName = GameManager.campaignSong1Name;
-		show.robots = new Robot[5];
-		for (int i = 0; i < 5; i++) {
+		show.robots = new Robot[UnitySynthTest.INSTRUMENTS];
+		for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
 			show.robots[i] = Add<Robot>("Robot " + i, show.transform);
 			show.robots[i].robotAnimatorLOD0 = show.robots[i].robotAnimatorLOD1 = show.robots[i].gameObject.AddComponent<RobotAnimator>();
 			show.robots[i].gameObject.AddComponent<Animator>();

@@ -41,7 +41,7 @@ public static partial class GameStart {
 		synth.timerAudioSource = synth.timerAudioSourceA;
 		// The timers' silent clip from the inspector: one loop (16 beats) at the inspector's tempo; ChangeBPM
 		// replaces it when a song's tempo differs.
-		synth.timerAudioSourceA.clip = synth.timerAudioSourceB.clip = AudioClip.Create(GameManager.empty, 16 * 60 * 44100 / synth.midiBPM, 1, 44100, false);
+		synth.timerAudioSourceA.clip = synth.timerAudioSourceB.clip = AudioClip.Create(GameManager.empty, CSharpSynth.Midi.MidiFile.Steps * 60 * 44100 / synth.midiBPM, 1, 44100, false);
 		// The music snapshots of the one audio mixer.
 		var mixer = new UnityEngine.Audio.AudioMixer();
 		synth.musicOnSnapshot = new UnityEngine.Audio.AudioMixerSnapshot(mixer, "MusicOn");

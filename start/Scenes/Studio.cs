@@ -22,8 +22,8 @@ public static partial class GameStart {
 		multiples.instrumentNames = StudioParts.instrumentNames;
 
 		var studio = Add<StudioManager>("StudioManager");
-		studio.robots = new RobotSlot[5];
-		for (int i = 0; i < 5; i++) {
+		studio.robots = new RobotSlot[UnitySynthTest.INSTRUMENTS];
+		for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
 			var slot = Add<RobotSlot>("RobotSlot " + i);
 			slot.gameObject.AddComponent<BoxCollider>();
 			slot.gameObject.AddComponent<SimpleProceduralCube>();
@@ -42,8 +42,8 @@ public static partial class GameStart {
 		studio.songNotPlayingUI = Blank("SongNotPlayingUI", canvas);
 		studio.songCompletionLabel = Add<SongCompletionLabel>("SongCompletionLabel", studio.songNotPlayingUI.transform);
 		studio.songCompletionLabel.label = studio.songCompletionLabel.gameObject.AddComponent<Text>();
-		studio.channelCompletionlabels = new ChannelCompletionLabel[5];
-		for (int i = 0; i < 5; i++) {
+		studio.channelCompletionlabels = new ChannelCompletionLabel[UnitySynthTest.INSTRUMENTS];
+		for (int i = 0; i < UnitySynthTest.INSTRUMENTS; i++) {
 			var label = Add<ChannelCompletionLabel>("ChannelCompletionLabel " + i, studio.songNotPlayingUI.transform);
 			label.channel = i;
 			label.label = label.gameObject.AddComponent<Text>();
