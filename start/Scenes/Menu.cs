@@ -12,7 +12,7 @@ public static partial class GameStart {
 		builders[(int)Scenes.Menu] = BuildMenuScene;
 	}
 
-	// Menus that other issues fill: SABLE sign-in (issue 14), shared songs (15).
+	// Menus that other files fill: SABLE sign-in (Sable.cs), shared songs (SharedSongs.cs).
 	static partial void BuildSableMenu(MenuCanvas canvas);
 	static partial void BuildDownloadSongsMenu(MenuCanvas canvas, FirebaseHelper firebase);
 

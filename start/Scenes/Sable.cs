@@ -1,4 +1,4 @@
-// The SABLE sign-in menu (issue 14) on the menu scene's SableMenu canvas: NewSableUIMenu with its fields and the
+// The SABLE sign-in menu on the menu scene's SableMenu canvas: NewSableUIMenu with its fields and the
 // log in, log out and forgot password buttons; the sign-in state label on the options menu's Sable button; the
 // scene's event system, which the sign-in menu reads for the selected field.
 using UnityEngine;

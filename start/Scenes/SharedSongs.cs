@@ -1,4 +1,4 @@
-// The shared songs menu (issue 15) on the menu scene's DownloadSongs canvas: DownloadSongsFirebase with one poster
+// The shared songs menu on the menu scene's DownloadSongs canvas: DownloadSongsFirebase with one poster
 // pool a band scene (11-14), the page buttons and label, the latest/featured toggles and the download button.
 using UnityEditor.Events;
 using UnityEngine;

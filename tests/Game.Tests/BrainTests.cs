@@ -1,4 +1,4 @@
-// Issue 8: the brain screen (job 13) and the brain in create mode (job 18). Each brain opens as the studio's robots
+// The brain screen (job 13) and the brain in create mode (job 18). Each brain opens as the studio's robots
 // open it, through GameManager.LoadBrain, which loads the Brain scene and hands the channel to BrainManager.LoadBrain.
 using System.Linq;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issue 12: the Castle server configuration, event log and dynamic text (jobs 32-34).
+// The Castle server configuration, event log and dynamic text (jobs 32-34).
 using System;
 using System.Collections.Generic;
 using System.IO;

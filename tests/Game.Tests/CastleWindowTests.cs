@@ -1,4 +1,4 @@
-// Issue 13: the Castle window system (job 35), through the cuiWindowManager_Unity of the persistent scene.
+// The Castle window system (job 35), through the cuiWindowManager_Unity of the persistent scene.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 6: the boot, menus, story, data, options, expo mode and the older menu.
+// The boot, menus, story, data, options, expo mode and the older menu.
 using System.IO;
 using System.Linq;
 using UnityEngine;

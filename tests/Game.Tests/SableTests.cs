@@ -1,4 +1,4 @@
-// Issue 14: SABLE sign-in, cloud save and metrics (job 28) against the portal stand-in (stubs/SablePortal), which
+// SABLE sign-in, cloud save and metrics (job 28) against the portal stand-in (stubs/SablePortal), which
 // the game finds through server.conf in its data folder. The sign-in menu is driven as its buttons would.
 using System;
 using System.Diagnostics;

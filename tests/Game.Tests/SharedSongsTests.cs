@@ -1,4 +1,4 @@
-// Issue 15: shared songs through the Firebase stand-in (job 29), Steam Workshop (job 30; achievements are in
+// Shared songs through the Firebase stand-in (job 29), Steam Workshop (job 30; achievements are in
 // PuzzleTests), Everyplay (job 31).
 using System;
 using System.Collections.Generic;

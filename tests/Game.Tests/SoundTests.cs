@@ -1,4 +1,4 @@
-// Issue 4: the synthesizer renders a channel's loop (jobs 23) and sound effects play (job 24).
+// The synthesizer renders a channel's loop (jobs 23) and sound effects play (job 24).
 using System;
 using CSharpSynth.Sequencer;
 using CSharpSynthHelpers;

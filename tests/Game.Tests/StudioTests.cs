@@ -1,4 +1,4 @@
-// Issue 7: the studio, the rack, the instrument switcher, band rearranging and the `song FILE` mode.
+// The studio, the rack, the instrument switcher, band rearranging and the `song FILE` mode.
 using System;
 using System.IO;
 using System.Linq;
