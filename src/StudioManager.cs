@@ -131,7 +131,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		    LevelGeometryLoadedEvent();
 
 		if(MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.create){
-			yield return SceneManager.LoadSceneAsync(6, LoadSceneMode.Additive);
+			yield return SceneManager.LoadSceneAsync((int)Scenes.CreativeUI, LoadSceneMode.Additive);
 
 			MonoBehaviorSingleton<Rack>.singleton.SetNewSoundboardOrder();
 
@@ -214,10 +214,10 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 
 		// Going back from a missing robot (-1) gives nfmod(-2, count), which is the second-to-last
 		// entry.
-		RobotData next = modularRobots[nfmod(modularRobots.FindIndex(x => x.robotName == MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.robotName && x.robotType == MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.robotType) - 1, modularRobots.Count)];
-		next.color = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.color;
-		next.instrumentName = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.instrumentName;
-		MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData = next;
+		RobotData previous = modularRobots[nfmod(modularRobots.FindIndex(x => x.robotName == MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.robotName && x.robotType == MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.robotType) - 1, modularRobots.Count)];
+		previous.color = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.color;
+		previous.instrumentName = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData.instrumentName;
+		MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData = previous;
 		return SetRobot(channel, MonoBehaviorSingleton<GameManager>.singleton.songData.channels[channel].robotData);
 	}
 	
@@ -332,7 +332,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		timeLine.thisGameObject.SetActive(false);
 
 		//load all the current data
-		for(int i = 0; i < 5; i++)
+		for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++)
 		{
 			MonoBehaviorSingleton<UnitySynthTest>.singleton.SetMidiFileProgram(i, data.brainData[i].instrumentName);
 		}
@@ -400,7 +400,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		samplesPerBeat = endTimeSample / ROBOT_ANIMATION_DANCE_WINDUP_FRAMES;
 		secondsPerBeat = samplesPerBeat / 44100f;
 		
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 			if(robots[i].robotAnimator != null){
 				robots[i].robotAnimator.SetAnimationTriggers(i);
 			}
@@ -410,7 +410,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		// does not start during the windup.
 		StartCoroutine(DelayRobotPlayAnimation(GetAnimationOffsetSeconds (ROBOT_ANIMATION_WINDUP_FRAMES)));
 		
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 			if(robots[i].emptySlot || (MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.campaign && data.brainData[i].GetCompletionPercent() == 0)){
 				continue;
 			}
@@ -458,7 +458,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 			StudioCamera.transform.localPosition = studioCameraDefaultPosition;
 			StudioCamera.transform.rotation = studioCameraDefaultRotation;
 
-			for(int i = 0; i < 5; i++){
+			for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 				if(MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.campaign && data.brainData[i].GetCompletionPercent() == 0){
 					continue;
 				}
@@ -475,7 +475,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 	}
 
 	public void StopInstrumentPreview(){
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 
 			if(!robots[i].emptySlot && robots[i].gameObject.activeSelf && robots[i].robotModel.activeInHierarchy && robots[i].robotAnimator != null){
 				robots[i].robotAnimator.StopAnimating();
@@ -534,7 +534,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 
 			// Channels go from 4 down to 0. Once one channel passes the completion check, the
 			// override stays set for all lower channels in this loop.
-			for(int i = 4; i >= 0; i--) {
+			for(int i = UnitySynthTest.INSTRUMENTS - 1; i >= 0; i--) {
 				GameLevelData currentLevelData = data.brainData[i].levels[data.brainData[i].levelSequence[currentlyPlaying]];
 				
 				if(!songCompleteOverride && IsPuzzleCompleteAndWithinBounds(i, currentlyPlaying, currentLevelData)){
@@ -601,7 +601,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		// list.
 		pickRobots.Add(CameraPositions.wholeband);
 		
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 			GameLevelData currentLevelData = data.brainData[i].levels[data.brainData[i].levelSequence[currentlyPlaying]];
 			// In campaign mode only solved puzzle loops can get a solo camera shot.
 			if(MonoBehaviorSingleton<GameManager>.singleton.currentGameMode == GameModes.campaign && (!currentLevelData.data.isPuzzle || !currentLevelData.complete)){
@@ -738,7 +738,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 			}
 			
 			songCompletionLabel.UpdateLabel();
-			for(int i = 0; i < 5; i++){
+			for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 				channelCompletionlabels[i].UpdateLabel(false);
 			}
 		}
@@ -787,19 +787,19 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		if(condition1 || condition2){
 			// LoadNext has already advanced currentlyPlaying, so the loop now sounding is one
 			// behind. Past the shifted end it is the next loop.
-			int currentBeat = currentlyPlaying-1;
+			int currentLoop = currentlyPlaying-1;
 			if(condition1 && currentTimeSample >= currentEndTime){
-				currentBeat = currentlyPlaying;
+				currentLoop = currentlyPlaying;
 			}
 			
-			if(currentBeat == -1){
+			if(currentLoop == -1){
 				if(currentTimeSample == 0){
-					currentBeat = 0;
+					currentLoop = 0;
 				}
 				else{
 					// -1 at a nonzero sample means the loop counter wrapped. The last loop of
 					// channel 0 is used.
-					currentBeat = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[0].levels.Count-1;
+					currentLoop = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[0].levels.Count-1;
 				}
 			}
 			
@@ -808,7 +808,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 			if(data.complete)
 				songCompleteOverride = true;
 			
-			for(int i = 4; i >= 0; i--){
+			for(int i = UnitySynthTest.INSTRUMENTS - 1; i >= 0; i--){
 				if(!robots[i].unlocked)
 					continue;
 				
@@ -827,10 +827,10 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 						levelData = MonoBehaviorSingleton<SwitchInstrumentPanel>.singleton.gld.data;
 				}
 				else{
-					GameLevelData gld = data.brainData[i].levels[data.brainData[i].levelSequence[currentBeat]];
+					GameLevelData gld = data.brainData[i].levels[data.brainData[i].levelSequence[currentLoop]];
 					levelData = gld.data;
 					
-					if(!songCompleteOverride && IsPuzzleCompleteAndWithinBounds(i, currentBeat, gld) ){
+					if(!songCompleteOverride && IsPuzzleCompleteAndWithinBounds(i, currentLoop, gld) ){
 						songCompleteOverride = true;
 					}
 					
@@ -950,13 +950,13 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 	}
 
 	void ReorderChannels(){
-		List<RobotSlot> preProcessSlots = new List<RobotSlot>(5);
+		List<RobotSlot> preProcessSlots = new List<RobotSlot>(UnitySynthTest.INSTRUMENTS);
 		preProcessSlots.AddRange(MonoBehaviorSingleton<StudioManager>.singleton.robots);
 
-		List<RobotSlot> postProcessSlots = new List<RobotSlot>(5);
+		List<RobotSlot> postProcessSlots = new List<RobotSlot>(UnitySynthTest.INSTRUMENTS);
 
 		//sort slots from left to right
-		for(int a = 0; a < 5; a++){
+		for(int a = 0; a < UnitySynthTest.INSTRUMENTS; a++){
 			// Picks the leftmost remaining slot by world x five times, which sorts left to right.
 			// This assumes exactly five slots.
 			RobotSlot leftMost = preProcessSlots[0];
@@ -979,7 +979,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 
 		// Copies are built first so that the writes below cannot overwrite a source channel before
 		// it has been read.
-		for(int c = 0; c < 5; c++){
+		for(int c = 0; c < UnitySynthTest.INSTRUMENTS; c++){
 			newSongData.channels[c] = MonoBehaviorSingleton<GameManager>.singleton.songData.channels[postProcessSlots[c].robotIndex];
 			newGameData.brainData[c] = MonoBehaviorSingleton<GameManager>.singleton.currentGameData.brainData[postProcessSlots[c].robotIndex];
 		}
@@ -989,7 +989,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 			if(key != GameManager.empty){
 				int oldChannel = MonoBehaviorSingleton<GameManager>.singleton.songData.loops[key].channel;
 
-				for(int i = 0; i < 5; i++){
+				for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 					// Loop entries keyed to a channel index are remapped to the new index.
 					if(oldChannel == postProcessSlots[i].robotIndex){
 						MonoBehaviorSingleton<GameManager>.singleton.songData.loops[key].channel = i;
@@ -1000,7 +1000,7 @@ public class StudioManager : MonoBehaviorSingleton<StudioManager> {
 		}
 
 		//store tho reordered data
-		for(int i = 0; i < 5; i++){
+		for(int i = 0; i < UnitySynthTest.INSTRUMENTS; i++){
 			MonoBehaviorSingleton<GameManager>.singleton.songData.robotPositions[i] = new Vector2(postProcessSlots[i].gameObject.transform.localPosition.x, postProcessSlots[i].gameObject.transform.localPosition.z);
 			MonoBehaviorSingleton<GameManager>.singleton.songData.robotRotations[i] = postProcessSlots[i].robotModel == null ? 0 : postProcessSlots[i].robotModel.transform.eulerAngles.y;
 			MonoBehaviorSingleton<GameManager>.singleton.songData.channels[i] = newSongData.channels[i];

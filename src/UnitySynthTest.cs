@@ -146,7 +146,7 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 		// Clips and schedule maths still use 44100.
 		actualSampleRate = 44100;
 
-		//Force the sample rate to 44100, because this is what the FluidSynthe bank uses.
+		//Force the sample rate to 44100, because this is what the FluidSynth bank uses.
 		//This could cause issues with some users, but leave it for now.
 		if (atStart.sampleRate != 44100)
 		{
@@ -200,19 +200,19 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 				var res = txt.text.Split(new[] { "\r\n", "\n" }, System.StringSplitOptions.None);
 
 				string sfzName = Path.GetFileNameWithoutExtension(files[i]);
-				bool validSoundfont = false;
+				bool alreadyInBank = false;
 				//check bank for sfz
 				foreach (string entry in res)
 				{
 					string[] instString = entry.Split('/');
 					if (instString[0].Equals(sfzName))
 					{
-						validSoundfont = true;
+						alreadyInBank = true;
 						break;
 					}
 				}
 
-				if (validSoundfont)
+				if (alreadyInBank)
 				{
 					GlobalUtils.DebugLog("We already have a soundfont named: " + files[i]);
 					continue;
@@ -266,7 +266,7 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 		midiSequencer.Play();
 		// The silent timer clip lasts exactly one sequence loop, so its length sets when each loop
 		// boundary falls.
-		emptyAudioClip = AudioClip.Create(GameManager.empty, midiSequencer.EndSampleTime, 1, 44100, false);
+		emptyAudioClip = AudioClip.Create(GameManager.empty, midiSequencer.EndSampleTime, AUDIO_CHANNELS, 44100, false);
 		songData.loops[GameManager.empty].levelDataChanged = false;
 	}
 
@@ -511,7 +511,7 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 			{
 				Destroy(emptyAudioClip);
 			}
-			emptyAudioClip = AudioClip.Create(GameManager.empty, midiSequencer.EndSampleTime, 1, 44100, false);
+			emptyAudioClip = AudioClip.Create(GameManager.empty, midiSequencer.EndSampleTime, AUDIO_CHANNELS, 44100, false);
 			timerAudioSourceA.clip = emptyAudioClip;
 			timerAudioSourceB.clip = emptyAudioClip;
 		}
@@ -636,24 +636,24 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 		// The empty loop name skips the note setup and clears the channel's notes instead.
 		if (levelData.data.name != emptyAudioClip.name)
 		{
-			for (int y = 0; y < 16; y++)
+			for (int x = 0; x < GameManager.GRID_WIDTH; x++)
 			{
-				for (int x = 0; x < 8; x++)
+				for (int y = 0; y < GameManager.GRID_HEIGHT; y++)
 				{
 					if (playGoalNotes)
 					{
-						sequencedMidiFile.setSequenceData(channel, y, x, levelData.data.GetGoalData(y, x),
-							levelData.data.HasOctaveModifiers == false ? 0 : levelData.data.GetOctaveModifier(y, x),
-						levelData.data.HasStepModifiers == false ? 0 : levelData.data.GetStepModifier(y, x));
+						sequencedMidiFile.setSequenceData(channel, x, y, levelData.data.GetGoalData(x, y),
+							levelData.data.HasOctaveModifiers == false ? 0 : levelData.data.GetOctaveModifier(x, y),
+						levelData.data.HasStepModifiers == false ? 0 : levelData.data.GetStepModifier(x, y));
 					}
 					//pre-placed chips play
 
-					if (playPPNotes && levelData.data.GetPrePlacedChip(y, x) != ChipTypes.None)
+					if (playPPNotes && levelData.data.GetPrePlacedChip(x, y) != ChipTypes.None)
 					{
-						sequencedMidiFile.setSequenceData(channel, y, x, Chip.ChipTypeToSeqDataLength(
-							levelData.data.GetPrePlacedChip(y, x)),
-							levelData.data.HasOctaveModifiers == false ? 0 : levelData.data.GetOctaveModifier(y, x),
-						levelData.data.HasStepModifiers == false ? 0 : levelData.data.GetStepModifier(y, x));
+						sequencedMidiFile.setSequenceData(channel, x, y, Chip.ChipTypeToSeqDataLength(
+							levelData.data.GetPrePlacedChip(x, y)),
+							levelData.data.HasOctaveModifiers == false ? 0 : levelData.data.GetOctaveModifier(x, y),
+						levelData.data.HasStepModifiers == false ? 0 : levelData.data.GetStepModifier(x, y));
 					}
 				}
 			}
@@ -695,7 +695,7 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 	/// </summary>
 	public void FillAudioClip(int channel, string clipName, float volume)
 	{
-		AudioClip currentAudioClip = AudioClip.Create(clipName, midiSequencer.EndSampleTime, 1, 44100, false);
+		AudioClip currentAudioClip = AudioClip.Create(clipName, midiSequencer.EndSampleTime, AUDIO_CHANNELS, 44100, false);
 		cacheData.AddClipToCache(sequencedMidiFile.programs[channel], clipName, currentAudioClip);
 		SetAudioClip(channel, currentAudioClip, volume);
 		fillingChannel[channel] = true;
@@ -717,7 +717,7 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 		}
 		else
 		{
-			audioClipToSet = AudioClip.Create(clipName, midiSequencer.EndSampleTime, 1, 44100, false);
+			audioClipToSet = AudioClip.Create(clipName, midiSequencer.EndSampleTime, AUDIO_CHANNELS, 44100, false);
 		}
 		if (audioClipToSet == null)
 		{
@@ -1053,8 +1053,8 @@ public class UnitySynthTest : MonoBehaviorSingleton<UnitySynthTest>
 		if (idx != -1)
 		{
 			sequencedMidiFile.setProgram(channel, idx);
-			Instrument ebank = midiStreamSynthesizer.SoundBank.getInstrument(idx);
-			sequencedMidiFile.SetChannelDrums(channel, ebank.IsDrums);
+			Instrument instrument = midiStreamSynthesizer.SoundBank.getInstrument(idx);
+			sequencedMidiFile.SetChannelDrums(channel, instrument.IsDrums);
 		}
 		else
 		{
