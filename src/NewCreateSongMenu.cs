@@ -58,9 +58,6 @@ public class NewCreateSongMenu : MonoBehaviorSingleton<NewCreateSongMenu>
 		currentPosters.Clear();
 		if(MonoBehaviorSingleton<GameManager>.SingletonExists())
 			MonoBehaviorSingleton<GameManager>.singleton.LoadCreativeData();
-		// The song options are hidden when there are no songs, since every top-poster getter fails
-		// on an empty list.
-		songOptionsParent.SetActive(MonoBehaviorSingleton<GameManager>.singleton.creativeGameData.songData.Keys.Count > 0);
 		int posterNum = 0;
 		// Files are ordered oldest write first, so the most recently saved song ends up last, on
 		// top of the stack.
@@ -94,6 +91,8 @@ public class NewCreateSongMenu : MonoBehaviorSingleton<NewCreateSongMenu>
 				currentPosters.Add(poolObject);
 			}
 		}
+		// The song options are hidden when there are no posters, since every top-poster getter fails
+		// on an empty list.
 		songOptionsParent.SetActive(currentPosters.Count > 0);
 		if(currentPosters.Count > 0)
 		{
