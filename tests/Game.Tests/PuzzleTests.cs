@@ -145,8 +145,8 @@ public class PuzzleTests {
 		Assert.Equal(wins, PuzzleManager.singleton.winUI.activeSelf);
 	}
 
-	// The score is the budget less the chips taken from the tray; a star for each 100 counted up from 0 to the score, odd or even, money
-	// for the first win, and achievements from 200 on.
+	// The score is the budget less the chips taken from the tray; a star for each 100 counted up from 0 to the score,
+	// odd or even, money for the first win, and achievements from 200 on.
 	[Theory]
 	[InlineData(250, 3, "threeStars overachiever")]
 	[InlineData(210, 3, "threeStars")]
