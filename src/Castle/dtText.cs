@@ -299,11 +299,14 @@ namespace Castle {
 		/// </summary>
 		protected void referencesValueChange( string val )
 		{
-			interpret();
+			// A change coming back round a reference cycle while this text passes it on stops here.
+			if ( !interpret() ) return;
 
 			//and inform the outside groups that our value has change e.g. the font this text is
 			//assigned to
+			recursedInterpretation = true;
 			if ( valueChangeHandlers != null ) valueChangeHandlers( Value );
+			recursedInterpretation = false;
 		}
 
 		/// <summary>

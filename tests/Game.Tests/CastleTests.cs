@@ -81,6 +81,11 @@ public class CastleTests {
 		Assert.Equal("$nick", dtTextAlias.makeAlias(nick));
 		// A "$" without an id after it stays as it is.
 		Assert.Equal("$ b a$", dtText.makeText(m, "lit", "$ b a$").Value);
+		// Two texts that name each other pass a change on once each, and stop.
+		var ping = dtText.makeText(m, "ping", "ping");
+		var pong = dtText.makeText(m, "pong", "pong $ping");
+		ping.RawValue = "ping $pong";
+		Assert.StartsWith("pong ping pong", pong.Value);
 	}
 
 	[Fact]
