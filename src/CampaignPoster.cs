@@ -16,10 +16,13 @@ public class CampaignPoster : MonoBehaviour
 	/// <param name="locked">If set to <c>true</c> locked.</param>
 	public void SetLocked(bool locked)
 	{
-		// The locked text overwrites the completion text. Calling SetSongData afterwards puts the
-		// completion text back.
+		// The locked text overwrites the completion text. Unlocking leaves the label to
+		// SetSongData, which puts the completion text back.
 		this.locked = locked;
-		completionPercentLabel.text = "locked";
+		if (locked)
+		{
+			completionPercentLabel.text = "locked";
+		}
 	}
 	
 	public void SetSongData(GameSongData songData)
